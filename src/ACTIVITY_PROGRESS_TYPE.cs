@@ -1,0 +1,22 @@
+public enum ACTIVITY_PROGRESS_TYPE
+{
+	PVP_COUNT = 1,
+	PVP_WIN_COUNT,
+	PVP_SCORE,
+	PVP_ID,
+	PVE_STAR3,
+	PVE_WIN_COUNT,
+	PVE_MAP,
+	HERO_ID,
+	HERO_STAR,
+	HERO_RANK,
+	HERO_SKILL_LV,
+	RAIDBOSS_WIN_COUNT,
+	RAIDBOSS_STAR_COUNT,
+	FEED_SUM,
+	JEWEL_USE_SUM,
+	/// <summary>
+	/// Implicit codes run 1 to 15 (JEWEL_USE_SUM); 16 to 26 stay unused.
+	/// </summary>
+	PURCHASE_ID = 27
+}

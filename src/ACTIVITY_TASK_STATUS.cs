@@ -1,0 +1,11 @@
+public enum ACTIVITY_TASK_STATUS
+{
+	/// <summary>
+	/// Codes follow declaration order, so default(ACTIVITY_TASK_STATUS) is CANGET, not None.
+	/// </summary>
+	CANGET,
+	CANTGET,
+	ALREDYGET,
+	REPLACEMENTGET,
+	None
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AVGEmo : MonoBehaviour
+{
+    /// <summary>
+    /// Local offset of this emote under the character's emote anchor.
+    /// </summary>
+    public float x, y;
+}

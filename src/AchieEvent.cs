@@ -1,0 +1,56 @@
+public enum AchieEvent
+{
+	/// <summary>
+	/// No member has 0, which is the default value; StarNumRank ends at 47.
+	/// </summary>
+	Level = 1,
+	/// <summary>
+	/// Implicit values follow order, so reordering shifts every later code.
+	/// </summary>
+	Ce,
+	EnterGuild,
+	ItemGain1,
+	ItemGain2,
+	ItemGain3,
+	ItemGain4,
+	ItemGain5,
+	Draw1,
+	Draw2,
+	GoldTotal,
+	WinMain,
+	WinAdv,
+	WinSula,
+	WinRaidBoss,
+	MapMain,
+	PVPLevel,
+	Zanzhu,
+	WinTowerAtk,
+	WinTowerDef,
+	TowerLevel,
+	Class5Num,
+	Class6Num,
+	Class4Num,
+	Class1Num,
+	Class2Num,
+	Class5Star,
+	Class6Star,
+	Class4Star,
+	Class1Star,
+	Class2Star,
+	PVPBattleCount1,
+	PVPBattleCount2,
+	PVPBattleCount3,
+	EqpResolvea,
+	RaidBossPVP,
+	LosePVP,
+	WinPVP,
+	BookGain,
+	Bond1,
+	Bond2,
+	Bond3,
+	PVPRank,
+	GuildRank,
+	StarNumMain,
+	StarNumEqp,
+	StarNumRank
+}

@@ -1,0 +1,14 @@
+using ProtoBuf;
+
+namespace CommandDataObjects
+{
+    /// <summary>
+    /// Combat power after the save.
+    /// </summary>
+    [ProtoContract]
+    public class FormationSaveResponce
+    {
+        [ProtoMember(1)]
+        public int ce;
+    }
+}

@@ -1,0 +1,19 @@
+/// <summary>
+/// NONE is 0. The rest follow implicitly, ending with TOWER_GO at 12.
+/// </summary>
+public enum DAILY_PROGRESS_TYPE
+{
+	NONE,
+	STAGE_MAIN_WIN,
+	PVP_DO,
+	DRAW_DO,
+	AP_BUY,
+	STAGE_EQUIP_WIN,
+	STAGE_BOSS_WIN,
+	INVENTORY_EQUIP_RESOLVE,
+	INVENTORY_ITEM_SOLD,
+	STAGE_ADV_WIN,
+	STAGE_SULA_REST,
+	STAGE_RANK_WIN,
+	TOWER_GO
+}

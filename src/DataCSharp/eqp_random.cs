@@ -1,0 +1,23 @@
+namespace DataCSharp
+{
+	/// <summary>
+	/// Static table of equipment random-stat rows keyed by ID, with no parsing of its own.
+	/// </summary>
+	internal class eqp_random
+	{
+
+		/// <summary>
+		/// Keys and IDs follow tier*100 + type, e.g. "304" is color_id 3, type 4; each tier has
+		/// exactly types 1 to 4. Every value, numeric ones included, is a JSON string, so readers
+		/// must parse them, and level_attribute_num holds decimals such as "2.3", so it cannot be
+		/// parsed as an integer. The name "ciritical" is spelled this way throughout, so lookups by
+		/// name must match it exactly. Within a tier, types 1 and 4 share one range and growth and
+		/// types 2 and 3 share another: tier 1 gives 19 to 39 with +2 per level versus 10 to 19
+		/// with +1. Ranges rise with color_id, from 19 to 39 at tier 1 up to 64 to 78 at tier 6 for
+		/// critical.
+		/// </summary>
+		public static string txt = "{\"101\":{\"ID\":\"101\",\"color_id\":\"1\",\"type\":\"1\",\"name\":\"ciritical\",\"random_min\":\"19\",\"random_max\":\"39\",\"level_attribute_num\":\"2\"},\"102\":{\"ID\":\"102\",\"color_id\":\"1\",\"type\":\"2\",\"name\":\"evade\",\"random_min\":\"10\",\"random_max\":\"19\",\"level_attribute_num\":\"1\"},\"103\":{\"ID\":\"103\",\"color_id\":\"1\",\"type\":\"3\",\"name\":\"anti_ciritical\",\"random_min\":\"10\",\"random_max\":\"19\",\"level_attribute_num\":\"1\"},\"104\":{\"ID\":\"104\",\"color_id\":\"1\",\"type\":\"4\",\"name\":\"anti_evade\",\"random_min\":\"19\",\"random_max\":\"39\",\"level_attribute_num\":\"2\"},\"201\":{\"ID\":\"201\",\"color_id\":\"2\",\"type\":\"1\",\"name\":\"ciritical\",\"random_min\":\"22\",\"random_max\":\"45\",\"level_attribute_num\":\"2.3\"},\"202\":{\"ID\":\"202\",\"color_id\":\"2\",\"type\":\"2\",\"name\":\"evade\",\"random_min\":\"11\",\"random_max\":\"22\",\"level_attribute_num\":\"1.2\"},\"203\":{\"ID\":\"203\",\"color_id\":\"2\",\"type\":\"3\",\"name\":\"anti_ciritical\",\"random_min\":\"11\",\"random_max\":\"22\",\"level_attribute_num\":\"1.2\"},\"204\":{\"ID\":\"204\",\"color_id\":\"2\",\"type\":\"4\",\"name\":\"anti_evade\",\"random_min\":\"22\",\"random_max\":\"45\",\"level_attribute_num\":\"2.3\"},\"301\":{\"ID\":\"301\",\"color_id\":\"3\",\"type\":\"1\",\"name\":\"ciritical\",\"random_min\":\"31\",\"random_max\":\"51\",\"level_attribute_num\":\"2.7\"},\"302\":{\"ID\":\"302\",\"color_id\":\"3\",\"type\":\"2\",\"name\":\"evade\",\"random_min\":\"15\",\"random_max\":\"26\",\"level_attribute_num\":\"1.3\"},\"303\":{\"ID\":\"303\",\"color_id\":\"3\",\"type\":\"3\",\"name\":\"anti_ciritical\",\"random_min\":\"15\",\"random_max\":\"26\",\"level_attribute_num\":\"1.3\"},\"304\":{\"ID\":\"304\",\"color_id\":\"3\",\"type\":\"4\",\"name\":\"anti_evade\",\"random_min\":\"31\",\"random_max\":\"51\",\"level_attribute_num\":\"2.7\"},\"401\":{\"ID\":\"401\",\"color_id\":\"4\",\"type\":\"1\",\"name\":\"ciritical\",\"random_min\":\"44\",\"random_max\":\"59\",\"level_attribute_num\":\"3.1\"},\"402\":{\"ID\":\"402\",\"color_id\":\"4\",\"type\":\"2\",\"name\":\"evade\",\"random_min\":\"22\",\"random_max\":\"29\",\"level_attribute_num\":\"1.5\"},\"403\":{\"ID\":\"403\",\"color_id\":\"4\",\"type\":\"3\",\"name\":\"anti_ciritical\",\"random_min\":\"22\",\"random_max\":\"29\",\"level_attribute_num\":\"1.5\"},\"404\":{\"ID\":\"404\",\"color_id\":\"4\",\"type\":\"4\",\"name\":\"anti_evade\",\"random_min\":\"44\",\"random_max\":\"59\",\"level_attribute_num\":\"3.1\"},\"501\":{\"ID\":\"501\",\"color_id\":\"5\",\"type\":\"1\",\"name\":\"ciritical\",\"random_min\":\"55\",\"random_max\":\"68\",\"level_attribute_num\":\"3.5\"},\"502\":{\"ID\":\"502\",\"color_id\":\"5\",\"type\":\"2\",\"name\":\"evade\",\"random_min\":\"27\",\"random_max\":\"34\",\"level_attribute_num\":\"1.8\"},\"503\":{\"ID\":\"503\",\"color_id\":\"5\",\"type\":\"3\",\"name\":\"anti_ciritical\",\"random_min\":\"27\",\"random_max\":\"34\",\"level_attribute_num\":\"1.8\"},\"504\":{\"ID\":\"504\",\"color_id\":\"5\",\"type\":\"4\",\"name\":\"anti_evade\",\"random_min\":\"55\",\"random_max\":\"68\",\"level_attribute_num\":\"3.5\"},\"601\":{\"ID\":\"601\",\"color_id\":\"6\",\"type\":\"1\",\"name\":\"ciritical\",\"random_min\":\"64\",\"random_max\":\"78\",\"level_attribute_num\":\"4.1\"},\"602\":{\"ID\":\"602\",\"color_id\":\"6\",\"type\":\"2\",\"name\":\"evade\",\"random_min\":\"32\",\"random_max\":\"39\",\"level_attribute_num\":\"2\"},\"603\":{\"ID\":\"603\",\"color_id\":\"6\",\"type\":\"3\",\"name\":\"anti_ciritical\",\"random_min\":\"32\",\"random_max\":\"39\",\"level_attribute_num\":\"2\"},\"604\":{\"ID\":\"604\",\"color_id\":\"6\",\"type\":\"4\",\"name\":\"anti_evade\",\"random_min\":\"64\",\"random_max\":\"78\",\"level_attribute_num\":\"4.1\"}}";
+
+
+	}
+}

@@ -1,0 +1,21 @@
+namespace DataCSharp
+{
+	/// <summary>
+	/// Shop settings keyed 101 to 106. Each id field repeats its key, and resource is the id minus
+	/// 100.
+	/// </summary>
+	internal class shop
+	{
+		public shop()
+		{
+		}
+		/// <summary>
+		/// All values are quoted strings. refresh_count always holds three entries and require_pvp
+		/// two. For shops 101 to 105, refresh_cost has 15 non-decreasing entries (100 up to 1000
+		/// for shop 101) and refresh_time has five; shop 106 has one of each. Each item_list array
+		/// begins with 20, 30 or 99, outside the five-digit range of the values after it. Those
+		/// values are not kept sorted: 30011 comes before 30004 and 40009 before 40004.
+		/// </summary>
+		public static string txt = "{\"101\":{\"id\":\"101\",\"name\":\"shop_name_1\",\"resource\":\"1\",\"auto_refresh\":\"1\",\"refresh_time\":[\"0\",\"9\",\"12\",\"18\",\"21\"],\"require_lv\":\"1\",\"require_vip\":\"0\",\"require_pvp\":[\"0\",\"0\"],\"require_guild\":\"0\",\"refresh_count\":[\"-1\",\"0\",\"-1\"],\"refresh_cost_type\":\"1\",\"refresh_cost\":[\"100\",\"100\",\"200\",\"200\",\"200\",\"200\",\"300\",\"300\",\"300\",\"300\",\"500\",\"500\",\"500\",\"500\",\"1000\"],\"item_list\":{\"1\":[\"20\",\"10001\",\"10002\",\"10003\",\"10004\",\"10005\"],\"2\":[\"30\",\"10001\",\"10002\",\"10003\",\"10004\",\"10005\",\"10006\",\"10007\",\"10008\",\"10009\",\"10010\"],\"3\":[\"99\",\"10001\",\"10002\",\"10003\",\"10004\",\"10005\",\"10006\",\"10007\",\"10008\",\"10009\",\"10010\",\"10011\",\"10012\",\"10013\",\"10014\",\"10015\"]}},\"102\":{\"id\":\"102\",\"name\":\"shop_name_2\",\"resource\":\"2\",\"auto_refresh\":\"1\",\"refresh_time\":[\"0\",\"9\",\"12\",\"18\",\"21\"],\"require_lv\":\"1\",\"require_vip\":\"0\",\"require_pvp\":[\"0\",\"0\"],\"require_guild\":\"0\",\"refresh_count\":[\"-1\",\"0\",\"-1\"],\"refresh_cost_type\":\"2\",\"refresh_cost\":[\"20\",\"20\",\"50\",\"50\",\"50\",\"50\",\"120\",\"120\",\"120\",\"120\",\"250\",\"250\",\"250\",\"250\",\"600\"],\"item_list\":{\"1\":[\"99\",\"20001\",\"20002\",\"20003\",\"20004\",\"20005\",\"20006\",\"20007\",\"20008\",\"20009\",\"20010\",\"20011\",\"20012\",\"20013\",\"20014\",\"20015\"]}},\"103\":{\"id\":\"103\",\"name\":\"shop_name_3\",\"resource\":\"3\",\"auto_refresh\":\"1\",\"refresh_time\":[\"0\",\"9\",\"12\",\"18\",\"21\"],\"require_lv\":\"1\",\"require_vip\":\"0\",\"require_pvp\":[\"0\",\"0\"],\"require_guild\":\"1\",\"refresh_count\":[\"-1\",\"0\",\"-1\"],\"refresh_cost_type\":\"4\",\"refresh_cost\":[\"20\",\"20\",\"50\",\"50\",\"50\",\"50\",\"120\",\"120\",\"120\",\"120\",\"250\",\"250\",\"250\",\"250\",\"600\"],\"item_list\":{\"1\":[\"99\",\"30001\",\"30002\",\"30003\",\"30011\",\"30004\",\"30005\",\"30006\",\"30007\",\"30008\",\"30009\",\"30010\"]}},\"104\":{\"id\":\"104\",\"name\":\"shop_name_4\",\"resource\":\"4\",\"auto_refresh\":\"1\",\"refresh_time\":[\"0\",\"9\",\"12\",\"18\",\"21\"],\"require_lv\":\"1\",\"require_vip\":\"0\",\"require_pvp\":[\"1\",\"2\"],\"require_guild\":\"0\",\"refresh_count\":[\"-1\",\"0\",\"-1\"],\"refresh_cost_type\":\"6\",\"refresh_cost\":[\"20\",\"20\",\"50\",\"50\",\"50\",\"50\",\"120\",\"120\",\"120\",\"120\",\"250\",\"250\",\"250\",\"250\",\"600\"],\"item_list\":{\"1\":[\"99\",\"40001\",\"40002\",\"40003\",\"40009\",\"40004\",\"40005\",\"40006\",\"40007\",\"40008\"]}},\"105\":{\"id\":\"105\",\"name\":\"shop_name_5\",\"resource\":\"5\",\"auto_refresh\":\"1\",\"refresh_time\":[\"0\",\"9\",\"12\",\"18\",\"21\"],\"require_lv\":\"1\",\"require_vip\":\"0\",\"require_pvp\":[\"0\",\"0\"],\"require_guild\":\"0\",\"refresh_count\":[\"-1\",\"0\",\"-1\"],\"refresh_cost_type\":\"9\",\"refresh_cost\":[\"20\",\"20\",\"50\",\"50\",\"50\",\"50\",\"120\",\"120\",\"120\",\"120\",\"250\",\"250\",\"250\",\"250\",\"600\"],\"item_list\":{\"1\":[\"99\",\"50001\",\"50002\",\"50003\",\"50004\",\"50005\",\"50006\",\"50007\",\"50008\"]}},\"106\":{\"id\":\"106\",\"name\":\"shop_name_6\",\"resource\":\"6\",\"auto_refresh\":\"1\",\"refresh_time\":[\"5\"],\"require_lv\":\"1\",\"require_vip\":\"0\",\"require_pvp\":[\"0\",\"0\"],\"require_guild\":\"0\",\"refresh_count\":[\"-1\",\"0\",\"-1\"],\"refresh_cost_type\":\"500019\",\"refresh_cost\":[\"1\"],\"item_list\":{\"1\":[\"99\",\"60001\"]}}}";
+	}
+}

@@ -1,0 +1,9 @@
+using Tables;
+using System.Collections.Generic.extend;
+
+namespace DataCSharp
+{
+    partial class skill_data
+    {
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Normal is 0 and the default. Rotate is 3.
+/// </summary>
+public enum DeathAction
+{
+	Normal,
+	Fall,
+	Up,
+	Rotate
+}

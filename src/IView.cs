@@ -1,0 +1,7 @@
+/// <summary>
+/// Views receive messages through OnMessage. The contract returns nothing.
+/// </summary>
+public interface IView
+{
+	void OnMessage(IMessage message);
+}

@@ -1,0 +1,11 @@
+namespace Newtonsoft.Json
+{
+	/// <summary>
+	/// Default is 0. AllowNonPublicDefaultConstructor is 1.
+	/// </summary>
+	public enum ConstructorHandling
+	{
+		Default,
+		AllowNonPublicDefaultConstructor
+	}
+}

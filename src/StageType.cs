@@ -1,0 +1,9 @@
+/// <summary>
+/// Starts at 1, so Boss is 3 and default(StageType), which is 0, names no member.
+/// </summary>
+public enum StageType
+{
+	Normal = 1,
+	Elite,
+	Boss
+}
