@@ -7,5 +7,9 @@ public enum ACTIVITY_TASK_STATUS
 	CANTGET,
 	ALREDYGET,
 	REPLACEMENTGET,
-	None
+	None,
+	/// <summary>
+	/// The days-task screens read NOTREACH as the claimable state, so it shares CANGET's code.
+	/// </summary>
+	NOTREACH = CANGET
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Debugger;
 
 class AccountInfo{
 	static AccountInfo _inf;

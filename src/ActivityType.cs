@@ -1,7 +1,7 @@
 public enum ActivityType
 {
 	/// <summary>
-	/// Battle event codes run from 0 (None) to 30 (BondJoined); adding a member mid-list renumbers
+	/// Battle event codes run from 0 (None) to 32 (EnemyMateDamaged); adding a member mid-list renumbers
 	/// the rest.
 	/// </summary>
 	None,
@@ -34,5 +34,7 @@ public enum ActivityType
 	Killed,
 	HitTarget,
 	Evade,
-	BondJoined
+	BondJoined,
+	TeamMateDamaged,
+	EnemyMateDamaged
 }

@@ -123,7 +123,7 @@ public class AudioManager
                 this.AddBgm("music/bgm/"+name);
                 break;
             case GScene.Map:
-                if (MapPanel.entry == MapPanel.MapEntry.Normal)
+                if (MapPanel.entry == MapPanel.Entry.Normal)
                 {
                     this.AddBgm("music/bgm/" + name);
                 }
@@ -131,7 +131,7 @@ public class AudioManager
                 {
                     // Reached only when entry is not Normal, so this always picks the sakura map
                     // track.
-                    this.AddBgm(MapPanel.entry != MapPanel.MapEntry.Normal ? "music/bgm/bgm_map_sakura" : "music/bgm/" + name);
+                    this.AddBgm(MapPanel.entry != MapPanel.Entry.Normal ? "music/bgm/bgm_map_sakura" : "music/bgm/" + name);
                 }
                 break;
             default:
@@ -387,7 +387,7 @@ public class AudioManager
             {
                 // Swaps the voice folder between jp and ch to match the language setting; other
                 // languages keep the path.
-                if (HelixSingleton<OptionSetting>.Instance.language == OptionSetting.Language.ja)
+                if (HelixSingleton<OptionSetting>.Instance.language == OptionSetting.Language.jp)
                 {
                     soundPath = soundPath.Replace("se/voice/ch/", "se/voice/jp/");
                 }

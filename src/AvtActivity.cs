@@ -1,5 +1,4 @@
 using UnityEngine;
-using Debugger;
 
 using System;
 using System.Collections.Generic;
@@ -514,7 +513,7 @@ public abstract class GameActivity
     /// Never returns null. When nothing matches, an empty condition with an empty award is
     /// returned.
     /// </summary>
-    public virtual AvtTask getTask(int mainKey, int paramKey)
+    public virtual AvtTask getTask(int mainKey, int paramKey = 0)
     {
 
         AvtCondition task = tasks.Find(t => (t.mainKey == mainKey && t.paramKey == paramKey));
@@ -856,7 +855,7 @@ public class DaysTasks : GameActivity
 
     }
 
-    public override AvtTask getTask(int mainKey, int paramKey)
+    public override AvtTask getTask(int mainKey, int paramKey = 0)
     {
         int dayId = mainKey;
         int conditionId = paramKey;

@@ -13,7 +13,7 @@ using Helix;
 using Data;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UniLinq;
+using System.Linq;
 
 public class BattleSceneController : MonoBehaviour {
 	public delegate void BattleEndDelegate(bool win,string report);
@@ -1223,7 +1223,7 @@ public class BattleSceneController : MonoBehaviour {
 				bondedCard.card_key = typeId.ToString ();
 				bondedCard.star = 1;
 				bondedCard.heroid = -10;
-				bondedCard.ranks = new List<Rank>();
+				bondedCard.ranks = new List<CommandDataObjects.Rank>();
 				bondedCard.lv = 60;
 				bondedCard.rank_lv = 8;
 			} else {

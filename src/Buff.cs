@@ -706,7 +706,7 @@ public class Buff : ICloneable {
     public static Buff cast(int duration, bool force = false) {
         Buff b = new Buff(10000, 1, null);
         b.duration = duration;
-        b.effects |= force ? Effects.ForceCastSkill : Effects.Cast;
+        b.effects |= force ? Effects.ForceCastSkill : Effects.CastSkill;
         return b;
     }
 
@@ -986,7 +986,7 @@ public class Buff : ICloneable {
                         buff.effects |= Effects.Crit;
                     }
 
-                    float damage = h1.getBuffedValue((crit ? HeroAttribute.ExtraCritDamage : HeroAttribute.ExtraDamage), 0f) * h1.attack + factor;
+                    float damage = h1.getBuffedValue((crit ? HeroAttribute.CirtExtraDamage : HeroAttribute.ExtraDamage), 0f) * h1.attack + factor;
                     h.updateHp(-damage, h1, crit, false, DamageType.None);
                 });
             }
@@ -1020,7 +1020,7 @@ public class Buff : ICloneable {
 
                 // repeats multiplies the total, so stacked Superimpose hits deal more. A negative
                 // result becomes 1.
-                damage = (h.getBuffedValue((crit ? HeroAttribute.ExtraCritDamage : HeroAttribute.ExtraDamage), 0f) * h.attack + damage) * buff.repeats;
+                damage = (h.getBuffedValue((crit ? HeroAttribute.CirtExtraDamage : HeroAttribute.ExtraDamage), 0f) * h.attack + damage) * buff.repeats;
 
                 if(damage < 0f) {
                     damage = 1f;
@@ -1124,7 +1124,7 @@ public class Buff : ICloneable {
                         }
                     }
 
-                    f = (h.getBuffedValue((crit ? HeroAttribute.ExtraCritDamage : HeroAttribute.ExtraDamage), 0f) * h.attack + f);
+                    f = (h.getBuffedValue((crit ? HeroAttribute.CirtExtraDamage : HeroAttribute.ExtraDamage), 0f) * h.attack + f);
                     // Needs mainBuff. Called on a top-level buff, the lookup fails.
                     buff.duration = buff.mainBuff.duration;
 

@@ -1,8 +1,7 @@
-using Extensions;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 using System;
 using CommandDataObjects;
 using Data;

@@ -3,11 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using CommandDataObjects;
-using SampleClassLibrary;
-using Utils;
-using UI;
-using SampleCommon.Extension;
-using Debugger;
 
 public class CardDrawPanel : MonoBehaviour
 {

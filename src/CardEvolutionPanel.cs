@@ -106,7 +106,7 @@ public class CardEvolutionPanel : MonoBehaviour
 			head.gameObject.SetActive(index < needCount && !HeroCardCultivate.isMaxStarCount(curCard));
 			head.Find("type").GetComponent<UISprite>().spriteName = "F" + curCard.classId;
 			Util.SetActiveSafe(head.Find("type"), true);
-			Util.updateAwardBox(head, new List<int>() { (int)ResType.FoodCard, curCard.typeId, 0 });
+			Util.updateAwardBox(head, new List<int>() { (int)ItemType.Card, curCard.typeId, 0 });
 			Util.HeadIconMatGray(head.Find("icon"), index >= haveCount);
 		};
 
@@ -141,7 +141,7 @@ public class CardEvolutionPanel : MonoBehaviour
 				}
                 else
                 {
-					Util.updateAwardBox(headTs, new List<int>() { (int)ResType.TransCard, Util.ResItemID(substituteType), 0 });
+					Util.updateAwardBox(headTs, new List<int>() { (int)ItemType.Item, Util.ResItemID(substituteType), 0 });
 				}
 
 				// Shown stock is what remains after the current picks.

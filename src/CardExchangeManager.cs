@@ -2,7 +2,7 @@ using CommandDataObjects;
 using Data;
 using System;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 public class CardExchangeManager
 {
     public ExchangeOpenResponce info;

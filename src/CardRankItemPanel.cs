@@ -54,7 +54,7 @@ public class CardRankItemPanel : MonoBehaviour {
 	}
 
 	private List<string> clickPaths;
-	private Rank rankInfo;
+	private CommandDataObjects.Rank rankInfo;
 	private ItemCompositioninfoResponce compositionInfo;
 
 	void OnEnable ()
@@ -68,7 +68,7 @@ public class CardRankItemPanel : MonoBehaviour {
 	/// init hides all children first so the panel does not flash stale content. The arrow buttons
 	/// pass false, so the panel stays visible while it switches to the neighbouring slot.
 	/// </summary>
-	public void reload(Rank info, bool init = true)
+	public void reload(CommandDataObjects.Rank info, bool init = true)
 	{
 		if (init) {
 			NGUITools.SetActiveChildren(gameObject, false);
@@ -107,7 +107,7 @@ public class CardRankItemPanel : MonoBehaviour {
 					data.hero.ce = obj.hero.ce;
 					// Patches the cached card in place, so the rank grid reads the new load and
 					// active values without a refetch.
-					Rank rank = data.hero.ranks.Find(one => {return one.pos_id == info.pos_id;});
+					CommandDataObjects.Rank rank = data.hero.ranks.Find(one => {return one.pos_id == info.pos_id;});
 					rank.load = obj.load;
 					rank.active = obj.active;
 

@@ -13,7 +13,7 @@ public class CardRankPanel : MonoBehaviour
 {
 	public List<UILabel> displayNode;
 	public List<GameObject> itemSlots;
-	public List<Rank> items;
+	public List<CommandDataObjects.Rank> items;
 
 	#region Data
 
@@ -158,7 +158,7 @@ public class CardRankPanel : MonoBehaviour
 	public void OnSlotClick(GameObject sender)
 	{
 		// The slot's GameObject name must be its index into ranks.
-		Rank target = cur.hero.ranks [int.Parse(sender.name)];
+		CommandDataObjects.Rank target = cur.hero.ranks [int.Parse(sender.name)];
 		GameObject go = controller.LoadPanel ("PopupRank");
 		go.GetComponent<CardRankItemPanel>().reload (target);
 	}

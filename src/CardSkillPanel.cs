@@ -309,7 +309,7 @@ public class CardSkillPanel : MonoBehaviour
         //server
         ServerSender.Instance.StartCoroutine(
             ServerCommand
-            .create(all ? CommandDataObjects.Command.Upgrade_SkillLvAll : CommandDataObjects.Command.Upgrade_SkillLv)
+            .create(all ? CommandDataObjects.Command.SkillUpall : CommandDataObjects.Command.SkillUp)
             .addPostValue<string>("heroid", card.hero.heroid + "")
             .addPostValue<string>("skill_key", obj.skill_key)
             .send<CommandDataObjects.SkillUpResponce>((code, _obj) => {

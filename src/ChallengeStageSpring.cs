@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using TuituStageinfo = Data.TuituStageinfo;
 
 /// <summary>
 /// Stage dialog: shows cost, awards and lineup, saves the lineup and starts a TuiTu or Custom

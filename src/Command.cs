@@ -65,7 +65,7 @@ public static class ServerExtensions
         return string.Empty;
     }
 
-    public static string UnZip(Byte[] value)
+    public static string UnZip(this Byte[] value)
     {
         Byte[] dataBuffer = value;
         MemoryStream ms = new MemoryStream(dataBuffer);
@@ -116,6 +116,14 @@ public class ServerCommand
     {
         Get,
         Post
+    }
+
+    /// <summary>
+    /// The reply's errcode: 0 is success.
+    /// </summary>
+    public enum ResultType
+    {
+        OK
     }
 
     public ServerCommand(CommandDataObjects.Command c, URLType urltype, SendType sType)

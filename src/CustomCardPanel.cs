@@ -86,7 +86,7 @@ public class CustomCardPanel : MonoBehaviour {
 							back();
 						});
 					}
-				}, go.transform)));
+				}), go.transform));
 		});
 		Util.OnClick (transform.Find ("btn_1"), delegate(GameObject go) {
 			OnDetail();

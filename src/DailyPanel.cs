@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CommandDataObjects;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 using System;
 
 public class DailyPanel : MonoBehaviour

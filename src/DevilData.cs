@@ -4,20 +4,17 @@ using System.Collections.Generic;
 using Data;
 using UnityEngine.SceneManagement;
 using System.Collections;
-using TFW;
-using SampleClassLibrary;
-using CCBase = global::System.Collections.Generic.IEnumerable<Data.EffectData>;
-using CBLevelUpBase = global::System.Collections.Generic.IEnumerable<Data.CardBaseData>;
-using Pair = System.Collections.Generic.KeyValuePair<int, System.Func<Data.EffectData, bool>>;
-using PlayerSkillTable = global::System.Collections.Generic.Dictionary<int, Data.EffectData>;
+using CCBase = global::System.Collections.Generic.IEnumerable<Data.Skill>;
+using CBLevelUpBase = global::System.Collections.Generic.IEnumerable<Data.Card>;
+using Pair = System.Collections.Generic.KeyValuePair<int, System.Func<Data.Skill, bool>>;
+using PlayerSkillTable = global::System.Collections.Generic.Dictionary<int, Data.Skill>;
 using StringList = global::System.Collections.Generic.List<string>;
-using ContainerFilter = global::System.Func<Data.EffectData, bool>;
-using PrintOne = global::System.Func<Data.EffectData, string>;
-using RewardHero = global::System.Collections.Generic.KeyValuePair<Data.CardBaseData, int>;
+using ContainerFilter = global::System.Func<Data.Skill, bool>;
+using PrintOne = global::System.Func<Data.Skill, string>;
+using RewardHero = global::System.Collections.Generic.KeyValuePair<Data.Card, int>;
 using RewardStar = global::System.Collections.Generic.KeyValuePair<int, int>;
-using UniLinq;
+using System.Linq;
 using UnityEngine.UI;
-using Debugger;
 
 #region devil bonus
 

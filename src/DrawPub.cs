@@ -258,7 +258,7 @@ public class DrawPub
 	public bool EnoughToDraw (int count, out ResType resType, out int cost, bool btnShow = false)
 	{
 		// Any count other than 1 maps to the ten-draw ticket.
-		var targetResType = count != 1 ? ResType.WheelTicket_Ten : ResType.WheelTicket_One;
+		var targetResType = count != 1 ? ResType.DiamondDrawTenItem : ResType.DiamondDrawOneItem;
 		bool enough = false;
 		cost = GetCost (count);
 		resType = costType;

@@ -1,7 +1,7 @@
 using CommandDataObjects;
 using System;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 
 public class DrawShopManager{
 	public CardDrawPanel drawPanel;

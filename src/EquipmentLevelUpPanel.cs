@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 
 public class EquipmentLevelUpPanel : MonoBehaviour
 {
@@ -346,12 +346,12 @@ public class EquipmentLevelUpPanel : MonoBehaviour
 					// Type 4 stages open the adventure scene. All other types open the map.
 					if(stageDetail.type_id == 4)
 					{
-						SceneMgr.Instance.Push(GScene.Adventure, backable: true);
+						SceneMgr.Instance.Push(GScene.Adventure, bContinue: true);
 					}
 					else
 					{
 						MapPanel.entry = MapPanel.Entry.Normal;
-						SceneMgr.Instance.Push(GScene.Map, backable: true);
+						SceneMgr.Instance.Push(GScene.Map, bContinue: true);
 					}
 				};
 				var itemBtn = Util.GetComponetSafe<UIButton>(go.transform.Find("item"));

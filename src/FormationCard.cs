@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using UniLinq;
+using System.Linq;
 using DG.Tweening;
 using CommandDataObjects;
 

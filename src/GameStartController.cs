@@ -3,8 +3,6 @@ using System.Collections;
 using CommandDataObjects;
 using System.Collections.Generic;
 using ProtoBuf;
-using SampleClassLibrary;
-using Debugger;
 
 /// <summary>
 /// Drives the startup chain after a game server is picked: system_start, then player_get, then

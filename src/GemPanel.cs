@@ -6,8 +6,6 @@ using Data;
 using CommandDataObjects;
 using Spine.Unity;
 using Spine;
-using HelixEditor;
-using UnityEngine.UI.Extensions;
 
 public class GemPanel : MonoBehaviour {
 
@@ -441,7 +439,7 @@ public class GemPanel : MonoBehaviour {
                 gem_open.tasks.ForEach(o => {
                     // One reminder is scheduled per running task, using id 6 + 100*taskid, so each
                     // task replaces its own reminder.
-                    if (o.left_cd > 0 && HelixSingleton<OptionSetting>.Instance.IsPushOn(OptionSetting.eType.Study))
+                    if (o.left_cd > 0 && HelixSingleton<OptionSetting>.Instance.IsPushOn((int)OptionSetting.eType.Study))
                         SDKManager.instance.jpush_localPush(6 + 100 * o.taskid, o.left_cd, StrUtil.GetText("10717"));
                 });
                 ReloadBonds();
@@ -797,7 +795,7 @@ public class GemPanel : MonoBehaviour {
                    if (code != 0) return;
                    gem_open = obj;
                    gem_open.tasks.ForEach(o => {
-                       if (o.left_cd > 0 && HelixSingleton<OptionSetting>.Instance.IsPushOn(OptionSetting.eType.Study))
+                       if (o.left_cd > 0 && HelixSingleton<OptionSetting>.Instance.IsPushOn((int)OptionSetting.eType.Study))
                            SDKManager.instance.jpush_localPush(6 + 100 * o.taskid, o.left_cd, StrUtil.GetText("10717"));
                    });
                    ReloadBonds();

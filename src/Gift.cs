@@ -1,7 +1,6 @@
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using SimpleFramework;
 using Data;
 
 public class Gift : GameActivity

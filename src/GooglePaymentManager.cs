@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CommandDataObjects;
-using Helpers;
 using Newtonsoft.Json;
 using UnityEngine;
 using System;

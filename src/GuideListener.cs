@@ -1,4 +1,3 @@
-using HelixFramework;
 using UnityEngine;
 
 /// <summary>
@@ -54,7 +53,7 @@ public class GuideListener : MonoBehaviour
 							{
 								// Local progress changes only after the server accepts the step,
 								// so a failed save leaves the step unrecorded.
-								HelixFramework.HelixSingleton<GuideChecker>.Instance.Set(type, id);
+								HelixSingleton<GuideChecker>.Instance.Set(type, id);
 								PlayerPrefs.SetInt("guide_key_step", id);
 								Debug.Log("GUIDEID==========" + PlayerPrefs.GetInt("guide_key_step"));
 							}

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleJson;
 using UnityEngine;
 using System;
 
@@ -1514,7 +1513,7 @@ public class GuideManager
     /// tutorials can be requested in one call, but the second one returns early if the first has
     /// already queued steps.
     /// </summary>
-    public void checkCondition(bool broken)
+    public void checkCondition(bool broken = false)
     {
         var player = PlayerData.Instance;
         if (player.DidTuituUnload(new List<int> { 5, 2, 2,}))

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SocketCommandDataObjects;
 using YunvaIM;
-using UniLinq;
+using System.Linq;
 
 public class GuildChatPanel : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CommandHandler;
 using CommandDataObjects;
 using Data;
 using UnityEngine;

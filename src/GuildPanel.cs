@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>

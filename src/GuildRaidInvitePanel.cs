@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using CommandDataObjects;
 using System;
-using UniLinq;
+using System.Linq;
 
 class InviteMember
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 public class HelixSingleton<T> where T :new()
 {
     private static T m_instance;

@@ -71,7 +71,7 @@ public static class HeroCardCultivate {
             return false;
 
         // True when at least one rank slot has nothing loaded.
-        List<Rank> list = card.hero.ranks.FindAll(o =>
+        List<CommandDataObjects.Rank> list = card.hero.ranks.FindAll(o =>
         {
             return o.load == 0;
         });
@@ -85,7 +85,7 @@ public static class HeroCardCultivate {
         if (card.hero == null)
             return false;
         
-        List<Skill> list = card.hero.skills.FindAll(o => o.skilllv < limit);
+        List<CommandDataObjects.Skill> list = card.hero.skills.FindAll(o => o.skilllv < limit);
 
         return list.Count > 0;
     }
@@ -203,7 +203,7 @@ public static class HeroCardCultivate {
         return true;
     }
 
-    public static List<Rank> getRankItemsInfo(this HeroCard card)
+    public static List<CommandDataObjects.Rank> getRankItemsInfo(this HeroCard card)
     {
         return card.hero.ranks;
     }

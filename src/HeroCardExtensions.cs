@@ -41,12 +41,12 @@ public static class HeroCardExtensions
 		}
 	}
 
-	public static void ClearNew(int id)
+	public static void ClearNew(this int id)
 	{
 		PlayerData.Instance.newcards.RemoveAll ( one => one == id);
 	}
 
-	public static bool IsNew(int id)
+	public static bool IsNew(this int id)
 	{
 		if (PlayerData.Instance.newcards.Count == 0)
 			return false;

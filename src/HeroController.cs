@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Spine.Unity;
 using DG.Tweening;
 using System.Linq;
-using CommandDataProtocol;
 using CommandDataObjects;
 using Spine;
 using System;
@@ -931,7 +930,7 @@ public class HeroController : MonoBehaviour
             }
             if (dmgType == DamageType.None)
             {
-                StartCoroutine(addFloatTip(showValue > 0 ? DamageType.Healing : sender.card.damageType, (int)(showValue), crit));
+                StartCoroutine(addFloatTip(showValue > 0 ? DamageType.Cure : sender.card.damageType, (int)(showValue), crit));
             }
             else
             {

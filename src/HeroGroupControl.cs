@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CommandDataObjects;
 using DG.Tweening;
-using Extension;
 using UnityEngine;
 
 /// <summary>

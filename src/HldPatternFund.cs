@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommandDataObjects;
-using CommandHandlers;
 using Data;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CommandDataObjects;
-using SAM.Game;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

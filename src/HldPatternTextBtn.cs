@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnifyModel;
 
 public class HldPatternTextBtn : HldPattern
 {

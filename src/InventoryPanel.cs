@@ -761,7 +761,7 @@ public class InventoryPanel : MonoBehaviour
     Coroutine getHeroInfo(string ids, ClientDoHandler clientDo = null)
     {
 
-        Coroutine a = StartCoroutine(CommandDataObjects.ServerCommand.create(CommandDataObjects.Command.HeroOneInfo, ServerCommand.URLType.Game, ServerCommand.SendType.Get)
+        Coroutine a = StartCoroutine(ServerCommand.create(CommandDataObjects.Command.HeroOneInfo, ServerCommand.URLType.Game, ServerCommand.SendType.Get)
          .addPostValue<string>("heroids", ids)
          .send<CommandDataObjects.HeroOneInfoResponce>((int code, CommandDataObjects.HeroOneInfoResponce obj) =>
          {

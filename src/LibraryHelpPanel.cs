@@ -9,11 +9,8 @@ using UnityEngine.SceneManagement;
 using Data;
 using UnityEngine.UI;
 
-using MiniJSON;
-using Modules.Net.Connect;
-using UniLinq;
+using System.Linq;
 
-using Facebook.Unity;
 
 public class LibraryHelpPanel : MonoBehaviour
 {

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using Data;
 using CommandDataObjects;
 using Spine.Unity;
-using CombatData;
 
 public class LibraryPanel : MonoBehaviour
 {
@@ -562,7 +561,7 @@ public class LibraryPanel : MonoBehaviour
                 Transform browseTs = characterTs.Find("Browse");
                 if (browseTs != null)
                 {
-                    Util.DoSkin(browseTs.Find("fullPic"), characterInfo.card_id, SkinType.Full, enableZoom : true);
+                    Util.DoSkin(browseTs.Find("fullPic"), characterInfo.card_id, SkinType.Full);
                     Util.Text(browseTs.Find("name"), characterInfo.card_name);
                     Util.Text(browseTs.Find("desc"), characterInfo.detailed_desc);
                     Util.SetActiveSafe(browseTs, true);
@@ -1391,7 +1390,7 @@ public class LibraryPanel : MonoBehaviour
                                     if (one.item_type == (int)ItemType.Material)
                                     {
                                         int matid = int.Parse(one.item_key);
-                                        Material info = Material.create(matid);
+                                        Data.Material info = Data.Material.create(matid);
                                         if (info != null)
                                         {
                                             bool exit = lootList.ContainsKey(info.pic.ToString());
@@ -1422,7 +1421,7 @@ public class LibraryPanel : MonoBehaviour
                                             }
                                         }
                                     }
-                                    else if (one.item_type == (int)ItemType.OtherItem)
+                                    else if (one.item_type == (int)ItemType.Other)
                                     {
                                         int itemid = int.Parse(one.item_key);
                                         OtherItem info = OtherItem.create(itemid);
@@ -1435,7 +1434,7 @@ public class LibraryPanel : MonoBehaviour
                                             }
                                             else
                                             {
-                                                lootList.Add(info.id.ToString(), new int[] { one.item_num, info.color_id, 0, (int)ItemType.OtherItem, itemid });
+                                                lootList.Add(info.id.ToString(), new int[] { one.item_num, info.color_id, 0, (int)ItemType.Other, itemid });
                                             }
                                         }
                                     }
@@ -1460,7 +1459,7 @@ public class LibraryPanel : MonoBehaviour
                                             Equipment info = Equipment.create(eqpid);
                                             if (info != null)
                                             {
-                                                lootList.Add(one.eqp_key, new int[] { one.eqp_num, info.eqp_color, 0, (int)ItemType.Equipment, eqpid });
+                                                lootList.Add(one.eqp_key, new int[] { one.eqp_num, info.eqp_color, 0, (int)ItemType.Equip, eqpid });
                                             }
                                         }
                                     }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using SimpleFramework;
 using Data;
 using System;
 

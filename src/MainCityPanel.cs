@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using CommandDataObjects;
-using StringEnumExtend;
 using Data;
 using System.Collections.Generic;
 using System;

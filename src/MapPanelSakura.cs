@@ -1,8 +1,5 @@
 using UnityEngine;
-using clientUtil;
 using CommandDataObjects;
-using TableDataReader;
-using UILibOB;
 using Data;
 
 /// <summary>

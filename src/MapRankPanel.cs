@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using clientUtil;
 using CommandDataObjects;
 using System;
 using Data;

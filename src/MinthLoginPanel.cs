@@ -1,4 +1,3 @@
-using clientUtil;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Data;
 using System;
-using SimpleFramework;
 
 public class NewbieAp : GameActivity
 {

@@ -9,6 +9,14 @@ public class OptionSetting : HelixSingleton<OptionSetting>
     }
 
     /// <summary>
+    /// Push ids as IsPushOn reads them (1-based slots of PushOption); Study is the last of the six.
+    /// </summary>
+    public enum eType
+    {
+        Study = 6,
+    }
+
+    /// <summary>
     /// Booleans are stored as strings and read back with bool.Parse, so a stored value other than
     /// "True" or "False" in any case throws.
     /// </summary>

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using Data;
 using System.Collections;
 using System;
-using StoryLine.Data;
 using UnityEngine;
 using DG.Tweening;
-using NGUITools = YH_EasyMoveAni.NGUITools;
 using CommandDataObjects;
 
 public class PVPPanel : MonoBehaviour
@@ -171,7 +169,7 @@ public class PVPPanel : MonoBehaviour
         pvpUI.updateSkeletons();
 
         // During the PVP guide the result popups are dismissed so the guide can drive the screen.
-        if (pvpMgr.canLevelUp && GuideManager.Instance.RunConditionStep(Data.GuideType.PVP))
+        if (pvpMgr.canLevelUp && GuideManager.Instance.RunConditionStep(GuideType.PVP))
             GameOver();
         isInit = true;
 
@@ -180,7 +178,7 @@ public class PVPPanel : MonoBehaviour
         yield return new WaitForFixedUpdate();
         if (GuideManager.Instance.softGuideing)
         {
-            EventMgr.Ins.DoEvent(Data.EvtType.Guide_Ended);
+            EventMgr.Ins.DoEvent(EvtType.Guide_Ended);
         }
     }
 
@@ -1133,7 +1131,7 @@ public class PVPPanel : MonoBehaviour
         {
             try
             {
-                Data.DailyComplete.Instance.OnProgress(DAILY_PROGRESS_TYPE.PVP_DO, 1);
+                DailyComplete.Instance.OnProgress(DAILY_PROGRESS_TYPE.PVP_DO, 1);
                 ScoreMgr ScoreData = HelixSingleton<ScoreMgr>.Instance;
                 GameObject obj = GameObject.Find("stageEvents");
                 if (obj != null)

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 
 public class PackageScroll : MonoBehaviour {
     public AnimationCurve curveScale;

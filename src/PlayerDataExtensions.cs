@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CommandDataObjects;
-using GamePlay;
 
 /// <summary>
 /// Team line-ups are stored per slot number as role ids joined by underscores, e.g. ids 3, 7, 12

@@ -27,23 +27,23 @@ class Mail
         }
         if (m.jewel > 0)
         {
-            money.Add(new KeyValuePair<int, int>((int)ResType.Jewel, m.jewel));
+            money.Add(new KeyValuePair<int, int>((int)ResType.Diamond, m.jewel));
         }
         if (m.coin > 0)
         {
-            money.Add(new KeyValuePair<int, int>((int)ResType.Coin, m.coin));
+            money.Add(new KeyValuePair<int, int>((int)ResType.GuildPoint, m.coin));
         }
         if (m.badge > 0)
         {
-            money.Add(new KeyValuePair<int, int>((int)ResType.Badge, m.badge));
+            money.Add(new KeyValuePair<int, int>((int)ResType.PvpPoint, m.badge));
         }
         if (m.ap > 0)
         {
-            money.Add(new KeyValuePair<int, int>((int)ResType.AP, m.ap));
+            money.Add(new KeyValuePair<int, int>((int)ResType.Ap, m.ap));
         }
         if (m.sula_coin > 0)
         {
-            money.Add(new KeyValuePair<int, int>((int)ResType.sula_coin, m.sula_coin));
+            money.Add(new KeyValuePair<int, int>((int)ResType.SuLaPoint, m.sula_coin));
         }
         if (m.towerleague_coin > 0)
         {
@@ -285,7 +285,7 @@ public class MailBoxPanel : MonoBehaviour
         }
 
 
-        Util.OnClick(itemTs, clicked: go =>
+        Util.OnClick(itemTs, go =>
         {
             // The detail view opens at once; read is set to 1 only when the server confirms the
             // read.

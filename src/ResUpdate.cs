@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.IO;
 using CommandDataObjects;
-using SampleClassLibrary;
 
 
 public class ResUpdate : MonoBehaviour
@@ -386,7 +385,7 @@ public class ResUpdate : MonoBehaviour
         var msg = StrUtil.GetText("str_10434");
         var force = false;
         Util.Alert(msg, force, () => {
-            SceneMgr.Instance.Logout(force: true);
+            SceneMgr.Instance.Logout(isClear: true);
         });
     }
 

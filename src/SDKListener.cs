@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
-using PureMVC.Patterns;
 using Newtonsoft.Json;
-using PureMVC.Interfaces;
-using PureMVC.Core;
 
 /// <summary>
 /// Receives platform-SDK callbacks by method name on the "sdk_listener" object; the handlers mostly

@@ -1,4 +1,3 @@
-using PureMVC.Interfaces;
 using System;
 using System.Collections;
 using System.IO;
@@ -359,7 +358,7 @@ public class SDKLogin : MonoBehaviour
 	public void PressGameStart ()
 	{	//一些前况条件检查，防止点击主界面游戏开始进不去游戏的问题
 
-		if (loginResponce == null) {
+		if (this.loginResponce == null) {
 			Debug.Log ("loginresponce null");	
 			// Clearing connect makes Update rerun OnStart, rebuilding the login state on the next
 			// timeout.

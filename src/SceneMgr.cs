@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq; 
-using Helper;
-using Maths;
-using GCGame;
 
 /// <summary>
 /// 场景管理器

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 using Data;
 public class ScrollNoticeController : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Security.Cryptography;
 using CommandDataObjects;
-using MiniJSON;
 
 /// <summary>
 /// 留守にできないclassらしい

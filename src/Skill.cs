@@ -3,7 +3,6 @@ using UnityEngine;
 using Data;
 using System;
 using System.Linq;
-using TaldanorSignalRAndMessagePack;
 using DG.Tweening;
 
 public class Skill : ICloneable
@@ -349,7 +348,7 @@ public class Skill : ICloneable
         set {
             // Only a positive cast time marks the sender as loading. Zero or less clears every
             // effect flag on the sender buff.
-            senderBuff.effects = value > 0 ? Effects.Loading : 0;
+            senderBuff.effects = value > 0 ? Effects.CastSkill : 0;
             senderBuff.duration = value;
         }
     }
@@ -721,7 +720,7 @@ public class Skill : ICloneable
 						var e = targets[0].willEvade(sender);
 						if (!e)
 						{
-							var crit = sender.willCrit(targets[0]) ? Buff.CritType.Crit : Buff.CritType.Normal;
+							var crit = sender.willCrit(targets[0]) ? Buff.CritType.Crit : Buff.CritType.NotCrit;
 							s.effectId = sender.card.baseCard.pic * 100 + (crit == Buff.CritType.Crit ? 3 : (BattleSceneController.Instance.frame % 2) + 1);
 						}
 						else
@@ -804,7 +803,7 @@ public class Skill : ICloneable
 						var e = targets[0].willEvade(sender);
 						if (!e)
 						{
-							var crit = sender.willCrit(targets[0]) ? Buff.CritType.Crit : Buff.CritType.Normal;
+							var crit = sender.willCrit(targets[0]) ? Buff.CritType.Crit : Buff.CritType.NotCrit;
 							s.effectId = sender.card.baseCard.pic * 100 + (crit == Buff.CritType.Crit ? 3 : (BattleSceneController.Instance.frame % 2) + 1);
 						}
 						else

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 using Data;
 public class SkinMgr : HelixSingleton<SkinMgr>
 {

@@ -243,7 +243,7 @@ public class SpineEmulator
     }
     
     // 收到添加一个序列，依次播放.
-    public void play(List<string> names, SpineAnimation.AnimationEvent onEvent, SpineAnimation.AnimationEvent onFinish, SpineAnimation.AnimationEvent onEnd)
+    public void play(List<string> names, SpineAnimation.AnimationEvent onEvent, SpineAnimation.AnimationEvent onFinish = null, SpineAnimation.AnimationEvent onEnd = null)
     {
         cancel();
         // Unknown names are skipped; the same animation object is shared if a name repeats.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Config;
 using CommandDataObjects;
 
 /// <summary>
@@ -263,7 +262,7 @@ public class SponsorPanel : MonoBehaviour {
 								SponsorFreeResponce data = objs[0] as SponsorFreeResponce;
 								// Loot is added locally from the response items. Badge and sula
 								// coin totals are set in FreeSponsor.
-								data.items.ForEach(i=>PlayerData.Instance.addLoot(i));
+								data.items.ForEach(it=>PlayerData.Instance.addLoot(it));
 
 								popPanel3Ts.gameObject.SetActive(true);
 								// The popup's children and colliders are forced on each time, so
@@ -305,7 +304,7 @@ public class SponsorPanel : MonoBehaviour {
 		}else{
 			Util.Text(parent.Find("2/Reward/Label"), StrUtil.GetText("str_10303"));
 			Util.Text(parent.Find("2/Reward"), StrUtil.GetText(sponsorPowerInfo.extendData.total_value+""));
-			parent.Find("2/Reward/Sprite").GetComponent<UISprite>().spriteName = Util.ResSpriteName((Config.ResType)resID);
+			parent.Find("2/Reward/Sprite").GetComponent<UISprite>().spriteName = Util.ResSpriteName((ResType)resID);
 			
 			Util.SetActiveSafe(parent.Find("2/mark (1)"), sponsorPowerInfo.canBuy);
 
@@ -356,7 +355,7 @@ public class SponsorPanel : MonoBehaviour {
 				Transform itemTs = popPanelTs.Find("Item_1");
 				
 				
-				Util.DoTexture(itemTs.Find("item/icon"),Util.ResPicPath((Config.ResType)resID));
+				Util.DoTexture(itemTs.Find("item/icon"),Util.ResPicPath((ResType)resID));
 				Util.Text(itemTs.Find("item/Label"),resWillGain+"");
 				
 				// A cost of zero or less shows the free text instead of a number.
@@ -401,7 +400,7 @@ public class SponsorPanel : MonoBehaviour {
 							Util.Text(popPanel4Ts.Find("num_2"),"+"+resWillGain);
 							// Shows the next purchase's cost once the server counts are applied.
 							Util.Text(itemTs.Find("num"),sponsorPowerInfo.buyCost+"");
-							popPanel4Ts.Find("num_2/icon").GetComponent<UISprite>().spriteName = Util.ResSpriteName((Config.ResType)resID);
+							popPanel4Ts.Find("num_2/icon").GetComponent<UISprite>().spriteName = Util.ResSpriteName((ResType)resID);
 							powerUpdate(sponsorPowerInfo.id);
 						}));
 						

@@ -18,7 +18,8 @@ public abstract class SpringMapDataBase
     public enum MapType
     {
         Spring,         /// 活动
-        Custom          /// 玩家自定义
+        Custom,         /// 玩家自定义
+        TuiTu = Spring  /// the spring maps are built on the Tuitu tables and fight through SpringBattle
     }
     public enum AttackType
     {
@@ -161,11 +162,11 @@ public abstract class SpringMapDataBase
         }
 
         // Star2
-        if ((colorFlag & CardTypeColor.Star2) > 0)
+        if ((colorFlag & CardTypeColor.C) > 0)
         {
             PlayerData.Instance.originCards.ForEach((HeroCard one) =>
             {
-                // Star bits map to card color values 1 to 5, from Star2 up to Star6.
+                // Star bits map to card color values 1 to 5, from C up to SR.
                 if (one.color == 1 && !limitCards.Contains(one.hero.heroid))
                 {
                     limitCards.Add(one.hero.heroid);
@@ -174,7 +175,7 @@ public abstract class SpringMapDataBase
         }
 
         // Star3
-        if ((colorFlag & CardTypeColor.Star3) > 0)
+        if ((colorFlag & CardTypeColor.UC) > 0)
         {
             PlayerData.Instance.originCards.ForEach((HeroCard one) =>
             {
@@ -186,7 +187,7 @@ public abstract class SpringMapDataBase
         }
 
         // Star4
-        if ((colorFlag & CardTypeColor.Star4) > 0)
+        if ((colorFlag & CardTypeColor.R) > 0)
         {
             PlayerData.Instance.originCards.ForEach((HeroCard one) =>
             {
@@ -198,7 +199,7 @@ public abstract class SpringMapDataBase
         }
 
         // Star5
-        if ((colorFlag & CardTypeColor.Star5) > 0)
+        if ((colorFlag & CardTypeColor.UR) > 0)
         {
             Debug.Log("UR");
             PlayerData.Instance.originCards.ForEach((HeroCard one) =>
@@ -212,7 +213,7 @@ public abstract class SpringMapDataBase
         }
 
         // Star6
-        if ((colorFlag & CardTypeColor.Star6) > 0)
+        if ((colorFlag & CardTypeColor.SR) > 0)
         {
             Debug.Log("SR");
             PlayerData.Instance.originCards.ForEach((HeroCard one) =>
@@ -324,10 +325,10 @@ public class SpringMapData : SpringMapDataBase
                     limitIds = GetCardIds(CardTypeSex.None, ~(CardTypeClass.Warrior | CardTypeClass.Archer | CardTypeClass.Knight), CardTypeColor.None);
                     break;
                 case 4:
-                    limitIds = GetCardIds(CardTypeSex.None, CardTypeClass.None, ~CardTypeColor.Star6);
+                    limitIds = GetCardIds(CardTypeSex.None, CardTypeClass.None, ~CardTypeColor.SR);
                     break;
                 case 5:
-                    limitIds = GetCardIds(CardTypeSex.None, CardTypeClass.None, ~CardTypeColor.Star4);
+                    limitIds = GetCardIds(CardTypeSex.None, CardTypeClass.None, ~CardTypeColor.R);
                     break;
             }
         }
@@ -424,10 +425,10 @@ public class CustomMapData : SpringMapDataBase
                 classFlag = CardTypeClass.Knight;
                 break;
             case 8://   8=星级1限3星级卡牌
-                colorFlag = ~CardTypeColor.Star6;
+                colorFlag = ~CardTypeColor.SR;
                 break;
             case 9://   9=星级2限4星级卡牌
-                colorFlag = ~CardTypeColor.Star4;
+                colorFlag = ~CardTypeColor.R;
                 break;
             case 10:
                 classFlag = ~(CardTypeClass.Warrior | CardTypeClass.Archer | CardTypeClass.Knight);

@@ -24,7 +24,7 @@ public static class StrUtil
     /// <summary>
     /// 返回带有换行符代表原始字符串的数据
     /// </summary>
-    public static string GetText(string text)
+    public static string GetText(this string text)
     {
       
         if (string.IsNullOrEmpty(text))
@@ -53,7 +53,7 @@ public static class StrUtil
         }
     }
 
-    public static string GetText(string text, params object[] args)
+    public static string GetText(this string text, params object[] args)
     {
         return string.Format(GetText(text), args);
     }

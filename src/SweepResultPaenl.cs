@@ -136,7 +136,7 @@ public class SweepResultPaenl : MonoBehaviour
                             }
                             else
                             {
-                                reward.Add(new int[] { key, item.item_num, 1, dropItem.color_id, 0, (int)ItemType.Resource, int.Parse(item.item_key) });
+                                reward.Add(new int[] { key, item.item_num, 1, dropItem.color_id, 0, (int)ItemType.Other, int.Parse(item.item_key) });
                             }
                         }
                     }

@@ -2,26 +2,6 @@ using System.Collections.Generic;
 using Data;
 using Newtonsoft.Json;
 
-public enum TowerNodeType
-{
-    /*空位*/
-    Empty = 0,
-    /*怪物*/
-    Monster = 1,
-    /*BOSS*/
-    Boss = 2,
-    /*宝箱*/
-    Loot = 3,//财宝
-    /*传送阵*/
-    Next = 4,
-    /*传送门*/
-    Return = 6,
-    /*商店*/
-    Shop = 7,
-    /*Trial*/
-    Trial =9
-}
-
 public class TowerCellInf
 {
     public List<int> formation;

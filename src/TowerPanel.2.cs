@@ -5,10 +5,7 @@ using Helix;
 using CommandDataObjects;
 using UnityEngine;
 using System.Collections;
-using DataStructures;
-using Debugger;
 using Newtonsoft.Json;
-using SampleClassLibrary;
 
 
 /// <summary>
@@ -2063,7 +2060,7 @@ public class TowerPanel : MonoBehaviour
                         // A 10-second countdown hides the refresh button and re-enables it when
                         // done. Util.GoExist guards against the panel being destroyed while the
                         // timer runs.
-                        Util.CreateInvoker<int>(10, delegate(int count)
+                        Util.CreateInvoker(10, delegate(int count)
                         {
                             if (!Util.GoExist(this))
                                 return;
@@ -3791,7 +3788,7 @@ public class TowerPanel : MonoBehaviour
                 {
                     bool once = false;
                     total.ForEach(n => {
-                        if (!n.vsshow && !n.pass && n.inf.type != TowerNodeType.Exit && n.inf.type != TowerNodeType.Town && !once && n.inf.hasloot)
+                        if (!n.vsshow && !n.pass && n.inf.type != TowerNodeType.Exit && n.inf.type != TowerNodeType.Entry && !once && n.inf.hasloot)
                         {
                             n.vsshow = true; once = true;
                             n.ReloadCell();

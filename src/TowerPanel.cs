@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using CommandDataObjects;
 using System.Xml.Serialization;
-using CLBattle;
 
 public class TowerCell : MonoBehaviour
 {
@@ -123,13 +122,13 @@ public class TowerCell : MonoBehaviour
         // Loot boxes and formation points appear only on inner nodes and only when the tower is
         // not an enemy's. Entry and exit nodes, and every node of an enemy tower, show a name
         // instead.
-        bool showbox = (inf.type != TowerNodeType.Init && inf.type != TowerNodeType.Exit) &&
+        bool showbox = (inf.type != TowerNodeType.Entry && inf.type != TowerNodeType.Exit) &&
             (TowerPanel.status != TowerPanel.TowerStatus.Enemy);
 
-        bool showpoint = (inf.type != TowerNodeType.Init && inf.type != TowerNodeType.Exit) &&
+        bool showpoint = (inf.type != TowerNodeType.Entry && inf.type != TowerNodeType.Exit) &&
             (TowerPanel.status != TowerPanel.TowerStatus.Enemy);
 
-        bool shouldShowName = (inf.type == TowerNodeType.Init || inf.type == TowerNodeType.Exit) ||
+        bool shouldShowName = (inf.type == TowerNodeType.Entry || inf.type == TowerNodeType.Exit) ||
             (TowerPanel.status == TowerPanel.TowerStatus.Enemy);
 
         Util.SetActiveSafe(pointClip, showpoint);
@@ -226,7 +225,7 @@ public class TowerCell : MonoBehaviour
             {
                 // Only inner nodes of your own tower open the formation editor. Entry and exit
                 // nodes ignore clicks.
-                if (type == TowerNodeType.Init) return;
+                if (type == TowerNodeType.Entry) return;
                 if (type == TowerNodeType.Exit) return;
                 OnFormation();
             }

@@ -6,12 +6,14 @@ using System.IO;
 using System.Text;
 using Data;
 using System.Security.Cryptography;
-using UniLinq;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 public static class Util
 {
     public static string AVGName = "PrefabAVG_jp";
+    // Path from the "UI Root" to the object that holds the main panels (SceneMgr's root).
+    public const string RootPanelPrefix = "Camera/CityMainUIBase";
     private static Dictionary<string, string> bonusReplace;
     private static List<string> _antiWords;
     private static System.Random rollNameSeed = new System.Random();
@@ -283,7 +285,7 @@ public static class Util
         }
     }
 
-    public static bool GoExist (MonoBehaviour obj)
+    public static bool GoExist (this MonoBehaviour obj)
     {
         if (obj == null)
         {
@@ -703,7 +705,7 @@ public static class Util
                         break;
                     case 16://金币冒险
                     case 17:
-                        GoldAdventureData curGoldAdventureData = Data.GoldAdventure.curGoldAdventureData;
+                        GoldAdventureData curGoldAdventureData = GoldAdventure.curGoldAdventureData;
                         if (curGoldAdventureData == null)
                         {
                             break;
@@ -848,7 +850,7 @@ public static class Util
         return files.ToArray ();
     }
 
-    public static Data.Material Detail (this Rank obj)
+    public static Data.Material Detail (this CommandDataObjects.Rank obj)
     {
         return Data.Material.create (int.Parse (obj.item_key));
     }
@@ -1283,7 +1285,7 @@ public static class Util
         }
     }
 
-    public static void updateExpSlide (Transform sliderTs, float beginRatio, float targetRatio, int addLevel, float duration)
+    public static void updateExpSlide (this Transform sliderTs, float beginRatio, float targetRatio, int addLevel = 0, float duration = 1f)
     {
         UISlider slider = sliderTs.GetComponent<UISlider> ();
 
@@ -1530,7 +1532,7 @@ public static class Util
                 Debug.Log ("equip " + info [1] + " null");
             }
         }
-        else if (type == Data.ItemType.Material)
+        else if (type == ItemType.Material)
         {
             var card = Data.Material.create (info [1]);
             if (card != null)
@@ -1552,7 +1554,7 @@ public static class Util
                 return false;
             }
         }
-        else if (type == Data.ItemType.Item)
+        else if (type == ItemType.Item)
         {
             var card = Data.Item.create (info [1]);
             if (card != null)
@@ -1584,7 +1586,7 @@ public static class Util
                 return false;
             }
         }
-        else if (type == Data.ItemType.Other)
+        else if (type == ItemType.Other)
         {
             var card = Data.OtherItem.create (info [1]);
             if (card != null)
@@ -2488,7 +2490,7 @@ public static class Util
         DoSkin (go, intid, type, browse, unload);
     }
 
-    public static void DoSkin (this Transform go, int id, SkinType type, bool browse = false, bool unload = false)
+    public static void DoSkin (this Transform go, int id, SkinType type = SkinType.Head, bool browse = false, bool unload = false)
     {
         string path = GetSkinPath (id, type, browse);
         if (string.IsNullOrEmpty (path))
@@ -2962,7 +2964,7 @@ public static class Util
 
     }
 
-    public static string NumberFormat (int _in)
+    public static string NumberFormat (this int _in)
     {
         return StrUtil.GetText ("str_num_" + _in);
     }
@@ -3001,7 +3003,7 @@ public static class Util
         }
     }
 
-    public static void OnClick (GameObject go, UIEventListener.VoidDelegate cbk, bool clear = true)
+    public static void OnClick (this GameObject go, UIEventListener.VoidDelegate cbk, bool clear = true)
     {
         if (go == null)
         {
@@ -3019,7 +3021,7 @@ public static class Util
 
     }
 
-    public static void OnClick (Transform go, UIEventListener.VoidDelegate cbk, bool delay = false)
+    public static void OnClick (this Transform go, UIEventListener.VoidDelegate cbk, bool delay = false)
     {
         if (go == null)
         {
@@ -3095,7 +3097,7 @@ public static class Util
         }
     }
 
-    public static void SpriteName<T> (Transform go, T content)
+    public static void SpriteName<T> (this Transform go, T content)
     {
         if (go == null)
         {
@@ -3124,7 +3126,7 @@ public static class Util
         label.effectColor = color;
     }
 
-    public static void Text<T> (Transform go, T content)
+    public static void Text<T> (this Transform go, T content)
     {
         if (go == null)
         {
@@ -3415,7 +3417,7 @@ public static class Util
     }
     #endregion
 
-    public static List<int> ShopItemCostList (this ShopItem item)
+    public static List<int> ShopItemCostList (this Data.ShopItem item)
     {
 
         List<List<int> > costs = item.cost.Values.ToList ();

@@ -1,9 +1,6 @@
-using Evt;
-using Proto;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UI;
 using UnityEngine;
 
 public class VIPPanel : MonoBehaviour

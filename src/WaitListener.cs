@@ -34,7 +34,7 @@ public class WaitListener : MonoBehaviour {
     /// The timeout gets a 2-second margin: 15 becomes 17. The first poll runs after 1 second, then
     /// every interval.
     /// </summary>
-    public void BeginWait(float interval, float waitSecond, VoidDelegate doInterval, VoidDelegate doTimeOut = null) {
+    public void BeginWait(float interval, float waitSecond, VoidDelegate doInterval = null, VoidDelegate doTimeOut = null) {
         this.interval = interval;
         this.waitSecond = waitSecond + 2f;
 

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using CommandDataObjects;
-using Debugger;
-using SimpleJson;
-using SimpleJson.Reflection;
 public class MyMarquee
 {
     public string bc;

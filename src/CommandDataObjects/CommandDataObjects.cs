@@ -1,7 +1,6 @@
 using UnityEngine;
 using ProtoBuf;
 using System.Collections.Generic;
-using SampleClassLibrary;
 
 namespace CommandDataObjects
 {

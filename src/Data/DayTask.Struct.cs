@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ProtoBuf;
-using Model;
 namespace Data{
 [ProtoContract]
 public partial class DayTask
@@ -29,7 +28,7 @@ public partial class DayTask
  /// gives null.
  /// </summary>
  public static Dictionary<int,DayTask> items;
- public static DayTask create(int id)
+ public static DayTask create(int id = 0)
  {
     if(items == null)
     {

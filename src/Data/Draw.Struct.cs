@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ProtoBuf;
-using Model;
 namespace Data{
 [ProtoContract]
 public partial class Draw

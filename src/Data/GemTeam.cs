@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ProtoBuf;
 using UnityEngine;
-using SGameRule;
 using System.IO;
 
 namespace Data

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using XLua;
 using System.IO;
 using ProtoBuf;
 using Newtonsoft.Json;
@@ -69,7 +68,7 @@ namespace Data
 		/// <summary>
 		/// Lazily loads and caches the table on first call; returns null when the id is absent.
 		/// </summary>
-		public static TuituMapinfo create(string id)
+		public static TuituMapinfo create(string id = "")
 		    {
 		        if (items == null)
 		        {

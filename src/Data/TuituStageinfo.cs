@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using XLua;
 using System.IO;
 using ProtoBuf;
 using Newtonsoft.Json;
@@ -95,7 +94,7 @@ namespace Data
 		/// Loads the table once into the static cache, then answers lookups; a missing id gives
 		/// null.
 		/// </summary>
-		public static TuituStageinfo create(string id)
+		public static TuituStageinfo create(string id = "")
 		    {
 		        if (items == null)
 		        {

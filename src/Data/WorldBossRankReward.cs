@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using XLua;
 using System.IO;
 using ProtoBuf;
 using Newtonsoft.Json;

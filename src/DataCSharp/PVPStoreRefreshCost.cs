@@ -1,5 +1,5 @@
 //Don't Edit this code
-using LITJson;
+using LitJson;
 
 namespace DataCSharp
 {

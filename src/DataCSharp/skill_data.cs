@@ -1,5 +1,3 @@
-using Tables;
-using System.Collections.Generic.extend;
 
 namespace DataCSharp
 {

@@ -1,0 +1,8 @@
+/// <summary>
+/// Values of the server's switch flags.
+/// </summary>
+public enum SWITCH
+{
+	close = 0,
+	open = 1
+}

@@ -1,0 +1,323 @@
+// Stands in for the game server's HTTP commands: one handler per service name, answering from the request and the World.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    public sealed class ServerError : Exception
+    {
+        public readonly int Code;
+        public ServerError(int code, string msg) : base(msg) { Code = code; }
+    }
+
+    public sealed class Request
+    {
+        public string Service;
+        public Dictionary<string, string> Args = new Dictionary<string, string>();
+        public Session Session;
+        public Player Player;
+        public string this[string key] => Args.TryGetValue(key, out var v) ? v : "";
+        public int Int(string key) { int.TryParse(this[key], out var v); return v; }
+    }
+
+    public static class Commands
+    {
+        public const int NoAccount = 9991001, BadPassword = 9991002, AccountTaken = 9991003, BadToken = 9991005,
+            BadRequest = 9991006, VisitorBound = 9991017, NoSession = 10003, NoPlayer = 10006;
+
+        /// <summary>Every service name the client builds (CommandDataObjects.Command).</summary>
+        public static readonly HashSet<string> Known = new HashSet<string>((
+            "version_check account_reg account_login account_sdkbind account_sdkreg account_sdklogin account_sdksingle " +
+            "account_bindphone account_check account_createrole account_visitoraccount account_visitorlogin " +
+            "account_visitorbind account_checkaccount account_changepwd account_modifypwd gs_list web_login " +
+            "system_checkfile system_start system_crashinfo player_get player_create player_select player_getloginaward " +
+            "player_info player_alldata player_seticon player_setname player_skipstory player_alive " +
+            "player_betarechargeaccount player_sakuraoldaccount player_bindmail player_markaward hero_all hero_one_info " +
+            "hero_levelup hero_starupinfo hero_starup hero_getoffequip hero_unloadequip hero_putonequip hero_changeskin " +
+            "rank_open rank_putonitem rank_putonallitem rank_up skill_up skill_upall equip_levelup equip_classup " +
+            "equip_sold equip_resolve pick_open pick_card pick_share pick_getbox pve_showmap pve_showstage pve_fighting " +
+            "pve_fightingresult pve_sweeping pve_openbox pve_buyap pve_buytms pve_rank pve_challengeshowstage " +
+            "pve_challengefightingresult pve_sakurachallengeshowstage pve_sakurachallengefightingresult guild_open " +
+            "guild_search guild_create guild_apply guild_join guild_info guild_sendmail guild_applyopen guild_applycheck " +
+            "guild_dismiss guild_changerole guild_notice guild_autojoin guild_setting guild_quit guild_applycancel " +
+            "guild_dissolve guild_extralevelup guild_opentask guild_taskstarup guild_completetaskusejewel " +
+            "guild_gettaskaward guild_memberfight formation_save pvp_open pvp_formationsave pvp_checkhasmatched " +
+            "pvp_normalmatch pvp_levelupmatch pvp_fightingresult pvp_buymatchtms pvp_showotherplayer vip_open vip_feed " +
+            "vip_googlefeed vip_testfeed vip_alipay vip_weixinpay vip_sdkpay vip_overage20 item_all item_sold item_compositioninfo " +
+            "item_composition item_use item_selectcard shop_open shop_refresh shop_buy guide_save mail_open mail_show " +
+            "mail_delallread mail_takenall mail_takenone mail_delone mail_send ranking_pvp ranking_ce ranking_guild " +
+            "ranking_raidbosspvp raidboss_info raidboss_getaward raidbosspvp_info raidbosspvp_getaward sponsor_open " +
+            "sponsor_free sponsor_jewel sponsor_buyenablenum active_getall active_getsome active_playereward " +
+            "active_getaward active_getconditionsum active_getconditiontext active_sdkpayfund active_testpayfund " +
+            "active_monthsign exchange_open exchange_getexchange exchange_refreshcard exchange_buytms sula_open " +
+            "sula_formation sula_fighting sula_fightingresult sula_live sula_unlive sula_awardinfo sula_getaward " +
+            "sula_reset sula_sweeping sula_aflist sula_afbattle sula_afresult recall_info recall_getrecallpackage " +
+            "tower_create tower_open tower_save tower_gain tower_levelup tower_search tower_fighting tower_fightingresult " +
+            "tower_sweeping tower_techlevelup tower_openbox tower_setking tower_reschange tower_rank redeemcode_redeem " +
+            "legend_stage legend_award daytask_getinfo daytask_getaward demon_open demon_rank demon_rankbase demon_battle " +
+            "demon_result gift_getall gift_sdkpaygift gift_testpaygift overflow_getbox spring_show spring_battle " +
+            "spring_result spring_getbox question_rank question_start question_result achievement_getall " +
+            "achievement_getaward friend_open friend_refresh friend_search friend_apply friend_accept friend_denied " +
+            "friend_visit friend_gain friend_delete friend_sendmail friend_setcaptain friend_usefriendcaptain " +
+            "challenge_getall challenge_refresh challenge_getaward gem_composition gem_set gem_openplay gem_unlockteam " +
+            "gem_unlockstage gem_fighting gem_award gem_speedup dimaondstore_info dimaondstore_buy goldendungeon_show " +
+            "goldendungeon_battle goldendungeon_result custompve_open custompve_show custompve_battle custompve_result").Split(' '));
+
+        /// <summary>Services sent before a game session exists (version and login URLs, and the session's own start).</summary>
+        static bool NeedsSession(string s) => !(s.StartsWith("account_") || s == "version_check" || s == "gs_list" || s == "web_login"
+            || s == "system_start" || s == "system_checkfile" || s == "system_crashinfo");
+
+        static bool NeedsPlayer(string s) => NeedsSession(s) && s != "player_get" && s != "player_create" && s != "player_select";
+
+        delegate object Handler(World w, Request r);
+
+        static readonly Dictionary<string, Handler> handlers = new Dictionary<string, Handler>
+        {
+            ["version_check"] = (w, r) => new { newversion = r["version"], force = 0, hasnew = 0, downloadurl = "", loginurl = w.Url, invite_enable = 0, register_mode = 0, notice = "", name = "" },
+            ["account_reg"] = AccountReg,
+            ["account_login"] = AccountLogin,
+            ["account_visitoraccount"] = (w, r) =>
+            {
+                int n = w.Accounts.Count + 1;
+                while (w.FindAccount("guest" + n) != null) n++;
+                return new { account = "guest" + n };
+            },
+            ["account_visitorlogin"] = VisitorLogin,
+            ["account_sdklogin"] = SdkLogin,
+            ["account_sdkreg"] = SdkLogin,
+            ["account_sdksingle"] = SdkLogin,
+            ["account_visitorbind"] = VisitorBind,
+            ["account_checkaccount"] = (w, r) => { var a = Must(w.FindAccount(r["account"])); return new { phonenumber = a.Phone, uid = a.Uid }; },
+            ["account_changepwd"] = (w, r) =>
+            {
+                var a = Must(w.FindUid(r["uid"]));
+                if (r["pwd"] == "" || r["code"] == "") throw new ServerError(BadRequest, "Missing password or code");
+                a.Pwd = r["pwd"];
+                return new { };
+            },
+            ["account_modifypwd"] = (w, r) =>
+            {
+                var a = Must(w.FindUid(r["uid"]));
+                if (a.Pwd != r["oldpwd"]) throw new ServerError(BadPassword, "Wrong password");
+                if (r["newpwd"] == "") throw new ServerError(BadRequest, "Missing password");
+                a.Pwd = r["newpwd"];
+                return new { };
+            },
+            ["account_bindphone"] = (w, r) => { Must(w.FindUid(r["uid"])).Phone = r["phonenumber"]; return new { }; },
+            ["gs_list"] = (w, r) => { CheckToken(w, r); return new { gslist = w.Servers, open_visitor = 1, recommend_list = string.Join(",", w.Servers.Select(s => s.id)) }; },
+            ["system_start"] = (w, r) =>
+            {
+                var a = CheckToken(w, r);
+                if (!w.Servers.Exists(s => s.id == r.Int("gsid"))) throw new ServerError(BadRequest, "No such server");
+                return new { sid = w.StartSession(a, r.Int("gsid")).Sid };
+            },
+            // No patch on the server: an empty data version, no asset or bundle URLs, size 0.
+            ["system_checkfile"] = (w, r) => new
+            {
+                data = new { version = "", verify = "", url = "", urls = new string[0], zips = new object[0], size = 0 },
+                assets = new { version = r["version"], verify = "", url = "", urls = new string[0], zips = new object[0], size = 0 },
+                ab = new { version = r["version"], verify = "", url = "", urls = new string[0], zips = new object[0], size = 0 },
+            },
+            ["player_get"] = (w, r) => new
+            {
+                players = w.Players.Where(p => p.Uid == r.Session.Uid && p.GsId == r.Session.GsId)
+                    .Select(p => new { playerid = p.Id, playername = p.Name, iconid = p.Icon, lv = p.Level }).ToList()
+            },
+            ["player_create"] = (w, r) =>
+            {
+                if (w.Players.Exists(p => p.Uid == r.Session.Uid && p.GsId == r.Session.GsId)) throw new ServerError(AccountTaken, "This account already has a player");
+                if (r["playername"] == "" || w.Players.Exists(p => p.Name == r["playername"])) throw new ServerError(AccountTaken, "Name taken");
+                var p = w.CreatePlayer(w.FindUid(r.Session.Uid), r.Session.GsId, r["playername"], r["iconid"] == "" ? "100" : r["iconid"]);
+                return new { playerid = p.Id };
+            },
+            ["player_select"] = (w, r) =>
+            {
+                var p = w.FindPlayer(r.Int("playerid"));
+                if (p == null || p.Uid != r.Session.Uid || p.GsId != r.Session.GsId) throw new ServerError(BadRequest, "No such player");
+                r.Session.PlayerId = p.Id;
+                return new { playerid = p.Id, createtm = p.CreateTm, overflow_exp = p.OverflowExp, time = (int)World.Now, timezone_offset = "0", sakura_oldaccount_award = 0 };
+            },
+            ["player_info"] = (w, r) => new { playerinfo = Playerinfo(r.Player), extendinfo = Extendinfo(w, r.Player), switchinfo = Switchinfo() },
+            ["player_alldata"] = (w, r) =>
+            {
+                var p = r.Player;
+                return new
+                {
+                    playerinfo = Playerinfo(p), extendinfo = Extendinfo(w, p), switchinfo = Switchinfo(),
+                    friendinfo = new { friends = p.Friends.Select(w.FindPlayer).Where(f => f != null).Select(f => FriendOne(f)).ToList(), today_used_heroid = new int[0] },
+                    heros = p.Heroes, simple_equips = p.Equips, items = p.Items, cards = p.Cards,
+                };
+            },
+            ["player_alive"] = (w, r) =>
+            {
+                var p = r.Player;
+                var notify = new Dictionary<string, object>();
+                foreach (var f in p.NotifyFlags) notify[f] = 1;
+                p.NotifyFlags.Clear();
+                if (p.Mails.Exists(m => m.read == 0)) notify["mail"] = 1;
+                notify["myguildid"] = p.GuildId;
+                notify["resumeaptm"] = p.ResumeApTm.ToString();
+                return new { ap = p.Ap, resumeaptm = (int)p.ResumeApTm, notify_json = Newtonsoft.Json.JsonConvert.SerializeObject(notify) };
+            },
+            ["guide_save"] = (w, r) => { r.Player.SetGuide(r["guidetype"], r.Int("guideid")); return new { }; },
+            ["recall_info"] = (w, r) => new { is_recall_player = 0, recall_end_time = 0, lv = r.Player.Level, offline_time = 0, free = 0, pay = 0 },
+            ["active_getall"] = (w, r) => new { actives = w.Actives, active_list = string.Join(",", w.Actives.Select(a => a.id)) },
+            ["active_getconditiontext"] = (w, r) => new { textlist = w.ConditionTexts },
+            ["active_playereward"] = (w, r) => new
+            {
+                json_award = r.Player.ActiveAwards.TryGetValue(r.Int("id"), out var s) ? s : "{}",
+                active_list = string.Join(",", w.Actives.Select(a => a.id)),
+            },
+            ["daytask_getinfo"] = (w, r) => new { task_list = r.Player.DayTasks, progress_list = r.Player.DayProgress },
+            // Billing is unpaid: an order is only recorded; World.MarkPaid is the only way it is fed.
+            ["vip_sdkpay"] = (w, r) => new { orderid = w.NewOrder(r.Player, r.Service, r["purchaseid"]).OrderId },
+            ["gift_sdkpaygift"] = (w, r) => new { orderid = w.NewOrder(r.Player, r.Service, r["id"]).OrderId },
+            ["active_sdkpayfund"] = (w, r) => new { orderid = w.NewOrder(r.Player, r.Service, r["id"]).OrderId },
+        };
+
+        /// <summary>
+        /// Answers one request in the shape ServerConnector reads. Game commands carry the session
+        /// id as "sid"; replies to a selected player carry its Pinfo block as playerinfo.
+        /// </summary>
+        public static object Dispatch(World w, Request r)
+        {
+            int code = 0; string msg = ""; object result = new { };
+            try
+            {
+                if (!Known.Contains(r.Service ?? "")) throw new ServerError(BadRequest, "Unknown service");
+                if (NeedsSession(r.Service))
+                {
+                    r.Session = w.FindSession(r["sid"]) ?? throw new ServerError(NoSession, "Session expired, please log in again");
+                    r.Player = w.FindPlayer(r.Session.PlayerId);
+                    if (NeedsPlayer(r.Service) && r.Player == null) throw new ServerError(NoPlayer, "No player selected");
+                }
+                r.Player?.RegenAp(World.Now);
+                if (handlers.TryGetValue(r.Service, out var h))
+                {
+                    result = h(w, r);
+                    if (r.Player != null && result.GetType().GetProperty("playerinfo") == null)
+                        result = WithPinfo(result, r.Player);
+                }
+                else Console.WriteLine("unhandled: " + r.Service);
+            }
+            catch (ServerError e) { code = e.Code; msg = e.Message; result = new { }; }
+            return new { errcode = code, errtype = 1, errmsg = msg, param = code == 0 ? "0" : "", gzip = 0, encrypt = 0, result };
+        }
+
+        static object WithPinfo(object result, Player p)
+        {
+            var j = Newtonsoft.Json.Linq.JObject.FromObject(result);
+            j["playerinfo"] = Newtonsoft.Json.Linq.JObject.FromObject(Pinfo(p));
+            return j;
+        }
+
+        static T Must<T>(T found) where T : class => found ?? throw new ServerError(NoAccount, "No such account");
+
+        static Account CheckToken(World w, Request r)
+        {
+            var a = w.FindUid(r["uid"]);
+            if (a == null || a.Token == "" || a.Token != r["access_token"]) throw new ServerError(BadToken, "Login expired, please log in again");
+            return a;
+        }
+
+        static object LoginReply(World w, Account a)
+        {
+            w.IssueToken(a);
+            return new
+            {
+                have_reg = w.Players.Exists(p => p.Uid == a.Uid) ? 1 : 0, account = a.Name, uid = a.Uid, phonenumber = a.Phone,
+                time = a.Time, random = a.Random, access_token = a.Token, mark_award = 0, bind_account = "",
+            };
+        }
+
+        static object AccountReg(World w, Request r)
+        {
+            string name = r["mail"], pwd = r["pwd"];
+            if (name == "" || pwd == "") throw new ServerError(BadRequest, "Missing account or password");
+            if (w.FindAccount(name) != null) throw new ServerError(AccountTaken, "Account already exists");
+            w.AddAccount(name, pwd).Phone = r["phonenumber"];
+            return new { };
+        }
+
+        static object AccountLogin(World w, Request r)
+        {
+            var a = w.FindAccount(r["mail"]);
+            if (a == null || a.Visitor) throw new ServerError(NoAccount, "No such account");
+            if (a.Pwd != r["pwd"]) throw new ServerError(BadPassword, "Wrong password");
+            return LoginReply(w, a);
+        }
+
+        /// <summary>A guest name logs in as it is, made on first use; a guest bound to a real account is refused.</summary>
+        static object VisitorLogin(World w, Request r)
+        {
+            string name = r["account"];
+            if (name == "") throw new ServerError(BadRequest, "Missing account");
+            var a = w.FindAccount(name) ?? w.Accounts.Find(o => o.GuestName == name) ?? w.AddAccount(name, "", visitor: true);
+            if (!a.Visitor) throw new ServerError(VisitorBound, "This guest account is bound, please log in with it");
+            return LoginReply(w, a);
+        }
+
+        /// <summary>A sign-in service's user logs in as the account named after its channel and uid, made on first use.</summary>
+        static object SdkLogin(World w, Request r)
+        {
+            if (r["uid"] == "") throw new ServerError(BadRequest, "Missing uid");
+            string name = "sdk" + r["channelid"] + "_" + r["uid"];
+            return LoginReply(w, w.FindAccount(name) ?? w.AddAccount(name, ""));
+        }
+
+        static object VisitorBind(World w, Request r)
+        {
+            var a = w.FindAccount(r["visitor_account"]);
+            if (a == null || !a.Visitor) throw new ServerError(NoAccount, "No such guest account");
+            if (r["account"] == "" || r["pwd"] == "") throw new ServerError(BadRequest, "Missing account or password");
+            if (w.FindAccount(r["account"]) != null) throw new ServerError(AccountTaken, "Account already exists");
+            a.GuestName = a.Name; a.Name = r["account"]; a.Pwd = r["pwd"]; a.Visitor = false;
+            return new { };
+        }
+
+        static object Pinfo(Player p) => new
+        {
+            lv = p.Level, last_levelup_tm = p.LastLevelupTm, exp = p.Exp, gold = p.Gold, sysjewel = p.SysJewel, userjewel = p.UserJewel,
+            ap = p.Ap, adventure_tms = 0, adventure_buy_tms = 0, resumeaptm = (int)p.ResumeApTm, overflow_exp = p.OverflowExp,
+        };
+
+        static object Playerinfo(Player p) => new
+        {
+            playerid = p.Id, playername = p.Name, iconid = p.Icon, lv = p.Level, vip = p.Vip, heromaxlv = p.Level, exp = p.Exp, maxexp = p.MaxExp,
+            gold = p.Gold, sysjewel = p.SysJewel, userjewel = p.UserJewel, ap = p.Ap, ce = p.Ce, createtm = p.CreateTm, last_levelup_tm = p.LastLevelupTm,
+        };
+
+        static object FriendOne(Player f) => new
+        {
+            playerid = f.Id, playername = f.Name, iconid = f.Icon, lv = f.Level, captain_heroinfo = f.FormationHeroes(1).FirstOrDefault(),
+            lastoptm = (int)World.Now, visit_tm = 0, gain_status = 0,
+        };
+
+        static object Extendinfo(World w, Player p)
+        {
+            var g = w.Guilds.Find(o => o.Id == p.GuildId);
+            return new
+            {
+                formation = new { sn = 1, heros = p.FormationHeroes(1) },
+                formation_list = p.Formations, guideid_list = p.Guides, tuitu = "", adventure_tms = 0, adventure_buy_tms = 0,
+                notice_url = "", skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = 0, buyaptms = 0, pvp_keyid = 0,
+                new_mail = p.Mails.Count(m => m.read == 0), pubs = new object[0], buy_gold_tms = 0, buy_ap_tms = 0, buy_sp_tms = 0,
+                buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = new object[0], towerid = 0, tower_gaincd = 0, badge = 0, sula_coin = 0,
+                sula_list = new object[0], legend_list = new object[0], active_list = string.Join(",", w.Actives.Select(a => a.id)),
+                share_setting = new { opened = 0, cd = 0, get_award = new MailMoney() }, sakura_challenge_heroids = "", bind_mail = 0,
+                pick10_tms = 0, pay_tms = 0, sponsor_enable_num = 0,
+            };
+        }
+
+        static object Switchinfo() => new
+        {
+            voice = 1, city_fireworks = 0, ios_check = 0, swich_showvip = 1, switch_shownotice = 1, alive_interval = 15, switch_redeemcode = 1,
+            switch_showactivebannar = 1, legend_card_list = "", open_chapter = 20, switch_kumoraaward = 0, open_bind = 1,
+            second_pick10_free_lv = 0, second_pick10_free_guide = 0, switch_exchangecard = 1, switch_sakura = 0, switch_voicechat = 0,
+            switch_sakura_oldaccount = 0, switch_gift_purchase = 1, switch_fund_purchase = 1, switch_month_sign = 1,
+            switch_menu_linkage_label = 1, switch_vip = 1, switch_sold_equip = 1, switch_friendvalue_pickcard = 1, switch_ranking_ce = 1,
+            switch_show_walkthrough = 1, switch_gem = 1, switch_helpcenter = 1, switch_sendmail = 1, switch_openweb = 0, switch_exchangecode = 1,
+        };
+    }
+}

@@ -1,0 +1,252 @@
+// Stands in for the game server's stored state: accounts, the server list, players, sessions and chat, kept in memory.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace GameServer
+{
+    // Classes in lower case mirror the client's wire classes field for field, so they serialize as the client reads them.
+    public sealed class Account { public string Name, Pwd, Uid, Phone = "", Token = "", Time = "", Random = "", GuestName = ""; public bool Visitor; }
+    public sealed class Session { public string Sid, Uid; public int GsId, PlayerId; }
+    public sealed class Gsinfo { public int id, sn, open = 1, status, raidboss_open = 1, raidboss_pvp_open = 1, chat_open = 1; public string name, url, raidboss_url, chat_url; }
+    public sealed class Skill { public string skill_key; public int skilltype = 1, skilllv = 1; }
+    public sealed class Equip { public string eqp_key; public int eqp_type, eqplv = 1, classlv; }
+    public sealed class Rank { public int pos_id, rank_id, active, load; public string item_key = ""; }
+    public sealed class GemOne { public int set_type, gemid; }
+    public sealed class Hero
+    {
+        public int heroid; public string card_key, class_key = "";
+        public int star = 1, lv = 1, exp, eatexp, locked, ce, rank_lv = 1, skin_id;
+        public List<Equip> equips = new List<Equip>(); public List<Skill> skills = new List<Skill>();
+        public List<Rank> ranks = new List<Rank>(); public List<GemOne> gems = new List<GemOne>();
+    }
+    public sealed class ItemOne { public string item_key; public int item_type, item_num; }
+    public sealed class SimpleEquip { public string eqp_key; public int eqp_num, eqp_lv; }
+    public sealed class SimpleCard { public int heroid; public string card_key; public int card_num; }
+    public sealed class OneFormation { public int sn; public string list = ""; }
+    public sealed class GuideOne { public string guidetype; public int guideid; }
+    public sealed class MailMoney { public int coin, badge, skillpoint, jewel, ap, gold, sula_coin, towerleague_coin; }
+    public sealed class MailGoods { public List<SimpleCard> herolist = new List<SimpleCard>(); public List<ItemOne> itemlist = new List<ItemOne>(); public List<SimpleEquip> eqplist = new List<SimpleEquip>(); }
+    public sealed class MailOne
+    {
+        public int mailid, read, taken, sendtime, delcd, from_playerid, from_playericonid;
+        public string title = "", content = "", from_playername = "";
+        public MailMoney money = new MailMoney(); public MailGoods goods = new MailGoods();
+    }
+    public sealed class DaytaskTask { public int taskid, count, status; }
+    public sealed class DaytaskProgress { public int progressid, status; }
+    public sealed class ActiveInfo { public int id, active_type, active_order, start_time, end_time, is_show = 1; public string active_name = "", content = "", icon = "", banner = "", json_info = "{}"; }
+    public sealed class ActiveConditionText { public int type, module; public string text = ""; }
+    public sealed class ChatMsgInfo { public int msg_type, playerid, guild_role, iconid; public string msg, time, player_name; }
+    public sealed class Order { public string OrderId, Service, Id; public int PlayerId; public bool Paid; }
+
+    public sealed class Guild
+    {
+        public int Id, Lv = 1, President, Exp, ActivePoint, AutoJoin = 1, JoinLv = 1, CreateTm;
+        public string Name, Notice = "", Logo = "1";
+        public List<int> Members = new List<int>();
+        public int MaxMembers => 20 + 5 * (Lv - 1);
+    }
+
+    public sealed class Player
+    {
+        public const int ApSeconds = 360;
+        public int Id, GsId, Level = 1, Exp, Gold, SysJewel, UserJewel, Ap, Vip, CreateTm, LastLevelupTm, GuildId, OverflowExp;
+        public long ApTime;
+        public string Uid, Name, Icon = "100";
+        public List<GuideOne> Guides = new List<GuideOne>();
+        public List<Hero> Heroes = new List<Hero>();
+        public List<ItemOne> Items = new List<ItemOne>();
+        public List<SimpleEquip> Equips = new List<SimpleEquip>();
+        public List<SimpleCard> Cards = new List<SimpleCard>();
+        public List<MailOne> Mails = new List<MailOne>();
+        public List<int> Friends = new List<int>();
+        public List<OneFormation> Formations = new List<OneFormation>();
+        public List<DaytaskTask> DayTasks = new List<DaytaskTask>();
+        public List<DaytaskProgress> DayProgress = new List<DaytaskProgress>();
+        public Dictionary<int, string> ActiveAwards = new Dictionary<int, string>();
+        public HashSet<string> NotifyFlags = new HashSet<string>();
+
+        public int MaxAp => 60 + Level;
+        public int MaxExp => 100 * Level;
+        public int Ce => FormationHeroes(1).Sum(h => h.ce);
+
+        public List<Hero> FormationHeroes(int sn)
+        {
+            var f = Formations.Find(o => o.sn == sn);
+            if (f == null) return new List<Hero>();
+            return f.list.Split('_').Select(s => Heroes.Find(h => h.heroid.ToString() == s)).Where(h => h != null).ToList();
+        }
+
+        /// <summary>One stamina point comes back every ApSeconds while below MaxAp.</summary>
+        public void RegenAp(long now)
+        {
+            if (Ap >= MaxAp) { ApTime = now; return; }
+            long gained = (now - ApTime) / ApSeconds;
+            Ap = (int)Math.Min(MaxAp, Ap + gained);
+            ApTime = Ap >= MaxAp ? now : ApTime + gained * ApSeconds;
+        }
+
+        /// <summary>Unix time at which the next stamina point comes back, 0 when full.</summary>
+        public long ResumeApTm => Ap < MaxAp ? ApTime + ApSeconds : 0;
+
+        public int Guide(string type) { var g = Guides.Find(o => o.guidetype == type); return g != null ? g.guideid : -1; }
+
+        public void SetGuide(string type, int id)
+        {
+            var g = Guides.Find(o => o.guidetype == type);
+            if (g == null) Guides.Add(g = new GuideOne { guidetype = type });
+            g.guideid = id;
+        }
+    }
+
+    public sealed class World
+    {
+        public readonly List<Account> Accounts = new List<Account>();
+        public readonly List<Gsinfo> Servers = new List<Gsinfo>();
+        public readonly List<Player> Players = new List<Player>();
+        public readonly List<Session> Sessions = new List<Session>();
+        public readonly List<Guild> Guilds = new List<Guild>();
+        public readonly List<ActiveInfo> Actives = new List<ActiveInfo>();
+        public readonly List<ActiveConditionText> ConditionTexts = new List<ActiveConditionText>();
+        public readonly List<ChatMsgInfo> WorldChat = new List<ChatMsgInfo>();
+        public readonly Dictionary<int, List<ChatMsgInfo>> GuildChat = new Dictionary<int, List<ChatMsgInfo>>();
+        public readonly List<Order> Orders = new List<Order>();
+        /// <summary>Cards a new player starts with, in formation 1.</summary>
+        public readonly List<string> StarterCards = new List<string> { "50401", "50602", "30501", "50102" };
+        /// <summary>Main guide step of a new player: 10 starts the tutorial, 500 is past it.</summary>
+        public int NewPlayerGuide = 10;
+        public string Url { get; }
+        int nextUid = 100001, nextPlayerId = 1001, nextHeroId = 1, nextMailId = 1, nextGuildId = 1, nextOrder = 1;
+
+        public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+        public static string Md5(string s) => Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(s)));
+
+        public static string NewToken() => Guid.NewGuid().ToString("N");
+
+        public World(int port)
+        {
+            Url = "http://127.0.0.1:" + port + "/";
+            string ws = "ws://127.0.0.1:" + (port + 1) + "/";
+            Servers.Add(new Gsinfo { id = 1, sn = 1, name = "S1", url = Url, raidboss_url = ws + "raid", chat_url = ws + "chat" });
+
+            var tester = CreatePlayer(AddAccount("tester01", Md5("pass1234")), 1, "Tester", "100");
+            var rival = CreatePlayer(AddAccount("rival001", Md5("pass1234")), 1, "Rival", "101");
+            var ally = CreatePlayer(AddAccount("ally0001", Md5("pass1234")), 1, "Ally", "102");
+            foreach (var (p, lv) in new[] { (tester, 12), (rival, 15), (ally, 20) })
+            {
+                p.Level = lv; p.Ap = p.MaxAp; p.Gold = 5000 * lv; p.SysJewel = 300;
+                p.SetGuide("main", 500);
+                p.Heroes.ForEach(h => { h.lv = lv; h.ce = 100 * lv; });
+            }
+            var guild = CreateGuild(ally, "Vanguard");
+            guild.Notice = "Welcome";
+            JoinGuild(tester, guild);
+            tester.Friends.Add(ally.Id); ally.Friends.Add(tester.Id);
+            SendMail(tester, ally, "Hello", "A gift for the road.", new MailMoney { gold = 1000 });
+            Say(ally, false, 1, "Hello world");
+        }
+
+        public Account AddAccount(string name, string pwdHash, bool visitor = false)
+        {
+            var a = new Account { Name = name, Pwd = pwdHash, Uid = (nextUid++).ToString(), Visitor = visitor };
+            Accounts.Add(a);
+            return a;
+        }
+
+        public Account FindAccount(string name) => Accounts.Find(a => a.Name == name);
+        public Account FindUid(string uid) => Accounts.Find(a => a.Uid == uid);
+        public Player FindPlayer(int id) => Players.Find(p => p.Id == id);
+        public Session FindSession(string sid) => string.IsNullOrEmpty(sid) ? null : Sessions.Find(s => s.Sid == sid);
+
+        /// <summary>Gives the account a fresh login token; system_start checks it.</summary>
+        public void IssueToken(Account a)
+        {
+            a.Time = Now.ToString();
+            a.Random = new Random().Next(100000, 999999).ToString();
+            a.Token = NewToken();
+        }
+
+        public Session StartSession(Account a, int gsid)
+        {
+            Sessions.RemoveAll(s => s.Uid == a.Uid && s.GsId == gsid);
+            var s = new Session { Sid = NewToken(), Uid = a.Uid, GsId = gsid };
+            Sessions.Add(s);
+            return s;
+        }
+
+        public Player CreatePlayer(Account a, int gsid, string name, string icon)
+        {
+            long now = Now;
+            var p = new Player { Id = nextPlayerId++, Uid = a.Uid, GsId = gsid, Name = name, Icon = icon, CreateTm = (int)now, LastLevelupTm = (int)now, ApTime = now };
+            p.Ap = p.MaxAp;
+            p.SetGuide("main", NewPlayerGuide);
+            foreach (var card in StarterCards)
+                p.Heroes.Add(new Hero { heroid = nextHeroId++, card_key = card, ce = 100, skills = { new Skill { skill_key = card + "0" } } });
+            p.Formations.Add(new OneFormation { sn = 1, list = string.Join("_", p.Heroes.Select(h => h.heroid)) });
+            Players.Add(p);
+            return p;
+        }
+
+        public Guild CreateGuild(Player president, string name)
+        {
+            var g = new Guild { Id = nextGuildId++, Name = name, President = president.Id, CreateTm = (int)Now };
+            Guilds.Add(g);
+            JoinGuild(president, g);
+            return g;
+        }
+
+        public void JoinGuild(Player p, Guild g) { g.Members.Add(p.Id); p.GuildId = g.Id; }
+
+        public MailOne SendMail(Player to, Player from, string title, string content, MailMoney money = null)
+        {
+            var m = new MailOne { mailid = nextMailId++, sendtime = (int)Now, title = title, content = content, money = money ?? new MailMoney() };
+            if (from != null) { m.from_playerid = from.Id; m.from_playername = from.Name; int.TryParse(from.Icon, out m.from_playericonid); }
+            to.Mails.Add(m);
+            return m;
+        }
+
+        /// <summary>Keeps a chat line in the world channel, or in the speaker's guild channel.</summary>
+        public ChatMsgInfo Say(Player p, bool guild, int msgType, string msg)
+        {
+            int icon; int.TryParse(p.Icon, out icon);
+            var g = Guilds.Find(o => o.Id == p.GuildId);
+            var m = new ChatMsgInfo { msg_type = msgType, msg = msg, time = Now.ToString(), playerid = p.Id, player_name = p.Name, iconid = icon, guild_role = g != null && g.President == p.Id ? 1 : 0 };
+            var log = ChatLog(guild ? p.GuildId : 0);
+            log.Add(m);
+            if (log.Count > 50) log.RemoveAt(0);
+            return m;
+        }
+
+        /// <summary>The chat history of a guild, or of the world channel for guild id 0.</summary>
+        public List<ChatMsgInfo> ChatLog(int guildId)
+        {
+            if (guildId == 0) return WorldChat;
+            if (!GuildChat.TryGetValue(guildId, out var log)) GuildChat[guildId] = log = new List<ChatMsgInfo>();
+            return log;
+        }
+
+        public Order NewOrder(Player p, string service, string id)
+        {
+            var o = new Order { OrderId = "order" + (nextOrder++), Service = service, Id = id, PlayerId = p.Id };
+            Orders.Add(o);
+            return o;
+        }
+
+        /// <summary>
+        /// Marks an order paid, for a test only: the owner's next player_alive then carries the
+        /// order's feed flag once. Nothing in the stand-in calls this.
+        /// </summary>
+        public bool MarkPaid(string orderId)
+        {
+            var o = Orders.Find(x => x.OrderId == orderId);
+            if (o == null || o.Paid) return false;
+            o.Paid = true;
+            FindPlayer(o.PlayerId)?.NotifyFlags.Add(o.Service == "gift_sdkpaygift" ? "feed_gift" : o.Service == "active_sdkpayfund" ? "feed_fund" : "feed");
+            return true;
+        }
+    }
+}

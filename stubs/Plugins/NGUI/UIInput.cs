@@ -1,0 +1,43 @@
+// Stands in for NGUI's UIInput: a text field's value, with onChange and onSubmit.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+	/// <summary>The input whose onChange or onSubmit list is running.</summary>
+	public static UIInput current;
+
+	/// <summary>The most characters the value keeps; 0 for no limit.</summary>
+	public int characterLimit = 0;
+	/// <summary>Shown while the value is empty.</summary>
+	public string defaultText = "";
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+
+	string mValue = "";
+
+	public string value
+	{
+		get { return mValue; }
+		set
+		{
+			if (value == null) value = "";
+			if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
+			if (mValue == value) return;
+			mValue = value;
+			UIInput last = current;
+			current = this;
+			try { EventDelegate.Execute(onChange); }
+			finally { current = last; }
+		}
+	}
+
+	/// <summary>What pressing Enter in the field does.</summary>
+	public void Submit()
+	{
+		UIInput last = current;
+		current = this;
+		try { EventDelegate.Execute(onSubmit); }
+		finally { current = last; }
+	}
+}

@@ -1,0 +1,52 @@
+// Stands in for NGUI's UIPlayTween, UIPlaySound and UIAnchor: what a click starts, and where a widget is pinned.
+using AnimationOrTween;
+using UnityEngine;
+
+public class UIPlayTween : MonoBehaviour
+{
+	GameObject mTarget;
+
+	/// <summary>The object whose tweens play; this one when unset.</summary>
+	public GameObject tweenTarget { get { return mTarget; } set { mTarget = value; } }
+	public int tweenGroup = 0;
+	public Direction playDirection = Direction.Forward;
+	public EnableCondition ifDisabledOnPlay = EnableCondition.DoNothing;
+
+	void OnClick()
+	{
+		if (enabled) Play(true);
+	}
+
+	/// <summary>Plays the target's tweens of this group, forward or back (the other way for a Reverse direction).</summary>
+	public void Play(bool forward)
+	{
+		GameObject go = mTarget == null ? gameObject : mTarget;
+		if (!go.activeInHierarchy)
+		{
+			if (ifDisabledOnPlay != EnableCondition.EnableThenPlay) return;
+			go.SetActive(true);
+		}
+		if (playDirection == Direction.Reverse) forward = !forward;
+		foreach (UITweener tw in go.GetComponents<UITweener>())
+		{
+			if (tw.tweenGroup != tweenGroup) continue;
+			if (playDirection == Direction.Toggle) tw.Toggle();
+			else tw.Play(forward);
+		}
+	}
+}
+
+public class UIPlaySound : MonoBehaviour
+{
+	public AudioClip audioClip;
+
+	void OnClick()
+	{
+		if (enabled) NGUITools.PlaySound(audioClip);
+	}
+}
+
+public class UIAnchor : MonoBehaviour
+{
+	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
+}

@@ -1,0 +1,75 @@
+// Stands in for the engine's Android bridge: no device exists, so calls answer plainly through the "sdk_listener" object.
+using System;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public delegate void AndroidJavaRunnable();
+
+    public class AndroidJavaObject
+    {
+        protected readonly string className;
+
+        public AndroidJavaObject(string className)
+        {
+            this.className = className;
+        }
+
+        // Pay answers failure (errcode 12), product queries fail, login answers with the uid it
+        // was given; runOnUiThread runs its runnable at once; anything else prints one line.
+        public void Call(string methodName, params object[] args)
+        {
+            string arg = args.Length > 0 && args[0] != null ? args[0].ToString() : string.Empty;
+            switch (methodName)
+            {
+                case "runOnUiThread":
+                    ((AndroidJavaRunnable)args[0])();
+                    break;
+                case "pay":
+                case "payWeChat":
+                    Answer("onPayFinished", JsonConvert.SerializeObject(new { errcode = 12, result = arg }));
+                    break;
+                case "queryProducts":
+                    Answer("FailQueryProductsResult", arg);
+                    break;
+                case "login":
+                    Answer("onLoginResult", JsonConvert.SerializeObject(new { errcode = 4, result = new { uid = arg, uname = arg } }));
+                    break;
+                default:
+                    Debug.Log("AndroidJavaObject " + className + "." + methodName + "(" + arg + "): no device");
+                    break;
+            }
+        }
+
+        static void Answer(string message, string json)
+        {
+            GameObject listener = GameObject.Find("sdk_listener");
+            if (listener == null)
+            {
+                Debug.Log("AndroidJavaObject: no sdk_listener for " + message);
+                return;
+            }
+            listener.SendMessage(message, json);
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className)
+            : base(className)
+        {
+        }
+
+        // A static object field (such as the current activity) is a plain object named after it;
+        // other fields read their default.
+        public T GetStatic<T>(string fieldName)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject))
+            {
+                return (T)(object)new AndroidJavaObject(className + "." + fieldName);
+            }
+            Debug.Log("AndroidJavaClass " + className + "." + fieldName + ": no device");
+            return default(T);
+        }
+    }
+}

@@ -1,0 +1,344 @@
+// Stands in for UnityEngine's asset types and Resources: text files are read from disk, other assets are blank placeholders.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+        internal static void ClearCache() { cache.Clear(); }
+
+        static string Root { get { return Application.dataPath + "/Resources"; } }
+
+        static string FindFile(string path)
+        {
+            var full = Path.Combine(Root, path);
+            var dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return null;
+            var stem = Path.GetFileName(full);
+            if (File.Exists(full)) return full;
+            foreach (var f in Directory.GetFiles(dir, stem + ".*"))
+                if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) return f;
+            return null;
+        }
+
+        static string LastPart(string path)
+        {
+            int i = path.LastIndexOf('/');
+            return i < 0 ? path : path.Substring(i + 1);
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type type)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            var key = type.FullName + ":" + path;
+            Object found;
+            if (cache.TryGetValue(key, out found) && found) return found;
+            found = LoadUncached(path, type);
+            if (found != null) cache[key] = found;
+            return found;
+        }
+
+        static Object LoadUncached(string path, Type type)
+        {
+            var file = FindFile(path);
+            if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
+                return new TextAsset(File.ReadAllBytes(file)) { name = LastPart(path) };
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var prefab = Placeholder(LastPart(path));
+                return type == typeof(Object) || type == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(type);
+            }
+            if (type == typeof(TextAsset) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null && !typeof(ScriptableObject).IsAssignableFrom(type)) return null;
+            var blank = (Object)Activator.CreateInstance(type, true);
+            blank.name = LastPart(path);
+            return blank;
+        }
+
+        /// <summary>A blank prefab: kept out of the scene, with the placeholder rules on.</summary>
+        internal static GameObject Placeholder(string name)
+        {
+            var go = new GameObject(name, false);
+            go.placeholder = true;
+            return go;
+        }
+
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var all = LoadAll(path, typeof(T));
+            var result = new T[all.Length];
+            for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
+            return result;
+        }
+        public static Object[] LoadAll(string path, Type type)
+        {
+            var list = new List<Object>();
+            var dir = Path.Combine(Root, path);
+            if (Directory.Exists(dir) && type.IsAssignableFrom(typeof(TextAsset)))
+                foreach (var f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                    if (!f.EndsWith(".meta")) list.Add(new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) });
+            return list.ToArray();
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset() : this(new byte[0]) { }
+        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
+        internal TextAsset(byte[] data) { this.data = data; }
+        public byte[] bytes { get { return data; } }
+        public string text
+        {
+            get
+            {
+                int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(data, skip, data.Length - skip);
+            }
+        }
+        public override string ToString() { return text; }
+    }
+
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, ETC_RGB4 = 34 }
+    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 2;
+        public virtual int height { get; set; } = 2;
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color32[] pixels;
+        public TextureFormat format { get; private set; }
+
+        public Texture2D() : this(2, 2) { }
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            this.format = format;
+            Resize(width, height);
+        }
+        public bool Resize(int w, int h)
+        {
+            width = Math.Max(1, w); height = Math.Max(1, h);
+            pixels = new Color32[width * height];
+            return true;
+        }
+        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
+        public Color[] GetPixels()
+        {
+            var result = new Color[pixels.Length];
+            for (int i = 0; i < result.Length; i++) result[i] = pixels[i];
+            return result;
+        }
+        public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i]; }
+        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
+        public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        /// <summary>Reads the screen, which here is always black.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        {
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.black);
+        }
+
+        /// <summary>Reads the size and leaves blank pixels: images are not decoded here.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != (byte)'P') return false;
+            Resize(BigEndian(data, 16), BigEndian(data, 20));
+            return true;
+        }
+        static int BigEndian(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
+
+        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
+        public byte[] EncodeToJPG(int quality) { return Jpeg.Encode(pixels, width, height, quality); }
+        public void Compress(bool highQuality) { }
+
+        /// <summary>A real PNG (8-bit RGBA) of the pixels.</summary>
+        public byte[] EncodeToPNG()
+        {
+            var raw = new MemoryStream();
+            for (int y = height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < width; x++)
+                {
+                    var p = pixels[y * width + x];
+                    raw.WriteByte(p.r); raw.WriteByte(p.g); raw.WriteByte(p.b); raw.WriteByte(p.a);
+                }
+            }
+            var z = new MemoryStream();
+            using (var zs = new ZLibStream(z, CompressionLevel.Fastest, true)) raw.WriteTo(zs);
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            var ihdr = new byte[13];
+            PutBigEndian(ihdr, 0, width); PutBigEndian(ihdr, 4, height);
+            ihdr[8] = 8; ihdr[9] = 6;
+            Chunk(png, "IHDR", ihdr);
+            Chunk(png, "IDAT", z.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+        static void PutBigEndian(byte[] d, int i, int v) { d[i] = (byte)(v >> 24); d[i + 1] = (byte)(v >> 16); d[i + 2] = (byte)(v >> 8); d[i + 3] = (byte)v; }
+        static void Chunk(Stream s, string type, byte[] data)
+        {
+            var head = new byte[8];
+            PutBigEndian(head, 0, data.Length);
+            Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
+            s.Write(head, 0, 8);
+            s.Write(data, 0, data.Length);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; i++)
+            {
+                crc ^= i < 8 ? head[i] : data[i - 8];
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            var tail = new byte[4];
+            PutBigEndian(tail, 0, (int)~crc);
+            s.Write(tail, 0, 4);
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect { get { return rect; } }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        static readonly List<string> propertyNames = new List<string>();
+        public static Shader Find(string name) { return new Shader { name = name }; }
+        public static int PropertyToID(string name)
+        {
+            int i = propertyNames.IndexOf(name);
+            if (i < 0) { propertyNames.Add(name); i = propertyNames.Count - 1; }
+            return i;
+        }
+        internal static string NameOf(int id) { return id >= 0 && id < propertyNames.Count ? propertyNames[id] : id.ToString(); }
+        public int maximumLOD { get; set; }
+        public bool isSupported { get { return true; } }
+    }
+
+    /// <summary>Keeps the shader, colour, texture and named properties that the code sets.</summary>
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        public Material() { }
+        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+        public Material(Material source)
+        {
+            shader = source.shader; name = source.name; renderQueue = source.renderQueue;
+            foreach (var p in source.props) props[p.Key] = p.Value;
+        }
+        public Shader shader { get; set; }
+        public int renderQueue { get; set; } = -1;
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Vector2 mainTextureOffset { get; set; }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+        T Get<T>(string n, T fallback) { object v; return props.TryGetValue(n, out v) && v is T ? (T)v : fallback; }
+        public bool HasProperty(string n) { return props.ContainsKey(n); }
+        public bool HasProperty(int id) { return HasProperty(Shader.NameOf(id)); }
+        public void SetFloat(string n, float v) { props[n] = v; }
+        public void SetFloat(int id, float v) { props[Shader.NameOf(id)] = v; }
+        public float GetFloat(string n) { return Get(n, 0f); }
+        public float GetFloat(int id) { return GetFloat(Shader.NameOf(id)); }
+        public void SetInt(string n, int v) { props[n] = (float)v; }
+        public int GetInt(string n) { return (int)Get(n, 0f); }
+        public void SetColor(string n, Color v) { props[n] = v; }
+        public void SetColor(int id, Color v) { props[Shader.NameOf(id)] = v; }
+        public Color GetColor(string n) { return Get(n, Color.white); }
+        public Color GetColor(int id) { return GetColor(Shader.NameOf(id)); }
+        public void SetVector(string n, Vector4 v) { props[n] = v; }
+        public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
+        public void SetTexture(string n, Texture v) { props[n] = v; }
+        public void SetTexture(int id, Texture v) { props[Shader.NameOf(id)] = v; }
+        public Texture GetTexture(string n) { return Get<Texture>(n, null); }
+        public Texture GetTexture(int id) { return GetTexture(Shader.NameOf(id)); }
+        public void EnableKeyword(string keyword) { props["keyword:" + keyword] = true; }
+        public void DisableKeyword(string keyword) { props.Remove("keyword:" + keyword); }
+        public bool IsKeywordEnabled(string keyword) { return props.ContainsKey("keyword:" + keyword); }
+    }
+
+    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get; private set; }
+        public int samples { get; private set; }
+        public int frequency { get; private set; } = 44100;
+        public int channels { get; private set; } = 1;
+        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
+        public bool LoadAudioData() { return true; }
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = lengthSamples / (float)frequency };
+        }
+    }
+
+    /// <summary>A bundle file is never decoded: its assets are blank placeholders named after the request.</summary>
+    public class AssetBundle : Object
+    {
+        public static AssetBundle LoadFromFile(string path)
+        {
+            return File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
+        }
+        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
+        public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
+        public Object LoadAsset(string name, Type type)
+        {
+            if (type == typeof(AssetBundleManifest) || name == "AssetBundleManifest") return new AssetBundleManifest { name = name };
+            if (type == typeof(Object) || type == typeof(GameObject)) return Resources.Placeholder(name);
+            return Resources.Load(name, type);
+        }
+        public bool Contains(string name) { return false; }
+        public string[] GetAllAssetNames() { return new string[0]; }
+        public string[] GetAllScenePaths() { return new string[0]; }
+        public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
+    }
+
+    public class AssetBundleManifest : Object
+    {
+        public string[] GetAllAssetBundles() { return new string[0]; }
+        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
+        public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
+    }
+}
