@@ -8,12 +8,6 @@ using UnityEngine;
 
 using Newtonsoft.Json;
 
-public delegate void BuffEvent(Buff buff, ActivityType type);
-
-public delegate void BuffIntegrationDelegate(Buff buff, Buff self, HeroController sender, HeroController target);
-
-public delegate void BuffEventDelegate(Buff buff, HeroController sender, HeroController target);
-
 public class Buff : ICloneable {
     public bool enabled = true;
     public float chance = 100f;

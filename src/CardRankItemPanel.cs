@@ -209,7 +209,7 @@ public class CardRankItemPanel : MonoBehaviour {
 
 						// Elite stages get no title line. Other stages are formatted with the map
 						// number and the map type name.
-						string tit = stage[1] == (int)MapType.Elite ? string.Empty : StrUtil.GetText("str_10023");
+						string tit = stage[1] == (int)StageType.Elite ? string.Empty : StrUtil.GetText("str_10023");
 						var pveShow = PlayerData.Instance.GetStageOne(stageInfo);
 						// If no attempt count is cached, an empty count is shown until the server
 						// replies. The reply is then cached so later scrolls use it.

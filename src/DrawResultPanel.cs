@@ -211,7 +211,7 @@ public class DrawResultPanel : MonoBehaviour
 
         if (draw1Ts == null || draw10Ts == null || currentShop == null)
         {
-            Debugger.LogError("抽卡结果显示失败!");
+            Debug.LogError("抽卡结果显示失败!");
             return;
         }
         // 判断分享条件

@@ -1948,22 +1948,3 @@ public class LibraryPanel : MonoBehaviour
         });
     }
 }
-public enum LibraryPanelType
-{
-    Main = 0,
-    Cards = 1,
-    Character,
-    Story,
-    Visitor,
-    PhoneBind,
-    RedeemCode,
-    OST,
-    Openning,
-    PwdChange,
-    BetaAward,
-    Center,
-    MailBind,
-    Help,
-    MailSend,
-    NoticeWeb
-}

@@ -282,8 +282,8 @@ public class LoadingScript : MonoBehaviour
             {
                 c.level = 60;
                 c.hero.rank_lv = 8;
-                Skill sk = new Skill { skilllv = 30, skill_key = "" + (c.typeId * 10) };
-                c.hero.skills = new List<Skill>() { sk };
+                CommandDataObjects.Skill sk = new CommandDataObjects.Skill { skilllv = 30, skill_key = "" + (c.typeId * 10) };
+                c.hero.skills = new List<CommandDataObjects.Skill>() { sk };
 
             });
             // The flag is cleared before the battle starts. Later loads therefore take the normal

@@ -228,10 +228,10 @@ public class LoginPanel : MonoBehaviour {
 		heroes.ForEach((c) => {
 			c.level = 60;
 			c.hero.rank_lv = 8;
-			var skill = new Skill();
+			var skill = new CommandDataObjects.Skill();
 			skill.skilllv = 30;
 			skill.skill_key = string.Empty + (c.typeId * 10);
-			c.hero.skills = new List<Skill>(){skill};
+			c.hero.skills = new List<CommandDataObjects.Skill>(){skill};
 		});
 		
 		BattleSceneController.createBattle(stage, null, 0, BattleType.PVE, (win, report) => {

@@ -288,8 +288,8 @@ public class PlayerData
         {
             originCards.ForEach(c =>
             {
-                if (!_icons.Exists(i => i[0] == c.typeId))
-                    _icons.Add(new int[] { c.typeId, 0 });
+                if (!_icons.Exists(i => i[0] == c.baseCard.card_id))
+                    _icons.Add(new int[] { c.baseCard.card_id, 0 });
             });
             return _icons;
         }
@@ -346,7 +346,7 @@ public class PlayerData
 
     public HeroCard GetCardByTypeID(int typeId)
     {
-        return originCards.Find(c => c.baseCard != null && c.baseCard.card_id == typeId);
+        return originCards.Find(c => c.baseCard.card_id == typeId);
     }
 
     public HeroCard GetCardByID(int heroid)
@@ -503,14 +503,11 @@ public class PlayerData
     }
 
     /// <summary>
-    /// Replaces every bag entry except equipment.
+    /// Puts the items into the bag (the whole bag at load, or a reward); counts add up.
     /// </summary>
     public void SetItemAll(List<ItemOne> items)
     {
-        if (items == null)
-            return;
-        loots.RemoveAll(l => l.type != ItemType.Equip);
-        items.ForEach(SetItemOne);
+        addLoot(items);
     }
 
     public void SetEquipOne(SimpleEquip one)
@@ -533,12 +530,13 @@ public class PlayerData
         }
     }
 
+    /// <summary>
+    /// Puts the equipment into the bag, as SetItemAll does items.
+    /// </summary>
     public void SetEquipAll(List<SimpleEquip> equips)
     {
-        if (equips == null)
-            return;
-        loots.RemoveAll(l => l.type == ItemType.Equip);
-        equips.ForEach(SetEquipOne);
+        if (equips != null)
+            equips.ForEach(e => addEquip(e.eqp_key, e.eqp_num, e.eqp_lv));
     }
 
     public void addLoot(ItemOne one)

@@ -155,7 +155,7 @@ public class SponsorPanel : MonoBehaviour {
 		
 		// Shared daily sign usage across all sponsors, shown as used/max.
 		Util.Text( transform.Find("BottomRight/numLabel") , SponsorPower.signCount +"/" + SponsorPower.maxSignCount);
-		Util.DoTexture(parent.Find("title"), "language/"+sponsorPowerInfo.baseData.name_path, isSetSize: true);
+		Util.DoTexture(parent.Find("title"), "language/"+sponsorPowerInfo.baseData.name_path, resetSize: true);
 		Util.DoTexture(parent.Find("box/Texture"), "zanzhu/"+sponsorPowerInfo.baseData.bg_path);
 		Util.Text(parent.Find("resource"), Util.ResCount((ResType)resID)+"");
 		parent.Find("resource/icon").GetComponent<UISprite>().spriteName = Util.ResSpriteName((ResType)resID);

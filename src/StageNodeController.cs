@@ -70,11 +70,11 @@ public class StageNodeController : MonoBehaviour
                 o.spriteName = (this.stage.stage_id <= info.stageid || info.stageid == 0) ? "road_yellow" : "road_gery";
             });
 
-        StageInfo currStageInfo = info.stagelist.Find((StageInfo one) => { return one.stageid == this.stage.stage_id; });
+        CommandDataObjects.StageInfo currStageInfo = info.stagelist.Find((CommandDataObjects.StageInfo one) => { return one.stageid == this.stage.stage_id; });
         // A stage missing from the server list is treated as having no stars, so it shows as new.
         if (currStageInfo == null)
         {
-            currStageInfo = new StageInfo();
+            currStageInfo = new CommandDataObjects.StageInfo();
             currStageInfo.star = 0;
             currStageInfo.stageid = stage.stage_id;
         }

@@ -246,7 +246,7 @@ public static class Util
         root.GetComponent<UIGrid> ().Reposition ();
     }
 
-    public static void Head (Transform trans, int key, int lv, int star)
+    public static void Head (Transform trans, int key, int lv = 0, int star = 0)
     {
         HeroCard card = DataLoader.Instance.getCard (key);
         if (card == null)
@@ -1451,7 +1451,7 @@ public static class Util
 
 
     //物品那一堆 图标icon （选中显示碎片 框框frame 物品数量lable 特殊定制go shopjob Tip）
-    public static bool updateAwardBox (Transform itemTs, List<int> info, string path = "", bool showTip = false, Transform nameTs = null, bool showNumOne = false)
+    public static bool updateAwardBox (this Transform itemTs, List<int> info, string path = "", bool showTip = false, Transform nameTs = null, bool showNumOne = false)
     {
         //物品每个
         if (itemTs == null || info == null)

@@ -10,7 +10,7 @@ namespace DG.Tweening
     public static class DOTween
     {
         static readonly List<Tween> tweens = new List<Tween>();
-        static DOTweenComponent instance;
+        internal static DOTweenComponent instance;
 
         public static IDOTweenInit Init()
         {
@@ -109,7 +109,17 @@ namespace DG.Tweening
         {
             foreach (Tween t in tweens.ToArray())
             {
-                t.Step(dt);
+                // As in DOTween's safe mode, a tween that fails (its target or a callback) is killed
+                // with a warning.
+                try
+                {
+                    t.Step(dt);
+                }
+                catch (Exception e)
+                {
+                    t.active = false;
+                    Debug.LogWarning("DOTween: a tween was killed after an error: " + e);
+                }
             }
             tweens.RemoveAll(t => !t.active);
         }
@@ -128,6 +138,15 @@ namespace DG.Tweening.Core
         void Update()
         {
             DOTween.Update(Time.deltaTime);
+        }
+
+        // The tweens go with the runner when it is destroyed other than by Clear.
+        void OnDestroy()
+        {
+            if (ReferenceEquals(DOTween.instance, this))
+            {
+                DOTween.Clear();
+            }
         }
     }
 }

@@ -9,7 +9,10 @@ namespace DG.Tweening
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
-            t.onComplete = action;
+            if (t != null)
+            {
+                t.onComplete = action;
+            }
             return t;
         }
 
@@ -49,9 +52,13 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
+        // As in DOTween, a null tween is let through.
         public static T Pause<T>(this T t) where T : Tween
         {
-            t.isPlaying = false;
+            if (t != null)
+            {
+                t.isPlaying = false;
+            }
             return t;
         }
     }

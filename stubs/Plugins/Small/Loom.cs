@@ -49,4 +49,16 @@ public class Loom : MonoBehaviour
             a();
         }
     }
+
+    // Actions still queued go with the object.
+    void OnDestroy()
+    {
+        if (ReferenceEquals(current, this))
+        {
+            lock (queue)
+            {
+                queue.Clear();
+            }
+        }
+    }
 }

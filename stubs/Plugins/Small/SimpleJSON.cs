@@ -71,12 +71,12 @@ namespace SimpleJSON
             }
             bool aIsNull = ReferenceEquals(a, null) || a.IsNull;
             JSONNode nb = b as JSONNode;
-            bool bIsNull = b == null || (nb != null && nb.IsNull);
+            bool bIsNull = b == null || (!ReferenceEquals(nb, null) && nb.IsNull);
             if (aIsNull || bIsNull)
             {
                 return aIsNull && bIsNull;
             }
-            return nb != null && JToken.DeepEquals(a.token, nb.token);
+            return !ReferenceEquals(nb, null) && JToken.DeepEquals(a.token, nb.token);
         }
 
         public static bool operator !=(JSONNode a, object b)

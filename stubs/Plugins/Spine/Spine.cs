@@ -18,18 +18,12 @@ namespace Spine
 
     public class Event
     {
-        public Event(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
     }
 
     public class SkeletonData
     {
         // No animation data ships, so each animation lasts this long.
-        public const float PlainDuration = 1f;
+        const float PlainDuration = 1f;
 
         public SkeletonData(string name)
         {
@@ -88,17 +82,12 @@ namespace Spine
 
         public void SetToSetupPose()
         {
-            SetBonesToSetupPose();
-            SetSlotsToSetupPose();
-        }
-
-        public void SetBonesToSetupPose()
-        {
             foreach (Bone b in bones)
             {
                 b.worldX = 0f;
                 b.worldY = 0f;
             }
+            SetSlotsToSetupPose();
         }
 
         // Slots keep no attachments here, so there is nothing to reset.
@@ -124,9 +113,9 @@ namespace Spine
         internal float delay;
         internal float time;
         internal float lastTime = -1f;
+        internal bool loop;
 
         public Animation Animation { get; internal set; }
-        public bool Loop { get; set; }
 
         public override string ToString()
         {
@@ -168,7 +157,7 @@ namespace Spine
                 current.time += delta;
                 float end = current.Animation.Duration;
                 float last = current.lastTime < 0f ? 0f : current.lastTime;
-                bool completed = current.Loop
+                bool completed = current.loop
                     ? end > 0f && (int)(current.time / end) > (int)(last / end)
                     : current.lastTime < end && current.time >= end;
                 current.lastTime = current.time;
@@ -189,7 +178,7 @@ namespace Spine
                         SetCurrent(i, next);
                     }
                 }
-                else if (!current.Loop && current.lastTime >= end)
+                else if (!current.loop && current.lastTime >= end)
                 {
                     ClearTrack(i);
                 }
@@ -273,7 +262,7 @@ namespace Spine
 
         TrackEntry NewEntry(string animationName, bool loop)
         {
-            return new TrackEntry { Animation = Data.SkeletonData.FindAnimation(animationName), Loop = loop };
+            return new TrackEntry { Animation = Data.SkeletonData.FindAnimation(animationName), loop = loop };
         }
 
         void SetCurrent(int index, TrackEntry entry)

@@ -1,0 +1,142 @@
+// Plays the player's and the UI camera's part: typed commands, one a line, that click, type, call, wait and show.
+using System;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+    /// <summary>Simulated seconds run after click, type and call, so the coroutines and requests they start can complete.</summary>
+    public static float Settle = 1f;
+    public static bool QuitRequested { get; private set; }
+
+    const string Usage = "commands: click PATH | type PATH TEXT | wait SECONDS | show [PATH] | call PATH METHOD | quit";
+
+    /// <summary>Runs one command line; prints and returns what the command itself reports.</summary>
+    public static string Run(string line)
+    {
+        var output = new StringBuilder();
+        line = line.Trim();
+        int space = line.IndexOf(' ');
+        string verb = space < 0 ? line : line.Substring(0, space);
+        string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+        bool settle = true;
+        switch (verb)
+        {
+            case "":
+                return "";
+            case "click":
+                Click(rest, output);
+                break;
+            case "type":
+                TypeText(rest, output);
+                break;
+            case "call":
+                Call(rest, output);
+                break;
+            case "wait":
+                float seconds;
+                if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) EngineHost.RunFor(seconds);
+                else output.AppendLine("wait: SECONDS is a number");
+                settle = false;
+                break;
+            case "show":
+                Show(rest, output);
+                settle = false;
+                break;
+            case "quit":
+                QuitRequested = true;
+                settle = false;
+                break;
+            default:
+                output.AppendLine(Usage);
+                settle = false;
+                break;
+        }
+        if (settle) EngineHost.RunFor(Settle);
+        Console.Write(output);
+        return output.ToString();
+    }
+
+    static GameObject Find(string path, StringBuilder output)
+    {
+        var go = path.Length == 0 ? null : EngineHost.FindPath(path);
+        if (go == null) output.AppendLine("no object at " + path);
+        else if (!go.activeInHierarchy) { output.AppendLine(path + " is not active"); go = null; }
+        return go;
+    }
+
+    /// <summary>Splits "PATH ARG" where PATH may hold spaces: the longest leading part naming an object is the path.</summary>
+    static GameObject FindWithArgument(string text, StringBuilder output, out string argument)
+    {
+        for (int i = text.Length; i > 0; i = text.LastIndexOf(' ', i - 1))
+        {
+            if (EngineHost.FindPath(text.Substring(0, i)) == null) continue;
+            argument = i < text.Length ? text.Substring(i + 1) : "";
+            return Find(text.Substring(0, i), output);
+        }
+        argument = "";
+        output.AppendLine("no object at " + text);
+        return null;
+    }
+
+    /// <summary>NGUI's click: the UI camera reaches only objects whose collider and button are enabled, then sends OnClick.</summary>
+    static void Click(string path, StringBuilder output)
+    {
+        var go = Find(path, output);
+        if (go == null) return;
+        foreach (var collider in go.GetComponents<Collider>())
+            if (!collider.enabled) { output.AppendLine(path + " is disabled"); return; }
+        foreach (var button in go.GetComponents<UIButton>())
+            if (!button.isEnabled) { output.AppendLine(path + " is disabled"); return; }
+        go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>Typing into an NGUI input: the value changes (onChange), then Enter submits it (onSubmit).</summary>
+    static void TypeText(string text, StringBuilder output)
+    {
+        string value;
+        var go = FindWithArgument(text, output, out value);
+        if (go == null) return;
+        var inputs = go.GetComponents<UIInput>();
+        if (inputs.Length == 0) { output.AppendLine(go.name + " has no UIInput"); return; }
+        inputs[0].value = value;
+        inputs[0].Submit();
+    }
+
+    static void Call(string text, StringBuilder output)
+    {
+        string method;
+        var go = FindWithArgument(text, output, out method);
+        if (go == null) return;
+        if (method.Length == 0) { output.AppendLine("call: PATH METHOD"); return; }
+        go.SendMessage(method, SendMessageOptions.RequireReceiver);
+    }
+
+    /// <summary>Prints the active tree under path (or every root), one object a line, with what its widgets show.</summary>
+    static void Show(string path, StringBuilder output)
+    {
+        if (path.Length == 0)
+        {
+            foreach (var root in EngineHost.Roots) if (root.activeSelf) Print(root.transform, 0, output);
+            return;
+        }
+        var go = Find(path, output);
+        if (go != null) Print(go.transform, 0, output);
+    }
+
+    static void Print(Transform t, int depth, StringBuilder output)
+    {
+        var go = t.gameObject;
+        output.Append(' ', depth * 2).Append(go.name);
+        foreach (var label in go.GetComponents<UILabel>()) output.Append(" label=\"").Append(label.text).Append('"');
+        foreach (var sprite in go.GetComponents<UISprite>()) output.Append(" sprite=").Append(sprite.spriteName);
+        foreach (var input in go.GetComponents<UIInput>()) output.Append(" input=\"").Append(input.value).Append('"');
+        foreach (var toggle in go.GetComponents<UIToggle>()) output.Append(" toggle=").Append(toggle.value ? "on" : "off");
+        foreach (var bar in go.GetComponents<UIProgressBar>()) output.Append(" value=").Append(bar.value.ToString("0.##", CultureInfo.InvariantCulture));
+        foreach (var button in go.GetComponents<UIButton>()) if (!button.isEnabled) output.Append(" (disabled)");
+        output.AppendLine();
+        for (int i = 0; i < t.childCount; i++)
+            if (t.GetChild(i).gameObject.activeSelf) Print(t.GetChild(i), depth + 1, output);
+    }
+}

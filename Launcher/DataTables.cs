@@ -1,0 +1,30 @@
+// The data step: writes the readable tables under Assets/Data into the binary tables the game's Data classes read.
+using System.IO;
+using Newtonsoft.Json.Linq;
+using ProtoBuf.Meta;
+using UnityEngine;
+
+public static class DataTables
+{
+    /// <summary>Stands for the server stand-in's port in the tables' text (the version_url table).</summary>
+    public const string PortMark = "{GAME_SERVER_PORT}";
+
+    /// <summary>
+    /// Each Assets/Data/NAME.json is {"type": a class of namespace Data, "rows": {key: row}}; its rows
+    /// become that class's Dictionary (the type of its static items field), written with protobuf-net
+    /// as Resources new_data/NAME.bin.
+    /// </summary>
+    public static void Write(int serverPort)
+    {
+        string target = Application.dataPath + "/Resources/new_data";
+        Directory.CreateDirectory(target);
+        foreach (var file in Directory.GetFiles(Application.dataPath + "/Data", "*.json"))
+        {
+            var table = JObject.Parse(File.ReadAllText(file).Replace(PortMark, serverPort.ToString()));
+            var type = typeof(Data.Loading).Assembly.GetType("Data." + (string)table["type"], true);
+            var rows = table["rows"].ToObject(type.GetField("items").FieldType);
+            using (var stream = File.Create(Path.Combine(target, Path.GetFileNameWithoutExtension(file) + ".bin.bytes")))
+                RuntimeTypeModel.Default.Serialize(stream, rows);
+        }
+    }
+}
