@@ -50,7 +50,7 @@ public abstract class UITweener : MonoBehaviour
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
-	public void Play(bool forward)
+	public void Play(bool forward = true)
 	{
 		mDirection = forward ? 1f : -1f;
 		if (!enabled) { enabled = true; mStarted = false; }
