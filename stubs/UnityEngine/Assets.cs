@@ -39,28 +39,28 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             if (string.IsNullOrEmpty(path)) return null;
-            var key = type.FullName + ":" + path;
-            Object found;
-            if (cache.TryGetValue(key, out found) && found) return found;
-            found = LoadUncached(path, type);
-            if (found != null) cache[key] = found;
-            return found;
-        }
-
-        static Object LoadUncached(string path, Type type)
-        {
-            var file = FindFile(path);
-            if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
-                return new TextAsset(File.ReadAllBytes(file)) { name = LastPart(path) };
+            var file = type.IsAssignableFrom(typeof(TextAsset)) ? FindFile(path) : null;
+            if (file != null) return Cached("text:" + path, () => new TextAsset(File.ReadAllBytes(file)) { name = LastPart(path) });
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var prefab = Placeholder(LastPart(path));
+                var prefab = (GameObject)Cached("prefab:" + path, () => Placeholder(LastPart(path)));
                 return type == typeof(Object) || type == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(type);
             }
             if (type == typeof(TextAsset) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null && !typeof(ScriptableObject).IsAssignableFrom(type)) return null;
-            var blank = (Object)Activator.CreateInstance(type, true);
-            blank.name = LastPart(path);
-            return blank;
+            return Cached(type.FullName + ":" + path, () =>
+            {
+                var blank = (Object)Activator.CreateInstance(type, true);
+                blank.name = LastPart(path);
+                return blank;
+            });
+        }
+
+        /// <summary>One asset object per path, as Unity returns the same asset to every load.</summary>
+        static Object Cached(string key, Func<Object> make)
+        {
+            Object found;
+            if (!cache.TryGetValue(key, out found) || !found) cache[key] = found = make();
+            return found;
         }
 
         /// <summary>A blank prefab: kept out of the scene, with the placeholder rules on.</summary>

@@ -71,14 +71,3 @@ namespace UnityEngine
         public MultilineAttribute(int lines) { this.lines = lines; }
     }
 }
-
-namespace UnityEngine
-{
-    /// <summary>Marks a field whose property setter an editor calls; nothing calls it here.</summary>
-    public sealed class SetPropertyAttribute : PropertyAttribute
-    {
-        public string Name { get; private set; }
-        public bool IsDirty { get; set; }
-        public SetPropertyAttribute(string name) { Name = name; }
-    }
-}

@@ -37,8 +37,8 @@ public class EventDelegate
 		}
 	}
 
-	MonoBehaviour mTarget;
-	string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	Callback mCallback;
 	public Parameter[] parameters;
 

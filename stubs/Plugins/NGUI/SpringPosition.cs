@@ -5,8 +5,6 @@ public class SpringPosition : MonoBehaviour
 {
 	public delegate void OnFinished();
 
-	public static SpringPosition current;
-
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
 	public bool worldSpace = false;
@@ -43,8 +41,6 @@ public class SpringPosition : MonoBehaviour
 		else t.localPosition = now;
 		if (!done) return;
 		enabled = false;
-		current = this;
-		try { if (onFinished != null) onFinished(); }
-		finally { current = null; }
+		if (onFinished != null) onFinished();
 	}
 }

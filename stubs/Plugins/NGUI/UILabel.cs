@@ -9,11 +9,10 @@ public class UILabel : UIWidget
 	/// <summary>NGUI's inline symbols: colours, [-], style tags and links. They take no room.</summary>
 	static readonly Regex symbol = new Regex(@"\G\[(?:[0-9a-fA-F]{6}(?:[0-9a-fA-F]{2})?|-|/?[bius]|/?sub|/?sup|/?c|url=[^\]]*|/url)\]");
 
-	string mText = "";
-	int mFontSize = 16;
-	Overflow mOverflow = Overflow.ShrinkContent;
-	int mMaxLineCount = 0;
-	Vector2 mPrintedSize;
+	[SerializeField] string mText = "";
+	[SerializeField] int mFontSize = 16;
+	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
+	[SerializeField] int mMaxLineCount = 0;
 
 	public Color effectColor = Color.black;
 
@@ -32,7 +31,7 @@ public class UILabel : UIWidget
 	public override int height { get { return mHeight; } set { mHeight = value; ProcessText(); } }
 
 	/// <summary>The size the text takes as laid out.</summary>
-	public Vector2 printedSize { get { return mPrintedSize; } }
+	public Vector2 printedSize { get { Vector2 size; Layout(new Vector2(-1f, -1f), out size); return size; } }
 
 	/// <summary>The length of the symbol starting at index i, or 0.</summary>
 	internal static int SymbolLength(string s, int i)
@@ -79,9 +78,9 @@ public class UILabel : UIWidget
 
 	void ProcessText()
 	{
-		Layout(new Vector2(-1f, -1f), out mPrintedSize);
-		if (mOverflow == Overflow.ResizeFreely) mWidth = Mathf.CeilToInt(mPrintedSize.x);
-		if (mOverflow == Overflow.ResizeFreely || mOverflow == Overflow.ResizeHeight) mHeight = Mathf.CeilToInt(mPrintedSize.y);
+		Vector2 size = printedSize;
+		if (mOverflow == Overflow.ResizeFreely) mWidth = Mathf.CeilToInt(size.x);
+		if (mOverflow == Overflow.ResizeFreely || mOverflow == Overflow.ResizeHeight) mHeight = Mathf.CeilToInt(size.y);
 		MarkAsChanged();
 	}
 

@@ -9,10 +9,10 @@ public class UIPanel : UIRect
 	public OnClippingMoved onClipMove;
 	public int sortingOrder = 0;
 
-	float mAlpha = 1f;
-	int mDepth = 0;
-	Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
-	Vector2 mClipOffset = Vector2.zero;
+	[SerializeField] float mAlpha = 1f;
+	[SerializeField] int mDepth = 0;
+	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
+	[SerializeField] Vector2 mClipOffset = Vector2.zero;
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }

@@ -10,7 +10,7 @@ public class UIPopupList : MonoBehaviour
 	public List<string> items = new List<string>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	string mSelectedItem;
+	[SerializeField] string mSelectedItem;
 
 	public string value
 	{

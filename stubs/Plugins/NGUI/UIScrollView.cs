@@ -142,8 +142,6 @@ public class SpringPanel : MonoBehaviour
 {
 	public delegate void OnFinished();
 
-	public static SpringPanel current;
-
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
 	public OnFinished onFinished;
@@ -176,11 +174,6 @@ public class SpringPanel : MonoBehaviour
 			co.y -= after.y - before.y;
 			panel.clipOffset = co;
 		}
-		if (done && onFinished != null)
-		{
-			current = this;
-			try { onFinished(); }
-			finally { current = null; }
-		}
+		if (done && onFinished != null) onFinished();
 	}
 }

@@ -5,8 +5,8 @@ public abstract class UIBasicSprite : UIWidget
 {
 	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
 
-	protected Type mType = Type.Simple;
-	protected float mFillAmount = 1f;
+	[SerializeField] protected Type mType = Type.Simple;
+	[SerializeField] protected float mFillAmount = 1f;
 
 	public Type type { get { return mType; } set { mType = value; MarkAsChanged(); } }
 	public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); MarkAsChanged(); } }
@@ -14,7 +14,7 @@ public abstract class UIBasicSprite : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-	string mSpriteName = "";
+	[SerializeField] string mSpriteName = "";
 
 	/// <summary>The sprite's name within its atlas.</summary>
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value ?? ""; MarkAsChanged(); } }
@@ -22,10 +22,10 @@ public class UISprite : UIBasicSprite
 
 public class UITexture : UIBasicSprite
 {
-	Texture mTexture;
-	Material mMaterial;
-	Shader mShader;
-	Rect mRect = new Rect(0f, 0f, 1f, 1f);
+	[SerializeField] Texture mTexture;
+	[SerializeField] Material mMaterial;
+	[SerializeField] Shader mShader;
+	[SerializeField] Rect mRect = new Rect(0f, 0f, 1f, 1f);
 
 	public Texture mainTexture { get { return mTexture; } set { mTexture = value; MarkAsChanged(); } }
 	public Material material { get { return mMaterial; } set { mMaterial = value; MarkAsChanged(); } }

@@ -5,27 +5,27 @@ using UnityEngine;
 public class UIToggle : MonoBehaviour
 {
 	/// <summary>The enabled toggles, searched for group mates.</summary>
-	public static List<UIToggle> list = new List<UIToggle>();
+	static List<UIToggle> list = new List<UIToggle>();
 	/// <summary>The toggle whose onChange list is running.</summary>
 	public static UIToggle current;
 
 	/// <summary>Toggles sharing a non-zero group have at most one on.</summary>
 	public int group = 0;
-	public bool startsActive = false;
-	public bool optionCanBeNone = false;
+	[SerializeField] bool startsActive = false;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	bool mIsActive = true;
 	bool mStarted = false;
 
-	/// <summary>Before Start this sets the starting state; Start then applies it and runs onChange.</summary>
+	/// <summary>Before Start this sets the starting state; Start then applies it and runs onChange.
+	/// A toggle in a group is turned off only by turning another on.</summary>
 	public bool value
 	{
 		get { return mStarted ? mIsActive : startsActive; }
 		set
 		{
 			if (!mStarted) startsActive = value;
-			else if (group == 0 || value || optionCanBeNone) Set(value);
+			else if (group == 0 || value) Set(value);
 		}
 	}
 

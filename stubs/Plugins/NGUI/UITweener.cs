@@ -18,9 +18,6 @@ public abstract class UITweener : MonoBehaviour
 	float mDirection = 1f;
 	float mFactor = 0f;
 
-	/// <summary>How far along the tween is, 0 to 1.</summary>
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
-
 	protected virtual void Start() { Update(); }
 
 	protected virtual void OnDisable() { mStarted = false; }
