@@ -7,11 +7,14 @@ public static class Game
 {
     public const string FirstScene = "Splash";
 
-    /// <summary>The game's own components on the prefabs whose code expects them (Unity keeps them in the prefab asset).</summary>
+    /// <summary>The game's own components on the prefabs (or "PREFAB:CHILD") whose code expects them (Unity keeps them in the prefab asset).</summary>
     static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
     {
         { "c/LoginController330", new[] { typeof(LoginController330), typeof(ServerListPanel), typeof(GameStartController) } },
         { "UI/MainCity/MainUIPanel", new[] { typeof(MainCityPanel), typeof(MainCityUI) } },
+        { "UI/MainCity/MainUIPanel:ScrollNotice", new[] { typeof(ScrollNoticeController) } },
+        { "UI/MainCity/MainUIPanel:TopRight/ResourcesBar", new[] { typeof(ResourcesController) } },
+        { "c/UI_Notice_WebView", new[] { typeof(NoticeWeb) } },
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -52,8 +55,16 @@ public static class Game
         DataTables.Write(serverPort);
         foreach (var scene in scenes) EngineHost.RegisterScene(scene.Key, scene.Value);
         foreach (var prefab in prefabs)
-            foreach (var asset in new[] { Resources.Load(prefab.Key), Resources.Load<GameObject>(prefab.Key) })
-                foreach (var type in prefab.Value) ((GameObject)asset).AddComponent(type);
+        {
+            // "PREFAB:CHILD" names a child of the prefab.
+            string[] parts = prefab.Key.Split(':');
+            foreach (var asset in new[] { Resources.Load(parts[0]), Resources.Load<GameObject>(parts[0]) })
+                foreach (var type in prefab.Value)
+                    (parts.Length > 1 ? ((GameObject)asset).transform.Find(parts[1]).gameObject : (GameObject)asset).AddComponent(type);
+        }
+        // The main city's resource bar lists stamina, gold and diamonds.
+        foreach (var bar in new[] { Resources.Load("UI/MainCity/MainUIPanel"), Resources.Load<GameObject>("UI/MainCity/MainUIPanel") })
+            ((GameObject)bar).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
         EngineHost.LoadScene(FirstScene);
         EngineHost.RunFor(1f);
     }

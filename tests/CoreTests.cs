@@ -90,14 +90,19 @@ public class CoreTests
     {
         EngineHost.Reset();
         PlayerData.Clear();
+        var texts = StrUtil._base_cache;
         StrUtil._base_cache = new Dictionary<string, Data.LanguageCn>();
         var seen = new List<NameValueCollection>();
-        using (Serve(seen, "{\"errcode\":20003,\"errmsg\":\"not enough gold\",\"param\":\"0\",\"gzip\":0,\"encrypt\":0}"))
+        try
         {
-            PlayerSetnameResponce named;
-            Assert.Equal(20003, Send(ServerCommand.create(Command.PlayerSetname).addPostValue("name", "Ann"), out named));
-            Assert.Equal(0, PlayerData.Instance.gold);
+            using (Serve(seen, "{\"errcode\":20003,\"errmsg\":\"not enough gold\",\"param\":\"0\",\"gzip\":0,\"encrypt\":0}"))
+            {
+                PlayerSetnameResponce named;
+                Assert.Equal(20003, Send(ServerCommand.create(Command.PlayerSetname).addPostValue("name", "Ann"), out named));
+                Assert.Equal(0, PlayerData.Instance.gold);
+            }
         }
+        finally { StrUtil._base_cache = texts; }
 
         ServerCommand.gsListURL = "http://127.0.0.1:1/";
         PlayerSetnameResponce none;

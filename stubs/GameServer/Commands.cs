@@ -21,7 +21,7 @@ namespace GameServer
         public int Int(string key) { int.TryParse(this[key], out var v); return v; }
     }
 
-    public static class Commands
+    public static partial class Commands
     {
         public const int NoAccount = 9991001, BadPassword = 9991002, AccountTaken = 9991003, BadToken = 9991005,
             BadRequest = 9991006, VisitorBound = 9991017, NoSession = 10003, NoPlayer = 10006;
@@ -158,8 +158,12 @@ namespace GameServer
                 if (p.Mails.Exists(m => m.read == 0)) notify["mail"] = 1;
                 notify["myguildid"] = p.GuildId;
                 notify["resumeaptm"] = p.ResumeApTm.ToString();
+                if (w.Marquee != "") notify["marquee"] = new { bc = w.Marquee };
                 return new { ap = p.Ap, resumeaptm = (int)p.ResumeApTm, notify_json = Newtonsoft.Json.JsonConvert.SerializeObject(notify) };
             },
+            ["player_setname"] = SetName,
+            ["player_seticon"] = SetIcon,
+            ["sponsor_jewel"] = SponsorJewel,
             ["guide_save"] = (w, r) => { r.Player.SetGuide(r["guidetype"], r.Int("guideid")); return new { }; },
             ["recall_info"] = (w, r) => new { is_recall_player = 0, recall_end_time = 0, lv = r.Player.Level, offline_time = 0, free = 0, pay = 0 },
             ["active_getall"] = (w, r) => new { actives = w.Actives, active_list = string.Join(",", w.Actives.Select(a => a.id)) },
@@ -301,9 +305,9 @@ namespace GameServer
             {
                 formation = new { sn = 1, heros = p.FormationHeroes(1) },
                 formation_list = p.Formations, guideid_list = p.Guides, tuitu = "", adventure_tms = 0, adventure_buy_tms = 0,
-                notice_url = "", skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = 0, buyaptms = 0, pvp_keyid = 0,
-                new_mail = p.Mails.Count(m => m.read == 0), pubs = new object[0], buy_gold_tms = 0, buy_ap_tms = 0, buy_sp_tms = 0,
-                buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = new object[0], towerid = 0, tower_gaincd = 0, badge = 0, sula_coin = 0,
+                notice_url = w.NoticeUrl, skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = 0, buyaptms = 0, pvp_keyid = 0,
+                new_mail = p.Mails.Count(m => m.read == 0), pubs = new object[0], buy_gold_tms = p.BuyGoldTms, buy_ap_tms = p.BuyApTms, buy_sp_tms = 0,
+                buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = Sponsors(), towerid = 0, tower_gaincd = 0, badge = 0, sula_coin = 0,
                 sula_list = new object[0], legend_list = new object[0], active_list = string.Join(",", w.Actives.Select(a => a.id)),
                 share_setting = new { opened = 0, cd = 0, get_award = new MailMoney() }, sakura_challenge_heroids = "", bind_mail = 0,
                 pick10_tms = 0, pay_tms = 0, sponsor_enable_num = 0,

@@ -54,6 +54,8 @@ namespace GameServer
     {
         public const int ApSeconds = 360;
         public int Id, GsId, Level = 1, Exp, Gold, SysJewel, UserJewel, Ap, Vip, CreateTm, LastLevelupTm, GuildId, OverflowExp;
+        /// <summary>Gold and stamina bought with diamonds (sponsor_jewel), counted per player.</summary>
+        public int BuyGoldTms, BuyApTms;
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();
@@ -114,6 +116,8 @@ namespace GameServer
         public readonly List<ChatMsgInfo> WorldChat = new List<ChatMsgInfo>();
         public readonly Dictionary<int, List<ChatMsgInfo>> GuildChat = new Dictionary<int, List<ChatMsgInfo>>();
         public readonly List<Order> Orders = new List<Order>();
+        /// <summary>The web notice page shown after login (extendinfo notice_url); the marquee broadcast each player_alive carries, "id|delay|text".</summary>
+        public string NoticeUrl = "", Marquee = "";
         /// <summary>Cards a new player starts with, in formation 1.</summary>
         public readonly List<string> StarterCards = new List<string> { "50401", "50602", "30501", "50102" };
         /// <summary>Main guide step of a new player: 10 starts the tutorial, 500 is past it.</summary>
@@ -132,6 +136,8 @@ namespace GameServer
             Url = "http://127.0.0.1:" + port + "/";
             string ws = "ws://127.0.0.1:" + (port + 1) + "/";
             Servers.Add(new Gsinfo { id = 1, sn = 1, name = "S1", url = Url, raidboss_url = ws + "raid", chat_url = ws + "chat" });
+            NoticeUrl = Url + "notice";
+            Marquee = "1|0|Welcome to S1";
 
             var tester = CreatePlayer(AddAccount("tester01", Md5("pass1234")), 1, "Tester", "100");
             var rival = CreatePlayer(AddAccount("rival001", Md5("pass1234")), 1, "Rival", "101");

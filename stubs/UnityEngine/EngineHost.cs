@@ -20,7 +20,6 @@ namespace UnityEngine
         static bool pendingAdditive;
         static AsyncOperation pendingOp;
         static bool inFrame;
-        internal static int BuildingPrefab;
         internal static double clock, unscaledClock, fixedClock, levelLoadClock;
 
         class InvokeEntry { public MonoBehaviour target; public string method; public double due; public float rate; }
@@ -35,6 +34,7 @@ namespace UnityEngine
             pendingScene = null; pendingOp = null; ActiveScene = "";
             clock = unscaledClock = fixedClock = levelLoadClock = 0;
             Time.Reset();
+            Application.QuitRequested = false;
             PlayerPrefs.ClearCache();
             Resources.ClearCache();
         }
@@ -209,6 +209,9 @@ namespace UnityEngine
         {
             if (type == typeof(RectTransform)) return MakeRectTransform(go);
             if (!GameObject.CanAdd(type)) { Debug.LogError("Cannot add component of type " + type); return null; }
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (t != null && go.FindComponent(t) == null && GameObject.CanAdd(t)) AddComponent(go, t, fill);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = go;
             go.components.Add(c);
@@ -216,7 +219,7 @@ namespace UnityEngine
             var b = c as MonoBehaviour;
             if (b != null && go.inScene)
             {
-                behaviours.Add(b);
+                Register(b);
                 Refresh(b);
             }
             return c;
@@ -243,8 +246,15 @@ namespace UnityEngine
         {
             foreach (var t in go.transform.Subtree())
                 foreach (var c in t.go.components)
-                    if (c is MonoBehaviour b && !behaviours.Contains(b)) behaviours.Add(b);
+                    if (c is MonoBehaviour b) Register(b);
             RefreshTree(go);
+        }
+
+        static void Register(MonoBehaviour b)
+        {
+            if (b.registered) return;
+            b.registered = true;
+            behaviours.Add(b);
         }
 
         internal static void RefreshTree(GameObject go)
@@ -427,7 +437,8 @@ namespace UnityEngine
             c.destroyed = true;
             var b = c as MonoBehaviour;
             if (b == null) return;
-            behaviours.Remove(b);
+            if (b.registered) behaviours.Remove(b);
+            b.registered = false;
             StopCoroutines(b, x => true);
             CancelInvoke(b, null);
         }

@@ -13,7 +13,7 @@ namespace UnityEngine
         [NonSerialized] string tagName = "Untagged";
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, EngineHost.BuildingPrefab == 0) { }
+        public GameObject(string name) : this(name, true) { }
         public GameObject(string name, params Type[] components) : this(name)
         {
             foreach (var t in components) AddComponent(t);

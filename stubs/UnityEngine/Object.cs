@@ -129,7 +129,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        [NonSerialized] internal bool awoken, started, enabledState;
+        [NonSerialized] internal bool awoken, started, enabledState, registered;
         public bool useGUILayout { get; set; }
         public bool runInEditMode { get; set; }
 
