@@ -1,6 +1,8 @@
 // Plays the player's and the UI camera's part: typed commands, one a line, that click, type, call, wait and show.
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -110,7 +112,11 @@ public static class Commands
         var go = FindWithArgument(text, output, out method);
         if (go == null) return;
         if (method.Length == 0) { output.AppendLine("call: PATH METHOD"); return; }
-        go.SendMessage(method, SendMessageOptions.RequireReceiver);
+        // As a prefab's button does: the handler sits on the object or on a panel above it, and gets the object as its sender.
+        var receiver = go.transform;
+        while (receiver.parent != null && !Array.Exists(receiver.GetComponents<MonoBehaviour>(), c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(m => m.Name == method)))
+            receiver = receiver.parent;
+        receiver.gameObject.SendMessage(method, go, SendMessageOptions.RequireReceiver);
     }
 
     /// <summary>Prints the active tree under path (or every root), one object a line, with what its widgets show.</summary>
@@ -134,6 +140,10 @@ public static class Commands
         foreach (var input in go.GetComponents<UIInput>()) output.Append(" input=\"").Append(input.value).Append('"');
         foreach (var toggle in go.GetComponents<UIToggle>()) output.Append(" toggle=").Append(toggle.value ? "on" : "off");
         foreach (var bar in go.GetComponents<UIProgressBar>()) output.Append(" value=").Append(bar.value.ToString("0.##", CultureInfo.InvariantCulture));
+        foreach (var widget in go.GetComponents<UIWidget>()) if (widget.color != Color.white) output.Append(" color=").Append(widget.color);
+        foreach (var sprite in go.GetComponents<UISprite>()) if (sprite.fillAmount < 1) output.Append(" fill=").Append(sprite.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
+        foreach (var texture in go.GetComponents<UITexture>()) if (texture.mainTexture != null) output.Append(" texture=").Append(texture.mainTexture.width).Append('x').Append(texture.mainTexture.height);
+        foreach (var web in go.GetComponents<UniWebView>()) output.Append(" url=").Append(web.url);
         foreach (var button in go.GetComponents<UIButton>()) if (!button.isEnabled) output.Append(" (disabled)");
         output.AppendLine();
         for (int i = 0; i < t.childCount; i++)

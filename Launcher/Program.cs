@@ -8,7 +8,7 @@ public static class Program
     {
         int port;
         if (!int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out port)) port = 8930;
-        Game.Start(port);
+        Launch.Start(port);
         string line;
         while (!Commands.QuitRequested && !Application.QuitRequested && (line = Console.ReadLine()) != null)
             Commands.Run(line);

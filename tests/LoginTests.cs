@@ -17,7 +17,7 @@ public class LoginTests
             // Past the tutorial, so the new player goes from loading straight to the main city.
             lock (server.World) server.World.NewPlayerGuide = 500;
             PlayerPrefs.DeleteAll();
-            Game.Start(server.Port);
+            Launch.Start(server.Port);
             Assert.Equal("Login", EngineHost.ActiveScene);
 
             Commands.Run("call " + Login + " WarningFinished");
@@ -31,7 +31,8 @@ public class LoginTests
             Commands.Run("click " + Windows + "window_4/btn_1");
             Assert.Contains("label=\"S1\"", Commands.Run("show " + Login + "basePanel/area"));
             Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
+            Assert.Contains("Label_3 label=\"S1\"", Commands.Run("show " + Login + "listPanel/scroll/WrapContent/0/0"));
+            Commands.Run("click " + Login + "listPanel/scroll/WrapContent/0/0");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
 

@@ -9,31 +9,12 @@ namespace GameServer
 {
     public static partial class Commands
     {
-        internal static class Heroes
+        public static class Heroes
         {
             public const int NoFood = 20101, NoGold = 20102, NoItem = 20103, AtMax = 20104, NotReady = 20105, TooMany = 20106;
             public const int Material = 1, ItemKind = 2, Skin = 7, MaxFood = 8, MaxEquipLv = 10, SkillBook = 410000;
             static readonly int[] starNeeds = { 1, 1, 1, 1, 2, 2, 2, 3, 3, 3 };
             static readonly int[] maxStars = { 0, 2, 4, 5, 8, 10 };
-
-            public static void Register(Dictionary<string, Handler> into)
-            {
-                into["hero_levelup"] = LevelUp;
-                into["hero_starup"] = StarUp;
-                into["rank_putonitem"] = (w, r) => PutOnRank(r, Find(r).ranks.Find(o => o.pos_id == r.Int("pos_id")) ?? throw new ServerError(BadRequest, "No such slot"));
-                into["rank_putonallitem"] = PutOnAllRanks;
-                into["rank_up"] = RankUp;
-                into["item_composition"] = Compose;
-                into["skill_up"] = (w, r) => SkillUp(r, false);
-                into["skill_upall"] = (w, r) => SkillUp(r, true);
-                into["hero_putonequip"] = PutOnEquip;
-                into["equip_levelup"] = EquipLevelUp;
-                into["equip_classup"] = EquipClassUp;
-                into["hero_unloadequip"] = UnloadEquip;
-                into["hero_changeskin"] = ChangeSkin;
-                into["formation_save"] = SaveFormation;
-                into.TryAdd("pve_showstage", (w, r) => new { allow_fighting = 1, star = 0, lefttms = 3 });
-            }
 
             // ---- tables: the readable rows the game's own data step ships ----
             static readonly Dictionary<string, JObject> tables = new Dictionary<string, JObject>();
@@ -47,12 +28,16 @@ namespace GameServer
                 return Path.Combine("Assets", "Data");
             }
 
-            public static JObject Row(string table, object key)
+            static JObject Table(string table)
             {
                 if (!tables.TryGetValue(table, out var t))
                     tables[table] = t = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(DataDir(), table + ".json")))["rows"];
-                return t[key.ToString()] as JObject;
+                return t;
             }
+
+            public static JObject Row(string table, object key) => Table(table)[key.ToString()] as JObject;
+
+            public static IEnumerable<JObject> Rows(string table) => Table(table).Properties().Select(o => (JObject)o.Value);
 
             static JObject Card(string key) => Row("card_list", key) ?? throw new ServerError(BadRequest, "No such card");
             static int Color(Hero h) => (int)Card(h.card_key)["color_id"];
@@ -111,8 +96,20 @@ namespace GameServer
                 Rate(h);
             }
 
-            // ---- level up: food cards give their exp (half again within the class), cost their exp_cost in gold ----
-            static object LevelUp(World w, Request r)
+            /// <summary>What a seasoned player keeps for the hero screens: spare copies, books, rank and equipment materials, a substitute, a piece of equipment, and a hero below the player's level.</summary>
+            public static void GiveKit(Player p)
+            {
+                p.Cards.AddRange(new[] { new SimpleCard { card_key = "50401", card_num = 3 }, new SimpleCard { card_key = "30501", card_num = 2 }, new SimpleCard { card_key = "50602", card_num = 1 } });
+                foreach (var (key, n) in new[] { ("410000", 10), ("1101", 1), ("1102", 1), ("1103", 1), ("1104", 1), ("1105", 1), ("1100", 4), ("1301", 20), ("1302", 3), ("1303", 2) })
+                    Give(p, key, Material, n);
+                Give(p, "500024", ItemKind, 1);
+                p.Equips.Add(new SimpleEquip { eqp_key = "2001", eqp_num = 1, eqp_lv = 0 });
+                var h = p.Heroes.Find(o => o.card_key == "50401");
+                if (h != null) { h.lv = 8; Rate(h); }
+            }
+
+            // ---- level up:            // ---- level up: food cards give their exp (half again within the class), cost their exp_cost in gold ----
+            public static object LevelUp(World w, Request r)
             {
                 var p = r.Player; var h = Find(r);
                 var keys = r["card_keys"].Split(',', StringSplitOptions.RemoveEmptyEntries);
@@ -140,7 +137,7 @@ namespace GameServer
             }
 
             // ---- star up: copies of the card (or substitute items for SR/UR) and gold; a skin waits at some stars ----
-            static object StarUp(World w, Request r)
+            public static object StarUp(World w, Request r)
             {
                 var p = r.Player; var h = Find(r);
                 int color = Color(h), subs = Math.Max(0, r.Int("replace_item_num"));
@@ -155,7 +152,7 @@ namespace GameServer
                 ItemOne replace = subKey == "" ? null : Give(p, subKey, ItemKind, 0);
                 if (subs > 0) Take(p, subKey, ItemKind, subs);
                 h.star++;
-                foreach (var skin in ((JObject)Row("skin", "0")?.Parent?.Parent ?? new JObject()).Properties().Select(o => (JObject)o.Value))
+                foreach (var skin in Rows("skin"))
                     if ((string)skin["card_id"] == h.card_key && (int)skin["star_require"] == h.star) Give(p, (string)skin["skin_id"], Skin, 1);
                 Rate(h);
                 var j = JObject.FromObject(h);
@@ -164,9 +161,10 @@ namespace GameServer
             }
 
             // ---- rank: each active empty slot takes one of its item; all six loaded let the hero rank up ----
-            static object PutOnRank(Request r, Rank slot)
+            public static object PutOnRank(World w, Request r)
             {
                 var h = Find(r);
+                var slot = h.ranks.Find(o => o.pos_id == r.Int("pos_id")) ?? throw new ServerError(BadRequest, "No such slot");
                 if (slot.load == 1 || slot.active == 0) throw new ServerError(BadRequest, "Slot taken");
                 Take(r.Player, slot.item_key, Material, 1);
                 slot.load = 1;
@@ -176,7 +174,7 @@ namespace GameServer
 
             static object Slot(Player p, Rank s) => new { s.pos_id, s.rank_id, s.active, s.load, s.item_key, item_type = Material, item_num = Count(p, s.item_key, Material) };
 
-            static object PutOnAllRanks(World w, Request r)
+            public static object PutOnAllRanks(World w, Request r)
             {
                 var p = r.Player; var h = Find(r);
                 var put = h.ranks.Where(s => s.load == 0 && s.active == 1 && Count(p, s.item_key, Material) > 0).ToList();
@@ -186,7 +184,7 @@ namespace GameServer
                 return new { ranks = put.Select(s => Slot(p, s)).ToList(), hero = h };
             }
 
-            static object RankUp(World w, Request r)
+            public static object RankUp(World w, Request r)
             {
                 var h = Find(r);
                 if (h.ranks.Count == 0 || h.ranks.Exists(s => s.load == 0)) throw new ServerError(NotReady, "Rank items missing");
@@ -197,7 +195,7 @@ namespace GameServer
             }
 
             /// <summary>Makes one material from its recipe (part1..part4) for its combine_cost in gold; answers the spent parts.</summary>
-            static object Compose(World w, Request r)
+            public static object Compose(World w, Request r)
             {
                 var p = r.Player; var m = Row("material", r["item_key"]) ?? throw new ServerError(BadRequest, "No such item");
                 var parts = new[] { "part1", "part2", "part3", "part4" }.SelectMany(k => ((JObject)m[k]).Properties())
@@ -211,6 +209,9 @@ namespace GameServer
             }
 
             // ---- skills: gold by the card's colour and books, up to five levels a rank ----
+            public static object SkillUp(World w, Request r) => SkillUp(r, false);
+            public static object SkillUpAll(World w, Request r) => SkillUp(r, true);
+
             static object SkillUp(Request r, bool all)
             {
                 var p = r.Player; var h = Find(r);
@@ -248,7 +249,7 @@ namespace GameServer
                 if (e.eqp_num == 0) p.Equips.Remove(e);
             }
 
-            static object PutOnEquip(World w, Request r)
+            public static object PutOnEquip(World w, Request r)
             {
                 var p = r.Player; var h = Find(r);
                 int type = (int)Eqp(r["eqp_key"])["eqp_type"];
@@ -271,7 +272,7 @@ namespace GameServer
                 list.ForEach(m => Take(p, m.Name, Material, m.Item2));
             }
 
-            static object EquipLevelUp(World w, Request r)
+            public static object EquipLevelUp(World w, Request r)
             {
                 var p = r.Player; var h = Find(r); var e = Worn(h, r); var d = Eqp(e.eqp_key);
                 if (e.eqplv >= MaxEquipLv) throw new ServerError(AtMax, "Max level");
@@ -285,7 +286,7 @@ namespace GameServer
                 return new { equip = e, hero = h };
             }
 
-            static object EquipClassUp(World w, Request r)
+            public static object EquipClassUp(World w, Request r)
             {
                 var p = r.Player; var h = Find(r); var e = Worn(h, r); var d = Eqp(e.eqp_key);
                 if (e.eqplv < MaxEquipLv) throw new ServerError(NotReady, "Level the equipment up first");
@@ -298,7 +299,7 @@ namespace GameServer
                 return new { equip = e, hero = h };
             }
 
-            static object UnloadEquip(World w, Request r)
+            public static object UnloadEquip(World w, Request r)
             {
                 var p = r.Player; var h = Find(r); var e = Worn(h, r);
                 var costs = Eqp(e.eqp_key)["take_off_cost"] as JArray;
@@ -310,7 +311,7 @@ namespace GameServer
             }
 
             /// <summary>Skin 0 is the card's own look; another skin of the card must be owned.</summary>
-            static object ChangeSkin(World w, Request r)
+            public static object ChangeSkin(World w, Request r)
             {
                 var h = Find(r); int id = r.Int("skin_id");
                 var skin = id == 0 ? null : Row("skin", id);
@@ -321,7 +322,7 @@ namespace GameServer
             }
 
             /// <summary>A team of the player's own heroes, 1 to 5, kept under its number.</summary>
-            static object SaveFormation(World w, Request r)
+            public static object SaveFormation(World w, Request r)
             {
                 var p = r.Player;
                 var ids = r["heroids"].Split(new[] { '_', ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();

@@ -145,7 +145,7 @@ namespace GameServer
                 return new
                 {
                     playerinfo = Playerinfo(p), extendinfo = Extendinfo(w, p), switchinfo = Switchinfo(),
-                    friendinfo = new { friends = p.Friends.Select(w.FindPlayer).Where(f => f != null).Select(f => FriendOne(f)).ToList(), today_used_heroid = new int[0] },
+                    friendinfo = new { friends = p.Friends.Select(w.FindPlayer).Where(f => f != null).Select(f => MailFriends.Friend(p, f)).ToList(), today_used_heroid = new int[0] },
                     heros = p.Heroes, simple_equips = p.Equips, items = p.Items, cards = p.Cards,
                 };
             },
@@ -164,20 +164,36 @@ namespace GameServer
             ["player_setname"] = SetName,
             ["player_seticon"] = SetIcon,
             ["sponsor_jewel"] = SponsorJewel,
+            ["equip_sold"] = Inventory.EquipSold, ["equip_resolve"] = Inventory.EquipResolve, ["item_sold"] = Inventory.ItemSold,
+            ["item_use"] = Inventory.ItemUse, ["hero_one_info"] = Inventory.HeroOneInfo, ["item_selectcard"] = Inventory.SelectCard,
+            ["exchange_open"] = Inventory.ExchangeOpen, ["exchange_refreshcard"] = Inventory.ExchangeRefresh, ["exchange_getexchange"] = Inventory.ExchangeGet,
             ["guide_save"] = (w, r) => { r.Player.SetGuide(r["guidetype"], r.Int("guideid")); return new { }; },
-            ["recall_info"] = (w, r) => new { is_recall_player = 0, recall_end_time = 0, lv = r.Player.Level, offline_time = 0, free = 0, pay = 0 },
-            ["active_getall"] = (w, r) => new { actives = w.Actives, active_list = string.Join(",", w.Actives.Select(a => a.id)) },
+            ["recall_info"] = Vip.RecallState, ["recall_getrecallpackage"] = Vip.RecallPack,
+            ["active_getall"] = (w, r) => new { actives = w.Actives, active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus) },
             ["active_getconditiontext"] = (w, r) => new { textlist = w.ConditionTexts },
             ["active_playereward"] = (w, r) => new
             {
                 json_award = r.Player.ActiveAwards.TryGetValue(r.Int("id"), out var s) ? s : "{}",
-                active_list = string.Join(",", w.Actives.Select(a => a.id)),
+                active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus),
             },
             ["daytask_getinfo"] = (w, r) => new { task_list = r.Player.DayTasks, progress_list = r.Player.DayProgress },
+            ["mail_open"] = MailFriends.MailOpen, ["mail_show"] = MailFriends.Show, ["mail_takenone"] = MailFriends.TakeOne,
+            ["mail_takenall"] = MailFriends.TakeAll, ["mail_delone"] = MailFriends.DelOne, ["friend_open"] = MailFriends.FriendOpen,
+            ["friend_refresh"] = MailFriends.Refresh, ["friend_search"] = MailFriends.Search, ["friend_apply"] = MailFriends.Apply,
+            ["friend_accept"] = MailFriends.Accept, ["friend_denied"] = MailFriends.Deny, ["friend_visit"] = MailFriends.Visit,
+            ["friend_gain"] = MailFriends.Gain, ["friend_delete"] = MailFriends.Delete, ["friend_sendmail"] = MailFriends.SendMail,
+            ["friend_setcaptain"] = MailFriends.SetCaptain,
+            ["hero_levelup"] = Heroes.LevelUp, ["hero_starup"] = Heroes.StarUp, ["rank_putonitem"] = Heroes.PutOnRank,
+            ["rank_putonallitem"] = Heroes.PutOnAllRanks, ["rank_up"] = Heroes.RankUp, ["item_composition"] = Heroes.Compose,
+            ["skill_up"] = Heroes.SkillUp, ["skill_upall"] = Heroes.SkillUpAll, ["hero_putonequip"] = Heroes.PutOnEquip,
+            ["equip_levelup"] = Heroes.EquipLevelUp, ["equip_classup"] = Heroes.EquipClassUp, ["hero_unloadequip"] = Heroes.UnloadEquip,
+            ["hero_changeskin"] = Heroes.ChangeSkin, ["formation_save"] = Heroes.SaveFormation,
+            ["pick_open"] = Shop.PickOpen, ["pick_card"] = Shop.PickCard, ["pick_getbox"] = Shop.PickGetbox, ["pick_share"] = Shop.PickShare,
+            ["shop_open"] = Shop.ShopOpen, ["shop_refresh"] = Shop.ShopRefresh, ["shop_buy"] = Shop.ShopBuy,
+            ["dimaondstore_info"] = Shop.StoreOpen, ["dimaondstore_buy"] = Shop.StoreBuy, ["sponsor_open"] = Shop.SponsorOpen, ["sponsor_free"] = Shop.SponsorFree,
             // Billing is unpaid: an order is only recorded; World.MarkPaid is the only way it is fed.
-            ["vip_sdkpay"] = (w, r) => new { orderid = w.NewOrder(r.Player, r.Service, r["purchaseid"]).OrderId },
-            ["gift_sdkpaygift"] = (w, r) => new { orderid = w.NewOrder(r.Player, r.Service, r["id"]).OrderId },
-            ["active_sdkpayfund"] = (w, r) => new { orderid = w.NewOrder(r.Player, r.Service, r["id"]).OrderId },
+            ["vip_sdkpay"] = Vip.Pay, ["gift_sdkpaygift"] = Vip.PayGift, ["active_sdkpayfund"] = Vip.PayFund,
+            ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward,
         };
 
         /// <summary>
@@ -197,6 +213,7 @@ namespace GameServer
                     if (NeedsPlayer(r.Service) && r.Player == null) throw new ServerError(NoPlayer, "No player selected");
                 }
                 r.Player?.RegenAp(World.Now);
+                if (r.Player != null) r.Player.LastOpTm = World.Now;
                 if (handlers.TryGetValue(r.Service, out var h))
                 {
                     result = h(w, r);
@@ -292,12 +309,6 @@ namespace GameServer
             gold = p.Gold, sysjewel = p.SysJewel, userjewel = p.UserJewel, ap = p.Ap, ce = p.Ce, createtm = p.CreateTm, last_levelup_tm = p.LastLevelupTm,
         };
 
-        static object FriendOne(Player f) => new
-        {
-            playerid = f.Id, playername = f.Name, iconid = f.Icon, lv = f.Level, captain_heroinfo = f.FormationHeroes(1).FirstOrDefault(),
-            lastoptm = (int)World.Now, visit_tm = 0, gain_status = 0,
-        };
-
         static object Extendinfo(World w, Player p)
         {
             var g = w.Guilds.Find(o => o.Id == p.GuildId);
@@ -305,11 +316,11 @@ namespace GameServer
             {
                 formation = new { sn = 1, heros = p.FormationHeroes(1) },
                 formation_list = p.Formations, guideid_list = p.Guides, tuitu = "", adventure_tms = 0, adventure_buy_tms = 0,
-                notice_url = w.NoticeUrl, skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = 0, buyaptms = 0, pvp_keyid = 0,
+                notice_url = w.NoticeUrl, skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = p.Coin, buyaptms = 0, pvp_keyid = 0,
                 new_mail = p.Mails.Count(m => m.read == 0), pubs = new object[0], buy_gold_tms = p.BuyGoldTms, buy_ap_tms = p.BuyApTms, buy_sp_tms = 0,
-                buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = Sponsors(), towerid = 0, tower_gaincd = 0, badge = 0, sula_coin = 0,
-                sula_list = new object[0], legend_list = new object[0], active_list = string.Join(",", w.Actives.Select(a => a.id)),
-                share_setting = new { opened = 0, cd = 0, get_award = new MailMoney() }, sakura_challenge_heroids = "", bind_mail = 0,
+                buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = Sponsors(), towerid = 0, tower_gaincd = 0, badge = p.Badge, sula_coin = p.SulaCoin,
+                sula_list = new object[0], legend_list = new object[0], active_list = Newtonsoft.Json.JsonConvert.SerializeObject(p.ActiveStatus),
+                share_setting = Shop.ShareSetting(p), sakura_challenge_heroids = "", bind_mail = 0,
                 pick10_tms = 0, pay_tms = 0, sponsor_enable_num = 0,
             };
         }

@@ -40,7 +40,10 @@ namespace GameServer
     public sealed class ActiveInfo { public int id, active_type, active_order, start_time, end_time, is_show = 1; public string active_name = "", content = "", icon = "", banner = "", json_info = "{}"; }
     public sealed class ActiveConditionText { public int type, module; public string text = ""; }
     public sealed class ChatMsgInfo { public int msg_type, playerid, guild_role, iconid; public string msg, time, player_name; }
-    public sealed class Order { public string OrderId, Service, Id; public int PlayerId; public bool Paid; }
+    /// <summary>An order the server made; Grant gives its goods once it is paid.</summary>
+    public sealed class Order { public string OrderId, Service, Id; public int PlayerId; public bool Paid; public Action<Player> Grant; }
+    public sealed class PlayerGiftInfo { public int id, count, time; public string gift_id; }
+    public sealed class RecallInfo { public int is_recall_player, recall_end_time, lv, offline_time, free, pay; }
 
     public sealed class Guild
     {
@@ -56,6 +59,10 @@ namespace GameServer
         public int Id, GsId, Level = 1, Exp, Gold, SysJewel, UserJewel, Ap, Vip, CreateTm, LastLevelupTm, GuildId, OverflowExp;
         /// <summary>Gold and stamina bought with diamonds (sponsor_jewel), counted per player.</summary>
         public int BuyGoldTms, BuyApTms;
+        /// <summary>Friendship points, PVP badges, guild coins, team coins and league coins; the draw, shop and sponsor state.</summary>
+        public int FriendValue, Badge, Coin, SulaCoin, TowerCoin;
+        public readonly ShopState Shop = new ShopState();
+        public readonly ExchangeState Exchange = new ExchangeState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();
@@ -70,6 +77,20 @@ namespace GameServer
         public List<DaytaskProgress> DayProgress = new List<DaytaskProgress>();
         public Dictionary<int, string> ActiveAwards = new Dictionary<int, string>();
         public HashSet<string> NotifyFlags = new HashSet<string>();
+        /// <summary>Friends: the hero friends see (0: the first of team 1), the time of the last request, applications received (player id → time), and per friend my last visit time and gain status.</summary>
+        public int CaptainHeroId;
+        public long LastOpTm;
+        public Dictionary<int, int> Applies = new Dictionary<int, int>();
+        public Dictionary<int, int[]> Visits = new Dictionary<int, int[]>();
+        /// <summary>VIP: total exp, the monthly card held (purchase id, end time), and purchases by id on FeedDay (days since 1970).</summary>
+        public int VipExp, FeedDay;
+        public string MonthCardId = "";
+        public long MonthCardEnd;
+        public Dictionary<int, int> Feeds = new Dictionary<int, int>();
+        public List<PlayerGiftInfo> Gifts = new List<PlayerGiftInfo>();
+        /// <summary>Activity states by active type, as the client's active_list reads them.</summary>
+        public Dictionary<string, List<string>> ActiveStatus = new Dictionary<string, List<string>>();
+        public RecallInfo Recall = new RecallInfo();
 
         public int MaxAp => 60 + Level;
         public int MaxExp => 100 * Level;
@@ -116,10 +137,16 @@ namespace GameServer
         public readonly List<ChatMsgInfo> WorldChat = new List<ChatMsgInfo>();
         public readonly Dictionary<int, List<ChatMsgInfo>> GuildChat = new Dictionary<int, List<ChatMsgInfo>>();
         public readonly List<Order> Orders = new List<Order>();
+        /// <summary>The card-draw pools open, and the diamond store's products.</summary>
+        public readonly List<Pubpoolinfo> Pools = new List<Pubpoolinfo>();
+        public readonly List<ProductItem> Products = new List<ProductItem>();
+        public readonly List<GiftInfo> Gifts = new List<GiftInfo>();
         /// <summary>The web notice page shown after login (extendinfo notice_url); the marquee broadcast each player_alive carries, "id|delay|text".</summary>
         public string NoticeUrl = "", Marquee = "";
         /// <summary>Cards a new player starts with, in formation 1.</summary>
         public readonly List<string> StarterCards = new List<string> { "50401", "50602", "30501", "50102" };
+        /// <summary>Runs on each new player, for a test to give it what its job needs.</summary>
+        public Action<Player> NewPlayer;
         /// <summary>Main guide step of a new player: 10 starts the tutorial, 500 is past it.</summary>
         public int NewPlayerGuide = 10;
         public string Url { get; }
@@ -148,12 +175,17 @@ namespace GameServer
                 p.SetGuide("main", 500);
                 p.Heroes.ForEach(h => { h.lv = lv; h.ce = 100 * lv; });
             }
+            Commands.Heroes.GiveKit(tester);
+            Commands.Inventory.GiveKit(tester);
+            tester.FriendValue = 500;
+            Commands.Shop.Seed(this);
             var guild = CreateGuild(ally, "Vanguard");
             guild.Notice = "Welcome";
             JoinGuild(tester, guild);
             tester.Friends.Add(ally.Id); ally.Friends.Add(tester.Id);
             SendMail(tester, ally, "Hello", "A gift for the road.", new MailMoney { gold = 1000 });
             Say(ally, false, 1, "Hello world");
+            Commands.Vip.Seed(this);
         }
 
         public Account AddAccount(string name, string pwdHash, bool visitor = false)
@@ -184,6 +216,14 @@ namespace GameServer
             return s;
         }
 
+        public Hero AddHero(Player p, string card)
+        {
+            var h = new Hero { heroid = nextHeroId++, card_key = card, ce = 100, skills = { new Skill { skill_key = card + "0" } } };
+            Commands.Heroes.FillRanks(h);
+            p.Heroes.Add(h);
+            return h;
+        }
+
         public Player CreatePlayer(Account a, int gsid, string name, string icon)
         {
             long now = Now;
@@ -192,8 +232,10 @@ namespace GameServer
             p.SetGuide("main", NewPlayerGuide);
             foreach (var card in StarterCards)
                 p.Heroes.Add(new Hero { heroid = nextHeroId++, card_key = card, ce = 100, skills = { new Skill { skill_key = card + "0" } } });
+            p.Heroes.ForEach(Commands.Heroes.FillRanks);
             p.Formations.Add(new OneFormation { sn = 1, list = string.Join("_", p.Heroes.Select(h => h.heroid)) });
             Players.Add(p);
+            NewPlayer?.Invoke(p);
             return p;
         }
 
@@ -235,23 +277,25 @@ namespace GameServer
             return log;
         }
 
-        public Order NewOrder(Player p, string service, string id)
+        public Order NewOrder(Player p, string service, string id, Action<Player> grant = null)
         {
-            var o = new Order { OrderId = "order" + (nextOrder++), Service = service, Id = id, PlayerId = p.Id };
+            var o = new Order { OrderId = "order" + (nextOrder++), Service = service, Id = id, PlayerId = p.Id, Grant = grant };
             Orders.Add(o);
             return o;
         }
 
         /// <summary>
-        /// Marks an order paid, for a test only: the owner's next player_alive then carries the
-        /// order's feed flag once. Nothing in the stand-in calls this.
+        /// Marks an order paid, for a test only: gives the order's goods, and the owner's next
+        /// player_alive then carries the order's feed flag once. Nothing in the stand-in calls this.
         /// </summary>
         public bool MarkPaid(string orderId)
         {
             var o = Orders.Find(x => x.OrderId == orderId);
             if (o == null || o.Paid) return false;
             o.Paid = true;
-            FindPlayer(o.PlayerId)?.NotifyFlags.Add(o.Service == "gift_sdkpaygift" ? "feed_gift" : o.Service == "active_sdkpayfund" ? "feed_fund" : "feed");
+            var p = FindPlayer(o.PlayerId);
+            if (p != null) o.Grant?.Invoke(p);
+            p?.NotifyFlags.Add(o.Service == "gift_sdkpaygift" ? "feed_gift" : o.Service == "active_sdkpayfund" ? "feed_fund" : "feed");
             return true;
         }
     }

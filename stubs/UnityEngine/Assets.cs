@@ -36,7 +36,7 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        public static Object Load(string path, Type type)
+        static Object Load(string path, Type type)
         {
             if (string.IsNullOrEmpty(path)) return null;
             var file = type.IsAssignableFrom(typeof(TextAsset)) ? FindFile(path) : null;
@@ -93,11 +93,7 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-    }
+    public class ScriptableObject : Object { }
 
     public class TextAsset : Object
     {
@@ -118,59 +114,37 @@ namespace UnityEngine
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, ETC_RGB4 = 34 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
     public class Texture : Object
     {
-        public virtual int width { get; set; } = 2;
-        public virtual int height { get; set; } = 2;
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
+        public int width { get; protected set; } = 2;
+        public int height { get; protected set; } = 2;
     }
 
     public class Texture2D : Texture
     {
         Color32[] pixels;
-        public TextureFormat format { get; private set; }
 
         public Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            this.format = format;
             Resize(width, height);
         }
-        public bool Resize(int w, int h)
+        void Resize(int w, int h)
         {
             width = Math.Max(1, w); height = Math.Max(1, h);
             pixels = new Color32[width * height];
-            return true;
         }
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color[] GetPixels()
-        {
-            var result = new Color[pixels.Length];
-            for (int i = 0; i < result.Length; i++) result[i] = pixels[i];
-            return result;
-        }
-        public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i]; }
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         /// <summary>Reads the screen, which here is always black.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
-            for (int y = 0; y < (int)source.height; y++)
-                for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.black);
+            for (int y = destY; y < destY + (int)source.height && y < height; y++)
+                for (int x = destX; x < destX + (int)source.width && x < width; x++) pixels[y * width + x] = Color.black;
         }
 
         /// <summary>Reads the size and leaves blank pixels: images are not decoded here.</summary>
-        public bool LoadImage(byte[] data)
+        internal bool LoadImage(byte[] data)
         {
             if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != (byte)'P') return false;
             Resize(BigEndian(data, 16), BigEndian(data, 20));
@@ -230,88 +204,27 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
+        public Rect textureRect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { texture = texture, textureRect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
         }
     }
 
     public sealed class Shader : Object
     {
-        static readonly List<string> propertyNames = new List<string>();
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name)
-        {
-            int i = propertyNames.IndexOf(name);
-            if (i < 0) { propertyNames.Add(name); i = propertyNames.Count - 1; }
-            return i;
-        }
-        internal static string NameOf(int id) { return id >= 0 && id < propertyNames.Count ? propertyNames[id] : id.ToString(); }
-        public int maximumLOD { get; set; }
-        public bool isSupported { get { return true; } }
     }
 
-    /// <summary>Keeps the shader, colour, texture and named properties that the code sets.</summary>
     public class Material : Object
     {
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-        public Material(Material source)
-        {
-            shader = source.shader; name = source.name; renderQueue = source.renderQueue;
-            foreach (var p in source.props) props[p.Key] = p.Value;
-        }
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = -1;
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        T Get<T>(string n, T fallback) { object v; return props.TryGetValue(n, out v) && v is T ? (T)v : fallback; }
-        public bool HasProperty(string n) { return props.ContainsKey(n); }
-        public bool HasProperty(int id) { return HasProperty(Shader.NameOf(id)); }
-        public void SetFloat(string n, float v) { props[n] = v; }
-        public void SetFloat(int id, float v) { props[Shader.NameOf(id)] = v; }
-        public float GetFloat(string n) { return Get(n, 0f); }
-        public float GetFloat(int id) { return GetFloat(Shader.NameOf(id)); }
-        public void SetInt(string n, int v) { props[n] = (float)v; }
-        public int GetInt(string n) { return (int)Get(n, 0f); }
-        public void SetColor(string n, Color v) { props[n] = v; }
-        public void SetColor(int id, Color v) { props[Shader.NameOf(id)] = v; }
-        public Color GetColor(string n) { return Get(n, Color.white); }
-        public Color GetColor(int id) { return GetColor(Shader.NameOf(id)); }
-        public void SetVector(string n, Vector4 v) { props[n] = v; }
-        public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
-        public void SetTexture(string n, Texture v) { props[n] = v; }
-        public void SetTexture(int id, Texture v) { props[Shader.NameOf(id)] = v; }
-        public Texture GetTexture(string n) { return Get<Texture>(n, null); }
-        public Texture GetTexture(int id) { return GetTexture(Shader.NameOf(id)); }
-        public void EnableKeyword(string keyword) { props["keyword:" + keyword] = true; }
-        public void DisableKeyword(string keyword) { props.Remove("keyword:" + keyword); }
-        public bool IsKeywordEnabled(string keyword) { return props.ContainsKey("keyword:" + keyword); }
     }
-
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
 
     public sealed class AudioClip : Object
     {
-        public float length { get; private set; }
-        public int samples { get; private set; }
-        public int frequency { get; private set; } = 44100;
-        public int channels { get; private set; } = 1;
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
-        public bool LoadAudioData() { return true; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = lengthSamples / (float)frequency };
-        }
+        public float length { get { return 0f; } }
     }
 
     /// <summary>A bundle file is never decoded: its assets are blank placeholders named after the request.</summary>
@@ -321,17 +234,10 @@ namespace UnityEngine
         {
             return File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
         }
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-        public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
-        public Object LoadAsset(string name, Type type)
+        public Object LoadAsset(string name)
         {
-            if (type == typeof(AssetBundleManifest) || name == "AssetBundleManifest") return new AssetBundleManifest { name = name };
-            if (type == typeof(Object) || type == typeof(GameObject)) return Resources.Placeholder(name);
-            return Resources.Load(name, type);
+            return name == "AssetBundleManifest" ? new AssetBundleManifest { name = name } : (Object)Resources.Placeholder(name);
         }
-        public bool Contains(string name) { return false; }
-        public string[] GetAllAssetNames() { return new string[0]; }
-        public string[] GetAllScenePaths() { return new string[0]; }
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
     }
 
@@ -339,6 +245,5 @@ namespace UnityEngine
     {
         public string[] GetAllAssetBundles() { return new string[0]; }
         public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
-        public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
     }
 }

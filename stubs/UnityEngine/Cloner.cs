@@ -145,7 +145,7 @@ namespace UnityEngine
     {
         static int depth;
 
-        /// <summary>Gives a component on a placeholder what its prefab would have held: blank children for its object fields, empty lists, "" strings.</summary>
+        /// <summary>Gives a component on a placeholder what its prefab would have held: blank children for its object fields, empty lists and serializable objects, "" strings.</summary>
         internal static void Fill(Component c)
         {
             if (depth > 3 || c is Transform) return;
@@ -160,6 +160,12 @@ namespace UnityEngine
                     if (ft == typeof(string)) { if (cur == null) f.SetValue(c, ""); continue; }
                     if (ft.IsArray) { if (cur == null) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
                     if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (cur == null) f.SetValue(c, Activator.CreateInstance(ft)); continue; }
+                    if (cur == null && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                        && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                        continue;
+                    }
                     bool isGo = ft == typeof(GameObject);
                     if (!isGo && ft != typeof(Transform) && !GameObject.CanAdd(ft)) continue;
                     if (cur is Object o && o) continue;

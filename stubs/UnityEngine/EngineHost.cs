@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -20,7 +19,7 @@ namespace UnityEngine
         static bool pendingAdditive;
         static AsyncOperation pendingOp;
         static bool inFrame;
-        internal static double clock, unscaledClock, fixedClock, levelLoadClock;
+        internal static double clock, unscaledClock, fixedClock;
 
         class InvokeEntry { public MonoBehaviour target; public string method; public double due; public float rate; }
 
@@ -32,7 +31,7 @@ namespace UnityEngine
             foreach (var go in roots.ToArray()) SafeDestroy(go);
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); scenes.Clear();
             pendingScene = null; pendingOp = null; ActiveScene = "";
-            clock = unscaledClock = fixedClock = levelLoadClock = 0;
+            clock = unscaledClock = fixedClock = 0;
             Time.Reset();
             Application.QuitRequested = false;
             PlayerPrefs.ClearCache();
@@ -77,7 +76,6 @@ namespace UnityEngine
             {
                 foreach (var go in roots.ToArray()) if (!go.persistent) SafeDestroy(go);
                 ActiveScene = name;
-                levelLoadClock = clock;
             }
             try { build(); } catch (Exception e) { Debug.LogException(e); }
             if (op != null) { op.progress = 1f; op.isDone = true; }
@@ -115,11 +113,18 @@ namespace UnityEngine
             finally { inFrame = false; }
         }
 
+        /// <summary>Runs frames until the unscaled clock has advanced by seconds, so a paused game (timeScale 0) still returns.</summary>
         public static void RunFor(float seconds)
         {
-            double target = clock + seconds - 1e-6;
-            if (Time.timeScale <= 0f) target = unscaledClock + seconds - 1e-6;
-            while ((Time.timeScale > 0f ? clock : unscaledClock) < target) Frame();
+            double target = unscaledClock + seconds - 1e-6;
+            while (unscaledClock < target) Frame();
+        }
+
+        /// <summary>A scene object that holds only what the code puts under it: the placeholder rules stop there.</summary>
+        public static void MarkPlain(GameObject go)
+        {
+            go.placeholder = false;
+            go.plain = true;
         }
 
         public static void MarkPlaceholder(GameObject go)

@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal Transform tr;
-        [NonSerialized] internal bool activeFlag = true, inScene, placeholder, persistent;
+        [NonSerialized] internal bool activeFlag = true, inScene, placeholder, plain, persistent;
         [NonSerialized] string tagName = "Untagged";
 
         public GameObject() : this("New Game Object") { }
@@ -31,7 +31,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return tr; } }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public string tag { get { return tagName; } set { tagName = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
         public bool CompareTag(string tag) { return tagName == tag; }
         public Scene scene { get { return SceneManager.GetActiveScene(); } }
@@ -52,18 +51,17 @@ namespace UnityEngine
             activeFlag = value;
             EngineHost.RefreshTree(this);
         }
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (var t in tr.Subtree()) t.go.activeFlag = state;
-            EngineHost.RefreshTree(this);
-        }
 
-        /// <summary>True where the placeholder rules apply: on a placeholder, its clones, the marked roots, and under them.</summary>
+        /// <summary>True where the placeholder rules apply: on a placeholder, its clones, the marked roots, and under them, up to a plain object.</summary>
         internal bool UnderPlaceholder
         {
             get
             {
-                for (var t = tr; t != null; t = t.parentTr) if (t.go.placeholder) return true;
+                for (var t = tr; t != null; t = t.parentTr)
+                {
+                    if (t.go.placeholder) return true;
+                    if (t.go.plain) return false;
+                }
                 return false;
             }
         }
@@ -150,7 +148,6 @@ namespace UnityEngine
             foreach (var t in EngineHost.AllSceneTransforms()) if (t.go.CompareTag(tag) && t.go.activeInHierarchy) return t.go;
             return null;
         }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var list = new List<GameObject>();

@@ -5,10 +5,8 @@ using System.IO;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
     public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
     public enum FullScreenMovieScalingMode { None = 0, AspectFit = 1, AspectFill = 2, Fill = 3 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -46,11 +44,7 @@ namespace UnityEngine
         public static string version { get { return "1.0"; } }
         public static string productName { get { return "Game"; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static string loadedLevelName { get { return EngineHost.ActiveScene; } }
 
         public static void LoadLevel(string name) { EngineHost.RequestScene(name, false, null); }
@@ -69,7 +63,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         static void Write(string kind, object message)
         {
             var text = (message == null ? "Null" : message.ToString()).Replace("\r", "").Replace('\n', ' ');
@@ -82,7 +75,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
@@ -91,8 +83,6 @@ namespace UnityEngine
             int nl = trace.IndexOf('\n');
             Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + (nl < 0 ? trace : trace.Substring(0, nl)).Trim());
         }
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", ""); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("Assertion failed: ", message); }
     }
 
     public static class Time
@@ -102,11 +92,9 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)EngineHost.unscaledClock; } }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get { return (float)EngineHost.unscaledClock; } }
-        public static float fixedTime { get { return (float)EngineHost.fixedClock; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float timeSinceLevelLoad { get { return (float)(EngineHost.clock - EngineHost.levelLoadClock); } }
 
         internal static void Reset()
         {
@@ -119,63 +107,20 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
-        public static float dpi { get { return 160f; } }
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
     }
 
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-    }
-
-    /// <summary>No pointer or keys exist here: input reads as idle.</summary>
+    /// <summary>No pointer exists here: the mouse rests at the origin.</summary>
     public static class Input
     {
-        public static Vector3 mousePosition { get; set; }
-        public static int touchCount { get { return 0; } }
-        public static bool multiTouchEnabled { get; set; }
-        public static bool anyKey { get { return false; } }
-        public static bool anyKeyDown { get { return false; } }
-        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetKeyDown(string key) { return false; }
-        public static float GetAxis(string axisName) { return 0f; }
-    }
-
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, KeypadEnter = 271,
-        Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
     }
 
     public static class QualitySettings
     {
-        public static int currentLevel { get; private set; }
-        public static void SetQualityLevel(int index) { currentLevel = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { currentLevel = index; }
-        public static int GetQualityLevel() { return currentLevel; }
+        static int level;
+        public static void SetQualityLevel(int index) { level = index; }
     }
 
     public static class Handheld
@@ -185,12 +130,5 @@ namespace UnityEngine
             Console.WriteLine("PlayFullScreenMovie: " + path);
             return true;
         }
-        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
-        {
-            return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit);
-        }
-        public static bool PlayFullScreenMovie(string path, Color bgColor) { return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full); }
-        public static bool PlayFullScreenMovie(string path) { return PlayFullScreenMovie(path, Color.black); }
-        public static void Vibrate() { }
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
         Texture2D tex;
 
         public string url { get; private set; }
-        public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
@@ -59,11 +58,6 @@ namespace UnityEngine
                 using (var resp = await client.SendAsync(req).ConfigureAwait(false))
                 {
                     data = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    var heads = new Dictionary<string, string>();
-                    foreach (var h in resp.Headers) heads[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                    foreach (var h in resp.Content.Headers) heads[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                    heads["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-                    responseHeaders = heads;
                     if ((int)resp.StatusCode >= 400) errorText = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
             }
@@ -90,7 +84,6 @@ namespace UnityEngine
         public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
         public float progress { get { return done ? 1f : 0f; } }
-        public float uploadProgress { get { return done ? 1f : 0f; } }
         public int bytesDownloaded { get { return done ? data.Length : 0; } }
         public string error { get { return done ? errorText : null; } }
         public byte[] bytes { get { return done ? data : new byte[0]; } }
@@ -111,10 +104,8 @@ namespace UnityEngine
                 return tex;
             }
         }
-        public AssetBundle assetBundle { get { return null; } }
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }
-        public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
     }
 }

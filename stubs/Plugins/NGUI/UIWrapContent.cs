@@ -48,6 +48,8 @@ public class UIWrapContent : MonoBehaviour
 	public void SortBasedOnScrollMovement()
 	{
 		if (!CacheScrollView()) return;
+		// A placeholder list has none of the few items its prefab held: Find makes them blank there (and finds nothing elsewhere).
+		if (mTrans.childCount == 0) for (int i = 0; i < 6; ++i) mTrans.Find(i.ToString());
 		mChildren.Clear();
 		for (int i = 0; i < mTrans.childCount; ++i) mChildren.Add(mTrans.GetChild(i));
 		if (mHorizontal) mChildren.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));

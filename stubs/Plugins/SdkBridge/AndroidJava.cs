@@ -16,8 +16,8 @@ namespace UnityEngine
         }
 
         // Pay answers failure (errcode 12), product queries fail, login answers with the uid it
-        // was given, logout answers done (errcode 9); runOnUiThread runs its runnable at once;
-        // anything else prints one line.
+        // was given, logout answers done (errcode 9), share answers shared (errcode 200);
+        // runOnUiThread runs its runnable at once; anything else prints one line.
         public void Call(string methodName, params object[] args)
         {
             string arg = args.Length > 0 && args[0] != null ? args[0].ToString() : string.Empty;
@@ -35,6 +35,9 @@ namespace UnityEngine
                     break;
                 case "logout":
                     Answer("onLogoutResult", JsonConvert.SerializeObject(new { errcode = 9, result = arg }));
+                    break;
+                case "share":
+                    Answer("onShareResult", JsonConvert.SerializeObject(new { errcode = 200, result = arg }));
                     break;
                 case "login":
                     Answer("onLoginResult", JsonConvert.SerializeObject(new { errcode = 4, result = new { uid = arg, uname = arg } }));

@@ -1,0 +1,157 @@
+// The host's part of the start: the scenes' root objects, the game's components the scenes and prefabs held, the first scene.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Launch
+{
+    public const string FirstScene = "Splash";
+
+    /// <summary>The game's own components on the prefabs (or "PREFAB:CHILD") whose code expects them (Unity keeps them in the prefab asset).</summary>
+    static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
+    {
+        { "c/LoginController330", new[] { typeof(LoginController330), typeof(ServerListPanel), typeof(GameStartController) } },
+        { "UI/MainCity/MainUIPanel", new[] { typeof(MainCityPanel), typeof(MainCityUI) } },
+        { "UI/MainCity/MainUIPanel:ScrollNotice", new[] { typeof(ScrollNoticeController) } },
+        { "UI/MainCity/MainUIPanel:TopRight/ResourcesBar", new[] { typeof(ResourcesController) } },
+        { "c/UI_Notice_WebView", new[] { typeof(NoticeWeb) } },
+        // The hero screens: the card list and its grid (one row of cards), the detail frame and the panels it loads.
+        { "c/UI_CardPackage", new[] { typeof(PackageScroll) } },
+        { "UI/CardPackageList:Scroll View/Grid", new[] { typeof(MyWrapContent) } },
+        { "UI/CardPackageList:Scroll View/Grid/0", new Type[0] },
+        { "c/UI_CardDetail", new[] { typeof(CardDetialController) } },
+        { "c/UI_CardDetail:CardBasePanel", new[] { typeof(CardBasePanel) } },
+        { "UI/CardDetail/InfoPanel", new[] { typeof(CardInfoPanel) } },
+        { "UI/CardDetail/LevelUpPanel", new[] { typeof(CardLevelUp) } },
+        { "UI/CardDetail/ChooseCardPanel", new[] { typeof(CardChoosePanel) } },
+        { "UI/CardDetail/EvolutionPanel", new[] { typeof(CardEvolutionPanel) } },
+        { "UI/CardDetail/RankUpPanel", new[] { typeof(CardRankPanel) } },
+        { "UI/CardDetail/PopupRank", new[] { typeof(CardRankItemPanel) } },
+        { "UI/CardDetail/SkillPanel", new[] { typeof(CardSkillPanel) } },
+        { "UI/CardDetail/BrowsePanel", new[] { typeof(CardBrowsePanel) } },
+        { "UI/CardDetail/BondsPanel", new[] { typeof(BondsPanel) } },
+        { "UI/CardDetail/ChooseEquipment", new[] { typeof(EquipmentChoosePanel) } },
+        { "UI/CardDetail/EquipLevelUP", new[] { typeof(EquipmentLevelUpPanel) } },
+        { "c/UI_CardDraw", new[] { typeof(CardDrawPanel) } },
+        { "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/ResourcesBar", new[] { typeof(ResourcesController) } },
+        { "draw/DrawAni", new[] { typeof(DrawAni) } },
+        { "draw/DrawAni:draw1Ani", new[] { typeof(DrawAniEvent) } },
+        { "draw/DrawAni:draw10Ani", new[] { typeof(DrawAniEvent) } },
+        { "c/UI_Shop", new[] { typeof(ShopPanel) } },
+        { "UI/UI_Zanzhu", new[] { typeof(SponsorPanel) } },
+        { "c/UI_VIP", new[] { typeof(VIPPanel) } },
+        { "c/UI_Gift", new[] { typeof(GiftPanel) } },
+        { "UI/UI_Events", new[] { typeof(HldMain) } },
+        { "UI/Holiday/HldPatternFund", new[] { typeof(HldPatternFund) } },
+        { "UI/Holiday/HldPatternPlayerReturn", new[] { typeof(HldPatternPlayerReturn) } },
+        { "UI/UI_Inventory", new[] { typeof(InventoryPanel) } },
+        { "UI/UI_Inventory_Card", new[] { typeof(CustomCardPanel) } },
+        { "draw/ExchangePanel", new[] { typeof(CardExchangePanel) } },
+        { "c/UI_MailBox", new[] { typeof(MailBoxPanel) } },
+        { "UI_Friend", new[] { typeof(FriendPanel) } },
+    };
+
+    /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
+    static readonly string[] prefabChildren =
+    {
+        "c/LoginController330:WindowPanel/window_0", "c/LoginController330:WindowPanel/window_2", "c/LoginController330:WindowPanel/window_3",
+        "c/LoginController330:WindowPanel/window_4", "c/LoginController330:WindowPanel/window_6", "c/LoginController330:WindowPanel/window_7",
+        "c/LoginController330:WindowPanel/window_8", "c/LoginController330:WindowPanel/window_9", "c/LoginController330:WindowPanel/window_10",
+        "UI/UI_Inventory:Left/Scroll View/wrap/row_0", "UI/UI_Inventory:Left/Scroll View/wrap/row_1", "UI/UI_Inventory:Left/Scroll View/wrap/row_2",
+        "UI/Inventory/CardPanel:Scroll View/wrap/row_0", "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_0",
+        "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_1", "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_2",
+        // The rows of the mail and friend lists, and the first line of a mail's goods (the template copied for more).
+        "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item0", "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item1",
+        "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item2", "c/UI_MailBox:Mail_c/Scroll View/Table/lineGrid/line",
+        "UI_Friend:friend/ScrollView/wrap/item0", "UI_Friend:friend/ScrollView/wrap/item1", "UI_Friend:friend/ScrollView/wrap/item2",
+        "UI_Friend:add/ScrollView/wrap/item0", "UI_Friend:add/ScrollView/wrap/item1", "UI_Friend:add/ScrollView/wrap/item2",
+        "UI_Friend:approval/ScrollView/wrap/item0", "UI_Friend:approval/ScrollView/wrap/item1", "UI_Friend:approval/ScrollView/wrap/item2",
+        "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
+        "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
+    };
+
+    static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
+    {
+        { FirstScene, () => Make("Splash", typeof(SplashScene)) },
+        { "Login", () =>
+            {
+                Make("UI Root/Camera");
+                Make("GameInit", typeof(GameInit));
+            } },
+        { "SceneLoading", () =>
+            {
+                Make("UI Root/Camera");
+                Make("Loading", typeof(LoadingScript));
+            } },
+        { "Main", () =>
+            {
+                // SceneMgr's root holds just the panels it pushes, so a panel not pushed yet is found missing.
+                EngineHost.MarkPlain(Make("UI Root/Camera/CityMainUIBase", typeof(BundlePreLoad)));
+                Make("MainCity", typeof(MainCityController));
+            } },
+        { "SceneBattle", () =>
+            {
+                Make("UI Root/Camera");
+                foreach (var path in new[] { "HeroLayer", "TopUI", "Wave", "Time", "TopRight/Pause", "skillAnimationPanel", "stageEvents", "bossGrid" })
+                    Make(path);
+                // The controller starts disabled in the scene; its Awake (StartAvg) enables it.
+                var go = Make("BattleScene");
+                go.SetActive(false);
+                go.AddComponent<BattleSceneController>().enabled = false;
+                go.SetActive(true);
+            } },
+    };
+
+    /// <summary>Resets the engine, writes the data tables for the server on serverPort, registers the scenes and loads the first.</summary>
+    public static void Start(int serverPort)
+    {
+        EngineHost.Reset();
+        DataTables.Write(serverPort);
+        foreach (var scene in scenes) EngineHost.RegisterScene(scene.Key, scene.Value);
+        foreach (var child in prefabChildren)
+            ((GameObject)Resources.Load(child.Split(':')[0])).transform.Find(child.Split(':')[1]);
+        foreach (var prefab in prefabs)
+        {
+            // "PREFAB:CHILD" names a child of the prefab.
+            string[] parts = prefab.Key.Split(':');
+            var asset = (GameObject)Resources.Load(parts[0]);
+            foreach (var type in prefab.Value)
+                (parts.Length > 1 ? asset.transform.Find(parts[1]).gameObject : asset).AddComponent(type);
+        }
+        // The server list's page tabs and server lines run downwards.
+        foreach (var list in new[] { "listPanel/Scroll View_2", "listPanel/scroll" })
+            ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        // The main city's resource bar lists stamina, gold and diamonds.
+        ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
+        // The bag lists its rows downwards; its tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
+        var bag = (GameObject)Resources.Load("UI/UI_Inventory");
+        bag.transform.Find("Left/Scroll View").GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        foreach (var type in new[] { "1", "2", "3", "5", "6", "7" })
+        {
+            var tab = bag.transform.Find("Left/tab/" + type).gameObject.AddComponent<UIToggle>();
+            tab.group = 1;
+            tab.value = type == "1";
+            tab.onChange.Add(new EventDelegate(bag.GetComponent<InventoryPanel>(), "OnTabValueChanged") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
+        }
+        // The rank panel's six slots, named by their index, as its slot handler reads them.
+        foreach (var asset in new[] { Resources.Load("UI/CardDetail/RankUpPanel"), Resources.Load<GameObject>("UI/CardDetail/RankUpPanel") })
+        {
+            var rank = ((GameObject)asset).GetComponent<CardRankPanel>();
+            rank.itemSlots = new List<GameObject>();
+            for (int i = 0; i < 6; i++) rank.itemSlots.Add(rank.transform.Find("slots").GetChild(i).gameObject);
+        }
+        EngineHost.LoadScene(FirstScene);
+        EngineHost.RunFor(1f);
+    }
+
+    /// <summary>Creates a root (marked as a placeholder, so lookups under it find blank children) and the path below it; adds the components to the last object.</summary>
+    static GameObject Make(string path, params Type[] components)
+    {
+        int slash = path.IndexOf('/');
+        var root = new GameObject(slash < 0 ? path : path.Substring(0, slash));
+        EngineHost.MarkPlaceholder(root);
+        var go = slash < 0 ? root : root.transform.Find(path.Substring(slash + 1)).gameObject;
+        foreach (var type in components) go.AddComponent(type);
+        return go;
+    }
+}

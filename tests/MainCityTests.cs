@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+[Collection("engine")]
+public class MainCityTests
+{
+    const string Login = "GameInit/LoginController330/";
+    const string Windows = Login + "WindowPanel/";
+    const string Base = "UI Root/Camera/CityMainUIBase/";
+    const string Main = Base + "MainUIPanel";
+
+    readonly ITestOutputHelper output;
+    public MainCityTests(ITestOutputHelper output) { this.output = output; }
+
+    /// <summary>From the start to the main city as a new player past the tutorial, then the job.</summary>
+    static void Play(Action<GameServer.World, GameServer.Player> job)
+    {
+        var server = GameServer.GameServerHost.Start(0);
+        try
+        {
+            lock (server.World) server.World.NewPlayerGuide = 500;
+            PlayerPrefs.DeleteAll();
+            Launch.Start(server.Port);
+            Commands.Run("call " + Login + " WarningFinished");
+            Commands.Run("click " + Windows + "window_2/Label_3");
+            Commands.Run("click " + Windows + "window_2/btn");
+            Commands.Run("click " + Windows + "window_3/btn_2");
+            Commands.Run("type " + Windows + "window_4/Label_2 citizen01");
+            Commands.Run("type " + Windows + "window_4/Label_3 secret99");
+            Commands.Run("type " + Windows + "window_4/Label_4 secret99");
+            Commands.Run("click " + Windows + "window_4/btn_1");
+            Commands.Run("click " + Login + "basePanel/area");
+            Commands.Run("click " + Login + "listPanel/black");
+            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
+            Commands.Run("wait 5");
+            Assert.Equal("Main", EngineHost.ActiveScene);
+            GameServer.Player me;
+            lock (server.World) me = server.World.Players.Last();
+            job(server.World, me);
+        }
+        finally
+        {
+            server.Stop();
+            EngineHost.Reset();
+        }
+    }
+
+    [Fact]
+    public void Scratch()
+    {
+        var log = new System.IO.StreamWriter("/tmp/job7-log.txt") { AutoFlush = true };
+        Console.SetOut(log);
+        Play((w, me) =>
+        {
+            foreach (var line in System.IO.File.ReadAllLines("/tmp/job7-scratch.txt"))
+            {
+                if (line.StartsWith("#")) continue;
+                output.WriteLine("> " + line);
+                output.WriteLine(Commands.Run(line));
+            }
+        });
+    }
+}
