@@ -1,4 +1,5 @@
 // The data step: writes the readable tables under Assets/Data into the binary tables the game's Data classes read.
+using System;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using ProtoBuf.Meta;
@@ -22,9 +23,15 @@ public static class DataTables
         {
             var table = JObject.Parse(File.ReadAllText(file).Replace(PortMark, serverPort.ToString()));
             var type = typeof(Data.Loading).Assembly.GetType("Data." + (string)table["type"], true);
-            var rows = table["rows"].ToObject(type.GetField("items").FieldType);
-            using (var stream = File.Create(Path.Combine(target, Path.GetFileNameWithoutExtension(file) + ".bin.bytes")))
+            var items = type.GetField("items");
+            var rows = table["rows"].ToObject(items.FieldType);
+            // Written aside and moved into place, so that a game reading the table at the same time sees a whole file.
+            string path = Path.Combine(target, Path.GetFileNameWithoutExtension(file) + ".bin.bytes"), part = path + "." + Guid.NewGuid().ToString("N");
+            using (var stream = File.Create(part))
                 RuntimeTypeModel.Default.Serialize(stream, rows);
+            File.Move(part, path, true);
+            // As after a data update (ResUpdate.reloadData), the game reads the table anew.
+            items.SetValue(null, null);
         }
     }
 }

@@ -121,6 +121,9 @@ public static class Launch
         // The server list's page tabs and server lines run downwards.
         foreach (var list in new[] { "listPanel/Scroll View_2", "listPanel/scroll" })
             ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        // The recharge rows and the gift pack rows run downwards.
+        foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems" })
+            ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
         // The bag lists its rows downwards; its tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.

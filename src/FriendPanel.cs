@@ -550,7 +550,7 @@ public class FriendPanel : MonoBehaviour
                     // Stops a second apply for a player already marked applied.
                     if (info.isApplied)
                     {
-                        Util.Tip("str_10653");
+                        Util.Tip(StrUtil.GetText("str_10653"));
                         return;
                     }
                     StartCoroutine(ServerCommand.create(CommandDataObjects.Command.FriendApply, ServerCommand.URLType.Game, ServerCommand.SendType.Get)
@@ -662,7 +662,7 @@ public class FriendPanel : MonoBehaviour
         // str_10231 with 2, 3h10m gives str_10232 with 3, and 45m gives str_10233 with 45. 30
         // minutes or less keeps the default.
         var logoutTime = TimeManager.Instance.NowDateServer - TimeManager.Timestamp2DateTime(lastoptm.ToString());
-        var onlineTxt = "str_10230";
+        var onlineTxt = StrUtil.GetText("str_10230");
         if (logoutTime.Days > 0)
         {
             onlineTxt = StrUtil.GetText("str_10231", logoutTime.Days);

@@ -57,6 +57,8 @@ public class HeroesTests
         Console.SetOut(log);
         Play((w, me) =>
         {
+            var pf = Resources.Load<GameObject>("UI/CardPackageList");
+            Console.WriteLine("DBG " + pf.transform.childCount + " " + (pf.transform.childCount > 0 ? pf.transform.GetChild(0).name : "") + " " + pf.GetComponentsInChildren<MyWrapContent>(true).Length);
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job8/scratch.txt"))
             {
                 if (line.StartsWith("#")) continue;

@@ -63,16 +63,38 @@ public class MailFriendsTests
                     me.Level = 12; me.Friends.Add(ally.Id); ally.Friends.Add(me.Id);
                     w.SendMail(me, ally, "Hello", "A gift for the road.", new GameServer.MailMoney { gold = 1000 });
                 }
-                Commands.Run("call " + Main + " OnMail");
-                Commands.Run("show " + Base + "UI_MailBox");
-                Commands.Run("click " + Base + "UI_MailBox/Mail_a/Scroll View/WrapContent/item0");
-                Commands.Run("show " + Base + "UI_MailBox");
-                Commands.Run("call " + Base + "UI_MailBox ReceiveItems");
-                Commands.Run("show " + Base + "UI_MailBox");
-                Commands.Run("show " + Main + "/TopRight/ResourcesBar");
-                Commands.Run("call " + Base + "UI_MailBox OnBack");
+                lock (w) { me.Applies[w.Players.Find(p => p.Name == "Rival").Id] = 1; me.Applies[w.Players.Find(p => p.Name == "Tester").Id] = 1; }
                 Commands.Run("call " + Main + " OnFriend");
-                Commands.Run("show " + Base);
+                string F = Base + "UI_Friend/";
+                Commands.Run("show " + F + "friend");
+                Commands.Run("click " + F + "friend/ScrollView/wrap/item0/btn_visit");
+                Commands.Run("show " + F + "friend/ScrollView/wrap/item0");
+                Commands.Run("click " + F + "friend/ScrollView/wrap/item0/btn_get");
+                Commands.Run("show " + F + "friend/ScrollView/wrap/item0");
+                Commands.Run("show " + F + "ResourcesBar");
+                Commands.Run("click " + F + "friend/ScrollView/wrap/item0/btn_mail");
+                Commands.Run("type " + F + "popup_mail/Scroll View/Input Hi there");
+                Commands.Run("click " + F + "popup_mail/btn_2");
+                Commands.Run("call " + F + "tabs/3 OnTabChanged");
+                Commands.Run("show " + F + "approval");
+                Commands.Run("click " + F + "approval/ScrollView/wrap/item0/btn_1");
+                Commands.Run("show " + F + "approval");
+                Commands.Run("click " + F + "approval/ScrollView/wrap/item0/btn_2");
+                Commands.Run("show " + F + "approval");
+                Commands.Run("call " + F + "tabs/2 OnTabChanged");
+                Commands.Run("show " + F + "add");
+                Commands.Run("type " + F + "add/search Tes");
+                Commands.Run("show " + F + "add");
+                Commands.Run("click " + F + "add/ScrollView/wrap/item0/btn_option");
+                Commands.Run("show " + F + "add");
+                Commands.Run("type " + F + "add/search ");
+                Commands.Run("show " + F + "add");
+                Commands.Run("call " + F + "tabs/1 OnTabChanged");
+                Commands.Run("show " + F + "friend");
+                Commands.Run("click " + F + "friend/ScrollView/wrap/item0/btn_option");
+                Commands.Run("click " + F + "popup_option/box/btn_delfriend");
+                Commands.Run("show " + F);
+                lock (w) output.WriteLine("WORLD friends=" + string.Join(",", me.Friends) + " fv=" + me.FriendValue + " ap=" + me.Ap + " tester applies=" + string.Join(",", w.Players.Find(p => p.Name == "Tester").Applies.Keys) + " allymail=" + w.Players.Find(p => p.Name == "Ally").Mails.Count);
             });
         }
         finally { Console.SetOut(old); output.WriteLine(sw.ToString()); }

@@ -38,7 +38,7 @@ public class MainCityTests
             Commands.Run("wait 5");
             Assert.Equal("Main", EngineHost.ActiveScene);
             GameServer.Player me;
-            lock (server.World) me = server.World.Players.Last();
+            lock (server.World) me = server.World.Players.Find(p => p.Uid == server.World.FindAccount("citizen01").Uid);
             job(server.World, me);
         }
         finally
@@ -46,6 +46,15 @@ public class MainCityTests
             server.Stop();
             EngineHost.Reset();
         }
+    }
+
+    /// <summary>Clicks OK on the confirmation dialog open under the panel at path (a dialog is named after its text).</summary>
+    static string Confirm(string path)
+    {
+        foreach (Transform child in EngineHost.FindPath(path).transform)
+            if (child.gameObject.activeSelf && child.Cast<Transform>().Any(t => t.name == "Label_info"))
+                return Commands.Run("click " + path + "/" + child.name + "/btns/btn_ok");
+        return "no dialog under " + path;
     }
 
     [Fact]
@@ -58,6 +67,9 @@ public class MainCityTests
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job7-scratch.txt"))
             {
                 if (line.StartsWith("#")) continue;
+                if (line.StartsWith("!ok ")) { output.WriteLine(Confirm(line.Substring(4))); continue; }
+                if (line.StartsWith("!jewel ")) { lock (w) me.SysJewel = int.Parse(line.Substring(7)); continue; }
+                if (line.StartsWith("!world")) { lock (w) output.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new { me.Name, me.Icon, me.SysJewel, me.Gold, me.Ap, me.BuyApTms, me.BuyGoldTms })); continue; }
                 output.WriteLine("> " + line);
                 output.WriteLine(Commands.Run(line));
             }

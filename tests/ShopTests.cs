@@ -69,6 +69,7 @@ public class ShopTests
                 if (line.StartsWith("#")) continue;
                 output.WriteLine("> " + line);
                 if (line.StartsWith("asset ")) { output.WriteLine(Tree(((GameObject)Resources.Load(line.Substring(6))).transform, 0)); continue; }
+                if (line.StartsWith("comps ")) { var g = EngineHost.FindPath(line.Substring(6)); output.WriteLine(string.Join(",", g.GetComponents<Component>().Select(c => c.GetType().FullName + ":" + c.GetType().Assembly.GetName().Name))); continue; }
                 if (line.StartsWith("tree ")) { output.WriteLine(Tree(EngineHost.FindPath(line.Substring(5)).transform, 0)); continue; }
                 output.WriteLine(Commands.Run(line));
             }

@@ -50,7 +50,7 @@ public class VipTests
 
     static GameServer.Player Me(GameServer.World w)
     {
-        lock (w) return w.Players.Last();
+        lock (w) return w.Players.Find(p => p.Uid == w.FindAccount("vipfan01").Uid);
     }
 
     static string Tree(Transform t, int d)

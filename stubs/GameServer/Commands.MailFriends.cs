@@ -19,7 +19,7 @@ namespace GameServer
             public static object MailOpen(World w, Request r)
             {
                 long now = World.Now;
-                r.Player.Mails.RemoveAll(m => m.sendtime + MailDays * 86400L <= now);
+                r.Player.Mails.RemoveAll(m => m.sendtime + MailDays * 86400L <= now); System.Console.WriteLine("DBG mail_open " + r.Player.Id + " " + r.Player.Mails.Count);
                 r.Player.Mails.ForEach(m => m.delcd = (int)(m.sendtime + MailDays * 86400L - now));
                 return new { mails = r.Player.Mails.OrderByDescending(m => m.sendtime).ThenByDescending(m => m.mailid).ToList() };
             }

@@ -34,11 +34,11 @@ namespace GameServer
             /// <summary>The pools, the diamond store and its activity that a new world opens with.</summary>
             public static void Seed(World w)
             {
+                long now = World.Now;
                 foreach (var draw in new[] { 1001, 1002, 1003 })
-                    w.Pools.Add(new Pubpoolinfo { id = draw, pubid = draw - 1000, drawid = draw, show_sn = 1004 - draw });
+                    w.Pools.Add(new Pubpoolinfo { id = draw, pubid = draw - 1000, drawid = draw, starttm = (int)now - 86400, endtm = int.MaxValue, show_sn = 1004 - draw });
                 w.Products.Add(new ProductItem { id = 1, item_type = "itemlist", item_id = "500012:2", item_price = 100, item_count = 3, item_order = 2, item_discount = 80 });
                 w.Products.Add(new ProductItem { id = 2, item_type = "herolist", item_id = "30401", item_price = 200, item_count = 1, item_order = 1 });
-                long now = World.Now;
                 string span = "\"start_time\":\"" + (now - 86400) + "\",\"end_time\":\"" + (now + 7 * 86400) + "\"";
                 w.Actives.Add(new ActiveInfo { id = 4101, active_type = DiamondShopType, active_name = "DiamondShop", start_time = (int)now - 86400, end_time = (int)now + 7 * 86400,
                     json_info = "{" + span + ",\"discount_start_time\":\"" + (now - 3600) + "\",\"discount_end_time\":\"" + (now + 86400) + "\",\"is_show_discount_time\":\"1\"}" });
@@ -121,7 +121,8 @@ namespace GameServer
                 int freeCd = (int)Heroes.Row("draw", pool.drawid)["freeCD"];
                 return new
                 {
-                    pool.id, pool.pubid, pool.drawid, freecd = (int)Math.Max(0, s.FreeAt - World.Now), enable_free = freeCd > 0 ? 1 : 0,
+                    // A pool without a free draw has none within its window.
+                    pool.id, pool.pubid, pool.drawid, freecd = (int)Math.Max(0, (freeCd > 0 ? s.FreeAt : pool.endtm) - World.Now), enable_free = freeCd > 0 ? 1 : 0,
                     pick10_free = 0, single_count = s.Single, ten_count = s.Ten, pool.show_sn,
                 };
             }).ToList();

@@ -124,7 +124,7 @@ namespace UnityEngine
                 result = n;
                 return true;
             }
-            if (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && t.Namespace != "System.Collections.Generic")
+            if (UnitySerializable(t))
             {
                 var n = Activator.CreateInstance(t);
                 CopyFields(v, n, map, depth + 1);
@@ -132,6 +132,13 @@ namespace UnityEngine
                 return true;
             }
             return false;
+        }
+
+        /// <summary>A plain [Serializable] class of the game's (not the runtime's), which Unity stores by value.</summary>
+        internal static bool UnitySerializable(Type t)
+        {
+            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
+                && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
         }
 
         class RefEq : IEqualityComparer<Object>
@@ -160,8 +167,7 @@ namespace UnityEngine
                     if (ft == typeof(string)) { if (cur == null) f.SetValue(c, ""); continue; }
                     if (ft.IsArray) { if (cur == null) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
                     if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (cur == null) f.SetValue(c, Activator.CreateInstance(ft)); continue; }
-                    if (cur == null && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
-                        && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
+                    if (cur == null && Cloner.UnitySerializable(ft))
                     {
                         f.SetValue(c, Activator.CreateInstance(ft));
                         continue;

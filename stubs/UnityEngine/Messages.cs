@@ -35,7 +35,7 @@ namespace UnityEngine
                 var ps = m.GetParameters();
                 if (ps.Length == 0) none = none ?? m;
                 else if (withValue && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) return m;
-                else if (!withValue && ps[0].IsOptional) none = none ?? m;
+                else if ((!withValue || value == null) && ps[0].IsOptional) none = none ?? m;
             }
             return none;
         }

@@ -25,6 +25,9 @@ public class UIInput : MonoBehaviour
 			if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
 			if (mValue == value) return;
 			mValue = value;
+			// NGUI's input shows its value in its label, here the label on the input's own object.
+			UILabel shown = GetComponent<UILabel>();
+			if (shown != null) shown.text = value;
 			UIInput last = current;
 			current = this;
 			try { EventDelegate.Execute(onChange); }

@@ -15,8 +15,8 @@ namespace UnityEngine
             this.className = className;
         }
 
-        // Pay answers failure (errcode 12), product queries fail, login answers with the uid it
-        // was given, logout answers done (errcode 9), share answers shared (errcode 200);
+        // Pay answers failure (errcode 12), product queries fail, a sign-in request (login) answers with
+        // the uid it was given, logout answers done (errcode 9), share answers shared (errcode 200);
         // runOnUiThread runs its runnable at once; anything else prints one line.
         public void Call(string methodName, params object[] args)
         {
@@ -40,6 +40,8 @@ namespace UnityEngine
                     Answer("onShareResult", JsonConvert.SerializeObject(new { errcode = 200, result = arg }));
                     break;
                 case "login":
+                    // The game reporting its own account login (the uid it already holds) is no sign-in request.
+                    if (arg.Length > 0 && arg == PlayerData.Instance.uid) goto default;
                     Answer("onLoginResult", JsonConvert.SerializeObject(new { errcode = 4, result = new { uid = arg, uname = arg } }));
                     break;
                 default:
