@@ -142,7 +142,8 @@ public static class Commands
         foreach (var bar in go.GetComponents<UIProgressBar>()) output.Append(" value=").Append(bar.value.ToString("0.##", CultureInfo.InvariantCulture));
         foreach (var widget in go.GetComponents<UIWidget>()) if (widget.color != Color.white) output.Append(" color=").Append(widget.color);
         foreach (var sprite in go.GetComponents<UISprite>()) if (sprite.fillAmount < 1) output.Append(" fill=").Append(sprite.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
-        foreach (var texture in go.GetComponents<UITexture>()) if (texture.mainTexture != null) output.Append(" texture=").Append(texture.mainTexture.width).Append('x').Append(texture.mainTexture.height);
+        foreach (var texture in go.GetComponents<UITexture>())
+            if (texture.mainTexture != null) output.Append(" texture=").Append(texture.mainTexture.name != "" ? texture.mainTexture.name : texture.mainTexture.width + "x" + texture.mainTexture.height);
         foreach (var web in go.GetComponents<UniWebView>()) output.Append(" url=").Append(web.url);
         foreach (var button in go.GetComponents<UIButton>()) if (!button.isEnabled) output.Append(" (disabled)");
         output.AppendLine();

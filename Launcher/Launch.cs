@@ -15,10 +15,11 @@ public static class Launch
         { "UI/MainCity/MainUIPanel:ScrollNotice", new[] { typeof(ScrollNoticeController) } },
         { "UI/MainCity/MainUIPanel:TopRight/ResourcesBar", new[] { typeof(ResourcesController) } },
         { "c/UI_Notice_WebView", new[] { typeof(NoticeWeb) } },
-        // The hero screens: the card list and its grid (one row of cards), the detail frame and the panels it loads.
+        // The hero screens: the card list and its grid (one row of cards; a placeholder's lookup finds the grid
+        // layer as its child), the detail frame and the panels it loads.
         { "c/UI_CardPackage", new[] { typeof(PackageScroll) } },
-        { "UI/CardPackageList:Scroll View/Grid", new[] { typeof(MyWrapContent) } },
-        { "UI/CardPackageList:Scroll View/Grid/0", new Type[0] },
+        { "c/UI_CardPackage:CardPackageList/Scroll View/Grid", new[] { typeof(MyWrapContent) } },
+        { "c/UI_CardPackage:CardPackageList/Scroll View/Grid/0", new Type[0] },
         { "c/UI_CardDetail", new[] { typeof(CardDetialController) } },
         { "c/UI_CardDetail:CardBasePanel", new[] { typeof(CardBasePanel) } },
         { "UI/CardDetail/InfoPanel", new[] { typeof(CardInfoPanel) } },
@@ -58,7 +59,7 @@ public static class Launch
         "c/LoginController330:WindowPanel/window_4", "c/LoginController330:WindowPanel/window_6", "c/LoginController330:WindowPanel/window_7",
         "c/LoginController330:WindowPanel/window_8", "c/LoginController330:WindowPanel/window_9", "c/LoginController330:WindowPanel/window_10",
         "UI/UI_Inventory:Left/Scroll View/wrap/row_0", "UI/UI_Inventory:Left/Scroll View/wrap/row_1", "UI/UI_Inventory:Left/Scroll View/wrap/row_2",
-        "UI/Inventory/CardPanel:Scroll View/wrap/row_0", "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_0",
+        "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_0",
         "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_1", "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_2",
         // The rows of the mail and friend lists, and the first line of a mail's goods (the template copied for more).
         "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item0", "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item1",
@@ -66,6 +67,7 @@ public static class Launch
         "UI_Friend:friend/ScrollView/wrap/item0", "UI_Friend:friend/ScrollView/wrap/item1", "UI_Friend:friend/ScrollView/wrap/item2",
         "UI_Friend:add/ScrollView/wrap/item0", "UI_Friend:add/ScrollView/wrap/item1", "UI_Friend:add/ScrollView/wrap/item2",
         "UI_Friend:approval/ScrollView/wrap/item0", "UI_Friend:approval/ScrollView/wrap/item1", "UI_Friend:approval/ScrollView/wrap/item2",
+        "UI_Friend:tabs/1", "UI_Friend:tabs/2", "UI_Friend:tabs/3",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
     };
@@ -121,6 +123,8 @@ public static class Launch
         // The server list's page tabs and server lines run downwards.
         foreach (var list in new[] { "listPanel/Scroll View_2", "listPanel/scroll" })
             ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
+        EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
         // The recharge rows and the gift pack rows run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;

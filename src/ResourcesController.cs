@@ -351,9 +351,11 @@ public class ResourcesController : MonoBehaviour
                     {
                         if (code == 0)
                         {
-                            // Only the energy purchase count is stored from the response; the
-                            // energy value itself is not updated here.
+                            // Only the energy purchase count is stored from the response, also on
+                            // the sponsor, whose count the next prompt and price read; the energy
+                            // value itself comes with the reply's player info.
                             PlayerData.Instance.apBuyTms = obj.buy_ap_tms;
+                            sponsor.buyTms = obj.buy_ap_tms;
                             // Free purchases additionally refresh the related activity entry.
                             if (buyAPCost <= 0)
                             {

@@ -50,6 +50,12 @@ public class HeroesTests
         }
     }
 
+    static void Tree(Transform t, int d)
+    {
+        Console.WriteLine(new string(' ', 2 * d) + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
+        for (int i = 0; i < t.childCount; i++) Tree(t.GetChild(i), d + 1);
+    }
+
     [Fact]
     public void Scratch()
     {
@@ -58,11 +64,13 @@ public class HeroesTests
         Play((w, me) =>
         {
             var pf = Resources.Load<GameObject>("UI/CardPackageList");
+            Tree(pf.transform, 0); var cl = NGUITools.AddChild(EngineHost.FindPath("UI Root"), pf); Tree(cl.transform, 0);
             Console.WriteLine("DBG " + pf.transform.childCount + " " + (pf.transform.childCount > 0 ? pf.transform.GetChild(0).name : "") + " " + pf.GetComponentsInChildren<MyWrapContent>(true).Length);
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job8/scratch.txt"))
             {
                 if (line.StartsWith("#")) continue;
                 Console.WriteLine("> " + line);
+                if (line.StartsWith("tree ")) { Tree(EngineHost.FindPath(line.Substring(5)).transform, 0); continue; }
                 Commands.Run(line);
             }
         });

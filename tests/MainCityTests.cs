@@ -68,6 +68,8 @@ public class MainCityTests
             {
                 if (line.StartsWith("#")) continue;
                 if (line.StartsWith("!ok ")) { output.WriteLine(Confirm(line.Substring(4))); continue; }
+                if (line.StartsWith("!mail")) { lock (w) { w.SendMail(me, null, "Hi", "Hello"); w.Marquee = "2|0|Second notice"; me.Ap = 30; } continue; }
+                if (line.StartsWith("!state")) { output.WriteLine(EngineHost.ActiveScene + " " + PlayerData.Instance.name + " " + HelixSingleton<SceneMgr>.Instance.current); continue; }
                 if (line.StartsWith("!jewel ")) { lock (w) me.SysJewel = int.Parse(line.Substring(7)); continue; }
                 if (line.StartsWith("!world")) { lock (w) output.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new { me.Name, me.Icon, me.SysJewel, me.Gold, me.Ap, me.BuyApTms, me.BuyGoldTms })); continue; }
                 output.WriteLine("> " + line);

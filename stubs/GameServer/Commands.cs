@@ -145,7 +145,7 @@ namespace GameServer
                 return new
                 {
                     playerinfo = Playerinfo(p), extendinfo = Extendinfo(w, p), switchinfo = Switchinfo(),
-                    friendinfo = new { friends = p.Friends.Select(w.FindPlayer).Where(f => f != null).Select(f => MailFriends.Friend(p, f)).ToList(), today_used_heroid = new int[0] },
+                    friendinfo = new { friends = p.Friends.Select(w.FindPlayer).Where(f => f != null).Select(f => MailFriends.Friend(p, f)).ToList(), today_used_heroid = p.Stage.UsedFriendHeroes },
                     heros = p.Heroes, simple_equips = p.Equips, items = p.Items, cards = p.Cards,
                 };
             },
@@ -161,9 +161,9 @@ namespace GameServer
                 if (w.Marquee != "") notify["marquee"] = new { bc = w.Marquee };
                 return new { ap = p.Ap, resumeaptm = (int)p.ResumeApTm, notify_json = Newtonsoft.Json.JsonConvert.SerializeObject(notify) };
             },
-            ["player_setname"] = SetName,
-            ["player_seticon"] = SetIcon,
-            ["sponsor_jewel"] = SponsorJewel,
+            ["player_setname"] = MainCity.SetName,
+            ["player_seticon"] = MainCity.SetIcon,
+            ["sponsor_jewel"] = MainCity.SponsorJewel,
             ["equip_sold"] = Inventory.EquipSold, ["equip_resolve"] = Inventory.EquipResolve, ["item_sold"] = Inventory.ItemSold,
             ["item_use"] = Inventory.ItemUse, ["hero_one_info"] = Inventory.HeroOneInfo, ["item_selectcard"] = Inventory.SelectCard,
             ["exchange_open"] = Inventory.ExchangeOpen, ["exchange_refreshcard"] = Inventory.ExchangeRefresh, ["exchange_getexchange"] = Inventory.ExchangeGet,
@@ -193,6 +193,9 @@ namespace GameServer
             ["dimaondstore_info"] = Shop.StoreOpen, ["dimaondstore_buy"] = Shop.StoreBuy, ["sponsor_open"] = Shop.SponsorOpen, ["sponsor_free"] = Shop.SponsorFree,
             // Billing is unpaid: an order is only recorded; World.MarkPaid is the only way it is fed.
             ["vip_sdkpay"] = Vip.Pay, ["gift_sdkpaygift"] = Vip.PayGift, ["active_sdkpayfund"] = Vip.PayFund,
+            ["pve_showmap"] = Stage.ShowMap, ["pve_showstage"] = Stage.ShowStage, ["pve_buytms"] = Stage.BuyTimes, ["pve_fighting"] = Stage.Fighting,
+            ["pve_fightingresult"] = Stage.FightingResult, ["pve_sweeping"] = Stage.Sweeping, ["pve_openbox"] = Stage.OpenBox, ["pve_rank"] = Stage.Rank,
+            ["friend_usefriendcaptain"] = Stage.UseFriendCaptain,
             ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward,
         };
 
@@ -318,7 +321,7 @@ namespace GameServer
                 formation_list = p.Formations, guideid_list = p.Guides, tuitu = "", adventure_tms = 0, adventure_buy_tms = 0,
                 notice_url = w.NoticeUrl, skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = p.Coin, buyaptms = 0, pvp_keyid = 0,
                 new_mail = p.Mails.Count(m => m.read == 0), pubs = new object[0], buy_gold_tms = p.BuyGoldTms, buy_ap_tms = p.BuyApTms, buy_sp_tms = 0,
-                buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = Sponsors(), towerid = 0, tower_gaincd = 0, badge = p.Badge, sula_coin = p.SulaCoin,
+                buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = MainCity.Sponsors(p), towerid = 0, tower_gaincd = 0, badge = p.Badge, sula_coin = p.SulaCoin,
                 sula_list = new object[0], legend_list = new object[0], active_list = Newtonsoft.Json.JsonConvert.SerializeObject(p.ActiveStatus),
                 share_setting = Shop.ShareSetting(p), sakura_challenge_heroids = "", bind_mail = 0,
                 pick10_tms = 0, pay_tms = 0, sponsor_enable_num = 0,

@@ -63,6 +63,7 @@ namespace GameServer
         public int FriendValue, Badge, Coin, SulaCoin, TowerCoin;
         public readonly ShopState Shop = new ShopState();
         public readonly ExchangeState Exchange = new ExchangeState();
+        public readonly StageState Stage = new StageState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();

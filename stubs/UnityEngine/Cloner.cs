@@ -65,6 +65,7 @@ namespace UnityEngine
             go.tag = src.go.tag;
             go.layer = src.go.layer;
             go.placeholder = src.go.placeholder;
+            go.plain = src.go.plain;
             map[src.go] = go;
             if (src is RectTransform) EngineHost.AddComponent(go, typeof(RectTransform), false);
             foreach (var c in src.go.components)

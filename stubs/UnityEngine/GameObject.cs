@@ -111,7 +111,9 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type)
         {
             var all = Collect(type, tr.Ancestors(), false);
-            return all.Count > 0 ? all[0] : null;
+            if (all.Count > 0) return all[0];
+            if (UnderPlaceholder && CanAdd(type) && activeInHierarchy) return EngineHost.AddComponent(this, type, true);
+            return null;
         }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), tr.Ancestors(), includeInactive)); }
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return Collect(type, tr.Ancestors(), includeInactive).ToArray(); }

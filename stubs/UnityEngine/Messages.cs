@@ -35,7 +35,7 @@ namespace UnityEngine
                 var ps = m.GetParameters();
                 if (ps.Length == 0) none = none ?? m;
                 else if (withValue && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) return m;
-                else if ((!withValue || value == null) && ps[0].IsOptional) none = none ?? m;
+                else if (ps[0].IsOptional) none = none ?? m;
             }
             return none;
         }
@@ -43,7 +43,8 @@ namespace UnityEngine
         static object Invoke(object target, MethodInfo m, object value)
         {
             var ps = m.GetParameters();
-            var args = ps.Length == 0 ? null : new[] { value == null && ps[0].IsOptional ? ps[0].DefaultValue : value };
+            // An optional parameter that the value does not fit takes its default, as a button's delegate set in the prefab passes it.
+            var args = ps.Length == 0 ? null : new[] { ps[0].IsOptional && !ps[0].ParameterType.IsInstanceOfType(value) ? ps[0].DefaultValue : value };
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target as Object); }
             catch (Exception e) { Debug.LogException(e, target as Object); }
