@@ -26,7 +26,10 @@ public static class DataTables
             var items = type.GetField("items");
             var rows = table["rows"].ToObject(items.FieldType);
             // Written aside and moved into place, so that a game reading the table at the same time sees a whole file.
-            string path = Path.Combine(target, Path.GetFileNameWithoutExtension(file) + ".bin.bytes"), part = path + "." + Guid.NewGuid().ToString("N");
+            // A table naming the server's port goes to the run folder, which the game reads first, so runs on other ports keep their own.
+            string dir = File.ReadAllText(file).Contains(PortMark) ? Application.persistentDataPath + "/new_data" : target;
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, Path.GetFileNameWithoutExtension(file) + ".bin.bytes"), part = path + "." + Guid.NewGuid().ToString("N");
             using (var stream = File.Create(part))
                 RuntimeTypeModel.Default.Serialize(stream, rows);
             File.Move(part, path, true);

@@ -8,6 +8,9 @@ public static class Launch
     public const string FirstScene = "Splash";
 
     /// <summary>The game's own components on the prefabs (or "PREFAB:CHILD") whose code expects them (Unity keeps them in the prefab asset).</summary>
+    /// <summary>The card draw's exchange page, which the draw panel looks up under itself (hidden until the page is shown).</summary>
+    const string Exchange = "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/ExchangePanel";
+
     static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
     {
         { "c/LoginController330", new[] { typeof(LoginController330), typeof(ServerListPanel), typeof(GameStartController) } },
@@ -19,11 +22,15 @@ public static class Launch
         // layer as its child), the detail frame and the panels it loads.
         { "c/UI_CardPackage", new[] { typeof(PackageScroll) } },
         { "c/UI_CardPackage:CardPackageList/Scroll View/Grid", new[] { typeof(MyWrapContent) } },
-        { "c/UI_CardPackage:CardPackageList/Scroll View/Grid/0", new Type[0] },
+        { "c/UI_CardPackage:CardPackageList/Scroll View/Grid/0", new[] { typeof(UIWidget) } },
         { "c/UI_CardDetail", new[] { typeof(CardDetialController) } },
         { "c/UI_CardDetail:CardBasePanel", new[] { typeof(CardBasePanel) } },
         { "UI/CardDetail/InfoPanel", new[] { typeof(CardInfoPanel) } },
         { "UI/CardDetail/LevelUpPanel", new[] { typeof(CardLevelUp) } },
+        { "UI/CardDetail/LevelUpPanel:display/hp", new[] { typeof(UIWidget) } },
+        { "UI/CardDetail/LevelUpPanel:display/atk", new[] { typeof(UIWidget) } },
+        { "UI/CardDetail/LevelUpPanel:display/def1", new[] { typeof(UIWidget) } },
+        { "UI/CardDetail/LevelUpPanel:display/def2", new[] { typeof(UIWidget) } },
         { "UI/CardDetail/ChooseCardPanel", new[] { typeof(CardChoosePanel) } },
         { "UI/CardDetail/EvolutionPanel", new[] { typeof(CardEvolutionPanel) } },
         { "UI/CardDetail/RankUpPanel", new[] { typeof(CardRankPanel) } },
@@ -35,9 +42,10 @@ public static class Launch
         { "UI/CardDetail/EquipLevelUP", new[] { typeof(EquipmentLevelUpPanel) } },
         { "c/UI_CardDraw", new[] { typeof(CardDrawPanel) } },
         { "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/ResourcesBar", new[] { typeof(ResourcesController) } },
-        { "draw/DrawAni", new[] { typeof(DrawAni) } },
-        { "draw/DrawAni:draw1Ani", new[] { typeof(DrawAniEvent) } },
-        { "draw/DrawAni:draw10Ani", new[] { typeof(DrawAniEvent) } },
+        // The draw screen's animation (a placeholder's lookup finds it as the screen's child), with its animation events.
+        { "c/UI_CardDraw:DrawAni", new[] { typeof(DrawAni) } },
+        { "c/UI_CardDraw:DrawAni/draw1Ani", new[] { typeof(DrawAniEvent) } },
+        { "c/UI_CardDraw:DrawAni/draw10Ani", new[] { typeof(DrawAniEvent) } },
         { "c/UI_Shop", new[] { typeof(ShopPanel) } },
         { "UI/UI_Zanzhu", new[] { typeof(SponsorPanel) } },
         { "c/UI_VIP", new[] { typeof(VIPPanel) } },
@@ -47,9 +55,18 @@ public static class Launch
         { "UI/Holiday/HldPatternPlayerReturn", new[] { typeof(HldPatternPlayerReturn) } },
         { "UI/UI_Inventory", new[] { typeof(InventoryPanel) } },
         { "UI/UI_Inventory_Card", new[] { typeof(CustomCardPanel) } },
-        { "draw/ExchangePanel", new[] { typeof(CardExchangePanel) } },
+        { Exchange, new[] { typeof(CardExchangePanel) } },
         { "c/UI_MailBox", new[] { typeof(MailBoxPanel) } },
         { "UI_Friend", new[] { typeof(FriendPanel) } },
+        // The stage map, its stage window, team picker, ranking and sweep, and the battle's hero, its control button and the pause layer.
+        { "c/UI_Map", new[] { typeof(MapPanel) } },
+        { "c/UI_MapStage", new[] { typeof(StagePanel) } },
+        { "c/UI_Formation", new[] { typeof(FormationPanel) } },
+        { "UI/UI_MapRank", new[] { typeof(MapRankPanel) } },
+        { "c/UI_SweepResult", new[] { typeof(SweepResultPaenl) } },
+        { "BoxOpenAni", new[] { typeof(OpenBoxController) } },
+        { "PrefHero", new[] { typeof(HeroController) } },
+        { "PrefHeroController", new[] { typeof(HeroControlPanel) } },
     };
 
     /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
@@ -59,8 +76,9 @@ public static class Launch
         "c/LoginController330:WindowPanel/window_4", "c/LoginController330:WindowPanel/window_6", "c/LoginController330:WindowPanel/window_7",
         "c/LoginController330:WindowPanel/window_8", "c/LoginController330:WindowPanel/window_9", "c/LoginController330:WindowPanel/window_10",
         "UI/UI_Inventory:Left/Scroll View/wrap/row_0", "UI/UI_Inventory:Left/Scroll View/wrap/row_1", "UI/UI_Inventory:Left/Scroll View/wrap/row_2",
-        "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_0",
-        "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_1", "draw/ExchangePanel:window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_2",
+        Exchange + "/window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_0",
+        Exchange + "/window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_1", Exchange + "/window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_2",
+        Exchange + "/window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_3",
         // The rows of the mail and friend lists, and the first line of a mail's goods (the template copied for more).
         "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item0", "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item1",
         "c/UI_MailBox:Mail_a/Scroll View/WrapContent/item2", "c/UI_MailBox:Mail_c/Scroll View/Table/lineGrid/line",
@@ -93,7 +111,9 @@ public static class Launch
             } },
         { "SceneBattle", () =>
             {
-                Make("UI Root/Camera");
+                // The UI camera (BattleSceneController finds it by type) and the battle's world camera (Camera.main).
+                Make("UI Root/Camera", typeof(Camera), typeof(UICamera));
+                Make("Main Camera", typeof(Camera)).tag = "MainCamera";
                 foreach (var path in new[] { "HeroLayer", "TopUI", "Wave", "Time", "TopRight/Pause", "skillAnimationPanel", "stageEvents", "bossGrid" })
                     Make(path);
                 // The controller starts disabled in the scene; its Awake (StartAvg) enables it.
@@ -125,11 +145,13 @@ public static class Launch
             ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
-        // The recharge rows and the gift pack rows run downwards.
-        foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems" })
+        // The recharge rows, the gift pack rows, the mails and the friend lists run downwards.
+        foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
+            "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
+        ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
         // The bag lists its rows downwards; its tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
         var bag = (GameObject)Resources.Load("UI/UI_Inventory");
         bag.transform.Find("Left/Scroll View").GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
@@ -147,6 +169,9 @@ public static class Launch
             rank.itemSlots = new List<GameObject>();
             for (int i = 0; i < 6; i++) rank.itemSlots.Add(rank.transform.Find("slots").GetChild(i).gameObject);
         }
+        // The draw animation's ten card slots.
+        var drawAni = ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find("DrawAni").GetComponent<DrawAni>();
+        for (int i = 0; i < 10; i++) drawAni.card10.Add(drawAni.transform.Find("card10/" + i).gameObject);
         EngineHost.LoadScene(FirstScene);
         EngineHost.RunFor(1f);
     }

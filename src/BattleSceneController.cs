@@ -624,6 +624,7 @@ public class BattleSceneController : MonoBehaviour {
 		if (unityFrame % unityFramesPerLogicFrame != 0) {
 			return;
 		}
+		if (unityFrame % 60 == 0) UnityEngine.Debug.Log("DBG15 tick uf=" + unityFrame + " frame=" + frame + " paused=" + paused + " pf=" + pauseFrames + " fin=" + finished + " ln=" + loadingNext + " t=" + Time.time + " " + string.Join(";", heroes.Select(h => h.name + ":" + h.pos.ToString("0.0") + ":" + (int)h.currentHp + ":" + h.dead + ":" + h.passiveSkills.Count + ":" + (h.skill == null ? "nos" : h.skill.groups.Count + "") + ":" + h.card.baseCard.passive_skill_id.Count)));
 		bool updated = false;
 		if (forRealTime) {
 			updated = updateNetworkTurn();
@@ -1444,6 +1445,7 @@ public class BattleSceneController : MonoBehaviour {
 	private IEnumerator finishWithDelay(bool win)
 	{
 		ended = true;
+		UnityEngine.Debug.Log("DBG15 finish " + win + " frame=" + frame + " fps=" + fps + " " + string.Join(";", heroes.Select(h => h.name + ":" + h.pos + ":" + h.currentHp + ":" + h.dead)));
 		if(GuideManager.Instance.guideing == true) {
 			yield return new WaitForSeconds(0.4f);
 		}

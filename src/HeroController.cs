@@ -2093,7 +2093,7 @@ public class HeroController : MonoBehaviour
         {
             string path = Util.GetSkinPathWithId(id, card.hero != null ? card.hero.skin_id : 0, SkinType.Skeleton);
 
-            SkeletonDataAsset dataAsset = ResLoader.Load(path) as SkeletonDataAsset;
+            SkeletonDataAsset dataAsset = ResLoader.Load<SkeletonDataAsset>(path);
 
             skeletonAnimation.skeletonDataAsset = dataAsset;
             transform.localScale = new Vector3(card.baseCard.size, 1.0f, 1.0f);

@@ -26,11 +26,9 @@ public class InventoryTests
             Commands.Run("click " + Windows + "window_2/btn");
             Commands.Run("type " + Windows + "window_3/Label_2 tester01");
             Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
-            var sdk = GameObject.Find("sdk_listener"); sdk.name = "x";
             Commands.Run("click " + Windows + "window_3/btn_1");
-            sdk.name = "sdk_listener";
             Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
+            Commands.Run("click " + Login + "listPanel/scroll/WrapContent/0/0");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
             Assert.Equal("Main", EngineHost.ActiveScene);

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 [Collection("engine")]
 public class VipTests
@@ -13,12 +12,16 @@ public class VipTests
     const string Main = Base + "MainUIPanel";
     const string Vip = Base + "UI_VIP/";
     const string Rows = Vip + "library/Items/Scroll View/WrapContent/";
+    const string Gift = Base + "UI_Gift/";
+    const string Events = Base + "UI_Events/";
+    const string Fund = Events + "Patterns/HldPatternFund/Panel/Table/";
+    const string Pack = Events + "Patterns/HldPatternPlayerReturn/";
 
-    readonly ITestOutputHelper output;
-    public VipTests(ITestOutputHelper output) { this.output = output; }
-
-    /// <summary>Runs the job against a fresh stand-in: a new account past the tutorial, in the main city.</summary>
-    static void Play(Action<GameServer.World> job)
+    /// <summary>
+    /// Starts the game against a fresh stand-in and reaches the main city: as a new account past
+    /// the tutorial, or logged in as one of the world's accounts.
+    /// </summary>
+    static void Play(string account, bool register, Action<GameServer.World, GameServer.Player> job)
     {
         var server = GameServer.GameServerHost.Start(0);
         try
@@ -29,17 +32,28 @@ public class VipTests
             Commands.Run("call " + Login + " WarningFinished");
             Commands.Run("click " + Windows + "window_2/Label_3");
             Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("click " + Windows + "window_3/btn_2");
-            Commands.Run("type " + Windows + "window_4/Label_2 vipfan01");
-            Commands.Run("type " + Windows + "window_4/Label_3 secret99");
-            Commands.Run("type " + Windows + "window_4/Label_4 secret99");
-            Commands.Run("click " + Windows + "window_4/btn_1");
+            if (register)
+            {
+                Commands.Run("click " + Windows + "window_3/btn_2");
+                Commands.Run("type " + Windows + "window_4/Label_2 " + account);
+                Commands.Run("type " + Windows + "window_4/Label_3 secret99");
+                Commands.Run("type " + Windows + "window_4/Label_4 secret99");
+                Commands.Run("click " + Windows + "window_4/btn_1");
+            }
+            else
+            {
+                Commands.Run("type " + Windows + "window_3/Label_2 " + account);
+                Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
+                Commands.Run("click " + Windows + "window_3/btn_1");
+            }
             Commands.Run("click " + Login + "basePanel/area");
             Commands.Run("click " + Login + "listPanel/black");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
             Assert.Equal("Main", EngineHost.ActiveScene);
-            job(server.World);
+            GameServer.Player me;
+            lock (server.World) me = server.World.Players.Find(p => p.Uid == server.World.FindAccount(account).Uid);
+            job(server.World, me);
         }
         finally
         {
@@ -48,44 +62,144 @@ public class VipTests
         }
     }
 
-    static GameServer.Player Me(GameServer.World w)
-    {
-        lock (w) return w.Players.Find(p => p.Uid == w.FindAccount("vipfan01").Uid);
-    }
+    static int Jewels(GameServer.World w, GameServer.Player p) { lock (w) return p.SysJewel + p.UserJewel; }
 
-    static string Tree(Transform t, int d)
-    {
-        var sb = new System.Text.StringBuilder();
-        sb.Append(' ', d * 2).Append(t.name).Append(t.gameObject.activeSelf ? "" : " (off)");
-        foreach (var c in t.gameObject.GetComponents<Component>()) sb.Append(" [").Append(c.GetType().Name).Append(']');
-        foreach (var l in t.gameObject.GetComponents<UILabel>()) sb.Append(" label=\"").Append(l.text).Append('"');
-        sb.AppendLine();
-        for (int i = 0; i < t.childCount; i++) sb.Append(Tree(t.GetChild(i), d + 1));
-        return sb.ToString();
-    }
-
+    /// <summary>VIP screen: level, exp to the next level and the recharge rows; buying one orders it, the bridge answers unpaid, nothing is given.</summary>
     [Fact]
-    public void Scratch()
+    public void RechargeRowOrdersButUnpaidGivesNothing()
     {
-        var sw = new System.IO.StringWriter();
-        var old = Console.Out;
-        Console.SetOut(sw);
-        try
+        Play("vipfan01", true, (w, me) =>
         {
-            Play(w =>
+            Commands.Run("call " + Main + " OnRecharge");
+            string title = Commands.Run("show " + Vip + "TitileBar");
+            Assert.Contains("exp label=\"0/60\"", title);
+            Assert.Contains("再获得60经验可升级至VIP1", title);
+            Assert.Contains("Label_1 label=\"300钻石\"", Commands.Run("show " + Rows + "1"));
+            Assert.Contains("今日特惠", Commands.Run("show " + Rows + "3"));
+
+            Commands.Run("click " + Rows + "1/btn");
+            Commands.Run("wait 3");
+            lock (w)
             {
-                foreach (var line in System.IO.File.ReadAllLines("/tmp/job11/scratch.txt"))
-                {
-                    if (line.StartsWith("#")) continue;
-                    sw.WriteLine("> " + line);
-                    if (line.StartsWith("tree ")) { sw.WriteLine(Tree(EngineHost.FindPath(line.Substring(5)).transform, 0)); continue; }
-                    if (line.StartsWith("paid")) { lock (w) sw.WriteLine("paid " + w.MarkPaid(w.Orders.Last().OrderId)); continue; }
-                    if (line.StartsWith("me")) { lock (w) { var p = Me(w); sw.WriteLine($"me vip={p.Vip} exp={p.VipExp} jewel={p.SysJewel}+{p.UserJewel} gold={p.Gold} card={p.MonthCardId} orders={w.Orders.Count}"); } continue; }
-                    if (line.StartsWith("give ")) { lock (w) { Me(w).SysJewel += int.Parse(line.Substring(5)); } continue; }
-                    Commands.Run(line);
-                }
-            });
-        }
-        finally { Console.SetOut(old); output.WriteLine(sw.ToString()); }
+                Assert.Equal("vip_sdkpay", w.Orders.Single().Service);
+                Assert.False(w.Orders.Single().Paid);
+                Assert.Equal(0, me.VipExp);
+            }
+            Assert.Equal(0, Jewels(w, me));
+            Assert.Contains("exp label=\"0/60\"", Commands.Run("show " + Vip + "TitileBar"));
+        });
+    }
+
+    /// <summary>A paid order (the test's own call) is fed through player_alive and vip_open; the monthly card then held can't be bought again.</summary>
+    [Fact]
+    public void PaidMonthlyCardIsFedAndRefusedAgain()
+    {
+        Play("vipfan02", true, (w, me) =>
+        {
+            Commands.Run("call " + Main + " OnRecharge");
+            Commands.Run("click " + Rows + "2/btn");
+            lock (w) Assert.True(w.MarkPaid(w.Orders.Single().OrderId));
+            Commands.Run("wait 16");
+
+            Assert.Contains("exp label=\"300/1000\"", Commands.Run("show " + Vip + "TitileBar"));
+            Assert.Contains("月卡剩余30天", Commands.Run("show " + Rows + "2"));
+            Assert.Equal(300, Jewels(w, me));
+
+            Commands.Run("click " + Rows + "2/btn");
+            Assert.Contains("月卡剩余天数较多，暂时无法购买", Commands.Run("show " + Vip.TrimEnd('/')));
+            lock (w) Assert.Single(w.Orders);
+        });
+    }
+
+    /// <summary>Gift packs: the list with prices and limits, a pack's rewards, its purchase ordered and left unpaid.</summary>
+    [Fact]
+    public void GiftPackOrdersButUnpaidGivesNothing()
+    {
+        Play("giftfan01", true, (w, me) =>
+        {
+            Commands.Run("call " + Main + " OnGift");
+            string list = Commands.Run("show " + Gift + "PurchaseItems");
+            Assert.Contains("name label=\"新手礼包\"", list);
+            Assert.Contains("price label=\"￥30\"", list);
+            Assert.Contains("可购买1/1次", list);
+
+            Commands.Run("click " + Gift + "PurchaseItems/WrapContent/0/item_0");
+            Assert.Contains("label=\"10000\"", Commands.Run("show " + Gift + "Popup"));
+            Commands.Run("click " + Gift + "Popup/btn");
+            Commands.Run("wait 3");
+            lock (w)
+            {
+                Assert.Equal("gift_sdkpaygift", w.Orders.Single().Service);
+                Assert.Empty(me.Gifts);
+                Assert.Equal(0, me.Gold);
+            }
+            Assert.Equal(0, Jewels(w, me));
+        });
+    }
+
+    /// <summary>Funds: the growth fund's purchase is ordered and left unpaid; the newbie fund is bought for 2000 diamonds and its level reward taken.</summary>
+    [Fact]
+    public void GrowthFundUnpaidAndDiamondFundBought()
+    {
+        Play("comeback01", false, (w, me) =>
+        {
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Events + "Scroll View/Grid/bar");
+            Assert.Contains("label=\"￥68\"", Commands.Run("show " + Fund + "3_bar"));
+            Commands.Run("click " + Fund + "3_bar/btn");
+            lock (w)
+            {
+                Assert.Equal("active_sdkpayfund", w.Orders.Single().Service);
+                Assert.False(me.ActiveStatus.ContainsKey("25"));
+            }
+            Assert.Equal(2500, Jewels(w, me));
+
+            Commands.Run("click " + Events + "Scroll View/Grid/bar(Clone)");
+            Commands.Run("click " + Fund + "3_bar/btn");
+            Commands.Run("click " + Events + "是否花费2000钻石购买基金？/btns/btn_ok");
+            Commands.Run("click " + Fund + "4_Grid_Task/bar/btn");
+            Assert.Contains("领取时间: 永久", Commands.Run("show " + Fund + "1_dateLabel"));
+            Assert.Equal(1000, Jewels(w, me));
+            lock (w) Assert.Equal(new[] { "0", "10" }, me.ActiveStatus["16"]);
+            Commands.Run("click " + Events + "Black");
+            Assert.Contains("value label=\"1000\"", Commands.Run("show " + Main + "/TopRight/ResourcesBar"));
+        });
+    }
+
+    /// <summary>Without 2000 diamonds the newbie fund's buy button only offers the recharge screen; nothing is sent.</summary>
+    [Fact]
+    public void DiamondFundRefusedWithoutDiamonds()
+    {
+        Play("fundfan01", true, (w, me) =>
+        {
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Events + "Scroll View/Grid/bar(Clone)");
+            Commands.Run("click " + Fund + "3_bar/btn");
+            Assert.Contains("钻石不足，是否前往充值？", Commands.Run("show " + Events.TrimEnd('/')));
+            lock (w) Assert.False(me.ActiveStatus.ContainsKey("16"));
+        });
+    }
+
+    /// <summary>Returning-player packs: the free pack for the days away, then the paid one for its diamonds.</summary>
+    [Fact]
+    public void ReturningPlayerTakesFreeThenPaidPack()
+    {
+        Play("comeback01", false, (w, me) =>
+        {
+            Commands.Run("click " + Main + "/Left/Left/btn");
+            Assert.Contains("label=\"回归奖励\"", Commands.Run("show " + Events + "box"));
+            Commands.Run("click " + Pack + "get/btn_get");
+            Assert.Contains("Cost label=\"300\"", Commands.Run("show " + Pack + "pay"));
+            Commands.Run("click " + Pack + "pay/btn_pay");
+            Commands.Run("click " + Events + "是否消耗300钻石，购买礼包/btns/btn_ok");
+            Assert.Contains("got_tx", Commands.Run("show " + Pack + "pay"));
+            lock (w)
+            {
+                Assert.Equal(1, me.Recall.free);
+                Assert.Equal(1, me.Recall.pay);
+                Assert.Equal(20000 + 5000 + 30000, me.Gold);
+            }
+            Assert.Equal(2500 + 100 - 300, Jewels(w, me));
+        });
     }
 }

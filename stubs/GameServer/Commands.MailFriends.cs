@@ -6,7 +6,7 @@ namespace GameServer
 {
     public static partial class Commands
     {
-        internal static class MailFriends
+        public static class MailFriends
         {
             public const int NoMail = 20301, NotFriend = 20302, Already = 20303, NoApply = 20304, TooSoon = 20305, NoHero = 20306;
             /// <summary>Days a mail is kept; hours between two visits of one friend; stamina a visit gives; friendship points a gain gives.</summary>
@@ -19,7 +19,7 @@ namespace GameServer
             public static object MailOpen(World w, Request r)
             {
                 long now = World.Now;
-                r.Player.Mails.RemoveAll(m => m.sendtime + MailDays * 86400L <= now); System.Console.WriteLine("DBG mail_open " + r.Player.Id + " " + r.Player.Mails.Count);
+                r.Player.Mails.RemoveAll(m => m.sendtime + MailDays * 86400L <= now);
                 r.Player.Mails.ForEach(m => m.delcd = (int)(m.sendtime + MailDays * 86400L - now));
                 return new { mails = r.Player.Mails.OrderByDescending(m => m.sendtime).ThenByDescending(m => m.mailid).ToList() };
             }

@@ -27,8 +27,9 @@ namespace GameServer
             public static void Seed(World w)
             {
                 int now = (int)World.Now;
-                w.Actives.Add(new ActiveInfo { id = 101, active_type = 16, active_order = 1, start_time = now - Day, end_time = now + 30 * Day });
-                w.Actives.Add(new ActiveInfo { id = 102, active_type = 25, active_order = 2, active_name = "HldPatternFund", content = "str_10630", start_time = now - Day, end_time = now + 30 * Day });
+                // The two funds come first in the events list (bar, then bar(Clone)).
+                w.Actives.Add(new ActiveInfo { id = 101, active_type = 16, active_order = -1, start_time = now - Day, end_time = now + 30 * Day });
+                w.Actives.Add(new ActiveInfo { id = 102, active_type = 25, active_order = -2, active_name = "HldPatternFund", content = "str_10630", start_time = now - Day, end_time = now + 30 * Day });
                 w.Actives.Add(new ActiveInfo { id = 103, active_type = 24, active_order = 3, active_name = "HldPatternPlayerReturn", start_time = now - Day, end_time = now + 30 * Day });
                 w.Gifts.Add(new GiftInfo { id = 1, gift_id = "gift_starter", gift_name = "新手礼包", gift_order = 1, start_time = now - Day, end_time = now + 30 * Day,
                     json_info = "{\"reset_count_type\":0,\"count\":1,\"exist_day\":30,\"award\":{\"money\":\"10000,100,0,0,0,0,0\"}}" });
@@ -106,7 +107,7 @@ namespace GameServer
                 var g = w.Gifts.Find(o => o.id == r.Int("id")) ?? throw new ServerError(BadRequest, "No such gift");
                 var detail = JObject.Parse(g.json_info);
                 int limit = (int?)detail["count"] ?? -1;
-                if (limit > 0 && GiftRecord(r.Player, g).count >= limit) throw new ServerError(SoldOut, "Sold out");
+                if (limit > 0 && r.Player.Gifts.Exists(o => o.id == g.id && o.count >= limit)) throw new ServerError(SoldOut, "Sold out");
                 var order = w.NewOrder(r.Player, r.Service, r["id"], paid =>
                 {
                     var rec = GiftRecord(paid, g);
@@ -138,12 +139,10 @@ namespace GameServer
             public static object PayFund(World w, Request r)
             {
                 if (Row("purchase_fund", r.Int("id")) == null) throw new ServerError(BadRequest, "No such fund");
-                if (Status(r.Player, Fund).FirstOrDefault() == "1") throw new ServerError(Taken, "Already bought");
+                if (r.Player.ActiveStatus.TryGetValue(Fund, out var s) && s.Contains("1")) throw new ServerError(Taken, "Already bought");
                 var order = w.NewOrder(r.Player, r.Service, r["id"], paid =>
                 {
-                    var s = Status(paid, Fund);
-                    s.Clear();
-                    s.Add("1");
+                    paid.ActiveStatus[Fund] = new List<string> { "1" };
                 });
                 return new { orderid = order.OrderId };
             }
