@@ -38,6 +38,7 @@ public static class Launch
         { "UI/CardDetail/SkillPanel", new[] { typeof(CardSkillPanel) } },
         { "UI/CardDetail/BrowsePanel", new[] { typeof(CardBrowsePanel) } },
         { "UI/CardDetail/BondsPanel", new[] { typeof(BondsPanel) } },
+        { "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View/WrapContent/0", new[] { typeof(UIWidget) } },
         { "UI/CardDetail/ChooseEquipment", new[] { typeof(EquipmentChoosePanel) } },
         { "UI/CardDetail/EquipLevelUP", new[] { typeof(EquipmentLevelUpPanel) } },
         { "c/UI_CardDraw", new[] { typeof(CardDrawPanel) } },
@@ -75,6 +76,9 @@ public static class Launch
         "c/LoginController330:WindowPanel/window_0", "c/LoginController330:WindowPanel/window_2", "c/LoginController330:WindowPanel/window_3",
         "c/LoginController330:WindowPanel/window_4", "c/LoginController330:WindowPanel/window_6", "c/LoginController330:WindowPanel/window_7",
         "c/LoginController330:WindowPanel/window_8", "c/LoginController330:WindowPanel/window_9", "c/LoginController330:WindowPanel/window_10",
+        // The shop's item rows (the first is the one it selects).
+        "c/UI_Shop:rightbox/library/records/Scroll View/WrapContent/item (0)", "c/UI_Shop:rightbox/library/records/Scroll View/WrapContent/item (1)",
+        "c/UI_Shop:rightbox/library/records/Scroll View/WrapContent/item (2)",
         "UI/UI_Inventory:Left/Scroll View/wrap/row_0", "UI/UI_Inventory:Left/Scroll View/wrap/row_1", "UI/UI_Inventory:Left/Scroll View/wrap/row_2",
         Exchange + "/window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_0",
         Exchange + "/window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_1", Exchange + "/window_2/Formation/Buttom/Container/Scroll View/WrapContent/card_2",
@@ -88,6 +92,8 @@ public static class Launch
         "UI_Friend:tabs/1", "UI_Friend:tabs/2", "UI_Friend:tabs/3",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
+        // The stage ranking's rows.
+        "UI/UI_MapRank:scroll/WrapContent/item0", "UI/UI_MapRank:scroll/WrapContent/item1", "UI/UI_MapRank:scroll/WrapContent/item2",
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -145,9 +151,9 @@ public static class Launch
             ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
-        // The recharge rows, the gift pack rows, the mails and the friend lists run downwards.
+        // The recharge rows, the gift pack rows, the mails, the friend lists and the shop's rows run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
-            "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView" })
+            "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };

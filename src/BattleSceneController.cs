@@ -435,8 +435,8 @@ public class BattleSceneController : MonoBehaviour {
         GameObject.Find("Time").GetComponent<UILabel>().text = battle != null ?
             (battle.time != 0 ? battle.time.ToString() : "90") : "90";
     	// The random seed combines the battle id hash with the seed, so replays and both raid
-    	// clients share the same sequence.
-    	random = new Helix.Random(battle != null ? battle.id.GetHashCode() + battle.seed : 0);
+    	// clients share the same sequence (a hash of the id's characters: string.GetHashCode differs per process).
+    	random = new Helix.Random(battle != null ? battle.id.Aggregate(0, (h, c) => h * 31 + c) + battle.seed : 0);
     	if (battle != null)
     		report = new BattleReport(battle.heroes, battle.id, battle.leftHelper == null ? 0 : battle.leftHelper.hero.heroid);
     	startBattle(battle.heroes, battle.wave, battle.size, battle.leftHelper, battle.rightHelper);
@@ -624,7 +624,6 @@ public class BattleSceneController : MonoBehaviour {
 		if (unityFrame % unityFramesPerLogicFrame != 0) {
 			return;
 		}
-		if (unityFrame % 60 == 0) UnityEngine.Debug.Log("DBG15 tick uf=" + unityFrame + " frame=" + frame + " paused=" + paused + " pf=" + pauseFrames + " fin=" + finished + " ln=" + loadingNext + " t=" + Time.time + " " + string.Join(";", heroes.Select(h => h.name + ":" + h.pos.ToString("0.0") + ":" + (int)h.currentHp + ":" + h.dead + ":" + h.passiveSkills.Count + ":" + (h.skill == null ? "nos" : h.skill.groups.Count + "") + ":" + h.card.baseCard.passive_skill_id.Count)));
 		bool updated = false;
 		if (forRealTime) {
 			updated = updateNetworkTurn();
@@ -1445,7 +1444,6 @@ public class BattleSceneController : MonoBehaviour {
 	private IEnumerator finishWithDelay(bool win)
 	{
 		ended = true;
-		UnityEngine.Debug.Log("DBG15 finish " + win + " frame=" + frame + " fps=" + fps + " " + string.Join(";", heroes.Select(h => h.name + ":" + h.pos + ":" + h.currentHp + ":" + h.dead)));
 		if(GuideManager.Instance.guideing == true) {
 			yield return new WaitForSeconds(0.4f);
 		}
@@ -2483,7 +2481,7 @@ public class BattleSceneController : MonoBehaviour {
 			if (mapConfig != null)
 				map = (GameObject)Instantiate(ResLoader.Load<GameObject>("battle/map/" + mapConfig.name + "_p"));
 		}
-		random = new Helix.Random( battle != null ? battle.id.GetHashCode() : 0);
+		random = new Helix.Random( battle != null ? battle.id.Aggregate(0, (h, c) => h * 31 + c) : 0);
 		battle.heroes = left;
 		startBattle(left, right, battle.size, battle.leftHelper, battle.rightHelper);
         loadingNext = false;

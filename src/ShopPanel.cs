@@ -97,11 +97,7 @@ public class ShopPanel : MonoBehaviour
     /// </summary>
     private void cdTimeReduce()
     {
-        if(shop == null)
-        {
-            return;
-        }
-        if (shop.shopType == ShopBase.ShopType.Activity && gameObject.activeInHierarchy)
+        if (shop != null && shop.shopType == ShopBase.ShopType.Activity && gameObject.activeInHierarchy)
         {
             if (TimeManager.Instance.NowIntServer >= shop.nextUpdateTime)
             {

@@ -65,6 +65,7 @@ public class HeroesTests
         {
             var pf = Resources.Load<GameObject>("UI/CardPackageList");
             Tree(pf.transform, 0); var cl = NGUITools.AddChild(EngineHost.FindPath("UI Root"), pf); Tree(cl.transform, 0);
+            Console.WriteLine("DBG2 " + (Data.Material.create(1101) == null) + " " + string.Join(",", me.Heroes[0].ranks.Select(r => r.item_key)) + " " + string.Join(",", PlayerData.Instance.originCards[0].hero.ranks.Select(r => r.item_key)));
             Console.WriteLine("DBG " + pf.transform.childCount + " " + (pf.transform.childCount > 0 ? pf.transform.GetChild(0).name : "") + " " + pf.GetComponentsInChildren<MyWrapContent>(true).Length);
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job8/scratch.txt"))
             {

@@ -155,7 +155,7 @@ public class MailFriendsTests
             Commands.Run("call " + Friend + "tabs/2 OnTabChanged");
             string found = Friend + "add/ScrollView/wrap/";
             Commands.Run("type " + Friend + "add/search ");
-            Assert.Equal("请输入玩家名称", EngineHost.FindPath(Friend + "add/search").GetComponent<UIInput>().defaultText);
+            Assert.Contains("search label=\"请输入玩家名称\" input=\"\"", Commands.Run("show " + Friend + "add"));
             Assert.Contains("name label=\"Rival\"", Commands.Run("show " + found));
             Commands.Run("type " + Friend + "add/search riv");
             Assert.Equal("item1", Commands.Run("show " + found + "item1").Trim());

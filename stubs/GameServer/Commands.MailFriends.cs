@@ -137,7 +137,6 @@ namespace GameServer
             public static object Search(World w, Request r)
             {
                 string name = r["playername"].Trim();
-                if (name == "") throw new ServerError(BadRequest, "str_10682");
                 return new { players = w.Players.Where(o => o != r.Player && o.GsId == r.Player.GsId && o.Name.Contains(name, System.StringComparison.OrdinalIgnoreCase)).Select(Someone).ToList() };
             }
 
@@ -196,7 +195,6 @@ namespace GameServer
             public static object SendMail(World w, Request r)
             {
                 var f = MyFriend(w, r);
-                if (r["content"].Trim() == "") throw new ServerError(BadRequest, "Missing content");
                 w.SendMail(f, r.Player, r.Player.Name, r["content"]);
                 return new { sent = 1 };
             }

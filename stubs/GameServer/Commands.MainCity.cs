@@ -45,9 +45,9 @@ namespace GameServer
             static float LevelValue(JToken map, string kind, int lv) => map[kind] is JArray a && a.Count > 0 ? (float)a[Math.Min(lv, a.Count - 1)] : 0;
 
             /// <summary>
-            /// Buys a sponsor's gold or stamina with diamonds: the VIP level's count of purchases a day,
-            /// each at the next price of the cost list, for the amount of the player's level and the
-            /// sponsor's level.
+            /// Buys a sponsor's gold or stamina with diamonds: the VIP level's count of purchases (not reset
+            /// while the world runs), each at the next price of the cost list, for the amount of the
+            /// player's level and the sponsor's level.
             /// </summary>
             public static object SponsorJewel(World w, Request r)
             {

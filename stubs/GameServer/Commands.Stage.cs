@@ -15,6 +15,8 @@ namespace GameServer
         public readonly HashSet<string> Boxes = new HashSet<string>();
         public Fight Fighting;
         public List<int> UsedFriendHeroes = new List<int>();
+        /// <summary>Where fight seeds come from (a test seeds it to replay the same battles).</summary>
+        public Random Dice = new Random();
     }
 
     public static partial class Commands
@@ -24,7 +26,6 @@ namespace GameServer
             public const int Locked = 20301, NoTimes = 20302, NoAp = 20303, NoFight = 20304, NotSweepable = 20305, NoStars = 20306, NoJewel = 20307;
             /// <summary>Diamonds for a new day's attempts (the price the stage window shows).</summary>
             public const int TimesPrice = 50, SweepLevel = 12;
-            static readonly Random random = new Random();
 
             static JObject Map(int map, int type) => Heroes.Row("tuitu_mapinfo", map + "_" + type);
             static JObject StageRow(int map, int type, int stage) => Heroes.Row("tuitu_stageinfo", map + "_" + type + "_" + stage) ?? throw new ServerError(BadRequest, "No such stage");
@@ -123,7 +124,7 @@ namespace GameServer
             {
                 var p = r.Player; var row = StageRow(r.Int("mapid"), r.Int("type"), r.Int("stageid"));
                 CheckFight(p, r, row, 1);
-                int seed; lock (random) seed = random.Next(1, int.MaxValue);
+                int seed = p.Stage.Dice.Next(1, int.MaxValue);
                 p.Stage.Fighting = new StageState.Fight { Key = Key(r), Seed = seed };
                 return new { random_number = seed };
             }
@@ -171,7 +172,7 @@ namespace GameServer
                 for (int i = 1; i <= count; i++)
                 {
                     p.Ap -= ap; rec.Used++;
-                    int seed; lock (random) seed = random.Next(1, int.MaxValue);
+                    int seed = p.Stage.Dice.Next(1, int.MaxValue);
                     var (gold, exp) = Reward(p, row, seed);
                     results.Add(new { sn = i, gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] });
                 }
