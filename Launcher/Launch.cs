@@ -90,6 +90,9 @@ public static class Launch
         "UI_Friend:add/ScrollView/wrap/item0", "UI_Friend:add/ScrollView/wrap/item1", "UI_Friend:add/ScrollView/wrap/item2",
         "UI_Friend:approval/ScrollView/wrap/item0", "UI_Friend:approval/ScrollView/wrap/item1", "UI_Friend:approval/ScrollView/wrap/item2",
         "UI_Friend:tabs/1", "UI_Friend:tabs/2", "UI_Friend:tabs/3",
+        // The award slots of a returning-player pack and of a fund's task row.
+        "UI/Holiday/HldPatternPlayerReturn:items_grid/0", "UI/Holiday/HldPatternPlayerReturn:items_grid/1", "UI/Holiday/HldPatternPlayerReturn:items_grid/2",
+        "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/0", "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
         // The stage ranking's rows.

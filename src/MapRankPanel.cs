@@ -254,7 +254,7 @@ public class MapRankPanel : MonoBehaviour {
     }
 
     UIToggle toggle1 { get { return tab1.GetComponent<UIToggle>(); } }
-    UIToggle toggle2 { get { return tab1.GetComponent<UIToggle>(); } }
+    UIToggle toggle2 { get { return transform.Find("Taps/2").GetComponent<UIToggle>(); } }
     MyWrapContent wrap { get { return Util.GetComponetSafe<MyWrapContent>(transform.Find("scroll/WrapContent")); } }
     UIScrollView scroll { get { return Util.GetComponetSafe<UIScrollView>(transform.Find("scroll")); } }
 }

@@ -121,7 +121,7 @@ public class InventoryTests
             }
 
             Assert.Contains("Cost label=\"免费\"", Run("show " + Exchange + "window_1"));
-            Run("click " + Exchange + "window_1/btn", "click UI Root/Camera/是否免费刷新兑换列表？/btns/btn_ok");
+            Run("click " + Exchange + "window_1/btn", "click " + Base + "是否免费刷新兑换列表？/btns/btn_ok");
             Assert.Contains("card texture=20101", Run("show " + Exchange + "window_1/card_1"));
             Assert.Contains("Cost label=\"20\"", Run("show " + Exchange + "window_1"));
         });
@@ -134,9 +134,9 @@ public class InventoryTests
         Play((w, me) =>
         {
             OpenExchange();
-            string alert = Run("click " + Exchange + "window_1/btn", "show UI Root/Camera");
+            string alert = Run("click " + Exchange + "window_1/btn", "show " + Base);
             Assert.Contains("是否花费20", alert);
-            Run("click UI Root/Camera/" + alert.Split('\n').First(l => l.Contains("是否花费20")).Trim() + "/btns/btn_ok");
+            Run("click " + Base + alert.Split('\n').First(l => l.Contains("是否花费20")).Trim() + "/btns/btn_ok");
             Assert.Contains("card texture=20301", Run("show " + Exchange + "window_1/card_1"));
             lock (w) Assert.Equal(0, me.Exchange.BuyTms);
         }, me =>

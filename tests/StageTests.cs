@@ -59,7 +59,7 @@ public class StageTests
     {
         var log = new System.IO.StreamWriter("/tmp/job15/test.txt") { AutoFlush = true };
         Console.SetOut(log);
-        Play(p => { Stars(p, "1_1_1", 2); Stars(p, "1_1_2", 3); p.Vip = 1; }, (w, me) =>
+        Play(p => { Stars(p, "1_1_1", 2); Stars(p, "1_1_2", 3); p.Vip = 1; p.SysJewel = 120; p.Heroes.ForEach(h => h.lv = 12); p.Stage.Records["1_1_2"].Used = 3; }, (w, me) =>
         {
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job15/scratch.txt"))
             {

@@ -15,7 +15,7 @@ namespace GameServer
         internal static class Vip
         {
             public const int NotYet = 20201, Taken = 20202, SoldOut = 20203;
-            public const string NewbieFund = "16", Recall = "24", Fund = "25";
+            public const string NewbieFund = "16", Fund = "25";
             /// <summary>Diamonds the newbie fund costs, as its pane says.</summary>
             public const int NewbieFundCost = 2000;
             const int Day = 86400;
