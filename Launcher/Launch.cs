@@ -68,6 +68,14 @@ public static class Launch
         { "BoxOpenAni", new[] { typeof(OpenBoxController) } },
         { "PrefHero", new[] { typeof(HeroController) } },
         { "PrefHeroController", new[] { typeof(HeroControlPanel) } },
+        // The guild screen and the chat panel that the main city adds under the UI camera.
+        { "c/UI_Guild", new[] { typeof(GuildPanel) } },
+        { "c/UI_Guild:ResourcesBar", new[] { typeof(ResourcesController) } },
+        { "MainLeftChat", new[] { typeof(GuildChatPanel) } },
+        // The gem screen: its entry page, and the expedition page it loads with its two lists.
+        { "UI/UI_Jiejing", new[] { typeof(GemPanel) } },
+        { "UI/Gem/Explore:Task/Scroll View/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/Gem/Explore:Card/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
     };
 
     /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
@@ -95,8 +103,13 @@ public static class Launch
         "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/0", "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
+        // The guild screen's four fixed children (its panel switch leaves the first four alone): the chat side, the resource bar, the back button and the backdrop.
+        "c/UI_Guild:Left", "c/UI_Guild:ResourcesBar", "c/UI_Guild:TopLeft", "c/UI_Guild:bg",
         // The stage ranking's rows.
         "UI/UI_MapRank:scroll/WrapContent/item0", "UI/UI_MapRank:scroll/WrapContent/item1", "UI/UI_MapRank:scroll/WrapContent/item2",
+        // The gem expedition's stage and hero rows.
+        "UI/Gem/Explore:Task/Scroll View/Scroll View/wrap/item0", "UI/Gem/Explore:Task/Scroll View/Scroll View/wrap/item1",
+        "UI/Gem/Explore:Card/Scroll View/wrap/item0", "UI/Gem/Explore:Card/Scroll View/wrap/item1", "UI/Gem/Explore:Card/Scroll View/wrap/item2",
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -137,6 +150,8 @@ public static class Launch
     public static void Start(int serverPort)
     {
         EngineHost.Reset();
+        // A fresh start holds no player yet (the bag's counts add up at load).
+        PlayerData.Clear();
         DataTables.Write(serverPort);
         foreach (var scene in scenes) EngineHost.RegisterScene(scene.Key, scene.Value);
         foreach (var child in prefabChildren)
@@ -160,6 +175,7 @@ public static class Launch
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
+        ((GameObject)Resources.Load("c/UI_Guild")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.GuildPoint, ResType.Gold, ResType.Diamond };
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
         // The bag lists its rows downwards; its tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
         var bag = (GameObject)Resources.Load("UI/UI_Inventory");

@@ -108,6 +108,8 @@ public class GemPanel : MonoBehaviour {
         {
             if (code != 0) return;
             gem_open = obj;
+            GemChapter.create(0);
+            chapters = GemChapter.items.Values.OrderBy(o => o.id).ToList();
             ReloadBonds();
             // The explore view is refreshed only if it already exists and is showing. Checking
             // Find first avoids creating it.

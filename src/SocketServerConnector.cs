@@ -82,8 +82,8 @@ public class SocketServerConnector
             {
                 client = new WebSocket(url);
                 registEvent();
-                // Connect blocks until the handshake ends; the chat connector uses ConnectAsync
-                // instead.
+                // Connect blocks until the handshake ends; the chat connector connects on a worker
+                // thread instead.
                 client.Connect();
             }
             catch (Exception)
@@ -112,9 +112,9 @@ public class SocketServerConnector
 	{
 		if (client == null)
 			return;
-		// Closing runs asynchronously, but the client is dropped at once and all registered
+		// Closing runs on a worker thread, but the client is dropped at once and all registered
 		// handlers are cleared, so they must be registered again after create.
-		client.CloseAsync();
+		new System.Threading.Thread(client.Close) { IsBackground = true }.Start();
 		client = null;
 		handlers.Clear();
 	}
@@ -142,7 +142,8 @@ public class SocketServerConnector
 		// With no client the data is dropped and completedAction is not called.
 		if (client == null)
 			return;
-        client.SendAsync(data, completedAction);
+        client.Send(data);
+        if (completedAction != null) completedAction(true);
 	}
 
 	/// <summary>
@@ -318,8 +319,8 @@ public class ChatSocketConnector : SocketServerConnector
 				client = new WebSocket(url);
 				registEvent();
                 // Returns before the connection is open; isAlive reports false until the handshake
-                // completes.
-                client.ConnectAsync();
+                // completes on the worker thread.
+                new System.Threading.Thread(client.Connect) { IsBackground = true }.Start();
 			}
 			catch (Exception)
 			{

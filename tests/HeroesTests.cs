@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -48,6 +49,200 @@ public class HeroesTests
             server.Stop();
             EngineHost.Reset();
         }
+    }
+
+    const string Base = "UI Root/Camera/CityMainUIBase/";
+    const string Grid = Base + "UI_CardPackage/CardPackageList/Scroll View/Grid/0/";
+    const string Detail = Base + "UI_CardDetail/";
+
+    /// <summary>Opens the card list and the detail of its second card (the level 8 swordsman: cards sort by colour, then power).</summary>
+    static void OpenSwordsman()
+    {
+        Commands.Run("call " + Main + " OnCard");
+        Commands.Run("click " + Grid + "1");
+        Assert.Contains("name label=\"见习剑士\"", Commands.Run("show " + Detail + "InfoPanel/title"));
+    }
+
+    static GameServer.Hero Swordsman(GameServer.World w, GameServer.Player me) { lock (w) return me.Heroes.Find(h => h.card_key == "50401"); }
+
+    [Fact]
+    public void CardListFiltersSortsAndOpensDetail()
+    {
+        Play((w, me) =>
+        {
+            Commands.Run("call " + Main + " OnCard");
+            string list = Commands.Run("show " + Grid);
+            Assert.Contains("icon texture=50102", list);
+            Assert.Contains("lv label=\"Lv.8\"", list);
+            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/screenBtn");
+            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/PopupPanel/Job/Toggle_3");
+            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/PopupPanel/Left/Toggle_2");
+            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/PopupPanel/done_btn");
+            list = Commands.Run("show " + Base + "UI_CardPackage/CardPackageList");
+            Assert.Contains("label=\"以等级降序排序\"", list);
+            Assert.DoesNotContain("texture=50102", list);
+            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/bottomRightPanel/backBtn");
+            Assert.Contains("Label label=\"拥有：3\"", Commands.Run("show " + Base + "UI_CardPackage/info"));
+            Commands.Run("click " + Base + "UI_CardPackage/Right/CardListBtn");
+            Commands.Run("click " + Grid + "0");
+            Assert.Contains("strLevel label=\"8\"", Commands.Run("show " + Detail + "InfoPanel"));
+        });
+    }
+
+    [Fact]
+    public void DetailStepsToNextCardAndShowsBonds()
+    {
+        Play((w, me) =>
+        {
+            OpenSwordsman();
+            string info = Commands.Run("show " + Detail + "InfoPanel");
+            Assert.Contains("battlePoint label=\"800\"", info);
+            Assert.Contains("Green value=0.31", info);
+            Commands.Run("call " + Detail + "CardBasePanel OnCardNext");
+            Assert.Contains("name label=\"森林弓手\"", Commands.Run("show " + Detail + "InfoPanel/title"));
+            Commands.Run("call " + Detail + " OnBonds");
+            string bonds = Commands.Run("show " + Detail + "BondsPanel/Grid/cell_0");
+            Assert.Contains("name label=\"见习剑士\"", bonds);
+            Assert.Contains("Rate label=\"36%\"", bonds);
+        });
+    }
+
+    [Fact]
+    public void LevelUpEatsAutoPickedCards()
+    {
+        Play((w, me) =>
+        {
+            OpenSwordsman();
+            Commands.Run("call " + Detail + " OnLevel");
+            Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_1");
+            Assert.Contains("Pirce label=\"600\"", Commands.Run("show " + Detail + "LevelUpPanel"));
+            Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_2");
+            string panel = Commands.Run("show " + Detail + "LevelUpPanel");
+            Assert.Contains("lvCur label=\"9\"", panel);
+            Assert.Contains("EXPnumber label=\"110/720\"", panel);
+            lock (w)
+            {
+                Assert.Equal(9, Swordsman(w, me).lv);
+                Assert.Empty(me.Cards);
+                Assert.Equal(60000 - 600, me.Gold);
+            }
+        });
+    }
+
+    [Fact]
+    public void LevelUpRefusedWithoutGoldKeepsCards()
+    {
+        Play((w, me) =>
+        {
+            OpenSwordsman();
+            Commands.Run("call " + Detail + " OnLevel");
+            Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_2");
+            Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_1");
+            lock (w) me.Gold = 100;
+            Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_2");
+            Assert.Contains("lvCur label=\"8\"", Commands.Run("show " + Detail + "LevelUpPanel"));
+            Assert.Contains("金币不足", Commands.Run("show"));
+            lock (w)
+            {
+                Assert.Equal(8, Swordsman(w, me).lv);
+                Assert.Equal(6, me.Cards.Sum(c => c.card_num));
+            }
+        });
+    }
+
+    [Fact]
+    public void StarUpTakesACopyAndGivesTheSkin()
+    {
+        Play((w, me) =>
+        {
+            OpenSwordsman();
+            Commands.Run("call " + Detail + " OnStar");
+            Assert.Contains("Num label=\"1000\"", Commands.Run("show " + Detail + "EvolutionPanel/SourceInfo"));
+            Commands.Run("click " + Detail + "EvolutionPanel/BottomRight/Button");
+            Assert.Equal(2, Regex.Matches(Commands.Run("show " + Detail + "CardBasePanel/Star"), "star_small").Count);
+            Assert.Contains("hero texture=5040101", Commands.Run("show " + Base + "util_card_show"));
+            lock (w)
+            {
+                Assert.Equal(2, Swordsman(w, me).star);
+                Assert.Equal(2, me.Cards.Find(c => c.card_key == "50401").card_num);
+                Assert.Equal(1, GameServer.Commands.Heroes.Count(me, "5040101", GameServer.Commands.Heroes.Skin));
+            }
+        });
+    }
+
+    [Fact]
+    public void RankItemsComposedPutOnAndRankedUp()
+    {
+        Play((w, me) =>
+        {
+            OpenSwordsman();
+            Commands.Run("call " + Detail + " OnRank");
+            Commands.Run("call " + Detail + "RankUpPanel OnRankup");
+            lock (w) Assert.Equal(1, Swordsman(w, me).rank_lv);
+            Commands.Run("call " + Detail + "RankUpPanel OnEquipAll");
+            Commands.Run("call " + Detail + "RankUpPanel/slots/5 OnSlotClick");
+            Assert.Contains("num label=\"4/2\"", Commands.Run("show " + Detail + "PopupRank/Right/tag_4/mats"));
+            Commands.Run("click " + Detail + "PopupRank/Right/tag_4/btn_1");
+            Commands.Run("click " + Detail + "PopupRank/Left/btn");
+            Commands.Run("call " + Detail + "RankUpPanel OnRankup");
+            string panel = Commands.Run("show " + Detail + "RankUpPanel");
+            Assert.Contains("Title label=\"军衔：绿\"", panel);
+            Assert.Contains("texture=1206", panel);
+            lock (w)
+            {
+                var h = Swordsman(w, me);
+                Assert.Equal(2, h.rank_lv);
+                Assert.All(h.ranks, r => Assert.Equal(0, r.load));
+                Assert.Equal(2, GameServer.Commands.Heroes.Count(me, "1100", GameServer.Commands.Heroes.Material));
+            }
+        });
+    }
+
+    [Fact]
+    public void SkillUpThenUpAllToTheRankCap()
+    {
+        Play((w, me) =>
+        {
+            OpenSwordsman();
+            Commands.Run("call " + Detail + " OnSkill");
+            Commands.Run("click " + Detail + "SkillPanel/skillList/btn");
+            Assert.Contains("lv label=\"Lv.2/5\"", Commands.Run("show " + Detail + "SkillPanel/skillList/skillicon"));
+            Commands.Run("click " + Detail + "SkillPanel/BottomRight/Button_1");
+            Assert.Contains("lv label=\"Lv.5/5\"", Commands.Run("show " + Detail + "SkillPanel/skillList/skillicon"));
+            Commands.Run("click " + Detail + "SkillPanel/skillList/btn");
+            Assert.Contains("您的技能书不足", Commands.Run("show"));
+            lock (w)
+            {
+                Assert.Equal(5, Swordsman(w, me).skills[0].skilllv);
+                Assert.Equal(0, GameServer.Commands.Heroes.Count(me, "410000", GameServer.Commands.Heroes.Material));
+            }
+        });
+    }
+
+    [Fact]
+    public void EquipmentPutOnLevelledAndTakenOff()
+    {
+        Play((w, me) =>
+        {
+            OpenSwordsman();
+            Commands.Run("click " + Detail + "InfoPanel/equip/eqp1");
+            Commands.Run("click " + Detail + "ChooseEquipment/Choose/library/equips/Scroll View/WrapContent/0/Button");
+            Assert.Contains("icon texture=2001", Commands.Run("show " + Detail + "InfoPanel/equip/eqp1"));
+            Commands.Run("click " + Detail + "InfoPanel/equip/eqp1");
+            Commands.Run("call " + Detail + "EquipLevelUP OnLevelUp");
+            Commands.Run("call " + Detail + "EquipLevelUP OnLevelUp");
+            Assert.Contains("Label_2 label=\"Lv.2\"", Commands.Run("show " + Detail + "EquipLevelUP/Left"));
+            lock (w) Assert.Equal(2, Swordsman(w, me).equips.Single().eqplv);
+            Commands.Run("call " + Detail + "EquipLevelUP OnUnload");
+            Commands.Run("click " + Detail + "卸下装备需要100金币，确定吗？/btns/btn_ok");
+            lock (w)
+            {
+                Assert.Empty(Swordsman(w, me).equips);
+                Assert.Equal(2, me.Equips.Single().eqp_lv);
+                Assert.Equal(60000 - 200 - 100, me.Gold);
+                Assert.Equal(16, GameServer.Commands.Heroes.Count(me, "1301", GameServer.Commands.Heroes.Material));
+            }
+        });
     }
 
     static void Tree(Transform t, int d)

@@ -121,7 +121,7 @@ public class InventoryTests
             }
 
             Assert.Contains("Cost label=\"免费\"", Run("show " + Exchange + "window_1"));
-            Run("click " + Exchange + "window_1/btn", "click " + Base + "是否免费刷新兑换列表？/btns/btn_ok");
+            Run("click " + Exchange + "window_1/btn", "click " + Base + "UI_CardDraw/是否免费刷新兑换列表？/btns/btn_ok");
             Assert.Contains("card texture=20101", Run("show " + Exchange + "window_1/card_1"));
             Assert.Contains("Cost label=\"20\"", Run("show " + Exchange + "window_1"));
         });
@@ -134,9 +134,8 @@ public class InventoryTests
         Play((w, me) =>
         {
             OpenExchange();
-            string alert = Run("click " + Exchange + "window_1/btn", "show " + Base);
-            Assert.Contains("是否花费20", alert);
-            Run("click " + Base + alert.Split('\n').First(l => l.Contains("是否花费20")).Trim() + "/btns/btn_ok");
+            Run("click " + Exchange + "window_1/btn", "click " + Base + "UI_CardDraw/是否花费20钻石刷新兑换列表？/btns/btn_ok");
+            Assert.Contains("Not enough diamonds", Run("show " + Base));
             Assert.Contains("card texture=20301", Run("show " + Exchange + "window_1/card_1"));
             lock (w) Assert.Equal(0, me.Exchange.BuyTms);
         }, me =>
@@ -156,6 +155,7 @@ public class InventoryTests
             Run("call " + Base + "MainUIPanel OnPackage", "click " + Bag + "Left/tab/3", "click " + Cells + "1");
             lock (w) me.Items.Find(i => i.item_key == "600002").item_num = 1;
             Run("click " + Bag + "Right/tag_1/btn_2", "type " + Bag + "Popup_1/Label_3 3", "click " + Bag + "Popup_1/btn_2");
+            Assert.Contains("Not enough items", Run("show " + Base));
             Assert.Contains("num label=\"5\"", Run("show " + Cells + "1"));
             lock (w)
             {

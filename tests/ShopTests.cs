@@ -20,24 +20,21 @@ public class ShopTests
         var server = GameServer.GameServerHost.Start(0);
         try
         {
-            lock (server.World) server.World.NewPlayerGuide = 500;
             PlayerPrefs.DeleteAll();
             Launch.Start(server.Port);
             Commands.Run("call " + Login + " WarningFinished");
             Commands.Run("click " + Windows + "window_2/Label_3");
             Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("click " + Windows + "window_3/btn_2");
-            Commands.Run("type " + Windows + "window_4/Label_2 shopfan01");
-            Commands.Run("type " + Windows + "window_4/Label_3 secret99");
-            Commands.Run("type " + Windows + "window_4/Label_4 secret99");
-            Commands.Run("click " + Windows + "window_4/btn_1");
+            Commands.Run("type " + Windows + "window_3/Label_2 tester01");
+            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
+            Commands.Run("click " + Windows + "window_3/btn_1");
             Commands.Run("click " + Login + "basePanel/area");
             Commands.Run("click " + Login + "listPanel/black");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
             Assert.Equal("Main", EngineHost.ActiveScene);
             GameServer.Player me;
-            lock (server.World) me = server.World.Players.Last();
+            lock (server.World) me = server.World.Players.Find(p => p.Name == "Tester");
             job(server.World, me);
         }
         finally
@@ -63,7 +60,6 @@ public class ShopTests
     {
         Play((w, me) =>
         {
-            lock (w) { me.Level = 12; me.SysJewel = 300; me.Gold = 60000; me.FriendValue = 500; }
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job10/scratch.txt"))
             {
                 if (line.StartsWith("#")) continue;

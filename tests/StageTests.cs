@@ -54,12 +54,136 @@ public class StageTests
 
     static void Stars(Player p, string stage, int star) => p.Stage.Records[stage] = new StageState.Record { Star = star };
 
+    /// <summary>pve_showmap and pve_openbox: the chapter's star bar, then the first chest (2 stars reached) opened for its gold and diamonds.</summary>
+    [Fact]
+    public void ChapterMapShowsStarsAndOpensChest()
+    {
+        Play(p => Stars(p, "1_1_1", 2), (w, me) =>
+        {
+            Assert.Contains("Label_1 label=\"2/2\"", Commands.Run("show " + Box));
+            Assert.Contains("box_1", Commands.Run("show " + Box + "Btn_1"));
+            int gold = me.Gold, jewel = me.SysJewel;
+            Commands.Run("click " + Box + "Btn_1");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Map + "PopupWindow_Reward/box/btn");
+            Assert.Contains("Label_1 label=\"已领取\"", Commands.Run("show " + Box));
+            Assert.Contains("box_2", Commands.Run("show " + Box + "Btn_1"));
+            lock (w) Assert.Equal((gold + 1000, jewel + 10, true), (me.Gold, me.SysJewel, me.Stage.Boxes.Contains("1_1_1")));
+        });
+    }
+
+    /// <summary>pve_showstage and pve_buytms: a stage with no attempts left offers a new day's for 50 diamonds.</summary>
+    [Fact]
+    public void StageWindowBuysAttempts()
+    {
+        Play(p => { Stars(p, "1_1_1", 3); Stars(p, "1_1_2", 1); p.Stage.Records["1_1_2"].Used = 3; p.SysJewel = 120; }, (w, me) =>
+        {
+            Commands.Run("click " + Map + "Panel/map/1-1/2/node");
+            Assert.Contains("Label_1 label=\"0\"", Commands.Run("show " + Stage + "info"));
+            Commands.Run("click " + Stage + "btn_5");
+            Commands.Run("click " + Map + "花费50钻石重置今日挑战次数？/btns/btn_ok");
+            Assert.Contains("Label_1 label=\"3\"", Commands.Run("show " + Stage + "info"));
+            lock (w) Assert.Equal((70, 3), (me.SysJewel, me.Stage.Records["1_1_2"].Bought));
+        });
+    }
+
+    /// <summary>The diamonds for new attempts are checked before asking: with too few, a tip and nothing bought.</summary>
+    [Fact]
+    public void BuyingAttemptsWithoutDiamondsIsRefused()
+    {
+        Play(p => { Stars(p, "1_1_1", 3); Stars(p, "1_1_2", 1); p.Stage.Records["1_1_2"].Used = 3; p.SysJewel = 20; }, (w, me) =>
+        {
+            Commands.Run("click " + Map + "Panel/map/1-1/2/node");
+            Commands.Run("click " + Stage + "btn_5");
+            Assert.Null(EngineHost.FindPath(Map + "花费50钻石重置今日挑战次数？"));
+            lock (w) Assert.Equal((20, 0), (me.SysJewel, me.Stage.Records["1_1_2"].Bought));
+        });
+    }
+
+    /// <summary>pve_fighting → the two-wave battle on the client (paused, a skill cast) → pve_fightingresult → the reward → the map with the stars.</summary>
+    [Fact]
+    public void WonBattleReportsStarsAndMapShowsThem()
+    {
+        Play(p => p.Heroes.ForEach(h => h.lv = 12), (w, me) =>
+        {
+            int ap = me.Ap, gold = me.Gold;
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Commands.Run("call " + Stage + "btn_2 onChallengeStage");
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+            Assert.Contains("Wave label=\"波次 1/2\"", Commands.Run("show TopUI"));
+            Commands.Run("call BattleScene OnBtnPause");
+            string paused = Commands.Run("show TopUI");
+            Commands.Run("wait 3");
+            Assert.Equal(paused, Commands.Run("show TopUI"));
+            Commands.Run("click BattleScene/pausePopup/btn_2");
+            Commands.Run("click BattleScene/controlPanel/PrefHeroController(Clone)/Btn50602");
+            Commands.Run("wait 40");
+            string reward = Commands.Run("show UI Root/BattleRewardPanel");
+            Assert.Contains("Sprite2", reward);
+            int star = reward.Contains("Sprite3") ? 3 : 2;
+            lock (w) Assert.Equal((star, ap - 6), (me.Stage.Records["1_1_1"].Star, me.Ap));
+            Assert.Contains("0 label=\"" + (me.Gold - gold) + "\"", reward);
+            Commands.Run("click UI Root/BattleRewardPanel/black");
+            Commands.Run("wait 3");
+            Assert.Contains("Label_1 label=\"" + star + "/2\"", Commands.Run("show " + Box));
+        });
+    }
+
+    /// <summary>A lost battle gives nothing; back on the map the lose guide shows its tip.</summary>
+    [Fact]
+    public void LostBattleShowsLoseTip()
+    {
+        Play(p => p.Formations[0].list = p.Heroes[0].heroid.ToString(), (w, me) =>
+        {
+            int ap = me.Ap;
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Commands.Run("call " + Stage + "btn_2 onChallengeStage");
+            Commands.Run("wait 60");
+            Assert.Equal("Main", EngineHost.ActiveScene);
+            Assert.NotNull(EngineHost.FindPath("UI Root/Camera/CityMainUIBase/UI_yindaoLULU(Clone)"));
+            lock (w) Assert.Equal((false, ap, null), (me.Stage.Records.ContainsKey("1_1_1"), me.Ap, me.Stage.Fighting));
+        });
+    }
+
+    /// <summary>pve_sweeping: a 3-star elite stage cleared once from the chest's animation, for its stamina and an attempt.</summary>
+    [Fact]
+    public void SweepClearsThreeStarStage()
+    {
+        Play(p => { Stars(p, "1_1_1", 3); Stars(p, "1_1_2", 3); p.Vip = 1; }, (w, me) =>
+        {
+            int ap = me.Ap, gold = me.Gold;
+            Commands.Run("click " + Map + "Panel/map/1-1/2/node");
+            Commands.Run("click " + Stage + "btn_3");
+            Commands.Run("wait 5");
+            Commands.Run("click " + Map + "BoxOpenAni(Clone)/black");
+            Commands.Run("wait 2");
+            lock (w) Assert.Equal((ap - 8, 1), (me.Ap, me.Stage.Records["1_1_2"].Used));
+            Assert.Contains("gold label=\"" + (me.Gold - gold) + "\"", Commands.Run("show " + Map + "UI_SweepResult(Clone)"));
+        });
+    }
+
+    /// <summary>pve_rank: the players who cleared the stage, by team power.</summary>
+    [Fact]
+    public void StageRankingListsClearers()
+    {
+        Play(p => Stars(p, "1_1_1", 1), (w, me) =>
+        {
+            lock (w) w.Players.Find(o => o.Name == "Rival").Stage.Records["1_1_1"] = new StageState.Record { Star = 3, BestTime = 41 };
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Commands.Run("click " + Stage + "btn_rank");
+            string rank = Commands.Run("show UI Root/Camera/CityMainUIBase/UI_MapRank/scroll/WrapContent");
+            Assert.Contains("name label=\"Rival\"", rank);
+            Assert.Contains("name label=\"" + me.Name + "\"", rank);
+            Assert.DoesNotContain("Tester", rank);
+        });
+    }
+
     [Fact]
     public void Scratch()
     {
         var log = new System.IO.StreamWriter("/tmp/job15/test.txt") { AutoFlush = true };
         Console.SetOut(log);
-        Play(p => { Stars(p, "1_1_1", 2); Stars(p, "1_1_2", 3); p.Vip = 1; p.SysJewel = 120; p.Heroes.ForEach(h => h.lv = 12); p.Stage.Records["1_1_2"].Used = 3; }, (w, me) =>
+        Play(null, (w, me) =>
         {
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job15/scratch.txt"))
             {

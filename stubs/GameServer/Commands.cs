@@ -197,6 +197,14 @@ namespace GameServer
             ["pve_fightingresult"] = Stage.FightingResult, ["pve_sweeping"] = Stage.Sweeping, ["pve_openbox"] = Stage.OpenBox, ["pve_rank"] = Stage.Rank,
             ["friend_usefriendcaptain"] = Stage.UseFriendCaptain,
             ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward,
+            ["gem_openplay"] = TowerGem.GemOpen, ["gem_unlockteam"] = TowerGem.UnlockTeam, ["gem_unlockstage"] = TowerGem.UnlockStage, ["gem_fighting"] = TowerGem.Fighting,
+            ["gem_speedup"] = TowerGem.Speedup, ["gem_award"] = TowerGem.Award, ["gem_set"] = TowerGem.GemSet, ["gem_composition"] = TowerGem.Composition,
+            ["guild_open"] = Guilds.Open, ["guild_search"] = Guilds.Search, ["guild_create"] = Guilds.Create, ["guild_apply"] = Guilds.Apply,
+            ["guild_applycancel"] = Guilds.ApplyCancel, ["guild_join"] = Guilds.Join, ["guild_info"] = (w, r) => Guilds.Info(w, Guilds.Mine(w, r), r.Player, true),
+            ["guild_applyopen"] = Guilds.ApplyOpen, ["guild_applycheck"] = Guilds.ApplyCheck, ["guild_dismiss"] = Guilds.Dismiss, ["guild_changerole"] = Guilds.ChangeRole,
+            ["guild_notice"] = Guilds.Notice, ["guild_setting"] = Guilds.Setting, ["guild_extralevelup"] = Guilds.ExtraLevelUp, ["guild_sendmail"] = Guilds.SendMail,
+            ["guild_quit"] = Guilds.Quit, ["guild_dissolve"] = Guilds.Dissolve, ["guild_opentask"] = Guilds.OpenTask, ["guild_taskstarup"] = Guilds.TaskStarUp,
+            ["guild_completetaskusejewel"] = Guilds.CompleteTask, ["guild_gettaskaward"] = Guilds.TaskAward, ["guild_memberfight"] = Guilds.MemberFight,
         };
 
         /// <summary>

@@ -51,6 +51,9 @@ namespace GameServer
         public string Name, Notice = "", Logo = "1";
         public List<int> Members = new List<int>();
         public int MaxMembers => 20 + 5 * (Lv - 1);
+        /// <summary>Bought extra seats' level; members' roles (1 officer; the president is 2) and contribution points.</summary>
+        public int ExtraLv;
+        public readonly Dictionary<int, int> Roles = new Dictionary<int, int>(), Points = new Dictionary<int, int>();
     }
 
     public sealed class Player
@@ -64,6 +67,7 @@ namespace GameServer
         public readonly ShopState Shop = new ShopState();
         public readonly ExchangeState Exchange = new ExchangeState();
         public readonly StageState Stage = new StageState();
+        public readonly GemState Gem = new GemState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();
@@ -92,6 +96,9 @@ namespace GameServer
         /// <summary>Activity states by active type, as the client's active_list reads them.</summary>
         public Dictionary<string, List<string>> ActiveStatus = new Dictionary<string, List<string>>();
         public RecallInfo Recall = new RecallInfo();
+        /// <summary>The guild task board and the day it was drawn (days since 1970).</summary>
+        public List<GuildTaskOne> GuildTasks = new List<GuildTaskOne>();
+        public int GuildTaskDay;
 
         public int MaxAp => 60 + Level;
         public int MaxExp => 100 * Level;
@@ -138,6 +145,7 @@ namespace GameServer
         public readonly List<ChatMsgInfo> WorldChat = new List<ChatMsgInfo>();
         public readonly Dictionary<int, List<ChatMsgInfo>> GuildChat = new Dictionary<int, List<ChatMsgInfo>>();
         public readonly List<Order> Orders = new List<Order>();
+        public readonly List<GuildApply> GuildApplies = new List<GuildApply>();
         /// <summary>The card-draw pools open, and the diamond store's products.</summary>
         public readonly List<Pubpoolinfo> Pools = new List<Pubpoolinfo>();
         public readonly List<ProductItem> Products = new List<ProductItem>();
@@ -263,7 +271,7 @@ namespace GameServer
         {
             int icon; int.TryParse(p.Icon, out icon);
             var g = Guilds.Find(o => o.Id == p.GuildId);
-            var m = new ChatMsgInfo { msg_type = msgType, msg = msg, time = Now.ToString(), playerid = p.Id, player_name = p.Name, iconid = icon, guild_role = g != null && g.President == p.Id ? 1 : 0 };
+            var m = new ChatMsgInfo { msg_type = msgType, msg = msg, time = Now.ToString(), playerid = p.Id, player_name = p.Name, iconid = icon, guild_role = g == null ? 0 : Commands.Guilds.Role(g, p.Id) };
             var log = ChatLog(guild ? p.GuildId : 0);
             log.Add(m);
             if (log.Count > 50) log.RemoveAt(0);
