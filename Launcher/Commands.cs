@@ -1,4 +1,5 @@
 // Plays the player's and the UI camera's part: typed commands, one a line, that click, type, call, wait and show.
+// A PATH is names joined by '/'; a part "NAME#N" picks the N-th (from 0) of same-named siblings, such as list rows cloned as "bar(Clone)".
 using System;
 using System.Globalization;
 using System.Linq;

@@ -53,6 +53,8 @@ public static class Launch
         { "c/UI_Gift", new[] { typeof(GiftPanel) } },
         { "UI/UI_Events", new[] { typeof(HldMain) } },
         { "UI/Holiday/HldPatternFund", new[] { typeof(HldPatternFund) } },
+        { "UI/Holiday/HldPatternDaysTask", new[] { typeof(HldPatternDaysTask) } },
+        { "UI/Holiday/HldPatternText", new[] { typeof(HldPatternText) } },
         { "UI/Holiday/HldPatternPlayerReturn", new[] { typeof(HldPatternPlayerReturn) } },
         { "UI/UI_Inventory", new[] { typeof(InventoryPanel) } },
         { "UI/UI_Inventory_Card", new[] { typeof(CustomCardPanel) } },
@@ -68,6 +70,7 @@ public static class Launch
         { "BoxOpenAni", new[] { typeof(OpenBoxController) } },
         { "PrefHero", new[] { typeof(HeroController) } },
         { "PrefHeroController", new[] { typeof(HeroControlPanel) } },
+        { "UI_yindaoLULU:Label", new[] { typeof(UILabel) } },
         // The guild screen and the chat panel that the main city adds under the UI camera.
         { "c/UI_Guild", new[] { typeof(GuildPanel) } },
         { "c/UI_Guild:ResourcesBar", new[] { typeof(ResourcesController) } },
@@ -76,6 +79,8 @@ public static class Launch
         { "UI/UI_Jiejing", new[] { typeof(GemPanel) } },
         { "UI/Gem/Explore:Task/Scroll View/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/Gem/Explore:Card/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/Gem/Fusion:left_1/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/Gem/Fusion:left_2/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
     };
 
     /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
@@ -101,15 +106,13 @@ public static class Launch
         // The award slots of a returning-player pack and of a fund's task row.
         "UI/Holiday/HldPatternPlayerReturn:items_grid/0", "UI/Holiday/HldPatternPlayerReturn:items_grid/1", "UI/Holiday/HldPatternPlayerReturn:items_grid/2",
         "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/0", "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/1",
+        "UI/Holiday/HldPatternDaysTask:Scroll View/content/4_Grid_Task/bar/Grid/0",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
         // The guild screen's four fixed children (its panel switch leaves the first four alone): the chat side, the resource bar, the back button and the backdrop.
         "c/UI_Guild:Left", "c/UI_Guild:ResourcesBar", "c/UI_Guild:TopLeft", "c/UI_Guild:bg",
         // The stage ranking's rows.
         "UI/UI_MapRank:scroll/WrapContent/item0", "UI/UI_MapRank:scroll/WrapContent/item1", "UI/UI_MapRank:scroll/WrapContent/item2",
-        // The gem expedition's stage and hero rows.
-        "UI/Gem/Explore:Task/Scroll View/Scroll View/wrap/item0", "UI/Gem/Explore:Task/Scroll View/Scroll View/wrap/item1",
-        "UI/Gem/Explore:Card/Scroll View/wrap/item0", "UI/Gem/Explore:Card/Scroll View/wrap/item1", "UI/Gem/Explore:Card/Scroll View/wrap/item2",
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -175,7 +178,10 @@ public static class Launch
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
-        ((GameObject)Resources.Load("c/UI_Guild")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.GuildPoint, ResType.Gold, ResType.Diamond };
+        // The guild screen holds its fixed children and the panels it loads (its raid panels only once opened).
+        var guild = (GameObject)Resources.Load("c/UI_Guild");
+        guild.GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.GuildPoint, ResType.Gold, ResType.Diamond };
+        EngineHost.MarkPlain(guild);
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
         // The bag lists its rows downwards; its tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
         var bag = (GameObject)Resources.Load("UI/UI_Inventory");
@@ -194,6 +200,23 @@ public static class Launch
             rank.itemSlots = new List<GameObject>();
             for (int i = 0; i < 6; i++) rank.itemSlots.Add(rank.transform.Find("slots").GetChild(i).gameObject);
         }
+        // The gem bag's and the hero list's tabs: toggles named after the gem type or hero class they show, each telling the gem screen through its sender.
+        // The gem screen loads its expedition and bag pages when it finds them missing.
+        var gem = (GameObject)Resources.Load("UI/UI_Jiejing");
+        EngineHost.MarkPlain(gem);
+        EngineHost.MarkPlaceholder(gem.GetComponent<GemPanel>().All.gameObject);
+        var fusion = (GameObject)Resources.Load("UI/Gem/Fusion");
+        // The bag page opens on its fusion side: the hero slot overview and the setting side start hidden.
+        foreach (var hidden in new[] { "middle", "right_4" }) fusion.transform.Find(hidden).gameObject.SetActive(false);
+        foreach (var (layer, kind) in new[] { ("left_1", GemToggleSender.ToggleType.Gem), ("left_2", GemToggleSender.ToggleType.Card) })
+            foreach (var type in new[] { "1", "2", "3" })
+            {
+                var tab = fusion.transform.Find(layer + "/tab/" + type).gameObject.AddComponent<UIToggle>();
+                tab.group = 2 + (int)kind;
+                var sender = tab.gameObject.AddComponent<GemToggleSender>();
+                sender.type = kind;
+                tab.onChange.Add(new EventDelegate(sender, "SendMsg") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
+            }
         // The draw animation's ten card slots.
         var drawAni = ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find("DrawAni").GetComponent<DrawAni>();
         for (int i = 0; i < 10; i++) drawAni.card10.Add(drawAni.transform.Find("card10/" + i).gameObject);

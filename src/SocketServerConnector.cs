@@ -82,8 +82,7 @@ public class SocketServerConnector
             {
                 client = new WebSocket(url);
                 registEvent();
-                // Connect blocks until the handshake ends; the chat connector connects on a worker
-                // thread instead.
+                // Connect blocks until the handshake ends.
                 client.Connect();
             }
             catch (Exception)
@@ -318,9 +317,9 @@ public class ChatSocketConnector : SocketServerConnector
 			{
 				client = new WebSocket(url);
 				registEvent();
-                // Returns before the connection is open; isAlive reports false until the handshake
-                // completes on the worker thread.
-                new System.Threading.Thread(client.Connect) { IsBackground = true }.Start();
+                // Connect blocks until the handshake ends, as the game connector's does; isAlive
+                // then tells whether it opened.
+                client.Connect();
 			}
 			catch (Exception)
 			{

@@ -175,7 +175,7 @@ public class SponsorPanel : MonoBehaviour {
 				foreach(var cld in popPanelTs.GetComponentsInChildren<BoxCollider>()){
 					cld.enabled = true;
 				}
-				Util.Text(popPanelTs.Find("Title"), name);
+				Util.Text(popPanelTs.Find("Title"), StrUtil.GetText(name));
 				Util.DoTexture(popPanelTs.Find("icon"), iconPath);
 				
 				updateExpBar(popPanelTs.Find("ExpBar"));

@@ -15,33 +15,27 @@ public class HeroesTests
     readonly ITestOutputHelper output;
     public HeroesTests(ITestOutputHelper output) { this.output = output; }
 
+    /// <summary>From the start to the main city as the seasoned tester account (level 12, spare cards, materials, one piece of equipment), then the job.</summary>
     static void Play(Action<GameServer.World, GameServer.Player> job)
     {
         var server = GameServer.GameServerHost.Start(0);
         try
         {
-            lock (server.World)
-            {
-                server.World.NewPlayerGuide = 500;
-                server.World.NewPlayer = p => { p.Level = 12; p.Gold = 60000; GameServer.Commands.Heroes.GiveKit(p); };
-            }
             PlayerPrefs.DeleteAll();
             Launch.Start(server.Port);
             Commands.Run("call " + Login + " WarningFinished");
             Commands.Run("click " + Windows + "window_2/Label_3");
             Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("click " + Windows + "window_3/btn_2");
-            Commands.Run("type " + Windows + "window_4/Label_2 heroes01");
-            Commands.Run("type " + Windows + "window_4/Label_3 secret99");
-            Commands.Run("type " + Windows + "window_4/Label_4 secret99");
-            Commands.Run("click " + Windows + "window_4/btn_1");
+            Commands.Run("type " + Windows + "window_3/Label_2 tester01");
+            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
+            Commands.Run("click " + Windows + "window_3/btn_1");
             Commands.Run("click " + Login + "basePanel/area");
             Commands.Run("click " + Login + "listPanel/black");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
             Assert.Equal("Main", EngineHost.ActiveScene);
             GameServer.Player me;
-            lock (server.World) me = server.World.Players.Last();
+            lock (server.World) me = server.World.Players.Find(p => p.Name == "Tester");
             job(server.World, me);
         }
         finally
@@ -55,11 +49,11 @@ public class HeroesTests
     const string Grid = Base + "UI_CardPackage/CardPackageList/Scroll View/Grid/0/";
     const string Detail = Base + "UI_CardDetail/";
 
-    /// <summary>Opens the card list and the detail of its second card (the level 8 swordsman: cards sort by colour, then power).</summary>
+    /// <summary>Opens the card list and the detail of its third card (the level 8 swordsman: cards sort by colour, then power).</summary>
     static void OpenSwordsman()
     {
         Commands.Run("call " + Main + " OnCard");
-        Commands.Run("click " + Grid + "1");
+        Commands.Run("click " + Grid + "2");
         Assert.Contains("name label=\"见习剑士\"", Commands.Run("show " + Detail + "InfoPanel/title"));
     }
 
@@ -99,10 +93,10 @@ public class HeroesTests
             Assert.Contains("battlePoint label=\"800\"", info);
             Assert.Contains("Green value=0.31", info);
             Commands.Run("call " + Detail + "CardBasePanel OnCardNext");
-            Assert.Contains("name label=\"森林弓手\"", Commands.Run("show " + Detail + "InfoPanel/title"));
+            Assert.Contains("name label=\"火焰法师\"", Commands.Run("show " + Detail + "InfoPanel/title"));
             Commands.Run("call " + Detail + " OnBonds");
             string bonds = Commands.Run("show " + Detail + "BondsPanel/Grid/cell_0");
-            Assert.Contains("name label=\"见习剑士\"", bonds);
+            Assert.Contains("name label=\"森林弓手\"", bonds);
             Assert.Contains("Rate label=\"36%\"", bonds);
         });
     }
@@ -238,7 +232,7 @@ public class HeroesTests
             lock (w)
             {
                 Assert.Empty(Swordsman(w, me).equips);
-                Assert.Equal(2, me.Equips.Single().eqp_lv);
+                Assert.Equal(2, me.Equips.Find(e => e.eqp_key == "2001").eqp_lv);
                 Assert.Equal(60000 - 200 - 100, me.Gold);
                 Assert.Equal(16, GameServer.Commands.Heroes.Count(me, "1301", GameServer.Commands.Heroes.Material));
             }

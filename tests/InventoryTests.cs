@@ -36,7 +36,7 @@ public class InventoryTests
         }
     }
 
-    static string Run(params string[] lines) { var o = string.Concat(lines.Select(Commands.Run)); System.IO.File.AppendAllText("/tmp/j9/out.log", string.Join("\n", lines) + "\n" + o); return o; }
+    static string Run(params string[] lines) => string.Concat(lines.Select(Commands.Run));
 
     static int Held(GameServer.Player p, string key) => p.Items.Where(i => i.item_key == key).Sum(i => i.item_num);
 

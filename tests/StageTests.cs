@@ -13,27 +13,27 @@ public class StageTests
     const string Stage = Map + "UI_MapStage/yellow_window/";
     const string Box = Map + "Panel/BottomLeft/bottomleft/";
 
-    /// <summary>A level 12 player (seeded as the test asks, fights from a fixed seed) logs in, reaches the main city and opens the chapter map.</summary>
+    /// <summary>The seeded tester (level 12, fights from a fixed seed, seeded as the test asks) logs in, reaches the main city and opens the chapter map.</summary>
     static void Play(Action<Player> seed, Action<World, Player> job)
     {
         var server = GameServerHost.Start(0);
         try
         {
+            Player me;
             lock (server.World)
             {
-                server.World.NewPlayerGuide = 500;
-                server.World.NewPlayer = p => { p.Level = 12; p.Ap = p.MaxAp; p.Stage.Dice = new System.Random(7); seed?.Invoke(p); };
+                me = server.World.Players.Find(o => o.Name == "Tester");
+                me.Stage.Dice = new System.Random(7);
+                seed?.Invoke(me);
             }
             PlayerPrefs.DeleteAll();
             Launch.Start(server.Port);
             Commands.Run("call " + Login + " WarningFinished");
             Commands.Run("click " + Windows + "window_2/Label_3");
             Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("click " + Windows + "window_3/btn_2");
-            Commands.Run("type " + Windows + "window_4/Label_2 stage001");
-            Commands.Run("type " + Windows + "window_4/Label_3 secret99");
-            Commands.Run("type " + Windows + "window_4/Label_4 secret99");
-            Commands.Run("click " + Windows + "window_4/btn_1");
+            Commands.Run("type " + Windows + "window_3/Label_2 tester01");
+            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
+            Commands.Run("click " + Windows + "window_3/btn_1");
             Commands.Run("click " + Login + "basePanel/area");
             Commands.Run("click " + Login + "listPanel/black");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
@@ -41,8 +41,6 @@ public class StageTests
             Assert.Equal("Main", EngineHost.ActiveScene);
             Commands.Run("call UI Root/Camera/CityMainUIBase/MainUIPanel gotoQuest");
             Commands.Run("wait 2");
-            Player me;
-            lock (server.World) me = server.World.Players.Last();
             job(server.World, me);
         }
         finally
@@ -104,7 +102,7 @@ public class StageTests
     [Fact]
     public void WonBattleReportsStarsAndMapShowsThem()
     {
-        Play(p => p.Heroes.ForEach(h => h.lv = 12), (w, me) =>
+        Play(null, (w, me) =>
         {
             int ap = me.Ap, gold = me.Gold;
             Commands.Run("click " + Map + "Panel/map/1-1/1/node");
@@ -133,14 +131,14 @@ public class StageTests
     [Fact]
     public void LostBattleShowsLoseTip()
     {
-        Play(p => p.Formations[0].list = p.Heroes[0].heroid.ToString(), (w, me) =>
+        Play(p => { p.Formations[0].list = p.Heroes[0].heroid.ToString(); p.Heroes[0].lv = 1; }, (w, me) =>
         {
             int ap = me.Ap;
             Commands.Run("click " + Map + "Panel/map/1-1/1/node");
             Commands.Run("call " + Stage + "btn_2 onChallengeStage");
             Commands.Run("wait 60");
             Assert.Equal("Main", EngineHost.ActiveScene);
-            Assert.NotNull(EngineHost.FindPath("UI Root/Camera/CityMainUIBase/UI_yindaoLULU(Clone)"));
+            Assert.Contains("Label label=\"提升英雄等级，战力更强！\"", Commands.Run("show " + Map + "UI_yindaoLULU"));
             lock (w) Assert.Equal((false, ap, null), (me.Stage.Records.ContainsKey("1_1_1"), me.Ap, me.Stage.Fighting));
         });
     }
@@ -174,7 +172,7 @@ public class StageTests
             string rank = Commands.Run("show UI Root/Camera/CityMainUIBase/UI_MapRank/scroll/WrapContent");
             Assert.Contains("name label=\"Rival\"", rank);
             Assert.Contains("name label=\"" + me.Name + "\"", rank);
-            Assert.DoesNotContain("Tester", rank);
+            Assert.DoesNotContain("Ally", rank);
         });
     }
 
@@ -183,7 +181,7 @@ public class StageTests
     {
         var log = new System.IO.StreamWriter("/tmp/job15/test.txt") { AutoFlush = true };
         Console.SetOut(log);
-        Play(null, (w, me) =>
+        Play(p => { p.Formations[0].list = p.Heroes[0].heroid.ToString(); p.Heroes[0].lv = 1; }, (w, me) =>
         {
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job15/scratch.txt"))
             {

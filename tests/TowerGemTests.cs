@@ -20,7 +20,7 @@ public class TowerGemTests
         try
         {
             var me = server.World.Players.First();
-            lock (server.World) { me.Level = 30; before?.Invoke(me); }
+            lock (server.World) { me.Level = 30; me.Items.Add(new ItemOne { item_key = "700101", item_type = 6, item_num = 3 }); before?.Invoke(me); }
             PlayerPrefs.DeleteAll();
             Launch.Start(server.Port);
             foreach (var line in new[] { "call " + Login + " WarningFinished", "click " + Windows + "window_2/Label_3", "click " + Windows + "window_2/btn",
@@ -48,6 +48,7 @@ public class TowerGemTests
             {
                 if (line.StartsWith("#")) continue;
                 if (line.StartsWith("!")) { lock (w) Console.WriteLine("WORLD " + Newtonsoft.Json.JsonConvert.SerializeObject(new { me.Gold, me.SysJewel, me.Gem, items = me.Items.Where(i => i.item_type == 6) })); continue; }
+                if (line.StartsWith("?")) { void P(Transform t, string ind) { Console.WriteLine(ind + t.name + " " + t.gameObject.activeSelf); foreach (Transform c in t) P(c, ind + "  "); } P(line.StartsWith("?UI Root") ? EngineHost.FindPath(line.Substring(1)).transform : ((GameObject)Resources.Load(line.Substring(1))).transform, ""); continue; }
                 Console.WriteLine("> " + line);
                 Commands.Run(line);
             }

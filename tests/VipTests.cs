@@ -21,7 +21,7 @@ public class VipTests
     /// Starts the game against a fresh stand-in and reaches the main city: as a new account past
     /// the tutorial, or logged in as one of the world's accounts.
     /// </summary>
-    static void Play(string account, bool register, Action<GameServer.World, GameServer.Player> job)
+    internal static void Play(string account, bool register, Action<GameServer.World, GameServer.Player> job)
     {
         var server = GameServer.GameServerHost.Start(0);
         try

@@ -154,7 +154,7 @@ namespace GameServer
             public static object GetAward(World w, Request r)
             {
                 var p = r.Player;
-                if (r["type"] != NewbieFund) throw new ServerError(BadRequest, "No such award");
+                if (r["type"] != NewbieFund) return Events.GetAward(w, r);
                 var s = Status(p, NewbieFund);
                 int index = r.Int("index"), gold = 0, jewel = 0;
                 if (s.Contains(index.ToString())) throw new ServerError(Taken, "Already taken");

@@ -196,7 +196,7 @@ namespace GameServer
             ["pve_showmap"] = Stage.ShowMap, ["pve_showstage"] = Stage.ShowStage, ["pve_buytms"] = Stage.BuyTimes, ["pve_fighting"] = Stage.Fighting,
             ["pve_fightingresult"] = Stage.FightingResult, ["pve_sweeping"] = Stage.Sweeping, ["pve_openbox"] = Stage.OpenBox, ["pve_rank"] = Stage.Rank,
             ["friend_usefriendcaptain"] = Stage.UseFriendCaptain,
-            ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward,
+            ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward, ["active_getconditionsum"] = Events.ConditionSum, ["active_getsome"] = Events.GetSome,
             ["gem_openplay"] = TowerGem.GemOpen, ["gem_unlockteam"] = TowerGem.UnlockTeam, ["gem_unlockstage"] = TowerGem.UnlockStage, ["gem_fighting"] = TowerGem.Fighting,
             ["gem_speedup"] = TowerGem.Speedup, ["gem_award"] = TowerGem.Award, ["gem_set"] = TowerGem.GemSet, ["gem_composition"] = TowerGem.Composition,
             ["guild_open"] = Guilds.Open, ["guild_search"] = Guilds.Search, ["guild_create"] = Guilds.Create, ["guild_apply"] = Guilds.Apply,

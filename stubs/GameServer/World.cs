@@ -96,6 +96,8 @@ namespace GameServer
         /// <summary>Activity states by active type, as the client's active_list reads them.</summary>
         public Dictionary<string, List<string>> ActiveStatus = new Dictionary<string, List<string>>();
         public RecallInfo Recall = new RecallInfo();
+        /// <summary>Progress toward activity conditions, as active_getconditionsum lists it.</summary>
+        public List<ActiveConditionSum> ConditionSums = new List<ActiveConditionSum>();
         /// <summary>The guild task board and the day it was drawn (days since 1970).</summary>
         public List<GuildTaskOne> GuildTasks = new List<GuildTaskOne>();
         public int GuildTaskDay;
@@ -195,6 +197,7 @@ namespace GameServer
             SendMail(tester, ally, "Hello", "A gift for the road.", new MailMoney { gold = 1000 });
             Say(ally, false, 1, "Hello world");
             Commands.Vip.Seed(this);
+            Commands.Events.Seed(this);
         }
 
         public Account AddAccount(string name, string pwdHash, bool visitor = false)

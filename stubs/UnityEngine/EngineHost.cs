@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -106,6 +107,8 @@ namespace UnityEngine
                 ForEachRunning("Update");
                 ResumeCoroutines(c => c.Ready());
                 RunInvokes();
+                // As Unity does, behaviours added during Update (and coroutines) start before LateUpdate of the same frame.
+                RunStarts();
                 ForEachRunning("LateUpdate");
                 ResumeCoroutines(c => c.waitEndOfFrame);
                 EndOfFrame();
@@ -147,14 +150,23 @@ namespace UnityEngine
 
         static Transform Walk(Transform t, string[] parts, int i)
         {
-            if (t.go.name != parts[i]) return null;
+            if (t.go.name != Bare(parts[i], out _)) return null;
             if (i == parts.Length - 1) return t;
-            foreach (var c in t.children.ToArray())
+            // "NAME#N" is the N-th (from 0) of the siblings named NAME.
+            string next = Bare(parts[i + 1], out int nth);
+            foreach (var c in t.children.Where(c => nth < 0 || c.go.name == next).Skip(Math.Max(nth, 0)).Take(nth < 0 ? int.MaxValue : 1).ToArray())
             {
                 var r = Walk(c, parts, i + 1);
                 if (r != null) return r;
             }
             return null;
+        }
+
+        static string Bare(string part, out int nth)
+        {
+            int hash = part.LastIndexOf('#');
+            nth = hash > 0 && int.TryParse(part.Substring(hash + 1), out int n) && n >= 0 ? n : -1;
+            return nth < 0 ? part : part.Substring(0, hash);
         }
 
         // ---- the scene's objects ----

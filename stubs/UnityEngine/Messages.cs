@@ -18,7 +18,7 @@ namespace UnityEngine
             var list = new List<MethodInfo>();
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var m in t.GetMethods(All))
-                    if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition
+                    if (m.Name == name && Array.TrueForAll(m.GetParameters(), p => p.Position == 0 || p.IsOptional) && !m.IsGenericMethodDefinition
                         && !list.Exists(x => x.GetBaseDefinition() == m.GetBaseDefinition())) list.Add(m);
             cache[(type, name)] = found = list.ToArray();
             return found;
@@ -43,8 +43,8 @@ namespace UnityEngine
         static object Invoke(object target, MethodInfo m, object value)
         {
             var ps = m.GetParameters();
-            // An optional parameter that the value does not fit takes its default, as a button's delegate set in the prefab passes it.
-            var args = ps.Length == 0 ? null : new[] { ps[0].IsOptional && !ps[0].ParameterType.IsInstanceOfType(value) ? ps[0].DefaultValue : value };
+            // An optional parameter that the value does not fit takes its default, as a button's delegate set in the prefab passes it; so do the optional ones after it.
+            var args = ps.Length == 0 ? null : Array.ConvertAll(ps, p => p.Position > 0 || p.IsOptional && !p.ParameterType.IsInstanceOfType(value) ? p.DefaultValue : value);
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target as Object); }
             catch (Exception e) { Debug.LogException(e, target as Object); }

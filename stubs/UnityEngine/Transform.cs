@@ -122,12 +122,14 @@ namespace UnityEngine
         public Transform Find(string n)
         {
             var found = FindPlain(n);
-            if (found != null || n == null || !go.UnderPlaceholder) return found;
+            if (found != null || n == null) return found;
             var t = this;
             foreach (var part in n.Split('/'))
             {
                 if (part.Length == 0) continue;
                 var next = t.FindChildNamed(part);
+                // Blank children are made only where the placeholder rules apply (a placeholder below a plain object too).
+                if (next == null && !t.go.UnderPlaceholder) return null;
                 if (next == null)
                 {
                     var child = new GameObject(part, t.go.inScene);

@@ -1,6 +1,5 @@
 // Stands in for NGUI's UIWrapContent: reuses a few children as the items of a long scrolled list.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public class UIWrapContent : MonoBehaviour
@@ -53,10 +52,8 @@ public class UIWrapContent : MonoBehaviour
 		if (mTrans.childCount == 0) for (int i = 0; i < 6; ++i) mTrans.Find(i.ToString());
 		mChildren.Clear();
 		for (int i = 0; i < mTrans.childCount; ++i) mChildren.Add(mTrans.GetChild(i));
-		// A stable sort: children at one place (blank placeholders) keep their order.
-		var sorted = mHorizontal ? mChildren.OrderBy(a => a.localPosition.x).ToList() : mChildren.OrderByDescending(a => a.localPosition.y).ToList();
-		mChildren.Clear();
-		mChildren.AddRange(sorted);
+		if (mHorizontal) mChildren.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
+		else mChildren.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
 		for (int i = 0; i < mChildren.Count; ++i)
 		{
 			Transform t = mChildren[i];
