@@ -55,7 +55,23 @@ public static class Launch
         { "UI/Holiday/HldPatternFund", new[] { typeof(HldPatternFund) } },
         { "UI/Holiday/HldPatternDaysTask", new[] { typeof(HldPatternDaysTask) } },
         { "UI/Holiday/HldPatternText", new[] { typeof(HldPatternText) } },
+        { "UI/Holiday/HldPatternAwardBox", new[] { typeof(HldPatternAwardBox) } },
+        { "Popup_getAward", new[] { typeof(DrawItemPanel) } },
+        { "UI/Holiday/HldPatternQA", new[] { typeof(HldPatternQA) } },
+        { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/0", new[] { typeof(UIToggle) } },
+        { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/1", new[] { typeof(UIToggle) } },
+        { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/2", new[] { typeof(UIToggle) } },
         { "UI/Holiday/HldPatternPlayerReturn", new[] { typeof(HldPatternPlayerReturn) } },
+        // The daily tasks, achievements and challenges screen with its two lists and their cells' award grids, the task-done notice, the month sign-in.
+        { "UI/UI_Daily", new[] { typeof(AchiePanel) } },
+        { "UI/UI_Daily:Daily/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/UI_Daily:Achievement/ScrollView/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/UI_Daily:Achievement/ScrollView/wrap/item0/awards", new[] { typeof(UIGrid) } },
+        { "UI/UI_Daily:Achievement/ScrollView/wrap/item1/awards", new[] { typeof(UIGrid) } },
+        { "UI/UI_Daily:Achievement/ScrollView/wrap/item2/awards", new[] { typeof(UIGrid) } },
+        { "UI/UI_Daily_Popup", new[] { typeof(DailyTip) } },
+        { "UI_DailyCheck", new[] { typeof(MonthLoginPanel) } },
+        { "UI_DailyCheck:Scroll View/Wrap Content", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Inventory", new[] { typeof(InventoryPanel) } },
         { "UI/UI_Inventory_Card", new[] { typeof(CustomCardPanel) } },
         { Exchange, new[] { typeof(CardExchangePanel) } },
@@ -75,7 +91,14 @@ public static class Launch
         { "c/UI_Guild", new[] { typeof(GuildPanel) } },
         { "c/UI_Guild:ResourcesBar", new[] { typeof(ResourcesController) } },
         { "MainLeftChat", new[] { typeof(GuildChatPanel) } },
+        { "MainLeftChat:talkBtn_2/labelBtn", new[] { typeof(UIInput) } },
         // The gem screen: its entry page, and the expedition page it loads with its two lists.
+        // The tower screen and the cells of its first map.
+        { "UI/UI_Tower", new[] { typeof(TowerPanel) } },
+        { "UI/Tower/Map_1:0", new[] { typeof(TowerCell) } },
+        { "UI/Tower/Map_1:1", new[] { typeof(TowerCell) } },
+        { "UI/Tower/Map_1:2", new[] { typeof(TowerCell) } },
+        { "UI/Tower/Map_1:3", new[] { typeof(TowerCell) } },
         { "UI/UI_Jiejing", new[] { typeof(GemPanel) } },
         { "UI/Gem/Explore:Task/Scroll View/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/Gem/Explore:Card/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
@@ -107,10 +130,15 @@ public static class Launch
         "UI/Holiday/HldPatternPlayerReturn:items_grid/0", "UI/Holiday/HldPatternPlayerReturn:items_grid/1", "UI/Holiday/HldPatternPlayerReturn:items_grid/2",
         "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/0", "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/1",
         "UI/Holiday/HldPatternDaysTask:Scroll View/content/4_Grid_Task/bar/Grid/0",
+        "UI/Holiday/HldPatternQA:rank/ScrollView_rank/WrapContent/item0", "UI/Holiday/HldPatternQA:rank/ScrollView_rank/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
         // The guild screen's four fixed children (its panel switch leaves the first four alone): the chat side, the resource bar, the back button and the backdrop.
         "c/UI_Guild:Left", "c/UI_Guild:ResourcesBar", "c/UI_Guild:TopLeft", "c/UI_Guild:bg",
+        // The daily screen's tabs, task rows, progress boxes and list cells; the month sign-in's first line of days.
+        "UI/UI_Daily:tabs/1", "UI/UI_Daily:tabs/2", "UI/UI_Daily:tabs/3", "UI/UI_Daily:Daily/Scroll View/wrap/item0", "UI/UI_Daily:Daily/Scroll View/wrap/item1",
+        "UI/UI_Daily:Daily/Scroll View/wrap/item2", "UI/UI_Daily:Daily/Scroll View/wrap/item3", "UI/UI_Daily:Daily/bottom/ProgressBar/box/0", "UI/UI_Daily:Daily/bottom/ProgressBar/box/1",
+        "UI/UI_Daily:Daily/bottom/ProgressBar/box/2", "UI_DailyCheck:Scroll View/Wrap Content/line0",
         // The stage ranking's rows.
         "UI/UI_MapRank:scroll/WrapContent/item0", "UI/UI_MapRank:scroll/WrapContent/item1", "UI/UI_MapRank:scroll/WrapContent/item2",
     };
@@ -172,9 +200,10 @@ public static class Launch
             ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
-        // The recharge rows, the gift pack rows, the mails, the friend lists and the shop's rows run downwards.
+        // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows and the bag's rows run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
-            "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View" })
+            "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
+            "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
@@ -183,15 +212,23 @@ public static class Launch
         guild.GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.GuildPoint, ResType.Gold, ResType.Diamond };
         EngineHost.MarkPlain(guild);
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
-        // The bag lists its rows downwards; its tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
+        // The bag's tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
         var bag = (GameObject)Resources.Load("UI/UI_Inventory");
-        bag.transform.Find("Left/Scroll View").GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         foreach (var type in new[] { "1", "2", "3", "5", "6", "7" })
         {
             var tab = bag.transform.Find("Left/tab/" + type).gameObject.AddComponent<UIToggle>();
             tab.group = 1;
             tab.value = type == "1";
             tab.onChange.Add(new EventDelegate(bag.GetComponent<InventoryPanel>(), "OnTabValueChanged") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
+        }
+        // The daily screen's tabs (1 daily tasks, on; 2 achievements; 3 challenges) tell the screen they changed.
+        var daily = (GameObject)Resources.Load("UI/UI_Daily");
+        foreach (var type in new[] { "1", "2", "3" })
+        {
+            var tab = daily.transform.Find("tabs/" + type).gameObject.AddComponent<UIToggle>();
+            tab.group = 5;
+            tab.value = type == "1";
+            tab.onChange.Add(new EventDelegate(daily.GetComponent<AchiePanel>(), "onTagValueChange") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
         }
         // The rank panel's six slots, named by their index, as its slot handler reads them.
         foreach (var asset in new[] { Resources.Load("UI/CardDetail/RankUpPanel"), Resources.Load<GameObject>("UI/CardDetail/RankUpPanel") })
@@ -201,6 +238,10 @@ public static class Launch
             for (int i = 0; i < 6; i++) rank.itemSlots.Add(rank.transform.Find("slots").GetChild(i).gameObject);
         }
         // The gem bag's and the hero list's tabs: toggles named after the gem type or hero class they show, each telling the gem screen through its sender.
+        // The tower loads its maps under the map layer when it finds them missing; the first map runs entrance, library, road, exit.
+        EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Tower")).GetComponent<TowerPanel>().mapParent.gameObject);
+        var map = (GameObject)Resources.Load("UI/Tower/Map_1");
+        for (int i = 0; i < 4; i++) map.transform.Find(i.ToString()).GetComponent<TowerCell>()._type = new[] { TowerNodeType.Entry, TowerNodeType.Library, TowerNodeType.Channel, TowerNodeType.Exit }[i];
         // The gem screen loads its expedition and bag pages when it finds them missing.
         var gem = (GameObject)Resources.Load("UI/UI_Jiejing");
         EngineHost.MarkPlain(gem);

@@ -670,7 +670,7 @@ public class AchiePanel : MonoBehaviour
 
             Util.SpriteName(itemTs.Find("btn"), taskOpen ? "btn_back_blue_up2" : (cantGet ? "btn_back_red_up" : "btn_back_orangel_up"));
             Util.LabelColorEff(itemTs.Find("btn/Label"), (!cantGet || taskOpen) ? new Color(0.35686275f, 0.15294118f, 0.07058824f) : new Color(0.5137255f, 0.011764706f, 0.011764706f));
-            Util.Text(itemTs.Find("btn/Label"), taskOpen ? "str_10153" : (cantGet ? StrUtil.GetText("前往") : "str_30060"));
+            Util.Text(itemTs.Find("btn/Label"), StrUtil.GetText(taskOpen ? "str_10153" : (cantGet ? "前往" : "str_30060")));
 
             Util.SetActiveSafe(itemTs.Find("sprite"), taskOpen);
             Util.SetActiveSafe(itemTs.Find("value"), !taskOpen);

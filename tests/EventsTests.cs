@@ -11,24 +11,27 @@ public class EventsTests
 
     static int[] Listed => GameActivityFactory.Instance.gameActivities.Select(a => a.id).ToArray();
 
+    /// <summary>The list row of an activity: the template row "bar", then its clones.</summary>
+    static string Row(int id) { int i = System.Array.IndexOf(Listed, id); return Rows + (i == 0 ? "bar" : "bar(Clone)#" + (i - 1)); }
+
     /// <summary>Loading fetches the world's activities; player_alive's active flag fetches them all again, and the open list grows.</summary>
     [Fact]
     public void ListLoadsAndRefreshesOnActiveFlag()
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
-            Assert.Equal(104, Listed.Last());
+            Assert.Equal(new[] { 104, 107 }, new[] { Listed[^2], Listed[^1] });
             Commands.Run("call " + Main + " OnHoliday");
-            Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#3"));
+            Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
             {
-                w.Actives.Add(new GameServer.ActiveInfo { id = 105, active_type = 1, active_order = 5, active_name = "HldPatternText", content = "Summer festival",
+                w.Actives.Add(new GameServer.ActiveInfo { id = 105, active_type = 1, active_order = 8, active_name = "HldPatternText", content = "Summer festival",
                     start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400 });
                 me.NotifyFlags.Add("active");
             }
             Commands.Run("wait 16");
-            Assert.Equal(new[] { 104, 105 }, Listed.TakeLast(2));
-            Commands.Run("click " + Rows + "bar(Clone)#3");
+            Assert.Equal(new[] { 107, 105 }, Listed.TakeLast(2));
+            Commands.Run("click " + Row(105));
             Assert.Contains("2_contentLabel label=\"Summer festival\"", Commands.Run("show " + Events + "Patterns/HldPatternText"));
         });
     }
@@ -40,7 +43,7 @@ public class EventsTests
         VipTests.Play("tester01", false, (w, me) =>
         {
             Commands.Run("call " + Main + " OnHoliday");
-            Commands.Run("click " + Rows + "bar(Clone)#2");
+            Commands.Run("click " + Row(104));
             string first = Commands.Run("show " + Days + "bar"), second = Commands.Run("show " + Days + "bar(Clone)");
             Assert.Contains("Label_1 label=\"登录3次\"", first);
             Assert.Contains("Label_2 label=\"3/3\"", first);
@@ -57,7 +60,7 @@ public class EventsTests
             int gold;
             lock (w) gold = me.Gold;
             Commands.Run("call " + Main + " OnHoliday");
-            Commands.Run("click " + Rows + "bar(Clone)#2");
+            Commands.Run("click " + Row(104));
             Assert.Contains("label=\"前往\"", Commands.Run("show " + Days + "bar(Clone)/btn"));
             Commands.Run("click " + Days + "bar/btn");
             lock (w)
@@ -67,6 +70,76 @@ public class EventsTests
             }
             Assert.Contains("GameObject", Commands.Run("show " + Days + "bar"));
             Assert.Contains("is not active", Commands.Run("show " + Days + "bar/btn"));
+        });
+    }
+
+    /// <summary>The level cap's award box: 100 exp past the cap opens a box; its draw is given and shown, and the rest of the exp left.</summary>
+    [Fact]
+    public void AwardBoxOpensForOverflowExp()
+    {
+        VipTests.Play("ally0001", false, (w, me) =>
+        {
+            int wealth;
+            lock (w) wealth = me.Gold + me.SysJewel;
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(106));
+            const string Box = Events + "Patterns/HldPatternAwardBox/";
+            Assert.Contains("num label=\"250/100\"", Commands.Run("show " + Box + "num"));
+            Commands.Run("click " + Box + "btn_search");
+            Commands.Run("wait 5");
+            lock (w)
+            {
+                Assert.Equal(150, me.OverflowExp);
+                Assert.Contains(me.Gold + me.SysJewel - wealth, new[] { 2000, 50 });
+            }
+            Assert.Contains("num label=\"150/100\"", Commands.Run("show " + Box + "num"));
+            Assert.Contains("btn_sure", Commands.Run("show " + Box + "Popup_getAward"));
+        });
+    }
+
+    /// <summary>The daily quiz: today's questions, the first answered right and the second left; its score and gold given, the player ranked.</summary>
+    [Fact]
+    public void QuizAnsweredScoredAndRanked()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            int gold;
+            lock (w) gold = me.Gold;
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(108));
+            const string Quiz = Events + "Patterns/HldPatternQA/";
+            Assert.Contains("label=\"开始答题\"", Commands.Run("show " + Quiz + "ans_btn"));
+            Commands.Run("click " + Quiz + "ans_btn");
+            Assert.Contains("Q1、1+1=?", Commands.Run("show " + Quiz + "Popup_ans/Label"));
+            // The answers come shuffled: the right one is the row showing "2".
+            int right = Enumerable.Range(0, 3).First(i => Commands.Run("show " + Quiz + "Popup_ans/ans_grid/" + i + "/label").Contains("label=\"2\""));
+            Commands.Run("click " + Quiz + "Popup_ans/ans_grid/" + right);
+            Commands.Run("click " + Quiz + "Popup_ans/btn_1");
+            Assert.Contains("第2题（共2题）", Commands.Run("show " + Quiz + "Popup_ans/title"));
+            Commands.Run("click " + Quiz + "Popup_ans/btn_1");
+            Assert.Contains("score label=\"10\"", Commands.Run("show " + Quiz + "Popup_award"));
+            lock (w)
+            {
+                Assert.Equal(gold + 100, me.Gold);
+                Assert.Equal(10, me.QuizScore);
+            }
+            Assert.Contains("name label=\"Tester\"", Commands.Run("show " + Quiz + "rank/player_rank"));
+        });
+    }
+
+    /// <summary>The quiz pane offers the quiz again while its window runs; the server refuses a second try the same day.</summary>
+    [Fact]
+    public void SecondQuizSameDayRefused()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            lock (w) { me.QuizDay = (int)(GameServer.World.Now / 86400); me.QuizScore = 20; }
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(108));
+            Commands.Run("click " + Events + "Patterns/HldPatternQA/ans_btn");
+            Assert.Contains("content label=\"Already answered today\"", Commands.Run("show " + Events.TrimEnd('/')));
+            Assert.DoesNotContain("Q1", Commands.Run("show " + Events + "Patterns/HldPatternQA/Popup_ans"));
+            lock (w) Assert.Equal(20, me.QuizScore);
         });
     }
 }

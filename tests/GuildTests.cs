@@ -19,6 +19,7 @@ public class GuildTests
     static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null, bool open = true)
     {
         var server = GameServer.GameServerHost.Start(0);
+        var sw0 = System.Diagnostics.Stopwatch.StartNew();
         try
         {
             if (before != null) lock (server.World) before(server.World);
@@ -42,12 +43,16 @@ public class GuildTests
                 Commands.Run("call " + Main + " OnGuild");
                 Commands.Run("wait 2");
             }
+            Console.WriteLine("TL " + sw0.ElapsedMilliseconds);
             job(server.World, me);
         }
         finally
         {
+            Console.WriteLine("TJ " + sw0.ElapsedMilliseconds);
             server.Stop();
+            Console.WriteLine("TS " + sw0.ElapsedMilliseconds);
             EngineHost.Reset();
+            Console.WriteLine("TR " + sw0.ElapsedMilliseconds);
         }
     }
 
@@ -65,18 +70,249 @@ public class GuildTests
     static string Row(string path, string label) =>
         path + EngineHost.FindPath(path).transform.Cast<Transform>().First(t => t.gameObject.activeSelf && Commands.Run("show " + path + t.name).Contains(label)).name;
 
+
+    /// <summary>With no guild: the list shows the guild, the search finds it by part of its name, and its join button joins it (it takes anyone).</summary>
     [Fact]
-    public void Explore()
+    public void PlayerWithoutGuildSearchesAndJoins()
     {
         Play("rival001", (w, me) =>
         {
-            Console.WriteLine(Commands.Run("show " + Guild));
+            Assert.Contains("Label_2 label=\"Vanguard\"", Commands.Run("show " + List + "Scroll View"));
+            Commands.Run("type " + List + "search nonesuch");
+            Assert.DoesNotContain("Vanguard", Commands.Run("show " + List + "Scroll View"));
+            Commands.Run("type " + List + "search vang");
+            string row = Row(List + "Scroll View/wrap/", "Vanguard");
+            Commands.Run("click " + row + "/btn1");
+            Commands.Run("wait 3");
+            Assert.Contains("name label=\"Vanguard\"", Commands.Run("show " + Panel + "Tag_1"));
+            Assert.Contains("info_1 label=\"3/20\"", Commands.Run("show " + Panel + "Tag_1"));
+            lock (w) { Assert.Equal(1, me.GuildId); Assert.Contains(me.Id, w.Guilds[0].Members); }
+        });
+    }
+
+    /// <summary>A guild that reviews applications: apply, see the cancel button, cancel; the world keeps and drops the application.</summary>
+    [Fact]
+    public void ApplicationIsSentAndCancelled()
+    {
+        Play("rival001", (w, me) =>
+        {
+            string row = Row(List + "Scroll View/wrap/", "Vanguard");
+            Assert.Contains("Label label=\"申请\"", Commands.Run("show " + row));
+            Commands.Run("click " + row + "/btn1");
+            Assert.Contains("content label=\"申请已发送\"", Commands.Run("show " + Guild));
+            Assert.Contains("btn2", Commands.Run("show " + row));
+            lock (w) Assert.Single(w.GuildApplies, a => a.PlayerId == me.Id && a.GuildId == 1);
+            Commands.Run("click " + row + "/btn2");
+            Confirm();
+            Assert.Contains("btn1", Commands.Run("show " + row));
+            lock (w) { Assert.Empty(w.GuildApplies); Assert.Equal(0, me.GuildId); }
+        }, w => w.Guilds[0].AutoJoin = 0);
+    }
+
+    /// <summary>Creating a guild asks to confirm its 100 diamonds, then opens the new guild with the player as president.</summary>
+    [Fact]
+    public void GuildIsCreatedForDiamonds()
+    {
+        Play("rival001", (w, me) =>
+        {
             Commands.Run("click " + List + "Bottom/btn_2");
             Commands.Run("type " + List + "PopopPanel_1/name Falcons");
             Commands.Run("click " + List + "PopopPanel_1/btn_1");
-            Console.WriteLine(Commands.Run("show " + Guild));
             Confirm();
-            Console.WriteLine(Commands.Run("show " + Guild));
+            var tag = Commands.Run("show " + Panel + "Tag_1");
+            Assert.Contains("name label=\"Falcons\"", tag);
+            Assert.Contains("name label=\"Rival\"", tag);
+            lock (w)
+            {
+                var g = w.Guilds.Single(o => o.Name == "Falcons");
+                Assert.Equal(me.Id, g.President);
+                Assert.Equal(g.Id, me.GuildId);
+                Assert.Equal(200, me.SysJewel);
+            }
         });
+    }
+
+    /// <summary>The client's own check: under 100 diamonds the create dialog only tips, and nothing reaches the world.</summary>
+    [Fact]
+    public void GuildCreationWithoutDiamondsIsRefused()
+    {
+        Play("rival001", (w, me) =>
+        {
+            Commands.Run("click " + List + "Bottom/btn_2");
+            Commands.Run("type " + List + "PopopPanel_1/name Falcons");
+            Commands.Run("click " + List + "PopopPanel_1/btn_1");
+            Assert.Contains("content label=\"钻石不足\"", Commands.Run("show " + Guild));
+            lock (w) { Assert.Single(w.Guilds); Assert.Equal(99, me.SysJewel); }
+        }, w => Named(w, "Rival").SysJewel = 99);
+    }
+
+    /// <summary>The president's page: the guild's info; a new notice and join settings are kept; more seats are bought for diamonds.</summary>
+    [Fact]
+    public void PresidentEditsNoticeSettingsAndSeats()
+    {
+        Play("ally0001", (w, me) =>
+        {
+            string tag = Commands.Run("show " + Panel + "Tag_1");
+            Assert.Contains("notice label=\"Welcome\"", tag);
+            Assert.Contains("info_1 label=\"2/20\"", tag);
+
+            Commands.Run("click " + Panel + "Tag_1/btn_2");
+            Commands.Run("type " + Panel + "PopopPanel/Input Raid at nine");
+            Commands.Run("click " + Panel + "PopopPanel/btn_2");
+            Assert.Contains("notice label=\"Raid at nine\"", Commands.Run("show " + Panel + "Tag_1"));
+
+            Commands.Run("click " + Panel + "Tag_1/btn_1");
+            Commands.Run("type " + Panel + "PopopPanel_2/Item_3/input 30");
+            Commands.Run("click " + Panel + "PopopPanel_2/btn_1");
+            Assert.Contains("content label=\"设置已保存\"", Commands.Run("show " + Guild));
+
+            Commands.Run("click " + Panel + "Tag_1/Grid/info_1/btn");
+            Confirm();
+            Assert.Contains("info_1 label=\"2/25\"", Commands.Run("show " + Panel + "Tag_1"));
+            lock (w)
+            {
+                var g = w.Guilds[0];
+                Assert.Equal("Raid at nine", g.Notice);
+                Assert.Equal(30, g.JoinLv);
+                Assert.Equal(1, g.ExtraLv);
+                Assert.Equal(200, me.SysJewel);
+            }
+        });
+    }
+
+    /// <summary>The members tab: the president names Tester officer, mails him, then dismisses him.</summary>
+    [Fact]
+    public void PresidentManagesAMember()
+    {
+        Play("ally0001", (w, me) =>
+        {
+            var tester = Named(w, "Tester");
+            Commands.Run("click " + Panel + "tab/2");
+            Commands.Run("call " + Panel + "tab/2 OnTabChanged");
+            string row = Row(Panel + "Tag_2/Scroll View/wrap/", "Tester");
+            Assert.Contains("Label_4 label=\"成员\"", Commands.Run("show " + row));
+
+            Commands.Run("click " + row);
+            Commands.Run("click " + Panel + "PopopPanel_4/btns/btn2");
+            Confirm();
+            Assert.Contains("Label_4 label=\"副会长\"", Commands.Run("show " + row));
+            lock (w) Assert.Equal(1, GameServer.Commands.Guilds.Role(w.Guilds[0], tester.Id));
+
+            Commands.Run("click " + row + "/Bar/btn_mail");
+            Commands.Run("type " + Panel + "PopopPanel_5/Scroll View/Input See you at the raid");
+            Commands.Run("click " + Panel + "PopopPanel_5/btn_2");
+            lock (w) Assert.Contains(tester.Mails, m => m.content == "See you at the raid" && m.from_playerid == me.Id);
+
+            Commands.Run("click " + row);
+            Commands.Run("click " + Panel + "PopopPanel_4/btns/btn3");
+            Confirm();
+            Assert.DoesNotContain("Tester", Commands.Run("show " + Panel + "Tag_2"));
+            lock (w) { Assert.Equal(0, tester.GuildId); Assert.Equal(new[] { me.Id }, w.Guilds[0].Members); }
+        });
+    }
+
+    /// <summary>The task board: a half-star more for diamonds, a task finished with diamonds, its award taken into the guild coins and the guild.</summary>
+    [Fact]
+    public void GuildTaskIsRaisedFinishedAndRewarded()
+    {
+        Play("ally0001", (w, me) =>
+        {
+            const string Quest = Guild + "/GuildQuest/";
+            Commands.Run("click " + Panel + "Bottom/Grid/btn_1");
+            Assert.Contains("Label_2 label=\"通关任意关卡3次    【0/3】\"", Commands.Run("show " + Quest + "Right"));
+            Commands.Run("click " + Quest + "Bottom/btn_2");
+            Assert.Contains("Label label=\"+20\"", Commands.Run("show " + Quest + "Right/1"));
+            Commands.Run("click " + Quest + "Bottom/btn_3/1");
+            Assert.Contains("btn_4", Commands.Run("show " + Quest + "Bottom"));
+            Commands.Run("click " + Quest + "Bottom/btn_4");
+            Assert.Contains("icon_1", Commands.Run("show " + Quest + "Left/Scroll View/Grid/0"));
+            lock (w)
+            {
+                Assert.Equal(3, me.GuildTasks[0].status);
+                Assert.Equal(40, me.Coin);
+                Assert.Equal(20, w.Guilds[0].Exp);
+                Assert.Equal(20, w.Guilds[0].ActivePoint);
+                Assert.Equal(300 - 20 - 50, me.SysJewel);
+            }
+        });
+    }
+
+    /// <summary>The applications tab: the president accepts a pending application and the applicant becomes a member.</summary>
+    [Fact]
+    public void PresidentAcceptsAnApplication()
+    {
+        Play("ally0001", (w, me) =>
+        {
+            var rival = Named(w, "Rival");
+            Commands.Run("click " + Panel + "tab/3");
+            Commands.Run("call " + Panel + "tab/3 OnTabChanged");
+            Assert.Contains("Label_2 label=\"Rival\"", Commands.Run("show " + Panel + "Tag_3/Scroll View/Grid/0"));
+            Commands.Run("click " + Panel + "Tag_3/Scroll View/Grid/0/btn2");
+            Assert.Contains("label=\"暂无申请\"", Commands.Run("show " + Guild + "/UI_PopupLULU"));
+            lock (w) { Assert.Equal(1, rival.GuildId); Assert.Empty(w.GuildApplies); }
+        }, w => w.GuildApplies.Add(new GameServer.GuildApply { Id = 1, GuildId = 1, PlayerId = Named(w, "Rival").Id }));
+    }
+
+    /// <summary>A member leaves after confirming and sees the guild list again; the president alone dissolves the guild.</summary>
+    [Fact]
+    public void MemberQuitsAndLastPresidentDissolves()
+    {
+        Play("tester01", (w, me) =>
+        {
+            Commands.Run("call " + Guild + " OnLeaveGuild");
+            Confirm();
+            Assert.Contains("Label_2 label=\"Vanguard\"", Commands.Run("show " + List + "Scroll View"));
+            lock (w) { Assert.Equal(0, me.GuildId); Assert.Equal(new[] { Named(w, "Ally").Id }, w.Guilds[0].Members); }
+        }, w => Named(w, "Tester").Level = 14);
+        Play("ally0001", (w, me) =>
+        {
+            Commands.Run("call " + Guild + " OnLeaveGuild");
+            Confirm();
+            Assert.True(EngineHost.FindPath(List).activeSelf);
+            lock (w) { Assert.Empty(w.Guilds); Assert.Equal(0, me.GuildId); }
+        }, w => { var t = Named(w, "Tester"); w.Guilds[0].Members.Remove(t.Id); t.GuildId = 0; });
+    }
+
+    /// <summary>The president cannot leave a guild that has other members: only the tip shows.</summary>
+    [Fact]
+    public void PresidentWithMembersCannotLeave()
+    {
+        Play("ally0001", (w, me) =>
+        {
+            Commands.Run("call " + Guild + " OnLeaveGuild");
+            Assert.Contains("content label=\"会长需先转让会长才能退出\"", Commands.Run("show " + Guild));
+            lock (w) { Assert.Equal(2, w.Guilds[0].Members.Count); Assert.Equal(1, me.GuildId); }
+        });
+    }
+
+    /// <summary>The guild shop (shop 103) sells for guild coins; the guild screen's coin count follows.</summary>
+    [Fact]
+    public void GuildShopSellsForGuildCoins()
+    {
+        Play("ally0001", (w, me) =>
+        {
+            Commands.Run("call " + Guild + " OnShop");
+            Assert.Contains("Label label=\"军团商店\"", Commands.Run("show " + Guild + "/UI_Shop/rightbox/bg"));
+            Commands.Run("click " + Guild + "/UI_Shop/leftbox/btn");
+            Console.WriteLine(Commands.Run("show " + Guild));
+            Assert.Contains("value label=\"50\"", Commands.Run("show " + Guild + "/ResourcesBar/topRitht/grid/GuildPoint"));
+            lock (w) { Assert.Equal(50, me.Coin); Assert.Contains(me.Items, i => i.item_key == "1102" && i.item_num >= 8); }
+        }, w => Named(w, "Ally").Coin = 150);
+    }
+
+    [Fact]
+    public void Explore()
+    {
+        Play("tester01", (w, me) =>
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            Console.WriteLine("T0 " + sw.ElapsedMilliseconds);
+            Commands.Run("type " + Chat + "/talkBtn_2/labelBtn Hi all");
+            Console.WriteLine("T1 " + sw.ElapsedMilliseconds);
+            Commands.Run("call " + Chat + " sendMsg");
+            Console.WriteLine("T2 " + sw.ElapsedMilliseconds);
+            Commands.Run("wait 1");
+            Console.WriteLine("T3 " + sw.ElapsedMilliseconds);
+        }, open: false);
     }
 }

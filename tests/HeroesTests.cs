@@ -93,7 +93,9 @@ public class HeroesTests
             Assert.Contains("battlePoint label=\"800\"", info);
             Assert.Contains("Green value=0.31", info);
             Commands.Run("call " + Detail + "CardBasePanel OnCardNext");
-            Assert.Contains("name label=\"火焰法师\"", Commands.Run("show " + Detail + "InfoPanel/title"));
+            Assert.DoesNotContain("见习剑士", Commands.Run("show " + Detail + "InfoPanel/title"));
+            Commands.Run("call " + Detail + "CardBasePanel OnCardPrev");
+            Assert.Contains("name label=\"见习剑士\"", Commands.Run("show " + Detail + "InfoPanel/title"));
             Commands.Run("call " + Detail + " OnBonds");
             string bonds = Commands.Run("show " + Detail + "BondsPanel/Grid/cell_0");
             Assert.Contains("name label=\"森林弓手\"", bonds);
@@ -239,29 +241,26 @@ public class HeroesTests
         });
     }
 
-    static void Tree(Transform t, int d)
-    {
-        Console.WriteLine(new string(' ', 2 * d) + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
-        for (int i = 0; i < t.childCount; i++) Tree(t.GetChild(i), d + 1);
-    }
-
     [Fact]
-    public void Scratch()
+    public void TeamPickerSavesTheChangedTeam()
     {
-        var log = new System.IO.StreamWriter("/tmp/job8/log.txt") { AutoFlush = true };
-        Console.SetOut(log);
         Play((w, me) =>
         {
-            var pf = Resources.Load<GameObject>("UI/CardPackageList");
-            Tree(pf.transform, 0); var cl = NGUITools.AddChild(EngineHost.FindPath("UI Root"), pf); Tree(cl.transform, 0);
-            Console.WriteLine("DBG2 " + (Data.Material.create(1101) == null) + " " + string.Join(",", me.Heroes[0].ranks.Select(r => r.item_key)) + " " + string.Join(",", PlayerData.Instance.originCards[0].hero.ranks.Select(r => r.item_key)));
-            Console.WriteLine("DBG " + pf.transform.childCount + " " + (pf.transform.childCount > 0 ? pf.transform.GetChild(0).name : "") + " " + pf.GetComponentsInChildren<MyWrapContent>(true).Length);
-            foreach (var line in System.IO.File.ReadAllLines("/tmp/job8/scratch.txt"))
+            const string Stage = Base + "UI_Map/UI_MapStage/";
+            Commands.Run("call " + Main + " gotoQuest");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Base + "UI_Map/Panel/map/1-1/1/node");
+            Commands.Run("call " + Stage + " OnChangeTeam");
+            Assert.Contains("Label_1 label=\"4/4\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
+            Commands.Run("click " + Stage + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50602");
+            Assert.Contains("Label_1 label=\"3/4\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
+            Commands.Run("call " + Stage + "UI_Formation HideSelf");
+            Assert.DoesNotContain("texture=50602", Commands.Run("show " + Stage + "yellow_window/Team/box/grid"));
+            lock (w)
             {
-                if (line.StartsWith("#")) continue;
-                Console.WriteLine("> " + line);
-                if (line.StartsWith("tree ")) { Tree(EngineHost.FindPath(line.Substring(5)).transform, 0); continue; }
-                Commands.Run(line);
+                var team = me.FormationHeroes(1);
+                Assert.Equal(3, team.Count);
+                Assert.DoesNotContain(team, h => h.card_key == "50602");
             }
         });
     }

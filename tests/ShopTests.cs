@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -85,12 +86,15 @@ public class ShopTests
     {
         Play((w, me) =>
         {
+            int heroes;
+            var cards = new Dictionary<string, int>();
+            lock (w) { heroes = me.Heroes.Count; me.Cards.ForEach(c => cards[c.card_key] = c.card_num); }
             Commands.Run("call " + Main + " OnCardDraw");
             Commands.Run("call " + Draw + " Draw1");
             Commands.Run("wait 3");
             Commands.Run("call " + Draw + "/DrawAni/draw1Ani AniOver");
             string card;
-            lock (w) card = me.Heroes.Count > 4 ? me.Heroes.Last().card_key : me.Cards.Single().card_key;
+            lock (w) card = me.Heroes.Count > heroes ? me.Heroes.Last().card_key : me.Cards.Single(c => c.card_num != cards.GetValueOrDefault(c.card_key)).card_key;
             Assert.Contains("hero texture=" + card, Commands.Run("show " + DrawUI + "DrawResult/PopopWindow_DrawOne"));
             Assert.Equal(300, Jewels(w, me));
             Commands.Run("call " + Draw + " HideResultPanel");
@@ -160,6 +164,22 @@ public class ShopTests
             Assert.Contains("price label=\"20\"", Commands.Run("show " + Shop + "/rightbox/objs_refresh"));
             Assert.Equal(290, Jewels(w, me));
             Assert.DoesNotContain("icon_lingqu", Commands.Run("show " + Rows + "10201"));
+        });
+    }
+
+    /// <summary>An item the player's coins cannot pay for is refused with the currency's tip, and nothing is sent.</summary>
+    [Fact]
+    public void GuildShopRefusesWhatItsCoinsCannotPay()
+    {
+        Play((w, me) =>
+        {
+            Commands.Run("call " + Main + " OnShopMain");
+            Commands.Run("click " + Main + "/ShopLibrary/Scroll View/grid/t6");
+            Commands.Run("wait 2");
+            Assert.Contains("value label=\"0\"", Commands.Run("show " + Main + "/UI_Shop/TopRight/ResourcesBar/topRitht/grid/GuildPoint"));
+            Commands.Run("call " + Main + "/UI_Shop BuyShopItem");
+            Assert.Contains("军团币不足", Commands.Run("show " + Main));
+            lock (w) Assert.Empty(me.Shop.Stocks[103].Bought);
         });
     }
 

@@ -85,6 +85,22 @@ public class StageTests
         });
     }
 
+    /// <summary>formation_save from the stage window: a hero taken out of the team is saved, and the window's team shows three.</summary>
+    [Fact]
+    public void StageWindowChangesTeam()
+    {
+        Play(null, (w, me) =>
+        {
+            const string Team = Map + "UI_MapStage/UI_Formation/";
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Commands.Run("call " + Map + "UI_MapStage OnChangeTeam");
+            Commands.Run("click " + Team + "Buttom/Container/Scroll View/WrapContent/50401");
+            Commands.Run("call " + Team + " HideSelf");
+            Assert.DoesNotContain("3\n", Commands.Run("show " + Stage + "Team/box/grid").Replace("\r", ""));
+            lock (w) Assert.Equal(new[] { "50602", "30501", "50102" }.OrderBy(k => k), me.FormationHeroes(1).Select(h => h.card_key).OrderBy(k => k));
+        });
+    }
+
     /// <summary>The diamonds for new attempts are checked before asking: with too few, a tip and nothing bought.</summary>
     [Fact]
     public void BuyingAttemptsWithoutDiamondsIsRefused()
@@ -181,7 +197,7 @@ public class StageTests
     {
         var log = new System.IO.StreamWriter("/tmp/job15/test.txt") { AutoFlush = true };
         Console.SetOut(log);
-        Play(p => { p.Formations[0].list = p.Heroes[0].heroid.ToString(); p.Heroes[0].lv = 1; }, (w, me) =>
+        Play(null, (w, me) =>
         {
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job15/scratch.txt"))
             {

@@ -37,9 +37,88 @@ public class TowerGemTests
         }
     }
 
+    static string Run(params string[] lines) => string.Concat(lines.Select(Commands.Run));
+
+    static void OpenExplore() => Run("call " + Base + "MainUIPanel OnGem", "click " + Gem + "All/button_1");
+
+    /// <summary>A team unlocked for gold, sent with a hero to the first stage, hurried with diamonds, and back with its gem.</summary>
+    [Fact]
+    public void ExpeditionUnlocksTeamRunsTaskAndAwards()
+    {
+        Play((w, me) =>
+        {
+            OpenExplore();
+            Assert.Contains("slot_add", Run("show " + Explore + "Main/slots/2"));
+            Assert.Contains("price_g label=\"1000\"", Run("click " + Explore + "Main/slots/2/slot_add", "show " + Explore + "Popup_lanwei"));
+            Assert.Contains("btn_1", Run("click " + Explore + "Popup_lanwei/btn_g", "show " + Explore + "Main/slots/2"));
+            lock (w) { Assert.Equal(59000, me.Gold); Assert.Equal(1, me.Gem.Teams[1].status); }
+
+            Run("click " + Explore + "Main/slots/1/btn_1");
+            Assert.Contains("title label=\"矿洞入口\"", Run("show " + Explore + "Task/Scroll View/Scroll View/wrap/5"));
+            Run("click " + Explore + "Task/Scroll View/Scroll View/wrap/5", "click " + Explore + "Character/ready/btn_1",
+                "click " + Explore + "Card/Scroll View/wrap/0", "click " + Explore + "Card/btn");
+            Assert.Contains("battle_2 label=\"1000\"", Run("show " + Explore + "Character/ready"));
+            Assert.Contains("time label=\"0:10:00\"", Run("click " + Explore + "Character/ready/btn_2", "show " + Explore + "Main/slots/1/btn_2"));
+            lock (w) Assert.Equal("1_1", me.Gem.Tasks.Single().Stage);
+
+            Run("click " + Explore + "Main/slots/1/btn_2/btn_quick", "click " + Gem + "花费5钻石立即完成探索/btns/btn_ok");
+            Assert.Contains("btn_3", Run("show " + Explore + "Main/slots/1"));
+            Assert.Contains("icon texture=700101", Run("click " + Explore + "Main/slots/1/btn_3", "show " + Explore + "Resoult/team/hero1"));
+            lock (w)
+            {
+                Assert.Equal(295, me.SysJewel);
+                Assert.Equal(5, me.Items.Where(i => i.item_key == "700101").Sum(i => i.item_num));
+                Assert.Equal(1, me.Gem.Stages.Single().pass_tms);
+                Assert.Empty(me.Gem.Tasks);
+                Assert.Single(me.Gem.Resting);
+            }
+        });
+    }
+
+    /// <summary>Three gems fused into the next level for gold, then one set into a hero's first slot.</summary>
+    [Fact]
+    public void GemsFuseAndGoIntoAHeroSlot()
+    {
+        Play((w, me) =>
+        {
+            Run("call " + Base + "MainUIPanel OnGem", "click " + Gem + "All/button_2", "click " + Gem + "Fusion/left_1/tab/1");
+            Assert.Contains("price label=\"100\"", Run("show " + Gem + "Fusion/right_1"));
+            Assert.Contains("texture=700102", Run("click " + Gem + "Fusion/right_1/btn_1", "show " + Gem + "Fusion/left_1/Scroll View"));
+            lock (w)
+            {
+                Assert.Equal(59900, me.Gold);
+                Assert.Equal(1, me.Items.Where(i => i.item_key == "700101").Sum(i => i.item_num));
+                Assert.Equal(1, me.Items.Where(i => i.item_key == "700102").Sum(i => i.item_num));
+            }
+
+            Run("click " + Gem + "Fusion/TopLeft/btnBack", "click " + Gem + "All/button_3", "click " + Gem + "Fusion/left_2/tab/1",
+                "click " + Gem + "Fusion/right_2/btn_1", "click " + Gem + "Fusion/middle/item_1/btn_1");
+            Assert.Contains("titleName label=\"见习剑士\"", Run("show " + Gem + "Fusion/right_4"));
+            Assert.Contains("name label=\"红晶石", Run("click " + Gem + "Fusion/right_4/btn_1", "show " + Gem + "Fusion/right_4/bar_1"));
+            lock (w)
+            {
+                Assert.Contains(me.Heroes.Find(h => h.card_key == "50401").gems, g => g.set_type == 1);
+                Assert.Equal(1, me.Items.Where(i => i.item_type == 6).Sum(i => i.item_num));
+            }
+        });
+    }
+
+    /// <summary>Too little gold for a team: the server refuses, takes nothing and the team stays locked.</summary>
+    [Fact]
+    public void TeamUnlockWithoutGoldIsRefused()
+    {
+        Play((w, me) =>
+        {
+            OpenExplore();
+            Run("click " + Explore + "Main/slots/2/slot_add", "click " + Explore + "Popup_lanwei/btn_g");
+            Assert.Contains("slot_add", Run("show " + Explore + "Main/slots/2"));
+            lock (w) { Assert.Equal(500, me.Gold); Assert.Equal(0, me.Gem.Teams[1].status); }
+        }, me => me.Gold = 500);
+    }
     [Fact]
     public void Scratch()
     {
+        if (Environment.GetEnvironmentVariable("SCRATCH17") == null) return;
         var log = new System.IO.StreamWriter("/tmp/job17/test.txt") { AutoFlush = true };
         Console.SetOut(log);
         Play((w, me) =>
@@ -47,8 +126,8 @@ public class TowerGemTests
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job17/scratch.txt"))
             {
                 if (line.StartsWith("#")) continue;
-                if (line.StartsWith("!")) { lock (w) Console.WriteLine("WORLD " + Newtonsoft.Json.JsonConvert.SerializeObject(new { me.Gold, me.SysJewel, me.Gem, items = me.Items.Where(i => i.item_type == 6) })); continue; }
-                if (line.StartsWith("?")) { void P(Transform t, string ind) { Console.WriteLine(ind + t.name + " " + t.gameObject.activeSelf); foreach (Transform c in t) P(c, ind + "  "); } P(line.StartsWith("?UI Root") ? EngineHost.FindPath(line.Substring(1)).transform : ((GameObject)Resources.Load(line.Substring(1))).transform, ""); continue; }
+                if (line == "!hour") { lock (w) me.Tower.GainFrom -= 3600; continue; }
+                if (line.StartsWith("!")) { lock (w) Console.WriteLine("WORLD " + Newtonsoft.Json.JsonConvert.SerializeObject(new { me.Gold, me.SysJewel, me.Tower, items = me.Items.Where(i => i.item_type == 1) })); continue; }
                 Console.WriteLine("> " + line);
                 Commands.Run(line);
             }

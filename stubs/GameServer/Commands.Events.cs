@@ -1,4 +1,5 @@
 // Stands in for the game server's activity commands: the condition progress, one type's refresh and the days-task claims.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -12,7 +13,9 @@ namespace GameServer
     {
         internal static class Events
         {
-            public const int DaysTasks = 2;
+            public const int DaysTasks = 2, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
+            public const string SpringCoin = "600024";
+            static readonly Random random = new Random();
 
             /// <summary>
             /// A days-task activity (day 1 starts 5 hours back, the game's day change) with two
@@ -27,6 +30,15 @@ namespace GameServer
                     start_time = now - 18000, end_time = now + 7 * 86400, json_info = "{\"day_count\":1,\"need\":1,\"day1\":" + day + "}" });
                 w.ConditionTexts.Add(new ActiveConditionText { type = 1, text = "登录{0}次" });
                 w.ConditionTexts.Add(new ActiveConditionText { type = 2, module = 3, text = "通关关卡{0}次" });
+                // The level cap's award box for level 20 (the ally has 250 exp past it), and the red packets that spring coins open.
+                w.Actives.Add(new ActiveInfo { id = 106, active_type = MaxLevel, active_order = 6, active_name = "HldPatternAwardBox", content = "Level cap supplies",
+                    start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"max_level\":20,\"consume\":100}" });
+                w.Actives.Add(new ActiveInfo { id = 107, active_type = RedPacket, active_order = 7, active_name = "HldPatternAwardBox", content = "Red packets",
+                    start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"consume\":5}" });
+                w.Players.Find(o => o.Name == "Ally").OverflowExp = 250;
+                // The daily quiz, open all day from midnight.
+                w.Actives.Add(new ActiveInfo { id = 108, active_type = Quiz, active_order = 8, active_name = "HldPatternQA", content = "Daily quiz",
+                    start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"point\":\"0\",\"duration\":\"86400\"}" });
                 foreach (var p in w.Players)
                 {
                     p.ConditionSums.Add(new ActiveConditionSum { id = 104, day_index = 1, index = 1, type = 1, sum = 3 });
@@ -41,6 +53,86 @@ namespace GameServer
                 actives = w.Actives.Where(a => a.active_type == r.Int("type")).ToList(),
                 active_list = JsonConvert.SerializeObject(r.Player.ActiveStatus),
             };
+
+            /// <summary>The level cap's box: at the activity's level, its consume of exp past the cap opens one box drawn by chance.</summary>
+            public static object OverflowBox(World w, Request r) => Box(w, r, MaxLevel, "max_level_box", (p, info) =>
+            {
+                if (p.Level != (int)info["max_level"] || p.OverflowExp < (int)info["consume"]) throw new ServerError(Vip.NotYet, "Not enough exp");
+                p.OverflowExp -= (int)info["consume"];
+            });
+
+            /// <summary>A red packet: its consume of spring coins opens one box drawn by chance.</summary>
+            public static object SpringBox(World w, Request r) => Box(w, r, RedPacket, "festival2017_box", (p, info) =>
+            {
+                var coins = p.Items.Find(i => i.item_key == SpringCoin);
+                if (coins == null || coins.item_num < (int)info["consume"]) throw new ServerError(Vip.NotYet, "Not enough spring coins");
+                coins.item_num -= (int)info["consume"];
+            });
+
+            static object Box(World w, Request r, int type, string table, Action<Player, JObject> pay)
+            {
+                var a = w.Actives.Find(o => o.active_type == type && o.start_time <= World.Now && World.Now <= o.end_time) ?? throw new ServerError(BadRequest, "No such activity");
+                var p = r.Player;
+                pay(p, JObject.Parse(a.json_info));
+                var rows = Heroes.Rows(table).ToList();
+                int roll;
+                lock (random) roll = random.Next(rows.Sum(o => (int)o["chance"]));
+                var row = rows.First(o => (roll -= (int)o["chance"]) < 0);
+                int gold = (int)row["gold"], jewel = (int)row["jewel"], sula = (int?)row["sula_coin"] ?? 0, pvp = (int?)row["pvp_coin"] ?? 0;
+                p.Gold += gold; p.SysJewel += jewel; p.SulaCoin += sula; p.Badge += pvp;
+                return new
+                {
+                    section = (int)row["id"], coin = 0, badge = pvp, skillpoint = 0, jewel, ap = 0, gold, sula_coin = sula,
+                    itemlist = new object[0], herolist = new object[0], eqplist = new object[0],
+                };
+            }
+
+            static int Today => (int)(World.Now / 86400);
+
+            /// <summary>Today's questions, in table order, once a day.</summary>
+            public static object QuizStart(World w, Request r)
+            {
+                if (r.Player.QuizDay == Today) throw new ServerError(Vip.Taken, "Already answered today");
+                return new { question_list = string.Join(",", Heroes.Rows("active_question").Select(q => (int)q["id"]).Take(5)) };
+            }
+
+            /// <summary>
+            /// The answers, "id:answer:seconds" each: QuizPoints and QuizGold a right one; the score
+            /// and time are kept as today's for the ranking.
+            /// </summary>
+            public static object QuizResult(World w, Request r)
+            {
+                var p = r.Player;
+                if (p.QuizDay == Today) throw new ServerError(Vip.Taken, "Already answered today");
+                int correct = 0, total = 0, time = 0;
+                foreach (var one in r["result"].Split(',').Select(o => o.Split(':')).Where(o => o.Length == 3))
+                {
+                    var q = Heroes.Row("active_question", one[0]) ?? throw new ServerError(BadRequest, "No such question");
+                    total++;
+                    time += int.TryParse(one[2], out int t) ? t : 0;
+                    if (q["ans_correct"].Any(a => a.ToString() == one[1])) correct++;
+                }
+                p.QuizDay = Today; p.QuizScore = correct * QuizPoints; p.QuizTime = time;
+                p.Gold += correct * QuizGold;
+                return new
+                {
+                    score = p.QuizScore, correct, total, accumulate_time = time, coin = 0, badge = 0, skillpoint = 0, jewel = 0, ap = 0, gold = correct * QuizGold, sula_coin = 0,
+                    itemlist = new object[0], herolist = new object[0], eqplist = new object[0],
+                };
+            }
+
+            /// <summary>Today's answers by score, then by less time; the player's own place (rank 0 before answering).</summary>
+            public static object QuizRank(World w, Request r)
+            {
+                var ranked = w.Players.Where(o => o.QuizDay == Today).OrderByDescending(o => o.QuizScore).ThenBy(o => o.QuizTime).ToList();
+                var p = r.Player;
+                int mine = ranked.IndexOf(p);
+                return new
+                {
+                    record = new { playername = p.Name, score = (mine < 0 ? 0 : p.QuizScore).ToString(), rank = mine + 1 },
+                    rank_list = ranked.Select((o, i) => new { playername = o.Name, score = o.QuizScore.ToString(), rank = i + 1 }).ToList(),
+                };
+            }
 
             /// <summary>
             /// A days-task condition (index the day, param the condition): once its progress

@@ -73,14 +73,14 @@ namespace GameServer
                 int n = r.Int("num"), lv = r.Int("eqp_lv"), special = lv / 5;
                 TakeEquip(r.Player, r, n);
                 var back = new Dictionary<string, int>();
-                void Add(JToken mats, int times, double share)
+                void Add(JToken mats, int times)
                 {
-                    foreach (var m in ((JObject)mats).Properties()) back[m.Name] = back.GetValueOrDefault(m.Name) + (int)((int)m.Value * times * share);
+                    foreach (var m in ((JObject)mats).Properties()) back[m.Name] = back.GetValueOrDefault(m.Name) + (int)m.Value * times;
                 }
-                Add(d["strengthen_normal"], lv - special, 1);
-                Add(d["strengthen_special"], special, 1);
+                Add(d["strengthen_normal"], lv - special);
+                Add(d["strengthen_special"], special);
                 foreach (var k in back.Keys.ToList()) back[k] /= 2;
-                Add(d["resolve"], 1, 1);
+                Add(d["resolve"], 1);
                 var items = back.Where(m => m.Value > 0).Select(m => new ItemOne { item_key = m.Key, item_type = Material, item_num = m.Value * n }).ToList();
                 items.ForEach(i => Heroes.Give(r.Player, i.item_key, Material, i.item_num));
                 return new { items };

@@ -64,7 +64,7 @@ namespace GameServer
                 int lv = p.Shop.Sponsors.TryGetValue(r["key"], out var signed) ? signed.Lv : 0;
                 int n = (int)((int)values[Math.Min(p.Level, values.Count) - 1] * (1 + LevelValue(row["sponsor_lv_value"], "percent", lv)) + LevelValue(row["sponsor_lv_value"], "num", lv));
                 if (item == Gold) { p.Gold += n; p.BuyGoldTms++; }
-                else { p.Ap += n; p.BuyApTms++; }
+                else { p.Ap += n; p.BuyApTms++; Daily.Count(p, Daily.ApBuy); }
                 return new { buy_gold_tms = p.BuyGoldTms, buy_ap_tms = p.BuyApTms, buy_sp_tms = 0, buy_badge_tms = 0, buy_sula_coin_tms = 0, items = new ItemOne[0], badge = p.Badge, sula_coin = p.SulaCoin };
             }
 

@@ -45,7 +45,7 @@ namespace GameServer
             }
 
             // ---- balances by the client's resource types ----
-            static int Balance(World w, Player p, int res)
+            static int Balance(Player p, int res)
             {
                 switch (res)
                 {
@@ -77,9 +77,9 @@ namespace GameServer
                 }
             }
 
-            static void Pay(World w, Player p, int res, int n)
+            static void Pay(Player p, int res, int n)
             {
-                if (Balance(w, p, res) < n) throw new ServerError(NotEnough, "Not enough to pay " + n);
+                if (Balance(p, res) < n) throw new ServerError(NotEnough, "Not enough to pay " + n);
                 Add(p, res, -n);
             }
 
@@ -151,7 +151,7 @@ namespace GameServer
                 if (!ten && freeCd > 0 && s.FreeAt <= World.Now) s.FreeAt = World.Now + freeCd;
                 else if ((int)draw["ticket_usage"] == 1 && res == 2 && Heroes.Count(p, ten ? "500013" : "500012", 2) > 0)
                     items.Add(Heroes.Give(p, ten ? "500013" : "500012", 2, -1));
-                else Pay(w, p, res, ten ? At(draw["tenCost"], s.Ten + 1) : At(draw["singleCost"], 1));
+                else Pay(p, res, ten ? At(draw["tenCost"], s.Ten + 1) : At(draw["singleCost"], 1));
                 if (ten) s.Ten++; else s.Single++;
                 var tiers = ((JObject)draw["display"]).Properties().Where(t => ((JArray)t.Value).Count > 0).ToList();
                 var heros = new List<Hero>();
@@ -172,7 +172,7 @@ namespace GameServer
             {
                 var p = r.Player;
                 var (pool, draw) = Pool(w, r);
-                Pay(w, p, At(draw["singleCost"], 0), At(draw["singleCost"], 1));
+                Pay(p, At(draw["singleCost"], 0), At(draw["singleCost"], 1));
                 PubOf(p, pool.pubid).Single++;
                 var fp = Pick(((JArray)draw["item_list"]).Select(id => Heroes.Row("draw_fp", id)).Where(o => o != null).ToList(), o => (int)o["chance"]);
                 int gold = (int)fp["gold"], jewel = (int)fp["jewel"], sula = (int)fp["sula_coin"], badge = (int)fp["pvp_coin"];
@@ -272,7 +272,7 @@ namespace GameServer
                 var s = StockOf(p, shop);
                 if (s.CostTms >= At(shop["refresh_count"], 0)) throw new ServerError(NoRefresh, "No refreshes left");
                 int res = ((JObject)shop["refresh_cost_type"]).Properties().Select(o => (int)o.Value).FirstOrDefault();
-                Pay(w, p, res == 0 ? 1 : res, At(shop["refresh_cost"], s.CostTms));
+                Pay(p, res == 0 ? 1 : res, At(shop["refresh_cost"], s.CostTms));
                 int tms = s.CostTms + 1;
                 Restock(s, shop);
                 s.CostTms = tms;
@@ -318,7 +318,7 @@ namespace GameServer
                 if (Left(s, id, item) <= 0) throw new ServerError(SoldOut, "Sold out");
                 s.Bought.TryGetValue(id, out var bought);
                 int price = Price(item, bought, out var res);
-                Pay(w, p, res, price);
+                Pay(p, res, price);
                 s.Bought[id] = bought + 1;
                 var heros = new List<object>(); var items = new List<object>(); var eqps = new List<object>();
                 foreach (var g in (JObject)item["gain"]) Grant(w, p, g.Key, At(g.Value, 0), At(g.Value, 1), heros, items, eqps);

@@ -1,4 +1,4 @@
-// Stands in for the game server's gem commands: the expedition teams, their timed tasks and awards, stages unlocked, heroes resting, gems set and fused, by the gem tables under Assets/Data.
+// Stands in for the game server's tower and gem commands: the tower, its store, defence and raids; the gem expedition teams, their timed tasks and awards, stages unlocked, heroes resting, gems set and fused, by the gem tables under Assets/Data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +20,20 @@ namespace GameServer
         public int NextTask = 1;
     }
 
+    /// <summary>A player's tower: level (0 before it is built), the material it makes, its defence points as saved, when its store started filling, raids left today, and the raids against it.</summary>
+    public sealed class TowerState
+    {
+        public sealed class Point { public int id, ce, box; public string heroid_list = "", card_key_list = ""; }
+        public sealed class Defend { public int win, lose, time, material_key; public string keyid = "0", playername = ""; }
+        public int Lv, MaterialType, Saved, FightingTms = 5;
+        public long GainFrom;
+        public List<Point> Points = new List<Point>();
+        public readonly List<Defend> Defends = new List<Defend>();
+        /// <summary>Tech levels by "branch_tech".</summary>
+        public readonly Dictionary<string, int> Tech = new Dictionary<string, int>();
+        public object TechData => Tech.GroupBy(o => int.Parse(o.Key.Split('_')[0])).Select(b => new { branchid = b.Key, techinfo = b.Select(o => new { techid = int.Parse(o.Key.Split('_')[1]), lv = o.Value }).ToList() }).ToList();
+    }
+
     public static partial class Commands
     {
         internal static class TowerGem
@@ -34,6 +48,18 @@ namespace GameServer
             static int Left(long end) => (int)Math.Max(0, end - World.Now);
 
             static void TakeGold(Player p, int n) { if (p.Gold < n) throw new ServerError(Heroes.NoGold, "str_10013"); p.Gold -= n; }
+
+            /// <summary>Takes n of an item from the bag's stacks of it, refused when it holds fewer.</summary>
+            static void TakeItem(Player p, string key, int type, int n, int code, string msg)
+            {
+                if (Heroes.Count(p, key, type) < n) throw new ServerError(code, msg);
+                foreach (var one in p.Items.Where(i => i.item_key == key && i.item_type == type))
+                {
+                    int take = Math.Min(n, one.item_num);
+                    one.item_num -= take; n -= take;
+                }
+                p.Items.RemoveAll(i => i.item_num <= 0);
+            }
 
             /// <summary>The first visit opens the teams that cost nothing and the first stage of the first chapter.</summary>
             static GemState State(Player p)
@@ -66,6 +92,110 @@ namespace GameServer
 
             public static object GemOpen(World w, Request r) => Reply(r.Player);
 
+            // ---- the tower ----
+            public const int NoTower = 20811, TowerBuilt = 20812, NoRaids = 20813;
+
+            static JObject TowerRow(int lv) => Heroes.Row("tower", lv);
+            static int TowerMaterial(TowerState t) => (int)(TowerRow(t.Lv)?["material" + t.MaterialType] ?? 0);
+
+            /// <summary>What a tech's level adds (its data at that level), 0 below level 1.</summary>
+            static int TechValue(TowerState t, string key) => t.Tech.TryGetValue(key, out int lv) && lv > 0 && Heroes.Row("tower_tech", key)?["data"] is JArray d && lv <= d.Count ? (int)d[lv - 1] : 0;
+
+            /// <summary>Material in the tower's store once a defence is saved: output an hour (tech 3_4 adds) since it started filling, up to its maximum (tech 3_1 adds).</summary>
+            public static int Stored(TowerState t)
+            {
+                var row = TowerRow(t.Lv);
+                if (row == null || t.Saved == 0) return 0;
+                return (int)Math.Min((int)row["maximum"] + TechValue(t, "3_1"), (World.Now - t.GainFrom) * ((int)row["output"] + TechValue(t, "3_4")) / 3600);
+            }
+
+            static TowerState Built(Player p) => p.Tower.Lv > 0 ? p.Tower : throw new ServerError(NoTower, "No tower yet");
+
+            static JObject TowerReply(Player p)
+            {
+                var t = p.Tower;
+                return JObject.FromObject(new
+                {
+                    tower_lv = t.Lv, material_type = t.MaterialType, saved = t.Saved, towerleague_coin = p.TowerCoin, point_list = t.Points,
+                    defend_list = t.Defends, fighting_tms = t.FightingTms, status = 0, gain_tm = (int)t.GainFrom, material_num = Stored(t),
+                    tech_data = t.TechData, have_box = 0, boxid = 0, box_cd = 0, material_change_cd = 0,
+                });
+            }
+
+            public static object TowerOpen(World w, Request r) => TowerReply(r.Player);
+
+            /// <summary>The tower is built once, making the material type chosen (1 to 3).</summary>
+            public static object TowerCreate(World w, Request r)
+            {
+                var t = r.Player.Tower;
+                if (t.Lv > 0) throw new ServerError(TowerBuilt, "Tower already built");
+                int type = r.Int("material_type");
+                if (type < 1 || type > 3) throw new ServerError(BadRequest, "No such material");
+                t.Lv = 1; t.MaterialType = type; t.GainFrom = World.Now;
+                return TowerReply(r.Player);
+            }
+
+            /// <summary>The defence as laid out (a JSON list of points); the first save starts the store filling.</summary>
+            public static object TowerSave(World w, Request r)
+            {
+                var t = Built(r.Player);
+                var points = Newtonsoft.Json.JsonConvert.DeserializeObject<List<TowerState.Point>>(r["point_list"]) ?? throw new ServerError(BadRequest, "No points");
+                foreach (var pt in points)
+                {
+                    var heroes = pt.heroid_list.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(id => r.Player.Heroes.Find(h => h.heroid.ToString() == id) ?? throw new ServerError(BadRequest, "No such hero")).ToList();
+                    pt.card_key_list = string.Join(",", heroes.Select(h => h.card_key));
+                    pt.ce = heroes.Sum(h => h.ce);
+                }
+                if (t.Saved == 0) t.GainFrom = World.Now;
+                t.Points = points; t.Saved = 1;
+                return new { saved = 1 };
+            }
+
+            /// <summary>The store goes into the bag and starts filling again.</summary>
+            public static object TowerGain(World w, Request r)
+            {
+                var t = Built(r.Player);
+                int n = Stored(t), key = TowerMaterial(t);
+                if (n > 0) { Heroes.Give(r.Player, key.ToString(), Heroes.Material, n); t.GainFrom = World.Now; }
+                return new { gain_tm = (int)t.GainFrom, material_key = key, material_num = n };
+            }
+
+            /// <summary>A tech goes up a level (to 5; tech 5 of a branch is one level) from the tower level its row names, for its gold_cost and material_cost (of the tower's material) at that level.</summary>
+            public static object TowerTechLevelup(World w, Request r)
+            {
+                var p = r.Player;
+                var t = Built(p);
+                string key = r.Int("branchid") + "_" + r.Int("techid");
+                var row = Heroes.Row("tower_tech", key) ?? throw new ServerError(BadRequest, "No such tech");
+                t.Tech.TryGetValue(key, out int lv);
+                if (lv >= (r.Int("techid") == 5 ? 1 : 5)) throw new ServerError(BadRequest, "Tech at its top level");
+                if (t.Lv < (int)row["unlock_tower_lv"]) throw new ServerError(GemNoLevel, "Tower level too low");
+                int mat = TowerMaterial(t), matCost = (int)row["material_cost"][lv];
+                if (Heroes.Count(p, mat.ToString(), Heroes.Material) < matCost) throw new ServerError(Heroes.NoItem, "Not enough material");
+                TakeGold(p, (int)row["gold_cost"][lv]);
+                TakeItem(p, mat.ToString(), Heroes.Material, matCost, Heroes.NoItem, "Not enough material");
+                t.Tech[key] = lv + 1;
+                return TowerReply(p);
+            }
+
+            /// <summary>From the player level its row names, for its gold (or diamond) cost: the store goes into the bag and the next level starts.</summary>
+            public static object TowerLevelup(World w, Request r)
+            {
+                var p = r.Player;
+                var t = Built(p);
+                var row = TowerRow(t.Lv);
+                if (TowerRow(t.Lv + 1) == null) throw new ServerError(BadRequest, "Tower at its top level");
+                if (p.Level < (int)row["player_lv"]) throw new ServerError(GemNoLevel, "Level too low");
+                var cost = (JObject)row["cost"];
+                if (cost["gold"] != null) TakeGold(p, (int)cost["gold"]); else TakeJewel(p, (int)(cost["diamond"] ?? 0));
+                int n = Stored(t), key = TowerMaterial(t);
+                if (n > 0) Heroes.Give(p, key.ToString(), Heroes.Material, n);
+                t.Lv++; t.GainFrom = World.Now;
+                var reply = TowerReply(p);
+                reply["material_key"] = key;
+                return reply;
+            }
+
             /// <summary>A locked team opens for its gold (type 1) or its diamonds (type 2), from the level the const table names.</summary>
             public static object UnlockTeam(World w, Request r)
             {
@@ -91,9 +221,7 @@ namespace GameServer
                 {
                     var cost = (JArray)row["unlock1_cost"];
                     string key = (string)cost[1]; int n = (int)cost[2];
-                    if (Heroes.Count(p, key, ItemKind) < n) throw new ServerError(Heroes.NoItem, "Not enough keys");
-                    Heroes.Give(p, key, ItemKind, -n);
-                    p.Items.RemoveAll(i => i.item_num <= 0);
+                    TakeItem(p, key, ItemKind, n, Heroes.NoItem, "Not enough keys");
                 }
                 else TakeJewel(p, (int)row["unlock2_jewel"]);
                 g.Stages.Add(new GemState.Stage { chapter_stage = cs });
@@ -185,15 +313,10 @@ namespace GameServer
                 var p = r.Player;
                 var h = p.Heroes.Find(o => o.heroid == r.Int("heroid")) ?? throw new ServerError(BadRequest, "No such hero");
                 int slot = r.Int("set_type"), gem = r.Int("gemid");
-                if (gem != 0 && Heroes.Count(p, gem.ToString(), GemType) < 1) throw new ServerError(GemNoGem, "No such gem");
+                if (gem != 0) TakeItem(p, gem.ToString(), GemType, 1, GemNoGem, "No such gem");
                 var old = h.gems.Find(o => o.set_type == slot);
                 if (old != null) { Heroes.Give(p, old.gemid.ToString(), GemType, 1); h.gems.Remove(old); }
-                if (gem != 0)
-                {
-                    Heroes.Give(p, gem.ToString(), GemType, -1);
-                    h.gems.Add(new GemOne { set_type = slot, gemid = gem });
-                }
-                p.Items.RemoveAll(i => i.item_num <= 0);
+                if (gem != 0) h.gems.Add(new GemOne { set_type = slot, gemid = gem });
                 return new { hero = h };
             }
 
@@ -206,8 +329,7 @@ namespace GameServer
                 if (next == 0) throw new ServerError(BadRequest, "Gem at its top level");
                 if (Heroes.Count(p, r["gemid"], GemType) < 3) throw new ServerError(GemNoGem, "str_10731");
                 TakeGold(p, (int)row["gold_cost"]);
-                Heroes.Give(p, r["gemid"], GemType, -3);
-                p.Items.RemoveAll(i => i.item_num <= 0);
+                TakeItem(p, r["gemid"], GemType, 3, GemNoGem, "str_10731");
                 var made = Heroes.Give(p, next.ToString(), GemType, 1);
                 return new { item = new ItemOne { item_key = made.item_key, item_type = GemType, item_num = 1 } };
             }

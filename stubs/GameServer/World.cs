@@ -68,6 +68,7 @@ namespace GameServer
         public readonly ExchangeState Exchange = new ExchangeState();
         public readonly StageState Stage = new StageState();
         public readonly GemState Gem = new GemState();
+        public readonly TowerState Tower = new TowerState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();
@@ -80,6 +81,10 @@ namespace GameServer
         public List<OneFormation> Formations = new List<OneFormation>();
         public List<DaytaskTask> DayTasks = new List<DaytaskTask>();
         public List<DaytaskProgress> DayProgress = new List<DaytaskProgress>();
+        /// <summary>Achievements by type, the challenges held and the refreshes done.</summary>
+        public List<AchievementOne> Achievements = new List<AchievementOne>();
+        public List<ChallengeOne> Challenges = new List<ChallengeOne>();
+        public int ChallengeRefreshTms;
         public Dictionary<int, string> ActiveAwards = new Dictionary<int, string>();
         public HashSet<string> NotifyFlags = new HashSet<string>();
         /// <summary>Friends: the hero friends see (0: the first of team 1), the time of the last request, applications received (player id → time), and per friend my last visit time and gain status.</summary>
@@ -98,6 +103,8 @@ namespace GameServer
         public RecallInfo Recall = new RecallInfo();
         /// <summary>Progress toward activity conditions, as active_getconditionsum lists it.</summary>
         public List<ActiveConditionSum> ConditionSums = new List<ActiveConditionSum>();
+        /// <summary>The daily quiz: the day (days since 1970) of the last answers, their score and seconds taken.</summary>
+        public int QuizDay = -1, QuizScore, QuizTime;
         /// <summary>The guild task board and the day it was drawn (days since 1970).</summary>
         public List<GuildTaskOne> GuildTasks = new List<GuildTaskOne>();
         public int GuildTaskDay;
@@ -198,6 +205,7 @@ namespace GameServer
             Say(ally, false, 1, "Hello world");
             Commands.Vip.Seed(this);
             Commands.Events.Seed(this);
+            Commands.Daily.Seed(this);
         }
 
         public Account AddAccount(string name, string pwdHash, bool visitor = false)

@@ -81,7 +81,7 @@ namespace UnityEngine
         {
             var trace = exception.StackTrace ?? "";
             int nl = trace.IndexOf('\n');
-            Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + (Environment.GetEnvironmentVariable("JOB10_TRACE") != null ? trace : (nl < 0 ? trace : trace.Substring(0, nl)).Trim()));
+            Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + (nl < 0 ? trace : trace.Substring(0, nl)).Trim());
         }
     }
 
