@@ -58,6 +58,7 @@ public static class Launch
         { "UI/Holiday/HldPatternAwardBox", new[] { typeof(HldPatternAwardBox) } },
         { "Popup_getAward", new[] { typeof(DrawItemPanel) } },
         { "UI/Holiday/HldPatternQA", new[] { typeof(HldPatternQA) } },
+        { "UI/Holiday/HldPatternDemonHunter", new[] { typeof(HldPatternDemonHunter) } },
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/0", new[] { typeof(UIToggle) } },
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/1", new[] { typeof(UIToggle) } },
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/2", new[] { typeof(UIToggle) } },
@@ -131,6 +132,7 @@ public static class Launch
         "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/0", "UI/Holiday/HldPatternFund:Panel/Table/4_Grid_Task/bar/Grid/1",
         "UI/Holiday/HldPatternDaysTask:Scroll View/content/4_Grid_Task/bar/Grid/0",
         "UI/Holiday/HldPatternQA:rank/ScrollView_rank/WrapContent/item0", "UI/Holiday/HldPatternQA:rank/ScrollView_rank/WrapContent/item1",
+        "UI/Holiday/HldPatternDemonHunter:rank/ScrollView_rank/WrapContent/item0", "UI/Holiday/HldPatternDemonHunter:rank/ScrollView_rank/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
         // The guild screen's four fixed children (its panel switch leaves the first four alone): the chat side, the resource bar, the back button and the backdrop.

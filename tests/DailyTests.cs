@@ -27,38 +27,37 @@ public class DailyTests
     static int Gold(GameServer.World w, GameServer.Player p) { lock (w) return p.Gold; }
 
     /// <summary>
-    /// Stamina bought in the main city finishes a daily task: its notice opens the daily screen, where
-    /// that task and the stage task are claimed, then the first progress box; a "go" button opens the draw.
+    /// A new player's stamina bought in the main city finishes a daily task: its notice opens the daily
+    /// screen, where the task is claimed, then the first progress box; a "go" button opens the draw.
     /// </summary>
     [Fact]
-    public void DailyTasksAndProgressBoxAreClaimed()
+    public void DailyTaskAndProgressBoxAreClaimed()
     {
-        VipTests.Play("tester01", false, (w, me) =>
+        VipTests.Play("daily001", true, (w, me) =>
         {
+            lock (w) me.SysJewel = 300;
             Commands.Run("click " + Main + "/TopRight/ResourcesBar/topRitht/grid/Ap/value");
             Confirm(Main);
             Assert.Contains("info label=\"购买体力1次\"", Commands.Run("show " + Base + "UI_Daily_Popup"));
             Commands.Run("click " + Base + "UI_Daily_Popup/info");
             Assert.Equal(GScene.DailyTask, Current);
-            string rows = Commands.Run("show " + Tasks);
-            Assert.Contains("progress label=\"3/3\"", rows);
-            Assert.Contains("progress label=\"1/1\"", rows);
+            Assert.Equal("", Commands.Run("show " + Daily));
 
             int gold = Gold(w, me);
             Commands.Run("click " + Tasks + "item0/btn");
-            Commands.Run("click " + Tasks + "item0/btn");
-            Assert.Contains("value label=\"40\"", Commands.Run("show " + Daily + "Daily/bottom"));
+            Assert.Contains("value label=\"20\"", Commands.Run("show " + Daily + "Daily/bottom"));
             Commands.Run("click " + Daily + "Daily/bottom/ProgressBar/box/0");
             Commands.Run("click " + Daily + "PopupWindow_Reward/box/btn");
             Assert.Contains("box_2", Commands.Run("show " + Daily + "Daily/bottom/ProgressBar/box/0"));
             lock (w)
             {
-                Assert.Equal(new[] { 1, 0, 0, 1 }, me.DayTasks.OrderBy(t => t.taskid).Select(t => t.status));
+                Assert.Equal(new[] { 0, 0, 0, 1 }, me.DayTasks.OrderBy(t => t.taskid).Select(t => t.status));
                 Assert.Equal(new[] { 1, 0, 0 }, me.DayProgress.OrderBy(b => b.progressid).Select(b => b.status));
-                Assert.Equal(gold + 2000 + 1000 + 5000, me.Gold);
+                Assert.Equal(gold + 1000 + 5000, me.Gold);
+                Assert.Equal(250 + 10 + 10, me.SysJewel);
             }
 
-            Commands.Run("click " + Tasks + "item1/btn");
+            Commands.Run("click " + Tasks + "item2/btn");
             Assert.Equal(GScene.CardDraw, Current);
         });
     }

@@ -20,17 +20,17 @@ public class EventsTests
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
-            Assert.Equal(new[] { 104, 107 }, new[] { Listed[^2], Listed[^1] });
+            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109 }, Listed);
             Commands.Run("call " + Main + " OnHoliday");
             Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
             {
-                w.Actives.Add(new GameServer.ActiveInfo { id = 105, active_type = 1, active_order = 8, active_name = "HldPatternText", content = "Summer festival",
+                w.Actives.Add(new GameServer.ActiveInfo { id = 105, active_type = 1, active_order = 11, active_name = "HldPatternText", content = "Summer festival",
                     start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400 });
                 me.NotifyFlags.Add("active");
             }
             Commands.Run("wait 16");
-            Assert.Equal(new[] { 107, 105 }, Listed.TakeLast(2));
+            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109, 105 }, Listed);
             Commands.Run("click " + Row(105));
             Assert.Contains("2_contentLabel label=\"Summer festival\"", Commands.Run("show " + Events + "Patterns/HldPatternText"));
         });
@@ -140,6 +140,24 @@ public class EventsTests
             Assert.Contains("content label=\"Already answered today\"", Commands.Run("show " + Events.TrimEnd('/')));
             Assert.DoesNotContain("Q1", Commands.Run("show " + Events + "Patterns/HldPatternQA/Popup_ans"));
             lock (w) Assert.Equal(20, me.QuizScore);
+        });
+    }
+
+    /// <summary>The guild boss ranking: opening the events screen refreshes it alone (active_getsome), so a score changed since login shows.</summary>
+    [Fact]
+    public void GuildBossRankingRefreshedOnOpen()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            lock (w) w.Guilds.Find(g => g.Id == me.GuildId).BossScore = 1500;
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(109));
+            const string Rank = Events + "Patterns/HldPatternDemonHunter/rank/";
+            string mine = Commands.Run("show " + Rank + "player_rank");
+            Assert.Contains("name label=\"Vanguard\"", mine);
+            Assert.Contains("score label=\"1500\"", mine);
+            Assert.Contains("rank_sp sprite=1st", mine);
+            Assert.Contains("score label=\"1500\"", Commands.Run("show " + Rank + "ScrollView_rank/WrapContent/item0"));
         });
     }
 }

@@ -19,7 +19,6 @@ public class GuildTests
     static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null, bool open = true)
     {
         var server = GameServer.GameServerHost.Start(0);
-        var sw0 = System.Diagnostics.Stopwatch.StartNew();
         try
         {
             if (before != null) lock (server.World) before(server.World);
@@ -43,16 +42,12 @@ public class GuildTests
                 Commands.Run("call " + Main + " OnGuild");
                 Commands.Run("wait 2");
             }
-            Console.WriteLine("TL " + sw0.ElapsedMilliseconds);
             job(server.World, me);
         }
         finally
         {
-            Console.WriteLine("TJ " + sw0.ElapsedMilliseconds);
             server.Stop();
-            Console.WriteLine("TS " + sw0.ElapsedMilliseconds);
             EngineHost.Reset();
-            Console.WriteLine("TR " + sw0.ElapsedMilliseconds);
         }
     }
 
@@ -294,25 +289,62 @@ public class GuildTests
             Commands.Run("call " + Guild + " OnShop");
             Assert.Contains("Label label=\"军团商店\"", Commands.Run("show " + Guild + "/UI_Shop/rightbox/bg"));
             Commands.Run("click " + Guild + "/UI_Shop/leftbox/btn");
-            Console.WriteLine(Commands.Run("show " + Guild));
             Assert.Contains("value label=\"50\"", Commands.Run("show " + Guild + "/ResourcesBar/topRitht/grid/GuildPoint"));
             lock (w) { Assert.Equal(50, me.Coin); Assert.Contains(me.Items, i => i.item_key == "1102" && i.item_num >= 8); }
         }, w => Named(w, "Ally").Coin = 150);
     }
 
+    /// <summary>Runs a second at a time until the text shows under path (socket pushes arrive on their own thread), at most ten.</summary>
+    static string Until(string path, string text)
+    {
+        string shown = Commands.Run("show " + path);
+        for (int i = 0; i < 10 && !shown.Contains(text); i++)
+        {
+            Commands.Run("wait 1");
+            shown = Commands.Run("show " + path);
+        }
+        return shown;
+    }
+
+    /// <summary>The chat side in the main city: the world history, a world message and a guild message sent and pushed back into their lists.</summary>
     [Fact]
-    public void Explore()
+    public void ChatSendsToWorldAndGuild()
     {
         Play("tester01", (w, me) =>
         {
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            Console.WriteLine("T0 " + sw.ElapsedMilliseconds);
+            Assert.Contains("talkLabel label=\"Hello world\"", Commands.Run("show " + Chat + "/Panel"));
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn Hi all");
-            Console.WriteLine("T1 " + sw.ElapsedMilliseconds);
             Commands.Run("call " + Chat + " sendMsg");
-            Console.WriteLine("T2 " + sw.ElapsedMilliseconds);
-            Commands.Run("wait 1");
-            Console.WriteLine("T3 " + sw.ElapsedMilliseconds);
+            Assert.Contains("talkLabel label=\"Hi all\"", Until(Chat + "/Panel", "Hi all"));
+
+            Commands.Run("call " + Chat + "/Scroll View/guild OnTabChange");
+            Assert.DoesNotContain("Hi all", Commands.Run("show " + Chat + "/Panel"));
+            Commands.Run("type " + Chat + "/talkBtn_2/labelBtn Raid tonight");
+            Commands.Run("call " + Chat + " sendMsg");
+            Assert.Contains("talkLabel label=\"Raid tonight\"", Until(Chat + "/Panel", "Raid tonight"));
+            lock (w)
+            {
+                Assert.Equal("Hi all", w.WorldChat.Last().msg);
+                Assert.Equal(me.Id, w.ChatLog(1).Single().playerid);
+            }
+        }, open: false);
+    }
+
+    /// <summary>The chat's own checks: a message over the server's length limit is refused with its alert and stays typed; an empty one is not sent.</summary>
+    [Fact]
+    public void OverlongOrEmptyChatMessageIsNotSent()
+    {
+        Play("tester01", (w, me) =>
+        {
+            string text = new string('x', 51);
+            Commands.Run("type " + Chat + "/talkBtn_2/labelBtn " + text);
+            Commands.Run("call " + Chat + " sendMsg");
+            Assert.Contains("发言内容过长", Commands.Run("show " + Main));
+            Assert.Contains("input=\"" + text + "\"", Commands.Run("show " + Chat + "/talkBtn_2"));
+            Commands.Run("type " + Chat + "/talkBtn_2/labelBtn ");
+            Commands.Run("call " + Chat + " sendMsg");
+            Commands.Run("wait 2");
+            lock (w) Assert.Single(w.WorldChat);
         }, open: false);
     }
 }

@@ -114,6 +114,20 @@ public class StageTests
         });
     }
 
+    /// <summary>A stage with no attempts left is not fought: no fight starts and no stamina is taken.</summary>
+    [Fact]
+    public void FightWithoutAttemptsIsRefused()
+    {
+        Play(p => { Stars(p, "1_1_1", 3); Stars(p, "1_1_2", 1); p.Stage.Records["1_1_2"].Used = 3; }, (w, me) =>
+        {
+            int ap = me.Ap;
+            Commands.Run("click " + Map + "Panel/map/1-1/2/node");
+            Commands.Run("call " + Stage + "btn_2 onChallengeStage");
+            Assert.Equal("Main", EngineHost.ActiveScene);
+            lock (w) Assert.Equal((ap, null), (me.Ap, me.Stage.Fighting));
+        });
+    }
+
     /// <summary>pve_fighting → the two-wave battle on the client (paused, a skill cast) → pve_fightingresult → the reward → the map with the stars.</summary>
     [Fact]
     public void WonBattleReportsStarsAndMapShowsThem()
@@ -189,23 +203,6 @@ public class StageTests
             Assert.Contains("name label=\"Rival\"", rank);
             Assert.Contains("name label=\"" + me.Name + "\"", rank);
             Assert.DoesNotContain("Ally", rank);
-        });
-    }
-
-    [Fact]
-    public void Scratch()
-    {
-        var log = new System.IO.StreamWriter("/tmp/job15/test.txt") { AutoFlush = true };
-        Console.SetOut(log);
-        Play(null, (w, me) =>
-        {
-            foreach (var line in System.IO.File.ReadAllLines("/tmp/job15/scratch.txt"))
-            {
-                if (line.StartsWith("#")) continue;
-                if (line == "!rival") { lock (w) { var r = w.Players.Find(o => o.Name == "Rival"); r.Stage.Records["1_1_1"] = new StageState.Record { Star = 3, BestTime = 41 }; } continue; }
-                Console.WriteLine("> " + line);
-                Commands.Run(line);
-            }
         });
     }
 }

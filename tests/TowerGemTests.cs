@@ -12,6 +12,7 @@ public class TowerGemTests
     const string Base = "UI Root/Camera/CityMainUIBase/";
     const string Gem = Base + "UI_Jiejing/";
     const string Explore = Gem + "Explore/";
+    const string Tower = Base + "UI_Tower/";
 
     /// <summary>Logs tester01 in (raised to the level the screens open at), reaches the main city, then plays the job.</summary>
     static void Play(Action<World, Player> job, Action<Player> before = null)
@@ -115,6 +116,84 @@ public class TowerGemTests
             lock (w) { Assert.Equal(500, me.Gold); Assert.Equal(0, me.Gem.Teams[1].status); }
         }, me => me.Gold = 500);
     }
+    /// <summary>A first visit builds the tower for the material chosen; a hero and the box placed on a point make the defence saved.</summary>
+    [Fact]
+    public void TowerBuiltAndDefenceSaved()
+    {
+        Play((w, me) =>
+        {
+            Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "Popup_1/item_1");
+            Assert.Contains("Label_2 label=\"Lv1\"", Run("click " + Tower + "确定选择力量徽章作为高塔的产出吗？/btns/btn_ok", "show " + Tower + "MainPanel/left/output"));
+            lock (w) { Assert.Equal(1, me.Tower.Lv); Assert.Equal(1, me.Tower.MaterialType); }
+
+            Run("click " + Tower + "MainPanel/left/btn_1", "click " + Tower + "mapParent/Map_1/1",
+                "click " + Tower + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50102", "call " + Tower + "UI_Formation HideSelf",
+                "click " + Tower + "mapParent/Map_1/1/box1");
+            Assert.Contains("0 sprite=dian_green", Run("show " + Tower + "mapParent/Map_1/1"));
+            Assert.Contains("num label=\"1/1\"", Run("show " + Tower + "TopRight/box"));
+            Assert.Contains("防守阵容已保存", Run("call " + Tower + " SaveConfig", "show " + Tower));
+            lock (w)
+            {
+                var point = me.Tower.Points.Single(o => o.id == 1);
+                Assert.Equal(me.Heroes.Find(h => h.card_key == "50102").heroid.ToString(), point.heroid_list);
+                Assert.Equal(1, point.box);
+                Assert.Equal(1, me.Tower.Saved);
+            }
+        });
+    }
+
+    /// <summary>The rival's level 1 tower: a weak hero and a box on point 1, two hours of output stored.</summary>
+    static void Rival(World w)
+    {
+        var rival = w.Players.Find(o => o.Name == "Rival");
+        Built(rival, 2);
+        rival.Heroes[0].ce = 500;
+        rival.Tower.Points[0].ce = 500;
+    }
+
+    static void Built(Player me, int hoursAgo)
+    {
+        me.Tower.Lv = 1; me.Tower.MaterialType = 1; me.Tower.Saved = 1; me.Tower.GainFrom = World.Now - 3600 * hoursAgo;
+        me.Tower.Points.Add(new TowerState.Point { id = 1, box = 1, heroid_list = me.Heroes[0].heroid.ToString(), card_key_list = me.Heroes[0].card_key });
+    }
+
+    static int Held(Player p, string key) => p.Items.Where(i => i.item_key == key && i.item_type == 1).Sum(i => i.item_num);
+
+    /// <summary>An hour's output collected from the store, a tech raised with gold and material, and the tower raised a level for gold.</summary>
+    [Fact]
+    public void TowerStoreCollectedTechAndLevelRaised()
+    {
+        Play((w, me) =>
+        {
+            int stones = Held(me, "1301");
+            Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/left/btn_2");
+            Assert.Contains("stock label=\"60/100\"", Run("show " + Tower + "OutputPanel/left"));
+            Assert.Contains("num label=\"60\"", Run("click " + Tower + "OutputPanel/right_1/btn", "show " + Tower + "Popup_4/item"));
+            lock (w) Assert.Equal(stones + 60, Held(me, "1301"));
+
+            Run("click " + Tower + "OutputPanel/left/btns/btn_tech", "click " + Tower + "OutputPanel/right_2/btn");
+            Assert.Contains("Lv label=\"Lv1/5\"", Run("show " + Tower + "OutputPanel/right_2/tech_1/1"));
+            lock (w) { Assert.Equal(1, me.Tower.Tech["1_1"]); Assert.Equal(59000, me.Gold); Assert.Equal(stones + 50, Held(me, "1301")); }
+
+            Run("click " + Tower + "OutputPanel/left/btns/btn_3", "click " + Tower + "OutputPanel/left/btns/btn_1", "click " + Tower + "花费2000金币将高塔升到2级？/btns/btn_ok");
+            Assert.Contains("Lv label=\"Lv2\"", Run("show " + Tower + "OutputPanel/left"));
+            lock (w) { Assert.Equal(2, me.Tower.Lv); Assert.Equal(57000, me.Gold); }
+        }, me => Built(me, 1));
+    }
+
+    /// <summary>A tech asks for more of the tower's material than the bag holds: the server refuses and takes no gold.</summary>
+    [Fact]
+    public void TowerTechWithoutMaterialIsRefused()
+    {
+        Play((w, me) =>
+        {
+            Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/left/btn_2",
+                "click " + Tower + "OutputPanel/left/btns/btn_tech", "click " + Tower + "OutputPanel/right_2/btn");
+            Assert.Contains("Lv label=\"Lv0/5\"", Run("show " + Tower + "OutputPanel/right_2/tech_1/1"));
+            lock (w) { Assert.False(me.Tower.Tech.ContainsKey("1_1")); Assert.Equal(60000, me.Gold); }
+        }, me => { Built(me, 0); me.Items.RemoveAll(i => i.item_key == "1301"); });
+    }
+
     [Fact]
     public void Scratch()
     {
@@ -123,6 +202,7 @@ public class TowerGemTests
         Console.SetOut(log);
         Play((w, me) =>
         {
+            lock (w) Rival(w);
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job17/scratch.txt"))
             {
                 if (line.StartsWith("#")) continue;
@@ -131,6 +211,6 @@ public class TowerGemTests
                 Console.WriteLine("> " + line);
                 Commands.Run(line);
             }
-        });
+        }, me => { Built(me, 1); me.Tower.Lv = 2; });
     }
 }

@@ -13,7 +13,7 @@ namespace GameServer
     {
         internal static class Events
         {
-            public const int DaysTasks = 2, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
+            public const int DaysTasks = 2, GuildBoss = 12, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
             public const string SpringCoin = "600024";
             static readonly Random random = new Random();
 
@@ -36,6 +36,9 @@ namespace GameServer
                 w.Actives.Add(new ActiveInfo { id = 107, active_type = RedPacket, active_order = 7, active_name = "HldPatternAwardBox", content = "Red packets",
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"consume\":5}" });
                 w.Players.Find(o => o.Name == "Ally").OverflowExp = 250;
+                // The guild boss ranking, its list made at each request (Live).
+                w.Actives.Add(new ActiveInfo { id = 109, active_type = GuildBoss, active_order = 10, start_time = now - 86400, end_time = now + 7 * 86400 });
+                w.Guilds.ForEach(g => g.BossScore = 1200);
                 // The daily quiz, open all day from midnight.
                 w.Actives.Add(new ActiveInfo { id = 108, active_type = Quiz, active_order = 8, active_name = "HldPatternQA", content = "Daily quiz",
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"point\":\"0\",\"duration\":\"86400\"}" });
@@ -46,11 +49,24 @@ namespace GameServer
                 }
             }
 
+            /// <summary>An activity as the player gets it: the guild boss ranking carries the player's guild name ("False" without one) and the guilds by score.</summary>
+            public static ActiveInfo Live(World w, ActiveInfo a, Player p)
+            {
+                if (a.active_type != GuildBoss) return a;
+                var live = (ActiveInfo)a.MemberwiseCopy();
+                live.json_info = JsonConvert.SerializeObject(new
+                {
+                    name = w.Guilds.Find(g => g.Id == p.GuildId)?.Name ?? "False",
+                    list = w.Guilds.OrderByDescending(g => g.BossScore).ToDictionary(g => g.Id.ToString(), g => new[] { g.Name, g.BossScore.ToString() }),
+                });
+                return live;
+            }
+
             public static object ConditionSum(World w, Request r) => new { sumlist = r.Player.ConditionSums };
 
             public static object GetSome(World w, Request r) => new
             {
-                actives = w.Actives.Where(a => a.active_type == r.Int("type")).ToList(),
+                actives = w.Actives.Where(a => a.active_type == r.Int("type")).Select(a => Live(w, a, r.Player)).ToList(),
                 active_list = JsonConvert.SerializeObject(r.Player.ActiveStatus),
             };
 

@@ -160,6 +160,60 @@ namespace GameServer
                 return new { gain_tm = (int)t.GainFrom, material_key = key, material_num = n };
             }
 
+            /// <summary>Up to three other players' saved towers to raid, for a player with raids left.</summary>
+            public static object TowerSearch(World w, Request r)
+            {
+                var t = Built(r.Player);
+                if (t.FightingTms <= 0) throw new ServerError(NoRaids, "str_10483");
+                return new
+                {
+                    search_list = w.Players.Where(o => o != r.Player && o.Tower.Lv > 0 && o.Tower.Saved == 1).Take(3).Select(o => new
+                    {
+                        playerid = o.Id, keyid = "0", playername = o.Name, tower_lv = o.Tower.Lv, material_type = o.Tower.MaterialType,
+                        material_num = Stored(o.Tower), tech_data = o.Tower.TechData,
+                    }).ToList(),
+                };
+            }
+
+            static Player Target(World w, Request r) => w.FindPlayer(r.Int("playerid")) is Player o && o != r.Player && o.Tower.Lv > 0 ? o : throw new ServerError(NoTower, "No such tower");
+
+            /// <summary>A raid starts on the target's defence as saved; it costs one of the day's raids when its result comes.</summary>
+            public static object TowerFighting(World w, Request r)
+            {
+                if (Built(r.Player).FightingTms <= 0) throw new ServerError(NoRaids, "str_10483");
+                var o = Target(w, r);
+                return new { point_list = o.Tower.Points, tech_data = o.Tower.TechData };
+            }
+
+            /// <summary>
+            /// The raid's result as the client decided it by its power formula. A win takes half the target's store
+            /// and 100 gold a tower level for each box on the points passed (point_list); the target's record keeps the raid.
+            /// </summary>
+            public static object TowerFightingResult(World w, Request r)
+            {
+                var p = r.Player;
+                var t = Built(p);
+                if (t.FightingTms <= 0) throw new ServerError(NoRaids, "str_10483");
+                var o = Target(w, r);
+                t.FightingTms--;
+                int boxes = 0, gold = 0, taken = 0;
+                if (r.Int("result") == 1)
+                {
+                    var passed = (Newtonsoft.Json.JsonConvert.DeserializeObject<List<TowerState.Point>>(r["point_list"] == "" ? "[]" : r["point_list"]) ?? new List<TowerState.Point>()).Select(x => x.id).ToHashSet();
+                    boxes = o.Tower.Points.Count(x => x.box == 1 && passed.Contains(x.id));
+                    gold = 100 * o.Tower.Lv * boxes;
+                    p.Gold += gold;
+                    taken = Stored(o.Tower) / 2;
+                    if (taken > 0)
+                    {
+                        Heroes.Give(p, TowerMaterial(o.Tower).ToString(), Heroes.Material, taken);
+                        o.Tower.GainFrom += (long)taken * 3600 / ((int)TowerRow(o.Tower.Lv)["output"] + TechValue(o.Tower, "3_4"));
+                    }
+                }
+                o.Tower.Defends.Add(new TowerState.Defend { win = r.Int("result") == 1 ? 0 : 1, lose = taken, time = (int)World.Now, material_key = TowerMaterial(o.Tower), playername = p.Name });
+                return new { boxnum = boxes, gold, jewel = 0, tower_lv = o.Tower.Lv, material_type = o.Tower.MaterialType, material_num = taken };
+            }
+
             /// <summary>A tech goes up a level (to 5; tech 5 of a branch is one level) from the tower level its row names, for its gold_cost and material_cost (of the tower's material) at that level.</summary>
             public static object TowerTechLevelup(World w, Request r)
             {

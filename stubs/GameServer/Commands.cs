@@ -169,7 +169,7 @@ namespace GameServer
             ["exchange_open"] = Inventory.ExchangeOpen, ["exchange_refreshcard"] = Inventory.ExchangeRefresh, ["exchange_getexchange"] = Inventory.ExchangeGet,
             ["guide_save"] = (w, r) => { r.Player.SetGuide(r["guidetype"], r.Int("guideid")); return new { }; },
             ["recall_info"] = Vip.RecallState, ["recall_getrecallpackage"] = Vip.RecallPack,
-            ["active_getall"] = (w, r) => new { actives = w.Actives, active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus) },
+            ["active_getall"] = (w, r) => new { actives = w.Actives.Select(a => Events.Live(w, a, r.Player)), active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus) },
             ["active_getconditiontext"] = (w, r) => new { textlist = w.ConditionTexts },
             ["active_playereward"] = (w, r) => new
             {
@@ -203,6 +203,7 @@ namespace GameServer
             ["gem_openplay"] = TowerGem.GemOpen, ["gem_unlockteam"] = TowerGem.UnlockTeam, ["gem_unlockstage"] = TowerGem.UnlockStage, ["gem_fighting"] = TowerGem.Fighting,
             ["tower_open"] = TowerGem.TowerOpen, ["tower_create"] = TowerGem.TowerCreate, ["tower_save"] = TowerGem.TowerSave, ["tower_gain"] = TowerGem.TowerGain,
             ["tower_levelup"] = TowerGem.TowerLevelup, ["tower_techlevelup"] = TowerGem.TowerTechLevelup,
+            ["tower_search"] = TowerGem.TowerSearch, ["tower_fighting"] = TowerGem.TowerFighting, ["tower_fightingresult"] = TowerGem.TowerFightingResult,
             ["gem_speedup"] = TowerGem.Speedup, ["gem_award"] = TowerGem.Award, ["gem_set"] = TowerGem.GemSet, ["gem_composition"] = TowerGem.Composition,
             ["guild_open"] = Guilds.Open, ["guild_search"] = Guilds.Search, ["guild_create"] = Guilds.Create, ["guild_apply"] = Guilds.Apply,
             ["guild_applycancel"] = Guilds.ApplyCancel, ["guild_join"] = Guilds.Join, ["guild_info"] = (w, r) => Guilds.Info(w, Guilds.Mine(w, r), r.Player, true),

@@ -37,7 +37,11 @@ namespace GameServer
     }
     public sealed class DaytaskTask { public int taskid, count, status; }
     public sealed class DaytaskProgress { public int progressid, status; }
-    public sealed class ActiveInfo { public int id, active_type, active_order, start_time, end_time, is_show = 1; public string active_name = "", content = "", icon = "", banner = "", json_info = "{}"; }
+    public sealed class ActiveInfo
+    {
+        public int id, active_type, active_order, start_time, end_time, is_show = 1; public string active_name = "", content = "", icon = "", banner = "", json_info = "{}";
+        public ActiveInfo MemberwiseCopy() => (ActiveInfo)MemberwiseClone();
+    }
     public sealed class ActiveConditionText { public int type, module; public string text = ""; }
     public sealed class ChatMsgInfo { public int msg_type, playerid, guild_role, iconid; public string msg, time, player_name; }
     /// <summary>An order the server made; Grant gives its goods once it is paid.</summary>
@@ -53,6 +57,8 @@ namespace GameServer
         public int MaxMembers => 20 + 5 * (Lv - 1);
         /// <summary>Bought extra seats' level; members' roles (1 officer; the president is 2) and contribution points.</summary>
         public int ExtraLv;
+        /// <summary>The guild boss season's score, which the guild boss ranking lists.</summary>
+        public int BossScore;
         public readonly Dictionary<int, int> Roles = new Dictionary<int, int>(), Points = new Dictionary<int, int>();
     }
 
