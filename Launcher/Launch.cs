@@ -41,6 +41,11 @@ public static class Launch
         { "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View/WrapContent/0", new[] { typeof(UIWidget) } },
         { "UI/CardDetail/ChooseEquipment", new[] { typeof(EquipmentChoosePanel) } },
         { "UI/CardDetail/EquipLevelUP", new[] { typeof(EquipmentLevelUpPanel) } },
+        // The library's dress-up view: its two skin cells.
+        { "UI/UI_Library", new[] { typeof(LibraryPanel) } },
+        { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/0", new[] { typeof(UIWidget) } },
+        { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/1", new[] { typeof(UIWidget) } },
         { "c/UI_CardDraw", new[] { typeof(CardDrawPanel) } },
         { "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/ResourcesBar", new[] { typeof(ResourcesController) } },
         // The draw screen's animation (a placeholder's lookup finds it as the screen's child), with its animation events.
@@ -59,6 +64,7 @@ public static class Launch
         { "Popup_getAward", new[] { typeof(DrawItemPanel) } },
         { "UI/Holiday/HldPatternQA", new[] { typeof(HldPatternQA) } },
         { "UI/Holiday/HldPatternDemonHunter", new[] { typeof(HldPatternDemonHunter) } },
+        { "UI/Holiday/HldPatternTextBtn", new[] { typeof(HldPatternTextBtn) } },
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/0", new[] { typeof(UIToggle) } },
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/1", new[] { typeof(UIToggle) } },
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/2", new[] { typeof(UIToggle) } },
@@ -88,6 +94,15 @@ public static class Launch
         { "PrefHero", new[] { typeof(HeroController) } },
         { "PrefHeroController", new[] { typeof(HeroControlPanel) } },
         { "UI_yindaoLULU:Label", new[] { typeof(UILabel) } },
+        // The arena screen, its resource bar and battle history list; the rankings screen and its four lists.
+        { "c/UI_PVP", new[] { typeof(PVPPanel), typeof(PVPUI) } },
+        { "c/UI_PVP:PVP/ResourcesBar", new[] { typeof(ResourcesController) } },
+        { "c/UI_PVP:PVP/RightPage/library/records/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "c/UI_RankList", new[] { typeof(RankListPanel) } },
+        { "c/UI_RankList:Ranks/Rank_1/library/Items/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "c/UI_RankList:Ranks/Rank_2/library/Items/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "c/UI_RankList:Ranks/Rank_3/library/Items/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "c/UI_RankList:Ranks/Rank_4/library/Items/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
         // The guild screen and the chat panel that the main city adds under the UI camera.
         { "c/UI_Guild", new[] { typeof(GuildPanel) } },
         { "c/UI_Guild:ResourcesBar", new[] { typeof(ResourcesController) } },
@@ -143,6 +158,9 @@ public static class Launch
         "UI/UI_Daily:Daily/bottom/ProgressBar/box/2", "UI_DailyCheck:Scroll View/Wrap Content/line0",
         // The stage ranking's rows.
         "UI/UI_MapRank:scroll/WrapContent/item0", "UI/UI_MapRank:scroll/WrapContent/item1", "UI/UI_MapRank:scroll/WrapContent/item2",
+        // The arena's top five.
+        "c/UI_PVP:PVP/LeftPage/rank_other/0", "c/UI_PVP:PVP/LeftPage/rank_other/1", "c/UI_PVP:PVP/LeftPage/rank_other/2",
+        "c/UI_PVP:PVP/LeftPage/rank_other/3", "c/UI_PVP:PVP/LeftPage/rank_other/4",
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -207,6 +225,28 @@ public static class Launch
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
             "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
+        // the rankings' tabs (named after the page they show, the first on) tell the screen they changed.
+        // The arena holds its page under PVP and loads its popups (VS, results, team picker, shop) beside it when it finds them missing;
+        // the team, matching and season popups start hidden.
+        var arena = (GameObject)Resources.Load("c/UI_PVP");
+        EngineHost.MarkPlain(arena);
+        EngineHost.MarkPlaceholder(arena.transform.Find("PVP").gameObject);
+        foreach (var hidden in new[] { "PVP/Team", "PVP/Matching", "PVP/PopupSeason" }) arena.transform.Find(hidden).gameObject.SetActive(false);
+        var arenaBar = arena.GetComponentInChildren<ResourcesController>(true);
+        arenaBar.needs = new List<ResType> { ResType.LeftCount, ResType.PvpPoint, ResType.Gold, ResType.Diamond };
+        arenaBar.parent = ResourcesController.PanelType.Pvp;
+        var ranks = (GameObject)Resources.Load("c/UI_RankList");
+        foreach (var list in new[] { "c/UI_PVP:PVP/RightPage/library/records/Scroll View", "c/UI_RankList:Ranks/Rank_1/library/Items/Scroll View",
+            "c/UI_RankList:Ranks/Rank_2/library/Items/Scroll View", "c/UI_RankList:Ranks/Rank_3/library/Items/Scroll View", "c/UI_RankList:Ranks/Rank_4/library/Items/Scroll View" })
+            ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        foreach (var type in new[] { "1", "2", "3", "4" })
+        {
+            var tab = ranks.transform.Find("TopLeft/Taps/" + type).gameObject.AddComponent<UIToggle>();
+            tab.group = 7;
+            tab.value = type == "1";
+            tab.onChange.Add(new EventDelegate(ranks.GetComponent<RankListPanel>(), "ChangeTag") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
+        }
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
         // The guild screen holds its fixed children and the panels it loads (its raid panels only once opened).
@@ -242,6 +282,10 @@ public static class Launch
         // The gem bag's and the hero list's tabs: toggles named after the gem type or hero class they show, each telling the gem screen through its sender.
         // The tower loads its maps under the map layer when it finds them missing; the first map runs entrance, library, road, exit.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Tower")).GetComponent<TowerPanel>().mapParent.gameObject);
+        // Its material change window (hidden until asked for) offers the two other materials as toggles.
+        var change = ((GameObject)Resources.Load("UI/UI_Tower")).transform.Find("Popup_6");
+        foreach (var toggle in new[] { "0", "1" }) change.Find(toggle).gameObject.AddComponent<UIToggle>().group = 4;
+        change.gameObject.SetActive(false);
         var map = (GameObject)Resources.Load("UI/Tower/Map_1");
         for (int i = 0; i < 4; i++) map.transform.Find(i.ToString()).GetComponent<TowerCell>()._type = new[] { TowerNodeType.Entry, TowerNodeType.Library, TowerNodeType.Channel, TowerNodeType.Exit }[i];
         // The gem screen loads its expedition and bag pages when it finds them missing.

@@ -41,12 +41,14 @@ public class DailyTests
             Assert.Contains("info label=\"购买体力1次\"", Commands.Run("show " + Base + "UI_Daily_Popup"));
             Commands.Run("click " + Base + "UI_Daily_Popup/info");
             Assert.Equal(GScene.DailyTask, Current);
-            Assert.Equal("", Commands.Run("show " + Daily));
+            Assert.Contains("progress label=\"1/1\"", Commands.Run("show " + Tasks + "item0"));
 
             int gold = Gold(w, me);
             Commands.Run("click " + Tasks + "item0/btn");
+            Commands.Run("wait 2");
             Assert.Contains("value label=\"20\"", Commands.Run("show " + Daily + "Daily/bottom"));
             Commands.Run("click " + Daily + "Daily/bottom/ProgressBar/box/0");
+            Commands.Run("wait 2");
             Commands.Run("click " + Daily + "PopupWindow_Reward/box/btn");
             Assert.Contains("box_2", Commands.Run("show " + Daily + "Daily/bottom/ProgressBar/box/0"));
             lock (w)
@@ -74,6 +76,7 @@ public class DailyTests
             Assert.Contains("info_3 label=\"进度：12/10\"", Commands.Run("show " + Cells + "item0"));
             int gold = Gold(w, me);
             Commands.Run("click " + Cells + "item0/btn_receive");
+            Commands.Run("wait 2");
             string row = Commands.Run("show " + Cells + "item0");
             Assert.Contains("title label=\"成长之路II\"", row);
             Assert.Contains("btn_goto", row);
@@ -95,6 +98,7 @@ public class DailyTests
             Commands.Run("wait 1");
             Commands.Run("click " + Daily + "tabs/3");
             Commands.Run("click " + Cells + "item0/btn_receive");
+            Commands.Run("wait 2");
             Assert.Contains("completed", Commands.Run("show " + Cells + "item0"));
 
             Commands.Run("click " + Cells + "item1/btn_refresh");
@@ -130,9 +134,9 @@ public class DailyTests
         });
     }
 
-    /// <summary>Month sign-in: today's first day is signed (the next day waits for tomorrow), and the 7-day box is opened.</summary>
+    /// <summary>Month sign-in: today's first day is signed, and the next day waits for tomorrow; a second sign today is refused by the world's check.</summary>
     [Fact]
-    public void MonthDayAndBoxAreSigned()
+    public void MonthDaySignedOnceADay()
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
@@ -143,34 +147,41 @@ public class DailyTests
             Commands.Run("click " + Days + "item (0)");
             Assert.Contains("yilingqu", Commands.Run("show " + Days + "item (0)"));
             Assert.DoesNotContain("dailingqu", Commands.Run("show " + Days + "item (1)"));
+            List<string> signed;
             lock (w)
             {
                 Assert.Equal(new[] { "1", "0" }, me.ActiveStatus["30"].Skip(1));
                 Assert.Equal(gold + 5000, me.Gold);
-                me.ActiveStatus["30"][1] = "7";
+                signed = me.ActiveStatus["30"].ToList();
             }
 
-            Commands.Run("click " + Sign + "bottom/box (0)");
-            Assert.Contains("Popup_result", Commands.Run("show " + Sign));
-            lock (w) Assert.Equal(new[] { "7", "1" }, me.ActiveStatus["30"].Skip(1));
-        });
-    }
-
-    /// <summary>Signing a second day on the day already signed is refused by the world's check.</summary>
-    [Fact]
-    public void SecondSignSameDayIsRefused()
-    {
-        VipTests.Play("tester01", false, (w, me) =>
-        {
-            Commands.Run("call " + Main + " gotoMonthLogin");
-            Commands.Run("wait 1");
-            Commands.Run("click " + Days + "item (0)");
-            List<string> signed;
-            lock (w) signed = me.ActiveStatus["30"].ToList();
             EngineHost.FindPath(Sign.TrimEnd('/')).GetComponent<MonthLoginPanel>().GetAward(1, 2);
             EngineHost.RunFor(1);
             Assert.Contains("Already signed in today", Commands.Run("show " + Base));
-            lock (w) Assert.Equal(signed, me.ActiveStatus["30"]);
+            lock (w) { Assert.Equal(signed, me.ActiveStatus["30"]); Assert.Equal(gold + 5000, me.Gold); }
         });
+    }
+
+    /// <summary>Month sign-in's first box, after seven days signed (the last today), is opened; the next box waits for day 14.</summary>
+    [Fact]
+    public void MonthBoxIsOpened()
+    {
+        MailFriendsTests.Play("tester01", (w, me) =>
+        {
+            Commands.Run("call " + Main + " gotoMonthLogin");
+            Commands.Run("wait 1");
+            int jewels;
+            lock (w) jewels = me.SysJewel;
+            Commands.Run("click " + Sign + "bottom/box (0)");
+            Commands.Run("wait 2");
+            Assert.Contains("Popup_result", Commands.Run("show " + Sign));
+            Commands.Run("click " + Sign + "bottom/box (1)");
+            Commands.Run("wait 2");
+            lock (w)
+            {
+                Assert.Equal(new[] { "7", "1" }, me.ActiveStatus["30"].Skip(1));
+                Assert.Equal(jewels, me.SysJewel);
+            }
+        }, w => w.Players.Find(p => p.Name == "Tester").ActiveStatus["30"] = new List<string> { (GameServer.World.Now - 18000).ToString(), "7", "0" });
     }
 }

@@ -20,7 +20,7 @@ public class EventsTests
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
-            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109 }, Listed);
+            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109, 110 }, Listed);
             Commands.Run("call " + Main + " OnHoliday");
             Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
@@ -30,7 +30,7 @@ public class EventsTests
                 me.NotifyFlags.Add("active");
             }
             Commands.Run("wait 16");
-            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109, 105 }, Listed);
+            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109, 110, 105 }, Listed);
             Commands.Run("click " + Row(105));
             Assert.Contains("2_contentLabel label=\"Summer festival\"", Commands.Run("show " + Events + "Patterns/HldPatternText"));
         });
@@ -158,6 +158,64 @@ public class EventsTests
             Assert.Contains("score label=\"1500\"", mine);
             Assert.Contains("rank_sp sprite=1st", mine);
             Assert.Contains("score label=\"1500\"", Commands.Run("show " + Rank + "ScrollView_rank/WrapContent/item0"));
+        });
+    }
+
+    /// <summary>A button-only entry: the demon challenge's button leads to its screen.</summary>
+    [Fact]
+    public void ButtonEntryLeadsToItsScreen()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(110));
+            const string Pane = Events + "Patterns/HldPatternTextBtn/";
+            Assert.Contains("2_contentLabel label=\"Demon challenge\"", Commands.Run("show " + Pane + "Panel/Table"));
+            Commands.Run("click " + Pane + "btn");
+            Assert.Equal(GScene.Devil, HelixSingleton<SceneMgr>.Instance.current);
+        });
+    }
+
+    /// <summary>A stamina sale at rate 0 makes the next stamina purchase free; the sale is then used up and the next one costs its price.</summary>
+    [Fact]
+    public void StaminaSaleMakesOnePurchaseFree()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            const string Ap = Main + "/TopRight/ResourcesBar/topRitht/grid/Ap/value";
+            lock (w)
+            {
+                w.Actives.Add(new GameServer.ActiveInfo { id = 111, active_type = 5, active_order = 11, active_name = "HldPatternText", json_info = "{\"rate\":0}",
+                    start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400 });
+                me.NotifyFlags.Add("active");
+            }
+            Commands.Run("wait 16");
+            Commands.Run("click " + Ap);
+            Assert.Contains("第1次免费获得", Commands.Run("show " + Main));
+            MainCityTests.Confirm();
+            lock (w)
+            {
+                Assert.Equal(300, me.SysJewel);
+                Assert.Equal(new[] { "0" }, me.ActiveStatus["5"]);
+            }
+            Commands.Run("click " + Ap);
+            Assert.Contains("第2次购买花费100钻石", Commands.Run("show " + Main));
+        });
+    }
+
+    /// <summary>A returning player's recall entry lists the recall activity alone; the events entry lists the rest.</summary>
+    [Fact]
+    public void RecallEntryListsRecallUse()
+    {
+        VipTests.Play("comeback01", false, (w, me) =>
+        {
+            Commands.Run("click " + Main + "/Left/Left/btn");
+            Assert.Equal(new[] { 103 }, Listed);
+            Assert.Contains("label=\"回归奖励\"", Commands.Run("show " + Events + "box"));
+            Commands.Run("click " + Events + "Black");
+            Commands.Run("call " + Main + " OnHoliday");
+            Assert.DoesNotContain(103, Listed);
+            Assert.Contains("label=\"活动\"", Commands.Run("show " + Events + "box"));
         });
     }
 }

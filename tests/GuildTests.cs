@@ -56,7 +56,7 @@ public class GuildTests
     /// <summary>Clicks OK on the newest dialog open on the guild screen (a dialog is named after its text).</summary>
     static void Confirm()
     {
-        var dialog = EngineHost.FindPath(Guild).transform.Cast<Transform>().Last(t => t.gameObject.activeSelf && t.Find("btns/btn_ok") != null);
+        var dialog = EngineHost.FindPath(Guild).transform.Cast<Transform>().Last(t => t.gameObject.activeSelf && t.Cast<Transform>().Any(c => c.name == "Label_info"));
         Commands.Run("click " + Guild + "/" + dialog.name + "/btns/btn_ok");
         Commands.Run("wait 3");
     }
@@ -64,7 +64,6 @@ public class GuildTests
     /// <summary>The row of a list under path whose text holds label.</summary>
     static string Row(string path, string label) =>
         path + EngineHost.FindPath(path).transform.Cast<Transform>().First(t => t.gameObject.activeSelf && Commands.Run("show " + path + t.name).Contains(label)).name;
-
 
     /// <summary>With no guild: the list shows the guild, the search finds it by part of its name, and its join button joins it (it takes anyone).</summary>
     [Fact]

@@ -264,4 +264,26 @@ public class HeroesTests
             }
         });
     }
+
+    [Fact]
+    public void SkinFromStarUpIsWornFromTheLibrary()
+    {
+        Play((w, me) =>
+        {
+            const string Library = Base + "UI_Library/Library/Profiles/";
+            OpenSwordsman();
+            Commands.Run("call " + Detail + " OnStar");
+            Commands.Run("click " + Detail + "EvolutionPanel/BottomRight/Button");
+            Commands.Run("call " + Detail + "CardBasePanel OnBack");
+            Commands.Run("call " + Base + "UI_CardPackage OnBack");
+            Commands.Run("call " + Main + " OnLibrary");
+            Commands.Run("click " + Base + "UI_Library/Library/Main/Entry/1");
+            Commands.Run("click " + Library + "Cards/Grid/card (3)");
+            Commands.Run("click " + Library + "Character/dressBtn");
+            Commands.Run("click " + Library + "Dressup/Scroll View/WrapContent/1");
+            Commands.Run("click " + Library + "Dressup/btn_1");
+            Assert.Contains("title label=\"见习剑士·礼服\"", Commands.Run("show " + Library + "Dressup"));
+            lock (w) Assert.Equal(5040101, Swordsman(w, me).skin_id);
+        });
+    }
 }

@@ -16,7 +16,7 @@ public class MailFriendsTests
     const string Friends = Friend + "friend/ScrollView/wrap/";
 
     /// <summary>Logs in with a seeded account (password pass1234) against a fresh stand-in, then runs the job in the main city.</summary>
-    static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null)
+    internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null)
     {
         var server = GameServer.GameServerHost.Start(0);
         try

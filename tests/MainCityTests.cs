@@ -49,7 +49,7 @@ public class MainCityTests
     }
 
     /// <summary>Clicks OK on the confirmation dialog open under the main panel (a dialog is named after its text).</summary>
-    static void Confirm()
+    internal static void Confirm()
     {
         var dialog = EngineHost.FindPath(Main).transform.Cast<Transform>()
             .Last(t => t.gameObject.activeSelf && t.Cast<Transform>().Any(c => c.name == "Label_info"));

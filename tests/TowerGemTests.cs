@@ -147,14 +147,14 @@ public class TowerGemTests
     {
         var rival = w.Players.Find(o => o.Name == "Rival");
         Built(rival, 2);
-        rival.Heroes[0].ce = 500;
         rival.Tower.Points[0].ce = 500;
     }
 
     static void Built(Player me, int hoursAgo)
     {
         me.Tower.Lv = 1; me.Tower.MaterialType = 1; me.Tower.Saved = 1; me.Tower.GainFrom = World.Now - 3600 * hoursAgo;
-        me.Tower.Points.Add(new TowerState.Point { id = 1, box = 1, heroid_list = me.Heroes[0].heroid.ToString(), card_key_list = me.Heroes[0].card_key });
+        me.Tower.Points.Add(new TowerState.Point { id = 1, box = 1, heroid_list = me.Heroes[0].heroid.ToString(), card_key_list = me.Heroes[0].card_key, ce = me.Heroes[0].ce });
+        me.Tower.Points.AddRange(new[] { 0, 2, 3 }.Select(id => new TowerState.Point { id = id }));
     }
 
     static int Held(Player p, string key) => p.Items.Where(i => i.item_key == key && i.item_type == 1).Sum(i => i.item_num);
@@ -194,23 +194,57 @@ public class TowerGemTests
         }, me => { Built(me, 0); me.Items.RemoveAll(i => i.item_key == "1301"); });
     }
 
+    /// <summary>A raid: the search finds the rival's tower, a hero beats its defended point (power decided on the client), the road and the exit follow, and the box, gold and half the rival's store come home.</summary>
     [Fact]
-    public void Scratch()
+    public void TowerRaidWinsRivalsStore()
     {
-        if (Environment.GetEnvironmentVariable("SCRATCH17") == null) return;
-        var log = new System.IO.StreamWriter("/tmp/job17/test.txt") { AutoFlush = true };
-        Console.SetOut(log);
         Play((w, me) =>
         {
-            lock (w) Rival(w);
-            foreach (var line in System.IO.File.ReadAllLines("/tmp/job17/scratch.txt"))
+            Player rival;
+            lock (w) { Rival(w); rival = w.Players.Find(o => o.Name == "Rival"); }
+            int stones = Held(me, "1301");
+            Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/right/2/btn");
+            Assert.Contains("name label=\"Rival\"", Run("show " + Tower + "Popup_5/Item_1"));
+            Assert.Contains("light", Run("click " + Tower + "Popup_5/Item_1/btn_1", "show " + Tower + "mapParent/Map_1/1"));
+            Assert.Contains("battle label=\"500\"", Run("click " + Tower + "mapParent/Map_1/1", "show " + Tower + "Popup_VS/Red"));
+            Run("click " + Tower + "Popup_VS/Bottom/btn_2", "click " + Tower + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50102", "call " + Tower + "UI_Formation HideSelf");
+            Assert.Contains("battle label=\"1200\"", Run("show " + Tower + "Popup_VS/Blue"));
+            Assert.Contains("num label=\"1/1\"", Run("click " + Tower + "Popup_VS/Bottom/btn_1", "wait 3", "show " + Tower + "Popup_win_1"));
+            Run("click " + Tower + "Popup_win_1/black", "click " + Tower + "mapParent/Map_1/2", "click " + Tower + "Popup_win_1/black", "click " + Tower + "mapParent/Map_1/3");
+            Assert.Contains("num label=\"1/1\"", Run("show " + Tower + "Popup_win_2"));
+            lock (w)
             {
-                if (line.StartsWith("#")) continue;
-                if (line == "!hour") { lock (w) me.Tower.GainFrom -= 3600; continue; }
-                if (line.StartsWith("!")) { lock (w) Console.WriteLine("WORLD " + Newtonsoft.Json.JsonConvert.SerializeObject(new { me.Gold, me.SysJewel, me.Tower, items = me.Items.Where(i => i.item_type == 1) })); continue; }
-                Console.WriteLine("> " + line);
-                Commands.Run(line);
+                Assert.Equal(4, me.Tower.FightingTms);
+                Assert.Equal(60100, me.Gold);
+                Assert.Equal(stones + 50, Held(me, "1301"));
+                Assert.Equal(50, GameServer.Commands.TowerGem.Stored(rival.Tower));
+                Assert.Equal(me.Name, rival.Tower.Defends.Single().playername);
             }
-        }, me => { Built(me, 1); me.Tower.Lv = 2; });
+        }, me => { Built(me, 0); me.Tower.Lv = 2; });
+    }
+
+    /// <summary>With the box and king techs: the ready box opened, a hero made attack king, and the tower turned to another material (its store going to the bag).</summary>
+    [Fact]
+    public void TowerBoxKingAndMaterialChange()
+    {
+        Play((w, me) =>
+        {
+            int stones = Held(me, "1301");
+            Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/left/btn_2");
+            Assert.Contains("num label=\"可开启\"", Run("show " + Tower + "OutputPanel/right_1/box"));
+            Assert.Contains("num label=\"08:00:00\"", Run("click " + Tower + "OutputPanel/right_1/box", "show " + Tower + "OutputPanel/right_1/box"));
+            lock (w) { Assert.Equal(60800, me.Gold); Assert.Equal(310, me.SysJewel); Assert.Equal(3 + 2, Held(me, "1302")); }
+
+            Run("click " + Tower + "OutputPanel/left/btns/btn_tech", "click " + Tower + "OutputPanel/right_2/tech_1/5", "click " + Tower + "OutputPanel/right_2/btn_2",
+                "click " + Tower + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50102", "call " + Tower + "UI_Formation HideSelf");
+            Assert.Contains("label_2 label=\"1200\"", Run("show " + Tower + "OutputPanel/right_2/ACE"));
+            lock (w) Assert.Equal("50102", me.Tower.AttackKing.card_key);
+
+            Run("click " + Tower + "OutputPanel/left/btns/btn_3", "click " + Tower + "OutputPanel/right_1/btn_2_red");
+            Assert.Contains("Label label=\"进阶石\"", Run("show " + Tower + "Popup_6/3"));
+            Run("click " + Tower + "Popup_6/3", "click " + Tower + "Popup_6/btn", "click " + Tower + "确定将产出从强化石改为进阶石吗？/btns/btn_ok");
+            Assert.Contains("ItemIcon texture=1303", Run("show " + Tower + "MainPanel/left/output"));
+            lock (w) { Assert.Equal(3, me.Tower.MaterialType); Assert.Equal(stones + 240, Held(me, "1301")); }
+        }, me => { Built(me, 1); me.Tower.Lv = 4; me.Tower.Tech["1_5"] = 1; me.Tower.Tech["4_5"] = 1; });
     }
 }

@@ -13,7 +13,7 @@ namespace GameServer
     {
         internal static class Events
         {
-            public const int DaysTasks = 2, GuildBoss = 12, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
+            public const int DaysTasks = 2, ApSale = 5, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
             public const string SpringCoin = "600024";
             static readonly Random random = new Random();
 
@@ -39,6 +39,9 @@ namespace GameServer
                 // The guild boss ranking, its list made at each request (Live).
                 w.Actives.Add(new ActiveInfo { id = 109, active_type = GuildBoss, active_order = 10, start_time = now - 86400, end_time = now + 7 * 86400 });
                 w.Guilds.ForEach(g => g.BossScore = 1200);
+                // A button-only entry that leads to the demon challenge.
+                w.Actives.Add(new ActiveInfo { id = 110, active_type = DemonChallenge, active_order = 10, active_name = "HldPatternTextBtn", content = "Demon challenge",
+                    start_time = now - 86400, end_time = now + 7 * 86400 });
                 // The daily quiz, open all day from midnight.
                 w.Actives.Add(new ActiveInfo { id = 108, active_type = Quiz, active_order = 8, active_name = "HldPatternQA", content = "Daily quiz",
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"point\":\"0\",\"duration\":\"86400\"}" });
@@ -60,6 +63,21 @@ namespace GameServer
                     list = w.Guilds.OrderByDescending(g => g.BossScore).ToDictionary(g => g.Id.ToString(), g => new[] { g.Name, g.BossScore.ToString() }),
                 });
                 return live;
+            }
+
+            /// <summary>
+            /// A stamina purchase's price under a running stamina sale (json_info "rate", a percent
+            /// of the price, as the client reckons it); a sale that makes it free is then used up ("0").
+            /// </summary>
+            public static int ApBuyCost(Player p, World w, int cost)
+            {
+                long now = World.Now;
+                var sale = w.Actives.Find(a => (a.active_type == ApSale || a.active_type == ApSaleJp) && a.start_time <= now && now <= a.end_time
+                    && !(p.ActiveStatus.TryGetValue(a.active_type.ToString(), out var s) && s.Count > 0 && s[0] == "0") && JObject.Parse(a.json_info)["rate"] != null);
+                if (sale == null) return cost;
+                cost = (int)(cost * ((float)JObject.Parse(sale.json_info)["rate"] / 100f));
+                if (cost <= 0) p.ActiveStatus[sale.active_type.ToString()] = new List<string> { "0" };
+                return cost;
             }
 
             public static object ConditionSum(World w, Request r) => new { sumlist = r.Player.ConditionSums };

@@ -58,10 +58,12 @@ namespace GameServer
             static void Take(Player p, string key, int type, int n)
             {
                 if (Count(p, key, type) < n) throw new ServerError(NoItem, "Not enough items");
-                var one = p.Items.Find(i => i.item_key == key && i.item_type == type && i.item_num >= n);
-                if (one == null) return;
-                one.item_num -= n;
-                if (one.item_num == 0) p.Items.Remove(one);
+                foreach (var one in p.Items.Where(i => i.item_key == key && i.item_type == type).ToList())
+                {
+                    int t = Math.Min(n, one.item_num);
+                    one.item_num -= t; n -= t;
+                    if (one.item_num == 0) p.Items.Remove(one);
+                }
             }
 
             public static ItemOne Give(Player p, string key, int type, int n)
@@ -149,8 +151,8 @@ namespace GameServer
                 if (subs > 0 && Count(p, subKey, ItemKind) < subs) throw new ServerError(NoItem, "Not enough substitutes");
                 TakeGold(p, At(Row("star_bonus", h.star)["cost"], color - 1));
                 if (need > subs) TakeCard(p, h.card_key, need - subs);
-                ItemOne replace = subKey == "" ? null : Give(p, subKey, ItemKind, 0);
                 if (subs > 0) Take(p, subKey, ItemKind, subs);
+                var replace = subKey == "" ? null : new ItemOne { item_key = subKey, item_type = ItemKind, item_num = Count(p, subKey, ItemKind) };
                 h.star++;
                 foreach (var skin in Rows("skin"))
                     if ((string)skin["card_id"] == h.card_key && (int)skin["star_require"] == h.star) Give(p, (string)skin["skin_id"], Skin, 1);

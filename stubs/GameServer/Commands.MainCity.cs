@@ -59,7 +59,7 @@ namespace GameServer
                 int done = item == Gold ? p.BuyGoldTms : p.BuyApTms;
                 if (done >= ((int?)Heroes.Row("vip", p.Vip)?["count"]?[costKey] ?? 0)) throw new ServerError(BuyLimit, "No purchases left today");
                 var costs = (JArray)Heroes.Row("vip_cost_info", costKey)["cost"];
-                TakeJewel(p, (int)costs[Math.Min(done, costs.Count - 1)]);
+                TakeJewel(p, item == Ap ? Events.ApBuyCost(p, w, (int)costs[Math.Min(done, costs.Count - 1)]) : (int)costs[Math.Min(done, costs.Count - 1)]);
                 var values = (JArray)row["buy_value"];
                 int lv = p.Shop.Sponsors.TryGetValue(r["key"], out var signed) ? signed.Lv : 0;
                 int n = (int)((int)values[Math.Min(p.Level, values.Count) - 1] * (1 + LevelValue(row["sponsor_lv_value"], "percent", lv)) + LevelValue(row["sponsor_lv_value"], "num", lv));

@@ -25,8 +25,10 @@ namespace GameServer
     {
         public sealed class Point { public int id, ce, box; public string heroid_list = "", card_key_list = ""; }
         public sealed class Defend { public int win, lose, time, material_key; public string keyid = "0", playername = ""; }
+        public sealed class King { public int heroid, ce, change_cd; public string card_key; }
         public int Lv, MaterialType, Saved, FightingTms = 5;
-        public long GainFrom;
+        public long GainFrom, BoxReady, MaterialChangeEnd;
+        public King AttackKing, DefendKing;
         public List<Point> Points = new List<Point>();
         public readonly List<Defend> Defends = new List<Defend>();
         /// <summary>Tech levels by "branch_tech".</summary>
@@ -36,7 +38,7 @@ namespace GameServer
 
     public static partial class Commands
     {
-        internal static class TowerGem
+        public static class TowerGem
         {
             public const int GemLocked = 20801, GemBusy = 20802, GemNotDone = 20803, GemNoGem = 20804, GemNoLevel = 20805;
             /// <summary>Seconds a hero rests after coming back from a task.</summary>
@@ -118,7 +120,8 @@ namespace GameServer
                 {
                     tower_lv = t.Lv, material_type = t.MaterialType, saved = t.Saved, towerleague_coin = p.TowerCoin, point_list = t.Points,
                     defend_list = t.Defends, fighting_tms = t.FightingTms, status = 0, gain_tm = (int)t.GainFrom, material_num = Stored(t),
-                    tech_data = t.TechData, have_box = 0, boxid = 0, box_cd = 0, material_change_cd = 0,
+                    tech_data = t.TechData, have_box = HasBox(t) && Left(t.BoxReady) == 0 ? 1 : 0, boxid = 1, box_cd = HasBox(t) ? Left(t.BoxReady) : 0,
+                    material_change_cd = Left(t.MaterialChangeEnd), attack_king = t.AttackKing, defend_king = t.DefendKing,
                 });
             }
 
@@ -158,6 +161,62 @@ namespace GameServer
                 int n = Stored(t), key = TowerMaterial(t);
                 if (n > 0) { Heroes.Give(r.Player, key.ToString(), Heroes.Material, n); t.GainFrom = World.Now; }
                 return new { gain_tm = (int)t.GainFrom, material_key = key, material_num = n };
+            }
+
+            public const int BoxHours = 8, ChangeHours = 24;
+            static bool HasBox(TowerState t) => t.Tech.TryGetValue("4_5", out int lv) && lv == 1;
+
+            /// <summary>With tech 4_5 a box is ready every BoxHours: it gives its tower_tech_box row's gold, diamonds and items ([type, key, count]).</summary>
+            public static object TowerOpenBox(World w, Request r)
+            {
+                var p = r.Player;
+                var t = Built(p);
+                if (!HasBox(t) || Left(t.BoxReady) > 0) throw new ServerError(GemNotDone, "No box ready");
+                var row = Heroes.Row("tower_tech_box", 1);
+                p.Gold += (int)row["gold"]; p.SysJewel += (int)row["jewel"];
+                var items = ((JObject)row["item"]).Properties().Select(o => (JArray)o.Value).Select(a =>
+                {
+                    Heroes.Give(p, (string)a[1], (int)a[0], (int)a[2]);
+                    return new { item_key = (string)a[1], item_type = (int)a[0], item_num = (int)a[2] };
+                }).ToList();
+                t.BoxReady = World.Now + BoxHours * 3600;
+                return new { have_box = 0, boxid = 1, box_cd = Left(t.BoxReady), gold = (int)row["gold"], jewel = (int)row["jewel"], herolist = new object[0], itemlist = items, eqplist = new object[0] };
+            }
+
+            /// <summary>With tech 5 of branch 1 (attack) or 2 (defence), a hero becomes that king.</summary>
+            public static object TowerSetKing(World w, Request r)
+            {
+                var p = r.Player;
+                var t = Built(p);
+                int type = r.Int("type");
+                if (type < 1 || type > 2 || !t.Tech.TryGetValue(type + "_5", out int lv) || lv < 1) throw new ServerError(GemLocked, "King locked");
+                var h = p.Heroes.Find(o => o.heroid == r.Int("heroid")) ?? throw new ServerError(BadRequest, "No such hero");
+                var king = new TowerState.King { heroid = h.heroid, card_key = h.card_key, ce = h.ce };
+                if (type == 1) t.AttackKing = king; else t.DefendKing = king;
+                return new { attack_king = t.AttackKing, defend_king = t.DefendKing };
+            }
+
+            /// <summary>From tower level 4, once a day: the store goes into the bag and the tower makes another material.</summary>
+            public static object TowerResChange(World w, Request r)
+            {
+                var p = r.Player;
+                var t = Built(p);
+                int type = r.Int("material_type");
+                if (t.Lv < 4) throw new ServerError(GemNoLevel, "Tower level too low");
+                if (type < 1 || type > 3 || type == t.MaterialType) throw new ServerError(BadRequest, "No such material");
+                if (Left(t.MaterialChangeEnd) > 0) throw new ServerError(GemBusy, "Changed too recently");
+                int n = Stored(t), key = TowerMaterial(t);
+                if (n > 0) Heroes.Give(p, key.ToString(), Heroes.Material, n);
+                t.MaterialType = type; t.GainFrom = World.Now; t.MaterialChangeEnd = World.Now + ChangeHours * 3600;
+                return new { gain_tm = (int)t.GainFrom, material_key = key, material_num = n, material_change_cd = Left(t.MaterialChangeEnd) };
+            }
+
+            /// <summary>The league ranking: towers by level, then by stored material; the player's own place as its record.</summary>
+            public static object TowerRank(World w, Request r)
+            {
+                var list = w.Players.Where(o => o.Tower.Lv > 0).OrderByDescending(o => o.Tower.Lv).ThenByDescending(o => Stored(o.Tower)).ThenBy(o => o.Id)
+                    .Select((o, i) => new { playerid = o.Id, playername = o.Name, score = o.Tower.Lv.ToString(), rank = i + 1 }).ToList();
+                return new { record = (object)list.Find(o => o.playerid == r.Player.Id) ?? new { playerid = r.Player.Id, playername = r.Player.Name, score = "0", rank = 0 }, rank_list = list };
             }
 
             /// <summary>Up to three other players' saved towers to raid, for a player with raids left.</summary>
@@ -203,11 +262,12 @@ namespace GameServer
                     boxes = o.Tower.Points.Count(x => x.box == 1 && passed.Contains(x.id));
                     gold = 100 * o.Tower.Lv * boxes;
                     p.Gold += gold;
-                    taken = Stored(o.Tower) / 2;
+                    int stored = Stored(o.Tower);
+                    taken = stored / 2;
                     if (taken > 0)
                     {
                         Heroes.Give(p, TowerMaterial(o.Tower).ToString(), Heroes.Material, taken);
-                        o.Tower.GainFrom += (long)taken * 3600 / ((int)TowerRow(o.Tower.Lv)["output"] + TechValue(o.Tower, "3_4"));
+                        o.Tower.GainFrom = World.Now - (long)(stored - taken) * 3600 / ((int)TowerRow(o.Tower.Lv)["output"] + TechValue(o.Tower, "3_4"));
                     }
                 }
                 o.Tower.Defends.Add(new TowerState.Defend { win = r.Int("result") == 1 ? 0 : 1, lose = taken, time = (int)World.Now, material_key = TowerMaterial(o.Tower), playername = p.Name });

@@ -203,6 +203,7 @@ namespace GameServer
             ["gem_openplay"] = TowerGem.GemOpen, ["gem_unlockteam"] = TowerGem.UnlockTeam, ["gem_unlockstage"] = TowerGem.UnlockStage, ["gem_fighting"] = TowerGem.Fighting,
             ["tower_open"] = TowerGem.TowerOpen, ["tower_create"] = TowerGem.TowerCreate, ["tower_save"] = TowerGem.TowerSave, ["tower_gain"] = TowerGem.TowerGain,
             ["tower_levelup"] = TowerGem.TowerLevelup, ["tower_techlevelup"] = TowerGem.TowerTechLevelup,
+            ["tower_openbox"] = TowerGem.TowerOpenBox, ["tower_setking"] = TowerGem.TowerSetKing, ["tower_reschange"] = TowerGem.TowerResChange, ["tower_rank"] = TowerGem.TowerRank,
             ["tower_search"] = TowerGem.TowerSearch, ["tower_fighting"] = TowerGem.TowerFighting, ["tower_fightingresult"] = TowerGem.TowerFightingResult,
             ["gem_speedup"] = TowerGem.Speedup, ["gem_award"] = TowerGem.Award, ["gem_set"] = TowerGem.GemSet, ["gem_composition"] = TowerGem.Composition,
             ["guild_open"] = Guilds.Open, ["guild_search"] = Guilds.Search, ["guild_create"] = Guilds.Create, ["guild_apply"] = Guilds.Apply,
@@ -210,6 +211,9 @@ namespace GameServer
             ["guild_applyopen"] = Guilds.ApplyOpen, ["guild_applycheck"] = Guilds.ApplyCheck, ["guild_dismiss"] = Guilds.Dismiss, ["guild_changerole"] = Guilds.ChangeRole,
             ["guild_notice"] = Guilds.Notice, ["guild_setting"] = Guilds.Setting, ["guild_extralevelup"] = Guilds.ExtraLevelUp, ["guild_sendmail"] = Guilds.SendMail,
             ["guild_quit"] = Guilds.Quit, ["guild_dissolve"] = Guilds.Dissolve, ["guild_opentask"] = Guilds.OpenTask, ["guild_taskstarup"] = Guilds.TaskStarUp,
+            ["pvp_open"] = Pvp.Open, ["pvp_formationsave"] = Pvp.SaveTeam, ["pvp_normalmatch"] = Pvp.NormalMatch, ["pvp_levelupmatch"] = Pvp.LevelUpMatch,
+            ["pvp_fightingresult"] = Pvp.FightingResult, ["pvp_buymatchtms"] = Pvp.BuyTimes, ["pvp_showotherplayer"] = Pvp.ShowOtherPlayer,
+            ["ranking_pvp"] = Pvp.RankingPvp, ["ranking_ce"] = Pvp.RankingCe, ["ranking_guild"] = Pvp.RankingGuild, ["ranking_raidbosspvp"] = Pvp.RankingRaidPvp,
             ["guild_completetaskusejewel"] = Guilds.CompleteTask, ["guild_gettaskaward"] = Guilds.TaskAward, ["guild_memberfight"] = Guilds.MemberFight,
         };
 

@@ -88,9 +88,10 @@ namespace GameServer
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message);
-                ctx.Response.StatusCode = 500;
+                // A request still in flight when Stop closes the listener has no response left to answer.
+                try { ctx.Response.StatusCode = 500; } catch (ObjectDisposedException) { }
             }
-            finally { ctx.Response.Close(); }
+            finally { try { ctx.Response.Close(); } catch (ObjectDisposedException) { } }
         }
 
         /// <summary>"k=v&amp;k=v" with escaped values; the first value of a key wins.</summary>

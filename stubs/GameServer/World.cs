@@ -59,6 +59,8 @@ namespace GameServer
         public int ExtraLv;
         /// <summary>The guild boss season's score, which the guild boss ranking lists.</summary>
         public int BossScore;
+        /// <summary>The guild's raid-boss PVP points, which their ranking lists.</summary>
+        public int RaidPvpPoint;
         public readonly Dictionary<int, int> Roles = new Dictionary<int, int>(), Points = new Dictionary<int, int>();
     }
 
@@ -75,6 +77,7 @@ namespace GameServer
         public readonly StageState Stage = new StageState();
         public readonly GemState Gem = new GemState();
         public readonly TowerState Tower = new TowerState();
+        public readonly PvpState Pvp = new PvpState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();
@@ -212,6 +215,7 @@ namespace GameServer
             Commands.Vip.Seed(this);
             Commands.Events.Seed(this);
             Commands.Daily.Seed(this);
+            Commands.Pvp.Seed(this);
         }
 
         public Account AddAccount(string name, string pwdHash, bool visitor = false)

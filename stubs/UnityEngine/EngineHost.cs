@@ -73,6 +73,8 @@ namespace UnityEngine
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
                 return;
             }
+            // Behaviours added this frame start before the old scene goes, as in Unity (a DontDestroyOnLoad in Start keeps them).
+            RunStarts();
             if (!additive)
             {
                 foreach (var go in roots.ToArray()) if (!go.persistent) SafeDestroy(go);
@@ -107,8 +109,6 @@ namespace UnityEngine
                 ForEachRunning("Update");
                 ResumeCoroutines(c => c.Ready());
                 RunInvokes();
-                // As Unity does, behaviours added during Update (and coroutines) start before LateUpdate of the same frame.
-                RunStarts();
                 ForEachRunning("LateUpdate");
                 ResumeCoroutines(c => c.waitEndOfFrame);
                 EndOfFrame();

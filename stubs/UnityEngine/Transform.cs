@@ -124,12 +124,13 @@ namespace UnityEngine
             var found = FindPlain(n);
             if (found != null || n == null) return found;
             var t = this;
+            bool blank = go.UnderPlaceholder;
             foreach (var part in n.Split('/'))
             {
                 if (part.Length == 0) continue;
                 var next = t.FindChildNamed(part);
-                // Blank children are made only where the placeholder rules apply (a placeholder below a plain object too).
-                if (next == null && !t.go.UnderPlaceholder) return null;
+                // Blank children are made where the placeholder rules apply at the start, or from a placeholder below a plain start on.
+                if (next == null && !blank && !t.go.UnderPlaceholder) return null;
                 if (next == null)
                 {
                     var child = new GameObject(part, t.go.inScene);
