@@ -109,8 +109,9 @@ public static class Launch
         { "MainLeftChat", new[] { typeof(GuildChatPanel) } },
         { "MainLeftChat:talkBtn_2/labelBtn", new[] { typeof(UIInput) } },
         // The gem screen: its entry page, and the expedition page it loads with its two lists.
-        // The tower screen and the cells of its first map.
+        // The tower screen, its league ranking list and the cells of its first map.
         { "UI/UI_Tower", new[] { typeof(TowerPanel) } },
+        { "UI/UI_Tower:TowerSeason/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/Tower/Map_1:0", new[] { typeof(TowerCell) } },
         { "UI/Tower/Map_1:1", new[] { typeof(TowerCell) } },
         { "UI/Tower/Map_1:2", new[] { typeof(TowerCell) } },

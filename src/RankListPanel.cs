@@ -62,6 +62,9 @@ public class RankListPanel : MonoBehaviour
 		yield return getPVPList (doit => {
 			updateRank1 ();
 		});
+		yield return getCeList (doit => {
+			updateRank2 ();
+		});
 		yield return getGuildList (doit => {
 			updateRank3 ();
 		});

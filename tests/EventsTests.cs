@@ -20,7 +20,7 @@ public class EventsTests
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
-            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109, 110 }, Listed);
+            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110 }, Listed);
             Commands.Run("call " + Main + " OnHoliday");
             Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
@@ -30,7 +30,7 @@ public class EventsTests
                 me.NotifyFlags.Add("active");
             }
             Commands.Run("wait 16");
-            Assert.Equal(new[] { 102, 101, 4101, 104, 107, 108, 109, 110, 105 }, Listed);
+            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110, 105 }, Listed);
             Commands.Run("click " + Row(105));
             Assert.Contains("2_contentLabel label=\"Summer festival\"", Commands.Run("show " + Events + "Patterns/HldPatternText"));
         });
@@ -143,13 +143,17 @@ public class EventsTests
         });
     }
 
-    /// <summary>The guild boss ranking: opening the events screen refreshes it alone (active_getsome), so a score changed since login shows.</summary>
+    /// <summary>The guild boss ranking: opening the events screen refreshes it alone (active_getsome), so a score changed since login shows in its pane.</summary>
     [Fact]
     public void GuildBossRankingRefreshedOnOpen()
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
             lock (w) w.Guilds.Find(g => g.Id == me.GuildId).BossScore = 1500;
+            Commands.Run("call " + Main + " OnHoliday");
+            Assert.Equal("1500", ((LieMoWangZhe)GameActivityFactory.Instance.GetGameActivity(109)).myRank.score);
+            // The list's rows may hold the activity drawn before the refresh came back: open the screen again.
+            Commands.Run("click " + Events + "Black");
             Commands.Run("call " + Main + " OnHoliday");
             Commands.Run("click " + Row(109));
             const string Rank = Events + "Patterns/HldPatternDemonHunter/rank/";
@@ -216,6 +220,29 @@ public class EventsTests
             Commands.Run("call " + Main + " OnHoliday");
             Assert.DoesNotContain(103, Listed);
             Assert.Contains("label=\"活动\"", Commands.Run("show " + Events + "box"));
+        });
+    }
+
+    /// <summary>Level rewards: the level-10 reward is claimed at level 12 and its gold and diamonds given; the level-15 one offers no claim.</summary>
+    [Fact]
+    public void LevelRewardClaimedOnlyWhenReached()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            int gold, jewel;
+            lock (w) { gold = me.Gold; jewel = me.SysJewel; }
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(112));
+            const string Rows = Events + "Patterns/HldPatternFund/Panel/Table/4_Grid_Task/";
+            Assert.Contains("is not active", Commands.Run("show " + Rows + "bar(Clone)#2/btn"));
+            Assert.Contains("Label_2 label=\"10/10\"", Commands.Run("show " + Rows + "bar(Clone)#1"));
+            Commands.Run("click " + Rows + "bar(Clone)#1/btn");
+            lock (w)
+            {
+                Assert.Equal(new[] { gold + 5000, jewel + 50 }, new[] { me.Gold, me.SysJewel });
+                Assert.Equal(new[] { "10" }, me.ActiveStatus["14"]);
+            }
+            Assert.Contains("GameObject", Commands.Run("show " + Rows + "bar(Clone)#1"));
         });
     }
 }

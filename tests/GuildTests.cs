@@ -231,6 +231,21 @@ public class GuildTests
         });
     }
 
+    /// <summary>A member duel: the fight button on a member's row loads both teams and starts a PVP battle against that member.</summary>
+    [Fact]
+    public void MemberDuelStartsAPvpBattle()
+    {
+        Play("ally0001", (w, me) =>
+        {
+            Commands.Run("click " + Panel + "tab/2");
+            Commands.Run("call " + Panel + "tab/2 OnTabChanged");
+            Commands.Run("click " + Row(Panel + "Tag_2/Scroll View/wrap/", "Tester") + "/Bar/btn_pk");
+            Commands.Run("wait 3");
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+            Assert.Equal("Tester", PVPPanel.PVP_ENEMY_NAME);
+        });
+    }
+
     /// <summary>The applications tab: the president accepts a pending application and the applicant becomes a member.</summary>
     [Fact]
     public void PresidentAcceptsAnApplication()

@@ -13,7 +13,7 @@ namespace GameServer
     {
         internal static class Events
         {
-            public const int DaysTasks = 2, ApSale = 5, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
+            public const int DaysTasks = 2, ApSale = 5, LevelUp = 14, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
             public const string SpringCoin = "600024";
             static readonly Random random = new Random();
 
@@ -42,7 +42,8 @@ namespace GameServer
                 // A button-only entry that leads to the demon challenge.
                 w.Actives.Add(new ActiveInfo { id = 110, active_type = DemonChallenge, active_order = 10, active_name = "HldPatternTextBtn", content = "Demon challenge",
                     start_time = now - 86400, end_time = now + 7 * 86400 });
-                // The daily quiz, open all day from midnight.
+                // The level rewards, and the daily quiz, open all day from midnight.
+                w.Actives.Add(new ActiveInfo { id = 112, active_type = LevelUp, active_order = 5, start_time = now - 86400, end_time = now + 7 * 86400 });
                 w.Actives.Add(new ActiveInfo { id = 108, active_type = Quiz, active_order = 8, active_name = "HldPatternQA", content = "Daily quiz",
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"point\":\"0\",\"duration\":\"86400\"}" });
                 foreach (var p in w.Players)
@@ -171,11 +172,13 @@ namespace GameServer
             /// <summary>
             /// A days-task condition (index the day, param the condition): once its progress
             /// reaches its need, gives its award's money once and marks it in the player's json_award.
+            /// A level reward (index the level): once reached, gives its level_reward row once, kept in the type's status.
             /// </summary>
             public static object GetAward(World w, Request r)
             {
                 var p = r.Player;
                 var a = w.Actives.Find(o => o.id == r.Int("id") && o.active_type == r.Int("type"));
+                if (a != null && a.active_type == LevelUp) return LevelReward(p, r.Int("index"));
                 if (a == null || a.active_type != DaysTasks) throw new ServerError(BadRequest, "No such award");
                 string dayKey = "day" + r.Int("index"), key = "condition" + r.Int("param");
                 var cond = JObject.Parse(a.json_info)[dayKey]?[key] ?? throw new ServerError(BadRequest, "No such condition");
@@ -186,7 +189,23 @@ namespace GameServer
                 if (state[dayKey] == null) state[dayKey] = new JObject();
                 state[dayKey][key] = 1;
                 p.ActiveAwards[a.id] = state.ToString(Formatting.None);
-                var m = ((string)cond["award"]?["money"] ?? "").Split(',').Select(v => int.TryParse(v, out int n) ? n : 0).Concat(new int[7]).ToArray();
+                return Give(p, ((string)cond["award"]?["money"] ?? "").Split(','));
+            }
+
+            static object LevelReward(Player p, int level)
+            {
+                var row = Heroes.Row("level_reward", level);
+                if (row == null || p.Level < level) throw new ServerError(Vip.NotYet, "Not reached yet");
+                if (!p.ActiveStatus.TryGetValue(LevelUp.ToString(), out var claimed)) p.ActiveStatus[LevelUp.ToString()] = claimed = new List<string>();
+                if (claimed.Contains(level.ToString())) throw new ServerError(Vip.Taken, "Already taken");
+                claimed.Add(level.ToString());
+                return Give(p, new[] { row["gold"].ToString(), row["diamond"].ToString() });
+            }
+
+            /// <summary>An award's money, "gold,diamond,guild,pvp,ap,sula,exp" as the client's AvtAward reads it.</summary>
+            static object Give(Player p, string[] money)
+            {
+                var m = money.Select(v => int.TryParse(v, out int n) ? n : 0).Concat(new int[7]).ToArray();
                 p.Gold += m[0];
                 p.SysJewel += m[1];
                 p.Ap += m[4];

@@ -230,8 +230,10 @@ namespace GameServer
                 return s;
             }
 
+            /// <summary>Level, VIP, guild level and PVP rank (tier and step, three steps a tier) each reach the item's requirement.</summary>
             static bool Unlocked(World w, Player p, JObject item) =>
-                p.Level >= (int)item["require_lv"] && p.Vip >= (int)item["require_vip"] && (w.Guilds.Find(g => g.Id == p.GuildId)?.Lv ?? 0) >= (int)item["require_guild"];
+                p.Level >= (int)item["require_lv"] && p.Vip >= (int)item["require_vip"] && (w.Guilds.Find(g => g.Id == p.GuildId)?.Lv ?? 0) >= (int)item["require_guild"]
+                && (At(item["require_pvp"], 0) - 1) * 3 + At(item["require_pvp"], 1) <= p.Pvp.Level;
 
             static int Left(ShopState.Stock s, int id, JObject item) => At(item["limit"], 0) - (s.Bought.TryGetValue(id, out var n) ? n : 0);
 
@@ -256,7 +258,7 @@ namespace GameServer
                 }).ToList();
                 return new
                 {
-                    items, lv = p.Level, vip = p.Vip, pvp = 0, guild = w.Guilds.Find(g => g.Id == p.GuildId)?.Lv ?? 0, badge = p.Badge, coin = p.Coin,
+                    items, lv = p.Level, vip = p.Vip, pvp = p.Pvp.Level, guild = w.Guilds.Find(g => g.Id == p.GuildId)?.Lv ?? 0, badge = p.Badge, coin = p.Coin,
                     sula_coin = p.SulaCoin, towerleague_coin = p.TowerCoin, item_coin_list = new object[0], freetms = 0, costtms = s.CostTms,
                     cost = At(shop["refresh_cost"], s.CostTms), refreshcd = (int)Math.Min(int.MaxValue, s.NextRestock - World.Now),
                 };

@@ -1,4 +1,4 @@
-// Stands in for the game server's tower and gem commands: the tower, its store, defence and raids; the gem expedition teams, their timed tasks and awards, stages unlocked, heroes resting, gems set and fused, by the gem tables under Assets/Data.
+// Stands in for the game server's tower and gem commands: the tower, its store, defence and raids; the gem expedition teams, their timed tasks and awards, stages unlocked, heroes resting, gems set and fused, by the tower and gem tables under Assets/Data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +20,7 @@ namespace GameServer
         public int NextTask = 1;
     }
 
-    /// <summary>A player's tower: level (0 before it is built), the material it makes, its defence points as saved, when its store started filling, raids left today, and the raids against it.</summary>
+    /// <summary>A player's tower: level (0 before it is built), the material it makes, its defence points as saved, when its store started filling, raids left, its box and kings, tech levels, and the raids against it.</summary>
     public sealed class TowerState
     {
         public sealed class Point { public int id, ce, box; public string heroid_list = "", card_key_list = ""; }
@@ -43,7 +43,7 @@ namespace GameServer
             public const int GemLocked = 20801, GemBusy = 20802, GemNotDone = 20803, GemNoGem = 20804, GemNoLevel = 20805;
             /// <summary>Seconds a hero rests after coming back from a task.</summary>
             public const int RestSeconds = 1800;
-            const int GemType = 6, ItemKind = 2;
+            const int GemType = 6;
 
             static JObject Const(string key) => Heroes.Row("gem_const", key);
             static JObject StageRow(string chapterStage, int lv, bool boss) => Heroes.Row("gem_stage", chapterStage + "_" + lv + "_" + (boss ? 2 : 1)) ?? throw new ServerError(BadRequest, "No such stage");
@@ -334,8 +334,7 @@ namespace GameServer
                 if (r.Int("type") == 1)
                 {
                     var cost = (JArray)row["unlock1_cost"];
-                    string key = (string)cost[1]; int n = (int)cost[2];
-                    TakeItem(p, key, ItemKind, n, Heroes.NoItem, "Not enough keys");
+                    TakeItem(p, (string)cost[1], (int)cost[0], (int)cost[2], Heroes.NoItem, "Not enough keys");
                 }
                 else TakeJewel(p, (int)row["unlock2_jewel"]);
                 g.Stages.Add(new GemState.Stage { chapter_stage = cs });

@@ -452,8 +452,9 @@ namespace UnityEngine
         static void Forget(Component c)
         {
             c.destroyed = true;
+            // Compared as a plain reference: the destroyed behaviour already equals null.
             var b = c as MonoBehaviour;
-            if (b == null) return;
+            if ((object)b == null) return;
             if (b.registered) behaviours.Remove(b);
             b.registered = false;
             StopCoroutines(b, x => true);
