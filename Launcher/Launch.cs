@@ -1,6 +1,7 @@
 // The host's part of the start: the scenes' root objects, the game's components the scenes and prefabs held, the first scene.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class Launch
@@ -106,6 +107,9 @@ public static class Launch
         // The guild screen and the chat panel that the main city adds under the UI camera.
         { "c/UI_Guild", new[] { typeof(GuildPanel) } },
         { "c/UI_Guild:ResourcesBar", new[] { typeof(ResourcesController) } },
+        { "c/UI_Guild:GuildRaidBoss", new[] { typeof(GuildRaidBossPanel) } },
+        { "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "c/UI_Guild:GuildRaidPVP", new[] { typeof(GuildRaidPvpPanel) } },
         { "MainLeftChat", new[] { typeof(GuildChatPanel) } },
         { "MainLeftChat:talkBtn_2/labelBtn", new[] { typeof(UIInput) } },
         // The gem screen: its entry page, and the expedition page it loads with its two lists.
@@ -254,6 +258,12 @@ public static class Launch
         var guild = (GameObject)Resources.Load("c/UI_Guild");
         guild.GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.GuildPoint, ResType.Gold, ResType.Diamond };
         EngineHost.MarkPlain(guild);
+        // Its raid panels start hidden; the guild screen shows one when its socket is signed in.
+        foreach (var raid in new[] { "GuildRaidBoss", "GuildRaidPVP" })
+        {
+            EngineHost.MarkPlaceholder(guild.transform.Find(raid).gameObject);
+            guild.transform.Find(raid).gameObject.SetActive(false);
+        }
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
         // The bag's tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
         var bag = (GameObject)Resources.Load("UI/UI_Inventory");
@@ -281,12 +291,17 @@ public static class Launch
             for (int i = 0; i < 6; i++) rank.itemSlots.Add(rank.transform.Find("slots").GetChild(i).gameObject);
         }
         // The gem bag's and the hero list's tabs: toggles named after the gem type or hero class they show, each telling the gem screen through its sender.
-        // The tower loads its maps under the map layer when it finds them missing; the first map runs entrance, library, road, exit.
-        EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Tower")).GetComponent<TowerPanel>().mapParent.gameObject);
-        // Its material change window (hidden until asked for) offers the two other materials as toggles.
-        var change = ((GameObject)Resources.Load("UI/UI_Tower")).transform.Find("Popup_6");
+        // The tower screen holds its bars and its material change window (hidden until asked for, offering the two other
+        // materials as toggles); it loads its popups, maps, team picker and shop when it finds them missing.
+        var tower = (GameObject)Resources.Load("UI/UI_Tower");
+        var change = tower.transform.Find("Popup_6");
         foreach (var toggle in new[] { "0", "1" }) change.Find(toggle).gameObject.AddComponent<UIToggle>().group = 4;
         change.gameObject.SetActive(false);
+        var towerParts = new[] { "TopRight", "BottomLeft", "BottomRight", "Right", "NotStored", "TopLeft", "notice_2", "ResourcesBar", "Popup_6", "TowerSeason" }
+            .Select(part => tower.transform.Find(part).gameObject).ToList();
+        EngineHost.MarkPlain(tower);
+        towerParts.ForEach(EngineHost.MarkPlaceholder);
+        // The first map runs entrance, library, road, exit.
         var map = (GameObject)Resources.Load("UI/Tower/Map_1");
         for (int i = 0; i < 4; i++) map.transform.Find(i.ToString()).GetComponent<TowerCell>()._type = new[] { TowerNodeType.Entry, TowerNodeType.Library, TowerNodeType.Channel, TowerNodeType.Exit }[i];
         // The gem screen loads its expedition and bag pages when it finds them missing.

@@ -16,7 +16,7 @@ public class GuildTests
     const string Chat = "UI Root/Camera/MainLeftChat";
 
     /// <summary>Logs in with a seeded account (password pass1234) against a fresh stand-in, opens the guild screen from the main city, then runs the job.</summary>
-    static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null, bool open = true)
+    internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null, bool open = true)
     {
         var server = GameServer.GameServerHost.Start(0);
         try

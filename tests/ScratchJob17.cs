@@ -17,7 +17,7 @@ public class ScratchJob17
         try
         {
             var me = server.World.Players.First();
-            me.Level = 30; me.Tower.Lv = 4; me.Tower.MaterialType = 1; me.Tower.Saved = 1;
+            me.Level = 30;
             PlayerPrefs.DeleteAll();
             Launch.Start(server.Port);
             const string L = "GameInit/LoginController330/", W = L + "WindowPanel/";

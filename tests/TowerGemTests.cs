@@ -247,4 +247,18 @@ public class TowerGemTests
             lock (w) { Assert.Equal(3, me.Tower.MaterialType); Assert.Equal(stones + 240, Held(me, "1301")); }
         }, me => { Built(me, 1); me.Tower.Lv = 4; me.Tower.Tech["1_5"] = 1; me.Tower.Tech["4_5"] = 1; });
     }
+
+    /// <summary>From tower level 4 the league screen opens (no league running: no place yet) and its shop sells for league coins.</summary>
+    [Fact]
+    public void TowerLeagueShopSellsForLeagueCoins()
+    {
+        Play((w, me) =>
+        {
+            Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/right/1/btn");
+            Assert.Contains("Label_1 label=\"暂无排名\"", Run("show " + Tower + "TowerSeason/CurrentRank"));
+            Assert.Contains("Label label=\"联盟商店\"", Run("click " + Tower + "TowerSeason/btn_1", "show " + Tower + "UI_Shop/rightbox/bg"));
+            Assert.Contains("value label=\"400\"", Run("click " + Tower + "UI_Shop/leftbox/btn", "show " + Tower + "ResourcesBar"));
+            lock (w) { Assert.Equal(400, me.TowerCoin); Assert.Contains(me.Items, i => i.item_num > 0 && i.item_key == "1106"); }
+        }, me => { Built(me, 0); me.Tower.Lv = 4; me.TowerCoin = 500; });
+    }
 }
