@@ -125,6 +125,10 @@ public static class Launch
         { "UI/Gem/Explore:Card/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/Gem/Fusion:left_1/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/Gem/Fusion:left_2/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        // The adventure screen, its list of maps and its resource bar.
+        { "UI/UI_Adventure", new[] { typeof(AdventurePanel) } },
+        { "UI/UI_Adventure:container/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/UI_Adventure:ResourcesBar", new[] { typeof(ResourcesController) } },
     };
 
     /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
@@ -166,6 +170,12 @@ public static class Launch
         // The arena's top five.
         "c/UI_PVP:PVP/LeftPage/rank_other/0", "c/UI_PVP:PVP/LeftPage/rank_other/1", "c/UI_PVP:PVP/LeftPage/rank_other/2",
         "c/UI_PVP:PVP/LeftPage/rank_other/3", "c/UI_PVP:PVP/LeftPage/rank_other/4",
+        // The adventure's map rows, and its stage window's four difficulty toggles, eight award slots and four team slots.
+        "UI/UI_Adventure:container/Scroll View/wrap/item0", "UI/UI_Adventure:container/Scroll View/wrap/item1", "UI/UI_Adventure:container/Scroll View/wrap/item2",
+        "UI/UI_Adventure:AdventurePopup/Tips/1", "UI/UI_Adventure:AdventurePopup/Tips/2", "UI/UI_Adventure:AdventurePopup/Tips/3", "UI/UI_Adventure:AdventurePopup/Tips/4",
+        "UI/UI_Adventure:AdventurePopup/Item/0", "UI/UI_Adventure:AdventurePopup/Item/1", "UI/UI_Adventure:AdventurePopup/Item/2", "UI/UI_Adventure:AdventurePopup/Item/3",
+        "UI/UI_Adventure:AdventurePopup/Item/4", "UI/UI_Adventure:AdventurePopup/Item/5", "UI/UI_Adventure:AdventurePopup/Item/6", "UI/UI_Adventure:AdventurePopup/Item/7",
+        "UI/UI_Adventure:AdventurePopup/Team/0", "UI/UI_Adventure:AdventurePopup/Team/1", "UI/UI_Adventure:AdventurePopup/Team/2", "UI/UI_Adventure:AdventurePopup/Team/3",
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -300,6 +310,7 @@ public static class Launch
         var towerParts = new[] { "TopRight", "BottomLeft", "BottomRight", "Right", "NotStored", "TopLeft", "notice_2", "ResourcesBar", "Popup_6", "TowerSeason" }
             .Select(part => tower.transform.Find(part).gameObject).ToList();
         EngineHost.MarkPlain(tower);
+        EngineHost.MarkPlain(tower.GetComponent<TowerPanel>().mapParent.gameObject);
         towerParts.ForEach(EngineHost.MarkPlaceholder);
         // The first map runs entrance, library, road, exit.
         var map = (GameObject)Resources.Load("UI/Tower/Map_1");
@@ -320,6 +331,11 @@ public static class Launch
                 sender.type = kind;
                 tab.onChange.Add(new EventDelegate(sender, "SendMsg") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
             }
+        // The adventure's stage window starts hidden; its resource bar lists the adventure's attempts.
+        var adventure = (GameObject)Resources.Load("UI/UI_Adventure");
+        adventure.transform.Find("AdventurePopup").gameObject.SetActive(false);
+        adventure.GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.LeftCount, ResType.Gold, ResType.Diamond };
+        adventure.GetComponentInChildren<ResourcesController>(true).parent = ResourcesController.PanelType.Adventure;
         // The draw animation's ten card slots.
         var drawAni = ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find("DrawAni").GetComponent<DrawAni>();
         for (int i = 0; i < 10; i++) drawAni.card10.Add(drawAni.transform.Find("card10/" + i).gameObject);

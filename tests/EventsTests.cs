@@ -73,30 +73,6 @@ public class EventsTests
         });
     }
 
-    /// <summary>The level cap's award box: 100 exp past the cap opens a box; its draw is given and shown, and the rest of the exp left.</summary>
-    [Fact]
-    public void AwardBoxOpensForOverflowExp()
-    {
-        VipTests.Play("ally0001", false, (w, me) =>
-        {
-            int wealth;
-            lock (w) wealth = me.Gold + me.SysJewel;
-            Commands.Run("call " + Main + " OnHoliday");
-            Commands.Run("click " + Row(106));
-            const string Box = Events + "Patterns/HldPatternAwardBox/";
-            Assert.Contains("num label=\"250/100\"", Commands.Run("show " + Box + "num"));
-            Commands.Run("click " + Box + "btn_search");
-            Commands.Run("wait 5");
-            lock (w)
-            {
-                Assert.Equal(150, me.OverflowExp);
-                Assert.Contains(me.Gold + me.SysJewel - wealth, new[] { 2000, 50 });
-            }
-            Assert.Contains("num label=\"150/100\"", Commands.Run("show " + Box + "num"));
-            Assert.Contains("btn_sure", Commands.Run("show " + Box + "Popup_getAward"));
-        });
-    }
-
     /// <summary>The daily quiz: today's questions, the first answered right and the second left; its score and gold given, the player ranked.</summary>
     [Fact]
     public void QuizAnsweredScoredAndRanked()
@@ -243,6 +219,41 @@ public class EventsTests
                 Assert.Equal(new[] { "10" }, me.ActiveStatus["14"]);
             }
             Assert.Contains("GameObject", Commands.Run("show " + Rows + "bar(Clone)#1"));
+        });
+    }
+
+    /// <summary>Award boxes: 100 exp past the level cap opens a box, then 5 spring coins a red packet; each draw is given and what is left shown.</summary>
+    [Fact]
+    public void AwardBoxAndRedPacketOpen()
+    {
+        VipTests.Play("ally0001", false, (w, me) =>
+        {
+            const string Box = Events + "Patterns/HldPatternAwardBox/";
+            int wealth;
+            lock (w) wealth = me.Gold + me.SysJewel;
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(106));
+            Assert.Contains("num label=\"250/100\"", Commands.Run("show " + Box + "num"));
+            Commands.Run("click " + Box + "btn_search");
+            Commands.Run("wait 5");
+            Assert.Contains("num label=\"150/100\"", Commands.Run("show " + Box + "num"));
+            Assert.Contains("btn_sure", Commands.Run("show " + Box + "Popup_getAward"));
+            lock (w)
+            {
+                Assert.Equal(150, me.OverflowExp);
+                Assert.Contains(me.Gold + me.SysJewel - wealth, new[] { 2000, 50 });
+                wealth = me.Gold + me.SysJewel;
+            }
+
+            Commands.Run("click " + Row(107));
+            Assert.Contains("num label=\"12/5\"", Commands.Run("show " + Box + "num"));
+            Commands.Run("click " + Box + "btn_search");
+            Assert.Contains("num label=\"7/5\"", Commands.Run("show " + Box + "num"));
+            lock (w)
+            {
+                Assert.Equal(7, me.Items.Find(i => i.item_key == "600024").item_num);
+                Assert.Contains(me.Gold + me.SysJewel - wealth, new[] { 3000, 80 });
+            }
         });
     }
 }

@@ -30,12 +30,14 @@ namespace GameServer
                     start_time = now - 18000, end_time = now + 7 * 86400, json_info = "{\"day_count\":1,\"need\":1,\"day1\":" + day + "}" });
                 w.ConditionTexts.Add(new ActiveConditionText { type = 1, text = "登录{0}次" });
                 w.ConditionTexts.Add(new ActiveConditionText { type = 2, module = 3, text = "通关关卡{0}次" });
-                // The level cap's award box for level 20 (the ally has 250 exp past it), and the red packets that spring coins open.
+                // The level cap's award box for level 20, and the red packets that spring coins open (the ally has 250 exp past the cap and 12 coins).
                 w.Actives.Add(new ActiveInfo { id = 106, active_type = MaxLevel, active_order = 6, active_name = "HldPatternAwardBox", content = "Level cap supplies",
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"max_level\":20,\"consume\":100}" });
                 w.Actives.Add(new ActiveInfo { id = 107, active_type = RedPacket, active_order = 7, active_name = "HldPatternAwardBox", content = "Red packets",
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"consume\":5}" });
-                w.Players.Find(o => o.Name == "Ally").OverflowExp = 250;
+                var ally = w.Players.Find(o => o.Name == "Ally");
+                ally.OverflowExp = 250;
+                ally.Items.Add(new ItemOne { item_key = SpringCoin, item_type = 3, item_num = 12 });
                 // The guild boss ranking, its list made at each request (Live).
                 w.Actives.Add(new ActiveInfo { id = 109, active_type = GuildBoss, active_order = 10, start_time = now - 86400, end_time = now + 7 * 86400 });
                 w.Guilds.ForEach(g => g.BossScore = 1200);

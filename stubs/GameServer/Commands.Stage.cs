@@ -15,6 +15,8 @@ namespace GameServer
         public readonly HashSet<string> Boxes = new HashSet<string>();
         public Fight Fighting;
         public List<int> UsedFriendHeroes = new List<int>();
+        /// <summary>Adventure (type 4) attempts left today, shared by its stages, and those bought today.</summary>
+        public int AdventureLeft = 4, AdventureBought;
         /// <summary>Where fight seeds come from (a test seeds it to replay the same battles).</summary>
         public Random Dice = new Random();
     }
@@ -57,6 +59,7 @@ namespace GameServer
             /// <summary>Attempts left today: the table's daily times plus those bought, less those used; a stage without a daily limit always has one.</summary>
             static int Left(Player p, JObject row, string key)
             {
+                if ((int)row["type_id"] == 4) return p.Stage.AdventureLeft;
                 int times = (int)row["times"];
                 if (times == 0) return 1;
                 p.Stage.Records.TryGetValue(key, out var r);
@@ -106,6 +109,12 @@ namespace GameServer
                 return new { lefttms = Left(p, row, Key(r)) };
             }
 
+            static void Use(Player p, JObject row, StageState.Record rec)
+            {
+                rec.Used++;
+                if ((int)row["type_id"] == 4) p.Stage.AdventureLeft--;
+            }
+
             static void TakeJewel(Player p, int n)
             {
                 int sys = Math.Min(p.SysJewel, n);
@@ -151,7 +160,7 @@ namespace GameServer
                 int star = Math.Clamp(r.Int("star"), 1, 3);
                 p.Ap -= (int)row["ap"];
                 var rec = Rec(p, Key(r));
-                rec.Used++;
+                Use(p, row, rec);
                 rec.Star = Math.Max(rec.Star, star);
                 if (rec.BestTime == 0 || r.Int("passtime") < rec.BestTime) rec.BestTime = Math.Max(1, r.Int("passtime"));
                 var (gold, exp) = Reward(p, row, fight.Seed);
@@ -171,7 +180,7 @@ namespace GameServer
                 var rec = Rec(p, Key(r));
                 for (int i = 1; i <= count; i++)
                 {
-                    p.Ap -= ap; rec.Used++;
+                    p.Ap -= ap; Use(p, row, rec);
                     int seed = p.Stage.Dice.Next(1, int.MaxValue);
                     var (gold, exp) = Reward(p, row, seed);
                     results.Add(new { sn = i, gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] });

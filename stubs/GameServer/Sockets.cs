@@ -15,7 +15,7 @@ namespace GameServer
     /// One connection. The client sends {"type": name, ...fields}; the server answers
     /// {"type": name, "result": {...}}. Nothing but auth and ping is answered before auth.
     /// </summary>
-    sealed class SocketEndpoint : WebSocketBehavior
+    sealed partial class SocketEndpoint : WebSocketBehavior
     {
         static readonly JsonSerializerSettings ascii = new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii };
         readonly World world;
@@ -40,7 +40,7 @@ namespace GameServer
                     Reply("enterChatSystem", new { guild_msgs = Pack(player.GuildId == 0 ? new List<ChatMsgInfo>() : world.ChatLog(player.GuildId)), world_msgs = Pack(world.WorldChat), word_len = 50, interval = 3 });
                 else if (chat && (type == "world_chat" || type == "guild_chat"))
                     Speak(type == "guild_chat", (int?)j["msg_type"] ?? 1, (string)j["msg"] ?? "");
-                else
+                else if (chat || !Raid(type, j))
                     Console.WriteLine("unhandled: " + (chat ? "chat " : "raid ") + type);
             }
         }

@@ -68,6 +68,8 @@ namespace GameServer
     {
         public const int ApSeconds = 360;
         public int Id, GsId, Level = 1, Exp, Gold, SysJewel, UserJewel, Ap, Vip, CreateTm, LastLevelupTm, GuildId, OverflowExp;
+        /// <summary>Raid boss difficulties passed (bit d-1), and the difficulty of a won raid fight whose award is not taken yet (0 none).</summary>
+        public int RaidPass, RaidAward;
         /// <summary>Gold and stamina bought with diamonds (sponsor_jewel), counted per player.</summary>
         public int BuyGoldTms, BuyApTms;
         /// <summary>Friendship points, PVP badges, guild coins, team coins and league coins; the draw, shop and sponsor state.</summary>
@@ -158,6 +160,9 @@ namespace GameServer
         public readonly List<Player> Players = new List<Player>();
         public readonly List<Session> Sessions = new List<Session>();
         public readonly List<Guild> Guilds = new List<Guild>();
+        /// <summary>The raid boss rooms open on the raid socket, and the next room id.</summary>
+        public readonly List<RaidRoom> RaidRooms = new List<RaidRoom>();
+        public int NextRaidRoom = 1;
         public readonly List<ActiveInfo> Actives = new List<ActiveInfo>();
         public readonly List<ActiveConditionText> ConditionTexts = new List<ActiveConditionText>();
         public readonly List<ChatMsgInfo> WorldChat = new List<ChatMsgInfo>();
