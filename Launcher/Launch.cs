@@ -238,7 +238,8 @@ public static class Launch
         // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows and the bag's rows run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
-            "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View" })
+            "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View",
+            "UI/UI_Adventure:container/Scroll View" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
         // the rankings' tabs (named after the page they show, the first on) tell the screen they changed.

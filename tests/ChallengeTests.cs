@@ -30,7 +30,19 @@ public class ChallengeTests
     {
         PlayAdventure(null, (w, me) =>
         {
-            Console.WriteLine(Commands.Run("show " + Adv));
+            Commands.Run("click " + Adv + "container/Scroll View/wrap/item2");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Popup + "btn");
+            foreach (var hero in new[] { "50401", "30501", "50602", "50102" }) Commands.Run("click " + Adv + "UI_Formation/Buttom/Container/Scroll View/WrapContent/" + hero);
+            Commands.Run("call " + Adv + "UI_Formation HideSelf");
+            Console.WriteLine(Commands.Run("show " + Popup));
+            lock (w) Console.WriteLine(string.Join(",", me.FormationHeroes(2).Select(h => h.card_key)));
+            Commands.Run("click " + Popup + "btn_2");
+            Commands.Run("wait 3");
+            Console.WriteLine(EngineHost.ActiveScene);
+            Commands.Run("wait 60");
+            Console.WriteLine(Commands.Run("show UI Root/BattleRewardPanel"));
+            lock (w) Console.WriteLine(me.Stage.AdventureLeft + " " + me.Ap + " " + string.Join(",", me.Stage.Records.Select(k => k.Key + ":" + k.Value.Star)));
         });
     }
 }

@@ -14,8 +14,8 @@ namespace GameServer
         internal static class Daily
         {
             public const int NotYet = 20901, Taken = 20902, SignedToday = 20903;
-            /// <summary>The daily task condition of buying stamina; the level achievement; a paid challenge refresh's diamonds; the game's day starts 5 hours after midnight.</summary>
-            public const int ApBuy = 4, LevelType = 1, RefreshCost = 20, DayShift = 18000;
+            /// <summary>The daily task conditions of drawing cards and buying stamina; the level achievement; a paid challenge refresh's diamonds; the game's day starts 5 hours after midnight.</summary>
+            public const int DrawDo = 3, ApBuy = 4, LevelType = 1, RefreshCost = 20, DayShift = 18000;
             const int Held = 3;
             const string MonthSignType = "30";
 
@@ -31,12 +31,14 @@ namespace GameServer
             }
 
             // ---- the player's lists, filled from the tables on first use ----
-            static DaytaskTask Task(Player p, int id)
+            static List<DaytaskTask> Tasks(Player p)
             {
-                foreach (var row in Heroes.Rows("day_task").Where(o => (int)o["id"] > 0 && !p.DayTasks.Exists(t => t.taskid == (int)o["id"])))
+                foreach (var row in Heroes.Rows("day_task").Where(o => !p.DayTasks.Exists(t => t.taskid == (int)o["id"])))
                     p.DayTasks.Add(new DaytaskTask { taskid = (int)row["id"] });
-                return p.DayTasks.Find(t => t.taskid == id);
+                return p.DayTasks;
             }
+
+            static DaytaskTask Task(Player p, int id) => Tasks(p).Find(t => t.taskid == id);
 
             static List<DaytaskProgress> Boxes(Player p)
             {
@@ -63,8 +65,7 @@ namespace GameServer
             /// <summary>Counts a done deed toward the daily tasks of its condition.</summary>
             public static void Count(Player p, int condition, int n = 1)
             {
-                Task(p, 0);
-                foreach (var t in p.DayTasks.Where(t => (int?)Heroes.Row("day_task", t.taskid)?["condition"] == condition)) t.count += n;
+                foreach (var t in Tasks(p).Where(t => (int?)Heroes.Row("day_task", t.taskid)?["condition"] == condition)) t.count += n;
             }
 
             /// <summary>Gives a row's gold, diamonds and items ({key: [kind, n]}), listing the items as the reply does.</summary>
@@ -82,7 +83,7 @@ namespace GameServer
             }
 
             // ---- daily tasks ----
-            public static object Info(World w, Request r) { Task(r.Player, 0); return new { task_list = r.Player.DayTasks, progress_list = Boxes(r.Player) }; }
+            public static object Info(World w, Request r) => new { task_list = Tasks(r.Player), progress_list = Boxes(r.Player) };
 
             /// <summary>
             /// A task (type "task", param its id) once its count reaches its need, or a progress box (type

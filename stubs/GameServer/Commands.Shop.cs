@@ -153,6 +153,7 @@ namespace GameServer
                     items.Add(Heroes.Give(p, ten ? "500013" : "500012", 2, -1));
                 else Pay(p, res, ten ? At(draw["tenCost"], s.Ten + 1) : At(draw["singleCost"], 1));
                 if (ten) s.Ten++; else s.Single++;
+                Daily.Count(p, Daily.DrawDo);
                 var tiers = ((JObject)draw["display"]).Properties().Where(t => ((JArray)t.Value).Count > 0).ToList();
                 var heros = new List<Hero>();
                 var cards = new List<SimpleCard>();

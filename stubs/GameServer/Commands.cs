@@ -214,6 +214,7 @@ namespace GameServer
             ["pvp_open"] = Pvp.Open, ["pvp_formationsave"] = Pvp.SaveTeam, ["pvp_normalmatch"] = Pvp.NormalMatch, ["pvp_levelupmatch"] = Pvp.LevelUpMatch,
             ["pvp_fightingresult"] = Pvp.FightingResult, ["pvp_buymatchtms"] = Pvp.BuyTimes, ["pvp_showotherplayer"] = Pvp.ShowOtherPlayer,
             ["ranking_pvp"] = Pvp.RankingPvp, ["ranking_ce"] = Pvp.RankingCe, ["ranking_guild"] = Pvp.RankingGuild, ["ranking_raidbosspvp"] = Pvp.RankingRaidPvp,
+            ["raidboss_info"] = Raid.Info, ["raidboss_getaward"] = Raid.GetAward,
             ["guild_completetaskusejewel"] = Guilds.CompleteTask, ["guild_gettaskaward"] = Guilds.TaskAward, ["guild_memberfight"] = Guilds.MemberFight,
         };
 
