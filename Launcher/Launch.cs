@@ -93,6 +93,8 @@ public static class Launch
         { "c/UI_SweepResult", new[] { typeof(SweepResultPaenl) } },
         { "BoxOpenAni", new[] { typeof(OpenBoxController) } },
         { "PrefHero", new[] { typeof(HeroController) } },
+        // The story player (its layers fill as its fields) and its music.
+        { "PrefabAVG_jp", new[] { typeof(AVGManager), typeof(AudioSource) } },
         { "PrefHeroController", new[] { typeof(HeroControlPanel) } },
         { "UI_yindaoLULU:Label", new[] { typeof(UILabel) } },
         // The arena screen, its resource bar and battle history list; the rankings screen and its four lists.
@@ -129,6 +131,7 @@ public static class Launch
         { "UI/UI_Adventure", new[] { typeof(AdventurePanel) } },
         { "UI/UI_Adventure:container/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Adventure:ResourcesBar", new[] { typeof(ResourcesController) } },
+        { "UI/UI_AdventureGold", new[] { typeof(GoldAdventure) } },
     };
 
     /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
@@ -175,6 +178,10 @@ public static class Launch
         "UI/UI_Adventure:AdventurePopup/Tips/1", "UI/UI_Adventure:AdventurePopup/Tips/2", "UI/UI_Adventure:AdventurePopup/Tips/3", "UI/UI_Adventure:AdventurePopup/Tips/4",
         "UI/UI_Adventure:AdventurePopup/Item/0", "UI/UI_Adventure:AdventurePopup/Item/1", "UI/UI_Adventure:AdventurePopup/Item/2", "UI/UI_Adventure:AdventurePopup/Item/3",
         "UI/UI_Adventure:AdventurePopup/Item/4", "UI/UI_Adventure:AdventurePopup/Item/5", "UI/UI_Adventure:AdventurePopup/Item/6", "UI/UI_Adventure:AdventurePopup/Item/7",
+        // The gold adventure's two mode entries, its window's team and award slots.
+        "UI/UI_AdventureGold:objs_entry/0", "UI/UI_AdventureGold:objs_entry/1", "UI/UI_AdventureGold:AdventurePopup/grid_formation/0",
+        "UI/UI_AdventureGold:AdventurePopup/grid_formation/1", "UI/UI_AdventureGold:AdventurePopup/grid_formation/2", "UI/UI_AdventureGold:AdventurePopup/grid_formation/3",
+        "UI/UI_AdventureGold:AdventurePopup/grid_award/0", "UI/UI_AdventureGold:AdventurePopup/grid_award/1",
         "UI/UI_Adventure:AdventurePopup/Team/0", "UI/UI_Adventure:AdventurePopup/Team/1", "UI/UI_Adventure:AdventurePopup/Team/2", "UI/UI_Adventure:AdventurePopup/Team/3",
     };
 
@@ -235,11 +242,11 @@ public static class Launch
             ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
-        // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows and the bag's rows run downwards.
+        // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows, the bag's rows and the raid rooms run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
             "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View",
-            "UI/UI_Adventure:container/Scroll View" })
+            "UI/UI_Adventure:container/Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
         // the rankings' tabs (named after the page they show, the first on) tell the screen they changed.
@@ -337,9 +344,14 @@ public static class Launch
         adventure.transform.Find("AdventurePopup").gameObject.SetActive(false);
         adventure.GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.LeftCount, ResType.Gold, ResType.Diamond };
         adventure.GetComponentInChildren<ResourcesController>(true).parent = ResourcesController.PanelType.Adventure;
+        ((GameObject)Resources.Load("UI/UI_AdventureGold")).transform.Find("AdventurePopup").gameObject.SetActive(false);
         // The draw animation's ten card slots.
         var drawAni = ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find("DrawAni").GetComponent<DrawAni>();
         for (int i = 0; i < 10; i++) drawAni.card10.Add(drawAni.transform.Find("card10/" + i).gameObject);
+        // The story player holds the layers it hides while its log shows; its "to be continued" screen is there only once a story adds it.
+        var story = (GameObject)Resources.Load(Util.AVGName);
+        foreach (var layer in new[] { "bg2", "Bottom", "TopLeft", "TopRight/skip" }) story.transform.Find(layer);
+        EngineHost.MarkPlain(story);
         EngineHost.LoadScene(FirstScene);
         EngineHost.RunFor(1f);
     }

@@ -406,9 +406,9 @@ public class AVGManager : MonoBehaviour {
     {
         UITexture unityTexture = bg.GetComponent<UITexture>();
         
-        // Reloads only when the current texture name differs from "bg" + id. A failed load keeps
-        // the old image.
-        if (unityTexture.mainTexture.name.CompareTo("bg" + mDialog.bg) != 0)
+        // Reloads when there is no texture yet or its name differs from "bg" + id. A failed load
+        // keeps the old image.
+        if (unityTexture.mainTexture == null || unityTexture.mainTexture.name.CompareTo("bg" + mDialog.bg) != 0)
         {
             Texture tture = ResLoader.Load("AVG/Bg/bg" + mDialog.bg) as Texture;
             if (tture!=null)

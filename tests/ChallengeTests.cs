@@ -11,38 +11,109 @@ public class ChallengeTests
     const string Adv = Base + "UI_Adventure/";
     const string Popup = Adv + "AdventurePopup/";
 
-    /// <summary>The seeded tester, raised to level 20 (fights from a fixed seed, seeded as the test asks), logs in and opens the adventure.</summary>
-    static void PlayAdventure(Action<Player> seed, Action<World, Player> job) => MailFriendsTests.Play("tester01", (w, me) =>
+    /// <summary>The seeded tester, raised to level 20 (fights from a fixed seed, seeded as the test asks), logs in, opens the adventure and its first map.</summary>
+    static void PlayAdventure(Action<Player> seed, Action<World, Player> job) => TestGame.Play("tester01", (w, me) =>
     {
         Commands.Run("call " + Base + "MainUIPanel gotoRisk");
         Commands.Run("wait 3");
+        Commands.Run("click " + Adv + "container/Scroll View/wrap/item2");
+        Commands.Run("wait 2");
         job(w, me);
-    }, w =>
+    }, seed: me =>
     {
-        var me = w.Players.Find(p => p.Name == "Tester");
         me.Level = 20; me.Stage.Dice = new System.Random(7);
         seed?.Invoke(me);
     });
 
-    /// <summary>pve_showmap/pve_showstage type 4 → pve_fighting → the battle → pve_fightingresult: an attempt and the stamina taken, the stars kept.</summary>
+    /// <summary>pve_showmap/pve_showstage type 4, the team picked (formation_save sn 2), pve_fighting → the battle → pve_fightingresult: an attempt and the stamina taken, the stars kept.</summary>
     [Fact]
-    public void AdventureStageIsFought()
+    public void AdventureTeamIsPickedAndStageFought()
     {
         PlayAdventure(null, (w, me) =>
         {
-            Commands.Run("click " + Adv + "container/Scroll View/wrap/item2");
-            Commands.Run("wait 2");
+            Assert.Contains("Title label=\"冒险1\"", Commands.Run("show " + Popup));
+            Assert.Contains("2 label=\"需要等级30\"", Commands.Run("show " + Popup + "Tips"));
+            Assert.Contains("value label=\"4/4\"", Commands.Run("show " + Adv + "ResourcesBar"));
             Commands.Run("click " + Popup + "btn");
             foreach (var hero in new[] { "50401", "30501", "50602", "50102" }) Commands.Run("click " + Adv + "UI_Formation/Buttom/Container/Scroll View/WrapContent/" + hero);
             Commands.Run("call " + Adv + "UI_Formation HideSelf");
-            Console.WriteLine(Commands.Run("show " + Popup));
-            lock (w) Console.WriteLine(string.Join(",", me.FormationHeroes(2).Select(h => h.card_key)));
+            Assert.Contains("icon texture=50401", Commands.Run("show " + Popup + "Team"));
+            int ap = me.Ap, gold = me.Gold;
             Commands.Run("click " + Popup + "btn_2");
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+            Commands.Run("wait 60");
+            string reward = Commands.Run("show UI Root/BattleRewardPanel");
+            lock (w)
+            {
+                Assert.Equal(4, me.FormationHeroes(2).Count());
+                Assert.Equal((3, ap - 6), (me.Stage.AdventureLeft, me.Ap));
+                Assert.Equal(reward.Contains("Sprite3") ? 3 : 2, me.Stage.Records["1_4_1"].Star);
+            }
+            Assert.Contains("0 label=\"" + (me.Gold - gold) + "\"", reward);
+        });
+    }
+
+    /// <summary>pve_sweeping: a 3-star adventure stage cleared at once, for an attempt of the day and its stamina.</summary>
+    [Fact]
+    public void AdventureSweepTakesAnAttempt()
+    {
+        PlayAdventure(p => p.Stage.Records["1_4_1"] = new StageState.Record { Star = 3 }, (w, me) =>
+        {
+            int ap = me.Ap, gold = me.Gold;
+            Commands.Run("click " + Popup + "btn_1");
             Commands.Run("wait 3");
+            lock (w) Assert.Equal((3, ap - 6), (me.Stage.AdventureLeft, me.Ap));
+            Assert.Contains("gold label=\"" + (me.Gold - gold) + "\"", Commands.Run("show " + Base + "UI_SweepResult(Clone)"));
+        });
+    }
+
+    /// <summary>With the day's adventure attempts used up the server refuses the fight: no battle, nothing taken.</summary>
+    [Fact]
+    public void AdventureWithoutAttemptsIsRefused()
+    {
+        PlayAdventure(p => { p.Stage.AdventureLeft = 0; p.Formations.Add(new OneFormation { sn = 2, list = p.Heroes[0].heroid.ToString() }); }, (w, me) =>
+        {
+            int ap = me.Ap;
+            Commands.Run("click " + Popup + "btn_2");
+            Assert.Equal("Main", EngineHost.ActiveScene);
+            Assert.Contains("今日挑战次数已用完", Commands.Run("show"));
+            lock (w) Assert.Equal((0, ap, null), (me.Stage.AdventureLeft, me.Ap, me.Stage.Fighting));
+        });
+    }
+
+    const string Gold = Base + "UI_AdventureGold/";
+
+    /// <summary>Opens the gold adventure from its activity's button in the events screen, with the activity and lucky coins the test gives.</summary>
+    static void PlayGold(int coins, Action<World, Player> job) => TestGame.Play("tester01", (w, me) =>
+    {
+        Commands.Run("call " + Base + "MainUIPanel OnHoliday");
+        int i = GameActivityFactory.Instance.gameActivities.FindIndex(a => a.id == 141);
+        Commands.Run("click " + Base + "UI_Events/Scroll View/Grid/" + (i == 0 ? "bar" : "bar(Clone)#" + (i - 1)));
+        Commands.Run("click " + Base + "UI_Events/Patterns/HldPatternTextBtn/btn");
+        Commands.Run("wait 2");
+        job(w, me);
+    }, w => w.Actives.Add(new ActiveInfo { id = 141, active_type = 41, active_order = 12, active_name = "HldPatternTextBtn", content = "Gold adventure",
+        start_time = (int)World.Now - 60, end_time = (int)World.Now + 86400 }), seed: me =>
+    {
+        me.Stage.Dice = new System.Random(7);
+        if (coins > 0) me.Items.Add(new ItemOne { item_key = GameServer.Commands.Challenge.LuckyCoin, item_type = 3, item_num = coins });
+    });
+
+    /// <summary>goldendungeon_show → goldendungeon_battle (the cost taken) → the battle → goldendungeon_result: a win pays gold and climbs a floor.</summary>
+    [Fact]
+    public void GoldAdventureRunPaysGold()
+    {
+        PlayGold(0, (w, me) =>
+        {
+            Console.WriteLine(Commands.Run("show " + Gold));
+            Commands.Run("click " + Gold + "objs_entry/0");
+            Console.WriteLine(Commands.Run("show " + Gold));
+            int gold = me.Gold;
+            Commands.Run("click " + Gold + "AdventurePopup/btn_launch");
             Console.WriteLine(EngineHost.ActiveScene);
             Commands.Run("wait 60");
             Console.WriteLine(Commands.Run("show UI Root/BattleRewardPanel"));
-            lock (w) Console.WriteLine(me.Stage.AdventureLeft + " " + me.Ap + " " + string.Join(",", me.Stage.Records.Select(k => k.Key + ":" + k.Value.Star)));
+            lock (w) Console.WriteLine(gold + " " + me.Gold + " " + string.Join(",", me.GoldAdventure.Floors));
         });
     }
 }

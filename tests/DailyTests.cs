@@ -6,8 +6,8 @@ using Xunit;
 [Collection("engine")]
 public class DailyTests
 {
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Main = Base + "MainUIPanel";
+    const string Base = TestGame.Base;
+    const string Main = TestGame.Main;
     const string Daily = Base + "UI_Daily/";
     const string Tasks = Daily + "Daily/Scroll View/wrap/";
     const string Cells = Daily + "Achievement/ScrollView/wrap/";
@@ -15,14 +15,6 @@ public class DailyTests
     const string Days = Sign + "Scroll View/Wrap Content/line0/";
 
     static GScene Current => HelixSingleton<SceneMgr>.Instance.current;
-
-    /// <summary>Clicks OK on the newest confirmation dialog under path (a dialog is named after its text).</summary>
-    static void Confirm(string path)
-    {
-        var dialog = EngineHost.FindPath(path).transform.Cast<Transform>()
-            .Last(t => t.gameObject.activeSelf && t.Cast<Transform>().Any(c => c.name == "Label_info"));
-        Commands.Run("click " + path + "/" + dialog.name + "/btns/btn_ok");
-    }
 
     static int Gold(GameServer.World w, GameServer.Player p) { lock (w) return p.Gold; }
 
@@ -33,11 +25,11 @@ public class DailyTests
     [Fact]
     public void DailyTaskAndProgressBoxAreClaimed()
     {
-        VipTests.Play("daily001", true, (w, me) =>
+        TestGame.Play("daily001", (w, me) =>
         {
             lock (w) me.SysJewel = 300;
             Commands.Run("click " + Main + "/TopRight/ResourcesBar/topRitht/grid/Ap/value");
-            Confirm(Main);
+            TestGame.Confirm(Main);
             Assert.Contains("info label=\"购买体力1次\"", Commands.Run("show " + Base + "UI_Daily_Popup"));
             Commands.Run("click " + Base + "UI_Daily_Popup/info");
             Assert.Equal(GScene.DailyTask, Current);
@@ -61,14 +53,14 @@ public class DailyTests
 
             Commands.Run("click " + Tasks + "item2/btn");
             Assert.Equal(GScene.CardDraw, Current);
-        });
+        }, newAccount: true);
     }
 
     /// <summary>The achievement tab: the level achievement's first stage is claimed and the row moves to its second stage.</summary>
     [Fact]
     public void AchievementStageIsClaimed()
     {
-        VipTests.Play("tester01", false, (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
             Commands.Run("call " + Main + " gotoBlacksmith");
             Commands.Run("wait 1");
@@ -92,7 +84,7 @@ public class DailyTests
     [Fact]
     public void ChallengesAreClaimedAndRefreshed()
     {
-        VipTests.Play("tester01", false, (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
             Commands.Run("call " + Main + " gotoBlacksmith");
             Commands.Run("wait 1");
@@ -102,11 +94,11 @@ public class DailyTests
             Assert.Contains("completed", Commands.Run("show " + Cells + "item0"));
 
             Commands.Run("click " + Cells + "item1/btn_refresh");
-            Confirm(Daily.TrimEnd('/'));
+            TestGame.Confirm(Daily);
             Assert.Contains("title label=\"冒险家\"", Commands.Run("show " + Cells + "item1"));
             Commands.Run("click " + Cells + "item2/btn_refresh");
             Assert.Contains("是否花费20钻石刷新挑战", Commands.Run("show " + Daily));
-            Confirm(Daily.TrimEnd('/'));
+            TestGame.Confirm(Daily);
             Assert.Contains("title label=\"登塔者\"", Commands.Run("show " + Cells + "item2"));
             lock (w)
             {
@@ -121,14 +113,14 @@ public class DailyTests
     [Fact]
     public void PaidRefreshWithoutDiamondsIsRefused()
     {
-        VipTests.Play("tester01", false, (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
             lock (w) { me.ChallengeRefreshTms = 1; me.SysJewel = 10; }
             Commands.Run("call " + Main + " gotoBlacksmith");
             Commands.Run("wait 1");
             Commands.Run("click " + Daily + "tabs/3");
             Commands.Run("click " + Cells + "item1/btn_refresh");
-            Confirm(Daily.TrimEnd('/'));
+            TestGame.Confirm(Daily);
             Assert.Contains("title label=\"竞技新星\"", Commands.Run("show " + Cells + "item1"));
             lock (w) { Assert.Equal(2, me.Challenges[1].id); Assert.Equal(10, me.SysJewel); }
         });
@@ -138,7 +130,7 @@ public class DailyTests
     [Fact]
     public void MonthDaySignedOnceADay()
     {
-        VipTests.Play("tester01", false, (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
             Commands.Run("call " + Main + " gotoMonthLogin");
             Commands.Run("wait 1");
@@ -166,7 +158,7 @@ public class DailyTests
     [Fact]
     public void MonthBoxIsOpened()
     {
-        MailFriendsTests.Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
             Commands.Run("call " + Main + " gotoMonthLogin");
             Commands.Run("wait 1");
@@ -182,6 +174,6 @@ public class DailyTests
                 Assert.Equal(new[] { "7", "1" }, me.ActiveStatus["30"].Skip(1));
                 Assert.Equal(jewels, me.SysJewel);
             }
-        }, w => w.Players.Find(p => p.Name == "Tester").ActiveStatus["30"] = new List<string> { (GameServer.World.Now - 18000).ToString(), "7", "0" });
+        }, seed: p => p.ActiveStatus["30"] = new List<string> { (GameServer.World.Now - 18000).ToString(), "7", "0" });
     }
 }

@@ -6,58 +6,27 @@ using Xunit;
 [Collection("engine")]
 public class GuildTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Main = Base + "MainUIPanel";
-    const string Guild = Base + "UI_Guild";
+    const string Guild = TestGame.Base + "UI_Guild";
     const string Panel = Guild + "/GuildPanel/";
     const string List = Guild + "/ApplicationPanel/";
     const string Chat = "UI Root/Camera/MainLeftChat";
 
     /// <summary>Logs in with a seeded account (password pass1234) against a fresh stand-in, opens the guild screen from the main city, then runs the job.</summary>
-    internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null, bool open = true)
-    {
-        var server = GameServer.GameServerHost.Start(0);
-        try
+    internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null, bool open = true) =>
+        TestGame.Play(account, (w, me) =>
         {
-            if (before != null) lock (server.World) before(server.World);
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Commands.Run("call " + Login + " WarningFinished");
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("type " + Windows + "window_3/Label_2 " + account);
-            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
-            Commands.Run("click " + Windows + "window_3/btn_1");
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
-            Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            GameServer.Player me;
-            lock (server.World) me = server.World.Players.Find(p => p.Uid == server.World.FindAccount(account).Uid);
             if (open)
             {
-                Commands.Run("call " + Main + " OnGuild");
+                Commands.Run("call " + TestGame.Main + " OnGuild");
                 Commands.Run("wait 2");
             }
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
+            job(w, me);
+        }, before);
 
-    static GameServer.Player Named(GameServer.World w, string name) { lock (w) return w.Players.Find(p => p.Name == name); }
-
-    /// <summary>Clicks OK on the newest dialog open on the guild screen (a dialog is named after its text).</summary>
+    /// <summary>Clicks OK on the newest dialog open on the guild screen.</summary>
     static void Confirm()
     {
-        var dialog = EngineHost.FindPath(Guild).transform.Cast<Transform>().Last(t => t.gameObject.activeSelf && t.Cast<Transform>().Any(c => c.name == "Label_info"));
-        Commands.Run("click " + Guild + "/" + dialog.name + "/btns/btn_ok");
+        TestGame.Confirm(Guild);
         Commands.Run("wait 3");
     }
 
@@ -137,7 +106,7 @@ public class GuildTests
             Commands.Run("click " + List + "PopopPanel_1/btn_1");
             Assert.Contains("content label=\"钻石不足\"", Commands.Run("show " + Guild));
             lock (w) { Assert.Single(w.Guilds); Assert.Equal(99, me.SysJewel); }
-        }, w => Named(w, "Rival").SysJewel = 99);
+        }, w => TestGame.Named(w, "Rival").SysJewel = 99);
     }
 
     /// <summary>The president's page: the guild's info; a new notice and join settings are kept; more seats are bought for diamonds.</summary>
@@ -180,7 +149,7 @@ public class GuildTests
     {
         Play("ally0001", (w, me) =>
         {
-            var tester = Named(w, "Tester");
+            var tester = TestGame.Named(w, "Tester");
             Commands.Run("click " + Panel + "tab/2");
             Commands.Run("call " + Panel + "tab/2 OnTabChanged");
             string row = Row(Panel + "Tag_2/Scroll View/wrap/", "Tester");
@@ -252,14 +221,14 @@ public class GuildTests
     {
         Play("ally0001", (w, me) =>
         {
-            var rival = Named(w, "Rival");
+            var rival = TestGame.Named(w, "Rival");
             Commands.Run("click " + Panel + "tab/3");
             Commands.Run("call " + Panel + "tab/3 OnTabChanged");
             Assert.Contains("Label_2 label=\"Rival\"", Commands.Run("show " + Panel + "Tag_3/Scroll View/Grid/0"));
             Commands.Run("click " + Panel + "Tag_3/Scroll View/Grid/0/btn2");
             Assert.Contains("label=\"暂无申请\"", Commands.Run("show " + Guild + "/UI_PopupLULU"));
             lock (w) { Assert.Equal(1, rival.GuildId); Assert.Empty(w.GuildApplies); }
-        }, w => w.GuildApplies.Add(new GameServer.GuildApply { Id = 1, GuildId = 1, PlayerId = Named(w, "Rival").Id }));
+        }, w => w.GuildApplies.Add(new GameServer.GuildApply { Id = 1, GuildId = 1, PlayerId = TestGame.Named(w, "Rival").Id }));
     }
 
     /// <summary>A member leaves after confirming and sees the guild list again; the president alone dissolves the guild.</summary>
@@ -271,15 +240,15 @@ public class GuildTests
             Commands.Run("call " + Guild + " OnLeaveGuild");
             Confirm();
             Assert.Contains("Label_2 label=\"Vanguard\"", Commands.Run("show " + List + "Scroll View"));
-            lock (w) { Assert.Equal(0, me.GuildId); Assert.Equal(new[] { Named(w, "Ally").Id }, w.Guilds[0].Members); }
-        }, w => Named(w, "Tester").Level = 14);
+            lock (w) { Assert.Equal(0, me.GuildId); Assert.Equal(new[] { TestGame.Named(w, "Ally").Id }, w.Guilds[0].Members); }
+        }, w => TestGame.Named(w, "Tester").Level = 14);
         Play("ally0001", (w, me) =>
         {
             Commands.Run("call " + Guild + " OnLeaveGuild");
             Confirm();
             Assert.True(EngineHost.FindPath(List).activeSelf);
             lock (w) { Assert.Empty(w.Guilds); Assert.Equal(0, me.GuildId); }
-        }, w => { var t = Named(w, "Tester"); w.Guilds[0].Members.Remove(t.Id); t.GuildId = 0; });
+        }, w => { var t = TestGame.Named(w, "Tester"); w.Guilds[0].Members.Remove(t.Id); t.GuildId = 0; });
     }
 
     /// <summary>The president cannot leave a guild that has other members: only the tip shows.</summary>
@@ -305,7 +274,7 @@ public class GuildTests
             Commands.Run("click " + Guild + "/UI_Shop/leftbox/btn");
             Assert.Contains("value label=\"50\"", Commands.Run("show " + Guild + "/ResourcesBar/topRitht/grid/GuildPoint"));
             lock (w) { Assert.Equal(50, me.Coin); Assert.Contains(me.Items, i => i.item_key == "1102" && i.item_num >= 8); }
-        }, w => Named(w, "Ally").Coin = 150);
+        }, w => TestGame.Named(w, "Ally").Coin = 150);
     }
 
     /// <summary>Runs a second at a time until the text shows under path (socket pushes arrive on their own thread), at most ten.</summary>
@@ -353,7 +322,7 @@ public class GuildTests
             string text = new string('x', 51);
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn " + text);
             Commands.Run("call " + Chat + " sendMsg");
-            Assert.Contains("发言内容过长", Commands.Run("show " + Main));
+            Assert.Contains("发言内容过长", Commands.Run("show " + TestGame.Main));
             Assert.Contains("input=\"" + text + "\"", Commands.Run("show " + Chat + "/talkBtn_2"));
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn ");
             Commands.Run("call " + Chat + " sendMsg");

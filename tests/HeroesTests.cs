@@ -8,51 +8,20 @@ using Xunit.Abstractions;
 [Collection("engine")]
 public class HeroesTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Main = "UI Root/Camera/CityMainUIBase/MainUIPanel";
 
     readonly ITestOutputHelper output;
     public HeroesTests(ITestOutputHelper output) { this.output = output; }
 
     /// <summary>From the start to the main city as the seasoned tester account (level 12, spare cards, materials, one piece of equipment), then the job.</summary>
-    static void Play(Action<GameServer.World, GameServer.Player> job)
-    {
-        var server = GameServer.GameServerHost.Start(0);
-        try
-        {
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Commands.Run("call " + Login + " WarningFinished");
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("type " + Windows + "window_3/Label_2 tester01");
-            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
-            Commands.Run("click " + Windows + "window_3/btn_1");
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
-            Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            GameServer.Player me;
-            lock (server.World) me = server.World.Players.Find(p => p.Name == "Tester");
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
+    static void Play(Action<GameServer.World, GameServer.Player> job) => TestGame.Play("tester01", job);
 
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Grid = Base + "UI_CardPackage/CardPackageList/Scroll View/Grid/0/";
-    const string Detail = Base + "UI_CardDetail/";
+    const string Grid = TestGame.Base + "UI_CardPackage/CardPackageList/Scroll View/Grid/0/";
+    const string Detail = TestGame.Base + "UI_CardDetail/";
 
     /// <summary>Opens the card list and the detail of its third card (the level 8 swordsman: cards sort by colour, then power).</summary>
     static void OpenSwordsman()
     {
-        Commands.Run("call " + Main + " OnCard");
+        Commands.Run("call " + TestGame.Main + " OnCard");
         Commands.Run("click " + Grid + "2");
         Assert.Contains("name label=\"见习剑士\"", Commands.Run("show " + Detail + "InfoPanel/title"));
     }
@@ -64,20 +33,20 @@ public class HeroesTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " OnCard");
+            Commands.Run("call " + TestGame.Main + " OnCard");
             string list = Commands.Run("show " + Grid);
             Assert.Contains("icon texture=50102", list);
             Assert.Contains("lv label=\"Lv.8\"", list);
-            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/screenBtn");
-            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/PopupPanel/Job/Toggle_3");
-            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/PopupPanel/Left/Toggle_2");
-            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/PopupPanel/done_btn");
-            list = Commands.Run("show " + Base + "UI_CardPackage/CardPackageList");
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/screenBtn");
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/PopupPanel/Job/Toggle_3");
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/PopupPanel/Left/Toggle_2");
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/PopupPanel/done_btn");
+            list = Commands.Run("show " + TestGame.Base + "UI_CardPackage/CardPackageList");
             Assert.Contains("label=\"以等级降序排序\"", list);
             Assert.DoesNotContain("texture=50102", list);
-            Commands.Run("click " + Base + "UI_CardPackage/CardPackageList/bottomRightPanel/backBtn");
-            Assert.Contains("Label label=\"拥有：3\"", Commands.Run("show " + Base + "UI_CardPackage/info"));
-            Commands.Run("click " + Base + "UI_CardPackage/Right/CardListBtn");
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/bottomRightPanel/backBtn");
+            Assert.Contains("Label label=\"拥有：3\"", Commands.Run("show " + TestGame.Base + "UI_CardPackage/info"));
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/Right/CardListBtn");
             Commands.Run("click " + Grid + "0");
             Assert.Contains("strLevel label=\"8\"", Commands.Run("show " + Detail + "InfoPanel"));
         });
@@ -156,7 +125,7 @@ public class HeroesTests
             Assert.Contains("Num label=\"1000\"", Commands.Run("show " + Detail + "EvolutionPanel/SourceInfo"));
             Commands.Run("click " + Detail + "EvolutionPanel/BottomRight/Button");
             Assert.Equal(2, Regex.Matches(Commands.Run("show " + Detail + "CardBasePanel/Star"), "star_small").Count);
-            Assert.Contains("hero texture=5040101", Commands.Run("show " + Base + "util_card_show"));
+            Assert.Contains("hero texture=5040101", Commands.Run("show " + TestGame.Base + "util_card_show"));
             lock (w)
             {
                 Assert.Equal(2, Swordsman(w, me).star);
@@ -246,10 +215,10 @@ public class HeroesTests
     {
         Play((w, me) =>
         {
-            const string Stage = Base + "UI_Map/UI_MapStage/";
-            Commands.Run("call " + Main + " gotoQuest");
+            const string Stage = TestGame.Base + "UI_Map/UI_MapStage/";
+            Commands.Run("call " + TestGame.Main + " gotoQuest");
             Commands.Run("wait 2");
-            Commands.Run("click " + Base + "UI_Map/Panel/map/1-1/1/node");
+            Commands.Run("click " + TestGame.Base + "UI_Map/Panel/map/1-1/1/node");
             Commands.Run("call " + Stage + " OnChangeTeam");
             Assert.Contains("Label_1 label=\"4/4\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
             Commands.Run("click " + Stage + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50602");
@@ -270,14 +239,14 @@ public class HeroesTests
     {
         Play((w, me) =>
         {
-            const string Library = Base + "UI_Library/Library/Profiles/";
+            const string Library = TestGame.Base + "UI_Library/Library/Profiles/";
             OpenSwordsman();
             Commands.Run("call " + Detail + " OnStar");
             Commands.Run("click " + Detail + "EvolutionPanel/BottomRight/Button");
             Commands.Run("call " + Detail + "CardBasePanel OnBack");
-            Commands.Run("call " + Base + "UI_CardPackage OnBack");
-            Commands.Run("call " + Main + " OnLibrary");
-            Commands.Run("click " + Base + "UI_Library/Library/Main/Entry/1");
+            Commands.Run("call " + TestGame.Base + "UI_CardPackage OnBack");
+            Commands.Run("call " + TestGame.Main + " OnLibrary");
+            Commands.Run("click " + TestGame.Base + "UI_Library/Library/Main/Entry/1");
             Commands.Run("click " + Library + "Cards/Grid/card (3)");
             Commands.Run("click " + Library + "Character/dressBtn");
             Commands.Run("click " + Library + "Dressup/Scroll View/WrapContent/1");

@@ -6,41 +6,19 @@ using Xunit;
 [Collection("engine")]
 public class InventoryTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Bag = Base + "UI_Inventory/";
+    const string Bag = TestGame.Base + "UI_Inventory/";
     const string Cells = Bag + "Left/Scroll View/wrap/row_0/";
-    const string Exchange = Base + "UI_CardDraw/DrawUI/Camera/UI_CardDraw/DrawPanel/ExchangePanel/";
+    const string Exchange = TestGame.Base + "UI_CardDraw/DrawUI/Camera/UI_CardDraw/DrawPanel/ExchangePanel/";
 
     /// <summary>Logs tester01 in (the world's seasoned player, with the bag kit), reaches the main city, then plays the job.</summary>
-    static void Play(Action<GameServer.World, GameServer.Player> job, Action<GameServer.Player> before = null)
-    {
-        var server = GameServer.GameServerHost.Start(0);
-        try
-        {
-            var me = server.World.Players.First();
-            lock (server.World) before?.Invoke(me);
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Run("call " + Login + " WarningFinished", "click " + Windows + "window_2/Label_3", "click " + Windows + "window_2/btn",
-                "type " + Windows + "window_3/Label_2 tester01", "type " + Windows + "window_3/Label_3 pass1234", "click " + Windows + "window_3/btn_1",
-                "click " + Login + "basePanel/area", "click " + Login + "listPanel/scroll/WrapContent/0/0", "click " + Windows + "window_0/bottom/startBtn", "wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
+    static void Play(Action<GameServer.World, GameServer.Player> job, Action<GameServer.Player> before = null) =>
+        TestGame.Play("tester01", job, seed: before);
 
     static string Run(params string[] lines) => string.Concat(lines.Select(Commands.Run));
 
     static int Held(GameServer.Player p, string key) => p.Items.Where(i => i.item_key == key).Sum(i => i.item_num);
 
-    static void OpenExchange() => Run("call " + Base + "MainUIPanel OnShopMain", "click " + Base + "MainUIPanel/ShopLibrary/Scroll View/grid/t4");
+    static void OpenExchange() => Run("call " + TestGame.Main + " OnShopMain", "click " + TestGame.Main + "/ShopLibrary/Scroll View/grid/t4");
 
     /// <summary>The bag: equipment sold and broken down, a gold box and a hero contract used, an album viewed, old badges sold.</summary>
     [Fact]
@@ -49,7 +27,7 @@ public class InventoryTests
         Play((w, me) =>
         {
             int gold = me.Gold;
-            Run("call " + Base + "MainUIPanel OnPackage", "click " + Bag + "Left/tab/5", "click " + Cells + "1", "click " + Bag + "Right/tag_1/btn_2",
+            Run("call " + TestGame.Main + " OnPackage", "click " + Bag + "Left/tab/5", "click " + Cells + "1", "click " + Bag + "Right/tag_1/btn_2",
                 "type " + Bag + "Popup_1/Label_3 2", "click " + Bag + "Popup_1/btn_2");
             Assert.Contains("Label_1 label=\"铁剑\"", Run("show " + Bag + "Right"));
             Run("click " + Bag + "Right/tag_1/btn_1", "click " + Bag + "Popup_2/btn_2");
@@ -58,8 +36,8 @@ public class InventoryTests
 
             Run("click " + Bag + "Left/tab/2", "click " + Cells + "1", "click " + Bag + "Right/tag_1/btn_3");
             Assert.Contains("num label=\"2\"", Run("show " + Cells + "1"));
-            Run("click " + Cells + "2", "click " + Bag + "Right/tag_1/btn_3", "call " + Base + "PrefabAVG_jp Skip");
-            Assert.Contains("hero texture=30201", Run("show " + Base + "util_card_show"));
+            Run("click " + Cells + "2", "click " + Bag + "Right/tag_1/btn_3", "call " + TestGame.Base + "PrefabAVG_jp Skip");
+            Assert.Contains("hero texture=30201", Run("show " + TestGame.Base + "util_card_show"));
             Assert.Contains(PlayerData.Instance.cards, c => c.typeId == 30201);
 
             Run("click " + Bag + "Left/tab/3", "click " + Cells + "0", "click " + Bag + "Right/tag_1/btn_4");
@@ -85,12 +63,12 @@ public class InventoryTests
     {
         Play((w, me) =>
         {
-            Run("call " + Base + "MainUIPanel OnPackage", "click " + Bag + "Left/tab/2", "click " + Cells + "3", "click " + Bag + "Right/tag_1/btn_3");
-            string list = Run("show " + Base + "UI_Inventory_Card/CardPanel");
+            Run("call " + TestGame.Main + " OnPackage", "click " + Bag + "Left/tab/2", "click " + Cells + "3", "click " + Bag + "Right/tag_1/btn_3");
+            string list = Run("show " + TestGame.Base + "UI_Inventory_Card/CardPanel");
             Assert.Contains("name label=\"银翼骑士\"", list);
             Assert.Contains("name label=\"天穹圣女\"", list);
-            Run("click " + Base + "UI_Inventory_Card/CardPanel/0/item_2", "click " + Base + "UI_Inventory_Card/btn_2", "call " + Base + "PrefabAVG_jp Skip");
-            Assert.Contains("hero texture=20501", Run("show " + Base + "util_card_show"));
+            Run("click " + TestGame.Base + "UI_Inventory_Card/CardPanel/0/item_2", "click " + TestGame.Base + "UI_Inventory_Card/btn_2", "call " + TestGame.Base + "PrefabAVG_jp Skip");
+            Assert.Contains("hero texture=20501", Run("show " + TestGame.Base + "util_card_show"));
             Assert.Contains("3 is not active", Run("show " + Cells + "3"));
             lock (w)
             {
@@ -111,7 +89,7 @@ public class InventoryTests
             string picker = Exchange + "window_2/Formation/Buttom/Container/Scroll View/WrapContent/";
             Run("click " + Exchange + "window_1/card_1", "click " + picker + "50401", "click " + picker + "50602", "click " + Exchange + "window_2/info_2/exchange_btn");
             Assert.Contains("见习剑士(×1)", Run("show " + Exchange + "window_2/exchange_confirm_panel"));
-            Run("click " + Exchange + "window_2/exchange_confirm_panel/sure_btn", "call " + Base + "PrefabAVG_jp Skip", "click " + Exchange + "window_2/exchange_get_panel/sure_btn");
+            Run("click " + Exchange + "window_2/exchange_confirm_panel/sure_btn", "call " + TestGame.Base + "PrefabAVG_jp Skip", "click " + Exchange + "window_2/exchange_get_panel/sure_btn");
             Assert.Contains("done", Run("show " + Exchange + "window_1/card_1"));
             lock (w)
             {
@@ -121,7 +99,7 @@ public class InventoryTests
             }
 
             Assert.Contains("Cost label=\"免费\"", Run("show " + Exchange + "window_1"));
-            Run("click " + Exchange + "window_1/btn", "click " + Base + "UI_CardDraw/是否免费刷新兑换列表？/btns/btn_ok");
+            Run("click " + Exchange + "window_1/btn", "click " + TestGame.Base + "UI_CardDraw/是否免费刷新兑换列表？/btns/btn_ok");
             Assert.Contains("card texture=20101", Run("show " + Exchange + "window_1/card_1"));
             Assert.Contains("Cost label=\"20\"", Run("show " + Exchange + "window_1"));
         });
@@ -134,7 +112,7 @@ public class InventoryTests
         Play((w, me) =>
         {
             OpenExchange();
-            Run("click " + Exchange + "window_1/btn", "click " + Base + "UI_CardDraw/是否花费20钻石刷新兑换列表？/btns/btn_ok");
+            Run("click " + Exchange + "window_1/btn", "click " + TestGame.Base + "UI_CardDraw/是否花费20钻石刷新兑换列表？/btns/btn_ok");
             Assert.Contains("Not enough diamonds", Run("show " + Base));
             Assert.Contains("card texture=20301", Run("show " + Exchange + "window_1/card_1"));
             lock (w) Assert.Equal(0, me.Exchange.BuyTms);
@@ -152,7 +130,7 @@ public class InventoryTests
         Play((w, me) =>
         {
             int gold = me.Gold;
-            Run("call " + Base + "MainUIPanel OnPackage", "click " + Bag + "Left/tab/3", "click " + Cells + "1");
+            Run("call " + TestGame.Main + " OnPackage", "click " + Bag + "Left/tab/3", "click " + Cells + "1");
             lock (w) me.Items.Find(i => i.item_key == "600002").item_num = 1;
             Run("click " + Bag + "Right/tag_1/btn_2", "type " + Bag + "Popup_1/Label_3 3", "click " + Bag + "Popup_1/btn_2");
             Assert.Contains("Not enough items", Run("show " + Base));

@@ -4,9 +4,6 @@ using Xunit;
 [Collection("engine")]
 public class LoginTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-
     /// <summary>Splash, login screen, user notice, a new account, the server list, start, a new player, loading, the main city.</summary>
     [Fact]
     public void NewAccountReachesMainCityWithItsPlayer()
@@ -20,26 +17,26 @@ public class LoginTests
             Launch.Start(server.Port);
             Assert.Equal("Login", EngineHost.ActiveScene);
 
-            Commands.Run("call " + Login + " WarningFinished");
-            Assert.Contains("(disabled)", Commands.Run("show " + Windows + "window_2"));
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("click " + Windows + "window_3/btn_2");
-            Commands.Run("type " + Windows + "window_4/Label_2 newhero01");
-            Commands.Run("type " + Windows + "window_4/Label_3 secret99");
-            Commands.Run("type " + Windows + "window_4/Label_4 secret99");
-            Commands.Run("click " + Windows + "window_4/btn_1");
-            Assert.Contains("label=\"S1\"", Commands.Run("show " + Login + "basePanel/area"));
-            Commands.Run("click " + Login + "basePanel/area");
-            Assert.Contains("Label_3 label=\"S1\"", Commands.Run("show " + Login + "listPanel/scroll/WrapContent/0/0"));
-            Commands.Run("click " + Login + "listPanel/scroll/WrapContent/0/0");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
+            Commands.Run("call " + TestGame.Login + " WarningFinished");
+            Assert.Contains("(disabled)", Commands.Run("show " + TestGame.Windows + "window_2"));
+            Commands.Run("click " + TestGame.Windows + "window_2/Label_3");
+            Commands.Run("click " + TestGame.Windows + "window_2/btn");
+            Commands.Run("click " + TestGame.Windows + "window_3/btn_2");
+            Commands.Run("type " + TestGame.Windows + "window_4/Label_2 newhero01");
+            Commands.Run("type " + TestGame.Windows + "window_4/Label_3 secret99");
+            Commands.Run("type " + TestGame.Windows + "window_4/Label_4 secret99");
+            Commands.Run("click " + TestGame.Windows + "window_4/btn_1");
+            Assert.Contains("label=\"S1\"", Commands.Run("show " + TestGame.Login + "basePanel/area"));
+            Commands.Run("click " + TestGame.Login + "basePanel/area");
+            Assert.Contains("Label_3 label=\"S1\"", Commands.Run("show " + TestGame.Login + "listPanel/scroll/WrapContent/0/0"));
+            Commands.Run("click " + TestGame.Login + "listPanel/scroll/WrapContent/0/0");
+            Commands.Run("click " + TestGame.Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
 
             Assert.Equal("Main", EngineHost.ActiveScene);
             string uid;
             lock (server.World) uid = server.World.FindAccount("newhero01").Uid;
-            Assert.Contains("name label=\"玩家" + uid + "\"", Commands.Run("show UI Root/Camera/CityMainUIBase/MainUIPanel/TopLeft/TopLeft/nameBox"));
+            Assert.Contains("name label=\"玩家" + uid + "\"", Commands.Run("show " + TestGame.Main + "/TopLeft/TopLeft/nameBox"));
         }
         finally
         {

@@ -6,56 +6,23 @@ using Xunit;
 [Collection("engine")]
 public class MailFriendsTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Main = Base + "MainUIPanel";
-    const string Mail = Base + "UI_MailBox/";
+    const string Mail = TestGame.Base + "UI_MailBox/";
     const string Mails = Mail + "Mail_a/Scroll View/WrapContent/";
-    const string Friend = Base + "UI_Friend/";
+    const string Friend = TestGame.Base + "UI_Friend/";
     const string Friends = Friend + "friend/ScrollView/wrap/";
 
-    /// <summary>Logs in with a seeded account (password pass1234) against a fresh stand-in, then runs the job in the main city.</summary>
-    internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null)
-    {
-        var server = GameServer.GameServerHost.Start(0);
-        try
-        {
-            if (before != null) lock (server.World) before(server.World);
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Commands.Run("call " + Login + " WarningFinished");
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("type " + Windows + "window_3/Label_2 " + account);
-            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
-            Commands.Run("click " + Windows + "window_3/btn_1");
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
-            Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            GameServer.Player me;
-            lock (server.World) me = server.World.Players.Find(p => p.Uid == server.World.FindAccount(account).Uid);
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
-
-    static GameServer.Player Named(GameServer.World w, string name) { lock (w) return w.Players.Find(p => p.Name == name); }
+    /// <summary>Other test files still log in through here; it only forwards to TestGame.Play.</summary>
+    internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null) =>
+        TestGame.Play(account, job, before);
 
     /// <summary>The mailbox: a mail read and its gold taken, the rest taken at once, a new mail listed on player_alive's notice, one deleted.</summary>
     [Fact]
     public void MailIsTakenReloadedAndDeleted()
     {
-        Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
-            lock (w) w.SendMail(me, Named(w, "Ally"), "Potions", "For the road.").goods.itemlist.Add(new GameServer.ItemOne { item_key = "500024", item_type = 2, item_num = 3 });
-            Commands.Run("call " + Main + " OnMail");
+            lock (w) w.SendMail(me, TestGame.Named(w, "Ally"), "Potions", "For the road.").goods.itemlist.Add(new GameServer.ItemOne { item_key = "500024", item_type = 2, item_num = 3 });
+            Commands.Run("call " + TestGame.Main + " OnMail");
             var list = Commands.Run("show " + Mails);
             Assert.Contains("label=\"Potions\"", list);
             Assert.Contains("label=\"Hello\"", list);
@@ -71,7 +38,7 @@ public class MailFriendsTests
                 Assert.Equal(61000, me.Gold);
                 Assert.Equal(4, me.Items.Where(i => i.item_key == "500024" && i.item_type == 2).Sum(i => i.item_num));
                 Assert.Empty(me.Mails);
-                w.SendMail(me, Named(w, "Rival"), "Duel", "Tomorrow at noon?");
+                w.SendMail(me, TestGame.Named(w, "Rival"), "Duel", "Tomorrow at noon?");
             }
 
             Commands.Run("wait 16");
@@ -84,7 +51,7 @@ public class MailFriendsTests
             lock (w) Assert.Empty(me.Mails);
 
             Commands.Run("call " + Mail + " OnBack");
-            Assert.Contains("value label=\"61000\"", Commands.Run("show " + Main + "/TopRight/ResourcesBar"));
+            Assert.Contains("value label=\"61000\"", Commands.Run("show " + TestGame.Main + "/TopRight/ResourcesBar"));
         });
     }
 
@@ -92,12 +59,12 @@ public class MailFriendsTests
     [Fact]
     public void FriendIsVisitedGainedMailedAndDeleted()
     {
-        Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
-            var ally = Named(w, "Ally");
+            var ally = TestGame.Named(w, "Ally");
             int ap, value;
             lock (w) { ap = me.Ap; value = me.FriendValue; }
-            Commands.Run("call " + Main + " OnFriend");
+            Commands.Run("call " + TestGame.Main + " OnFriend");
             Assert.Contains("name label=\"Ally\"", Commands.Run("show " + Friends + "item0"));
 
             Commands.Run("click " + Friends + "item0/btn_visit");
@@ -138,10 +105,10 @@ public class MailFriendsTests
     [Fact]
     public void ApplicationsAreAcceptedDeniedAndSent()
     {
-        Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
-            var rival = Named(w, "Rival");
-            Commands.Run("call " + Main + " OnFriend");
+            var rival = TestGame.Named(w, "Rival");
+            Commands.Run("call " + TestGame.Main + " OnFriend");
             Commands.Run("call " + Friend + "tabs/3 OnTabChanged");
             string rows = Friend + "approval/ScrollView/wrap/";
             Assert.Contains("name label=\"Scout\"", Commands.Run("show " + rows + "item0"));
@@ -163,7 +130,7 @@ public class MailFriendsTests
             Assert.Contains("label=\"已经申请\"", Commands.Run("show " + found + "item0"));
             lock (w)
             {
-                var scout = Named(w, "Scout");
+                var scout = TestGame.Named(w, "Scout");
                 Assert.Contains(scout.Id, me.Friends);
                 Assert.Contains(me.Id, scout.Friends);
                 Assert.Empty(me.Applies);
@@ -181,18 +148,18 @@ public class MailFriendsTests
     [Fact]
     public void SecondVisitIsRefused()
     {
-        Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
             int ap;
             lock (w) ap = me.Ap;
-            Commands.Run("call " + Main + " OnFriend");
+            Commands.Run("call " + TestGame.Main + " OnFriend");
             Commands.Run("click " + Friends + "item0/btn_visit");
             Commands.Run("click " + Friends + "item0/btn_get");
             Commands.Run("click " + Friends + "item0/btn_visit_g");
             Assert.Contains("分钟后可再次拜访\"", Commands.Run("show " + Friend));
             lock (w)
             {
-                var again = GameServer.Commands.Dispatch(w, new GameServer.Request { Service = "friend_visit", Args = { ["sid"] = w.Sessions.Find(s => s.PlayerId == me.Id).Sid, ["playerid"] = Named(w, "Ally").Id.ToString() } });
+                var again = GameServer.Commands.Dispatch(w, new GameServer.Request { Service = "friend_visit", Args = { ["sid"] = w.Sessions.Find(s => s.PlayerId == me.Id).Sid, ["playerid"] = TestGame.Named(w, "Ally").Id.ToString() } });
                 Assert.Equal(GameServer.Commands.MailFriends.TooSoon, (int)again.GetType().GetProperty("errcode").GetValue(again));
                 Assert.Equal(ap + 5, me.Ap);
             }
@@ -203,10 +170,10 @@ public class MailFriendsTests
     [Fact]
     public void FriendScreenIsLockedBelowLevelFive()
     {
-        Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
-            Commands.Run("call " + Main + " OnFriend");
-            var city = Commands.Run("show " + Base);
+            Commands.Run("call " + TestGame.Main + " OnFriend");
+            var city = Commands.Run("show " + TestGame.Base);
             Assert.Contains("好友5级开放", city);
             Assert.DoesNotContain("UI_Friend", city);
         }, w => w.Players.Find(p => p.Name == "Tester").Level = 4);
@@ -216,15 +183,15 @@ public class MailFriendsTests
     [Fact]
     public void SecondApplicationIsRefused()
     {
-        Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
-            Commands.Run("call " + Main + " OnFriend");
+            Commands.Run("call " + TestGame.Main + " OnFriend");
             Commands.Run("call " + Friend + "tabs/2 OnTabChanged");
             Commands.Run("type " + Friend + "add/search riv");
             Commands.Run("click " + Friend + "add/ScrollView/wrap/item0/btn_option");
             Commands.Run("click " + Friend + "add/ScrollView/wrap/item0/btn_option");
             Assert.Contains("label=\"已经申请过了\"", Commands.Run("show " + Friend));
-            lock (w) Assert.Single(Named(w, "Rival").Applies);
+            lock (w) Assert.Single(TestGame.Named(w, "Rival").Applies);
         });
     }
 }

@@ -7,54 +7,16 @@ using Xunit;
 [Collection("engine")]
 public class MainCityTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Main = Base + "MainUIPanel";
-    const string Top = Main + "/TopLeft/TopLeft/";
-    const string Bar = Main + "/TopRight/ResourcesBar/topRitht/grid/";
-    const string Options = Main + "/MainOption_a(Clone)/";
+    const string Top = TestGame.Main + "/TopLeft/TopLeft/";
+    const string Bar = TestGame.Main + "/TopRight/ResourcesBar/topRitht/grid/";
+    const string Options = TestGame.Main + "/MainOption_a(Clone)/";
 
     /// <summary>From the start to the main city as a new player past the tutorial, then the job.</summary>
-    static void Play(Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null)
-    {
-        var server = GameServer.GameServerHost.Start(0);
-        try
-        {
-            lock (server.World) { server.World.NewPlayerGuide = 500; before?.Invoke(server.World); }
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Commands.Run("call " + Login + " WarningFinished");
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("click " + Windows + "window_3/btn_2");
-            Commands.Run("type " + Windows + "window_4/Label_2 citizen01");
-            Commands.Run("type " + Windows + "window_4/Label_3 secret99");
-            Commands.Run("type " + Windows + "window_4/Label_4 secret99");
-            Commands.Run("click " + Windows + "window_4/btn_1");
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
-            Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            GameServer.Player me;
-            lock (server.World) me = server.World.Players.Find(p => p.Uid == server.World.FindAccount("citizen01").Uid);
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
+    static void Play(Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null) =>
+        TestGame.Play("citizen01", job, before, newAccount: true);
 
-    /// <summary>Clicks OK on the confirmation dialog open under the main panel (a dialog is named after its text).</summary>
-    internal static void Confirm()
-    {
-        var dialog = EngineHost.FindPath(Main).transform.Cast<Transform>()
-            .Last(t => t.gameObject.activeSelf && t.Cast<Transform>().Any(c => c.name == "Label_info"));
-        Commands.Run("click " + Main + "/" + dialog.name + "/btns/btn_ok");
-    }
+    /// <summary>Clicks OK on the confirmation dialog open under the main panel.</summary>
+    internal static void Confirm() => TestGame.Confirm(TestGame.Main);
 
     static GScene Current => HelixSingleton<SceneMgr>.Instance.current;
 
@@ -73,7 +35,7 @@ public class MainCityTests
                 Assert.Contains("Label label=\"1\"", top);
                 Assert.Contains("battlePoint label=\"" + me.Ce + "\"", top);
                 Assert.Contains("bar sprite= fill=0", top);
-                Assert.Contains("Label label=\"\" color=RGBA(0.500, 0.500, 0.500, 1.000)", Commands.Run("show " + Main + "/EntryGuild"));
+                Assert.Contains("Label label=\"\" color=RGBA(0.500, 0.500, 0.500, 1.000)", Commands.Run("show " + TestGame.Main + "/EntryGuild"));
                 Assert.NotNull(EngineHost.FindPath("UI Root/Camera/MainLeftChat"));
                 Assert.Contains(EngineHost.FindPath("MainCity").transform.Cast<Transform>(), t => t.name.StartsWith("City"));
 
@@ -81,15 +43,15 @@ public class MainCityTests
                 for (int i = 0; i < 10 && !shown; i++)
                 {
                     Commands.Run("wait 3");
-                    shown = Commands.Run("show " + Main + "/BannerNode").Contains("banner texture=4x3");
+                    shown = Commands.Run("show " + TestGame.Main + "/BannerNode").Contains("banner texture=4x3");
                 }
                 Assert.True(shown);
 
-                Commands.Run("call " + Main + " gotoMarket");
+                Commands.Run("call " + TestGame.Main + " gotoMarket");
                 Commands.Run("wait 2");
                 Assert.Equal(GScene.Shop, Current);
                 Assert.Null(EngineHost.FindPath(Main));
-                Assert.True(EngineHost.FindPath(Base + "UI_Shop").activeSelf);
+                Assert.True(EngineHost.FindPath(TestGame.Base + "UI_Shop").activeSelf);
             }, w => w.Actives.Add(new GameServer.ActiveInfo { id = 7001, active_type = 1, start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400, icon = "file://" + png }));
         }
         finally { File.Delete(png); }
@@ -101,21 +63,21 @@ public class MainCityTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " OnMail");
+            Commands.Run("call " + TestGame.Main + " OnMail");
             Assert.Equal(GScene.MailBox, Current);
             Assert.Null(EngineHost.FindPath(Main));
-            Commands.Run("call " + Base + "UI_MailBox OnBack");
+            Commands.Run("call " + TestGame.Base + "UI_MailBox OnBack");
             Assert.Equal(GScene.Main, Current);
-            Assert.False(EngineHost.FindPath(Base + "UI_MailBox").activeSelf);
+            Assert.False(EngineHost.FindPath(TestGame.Base + "UI_MailBox").activeSelf);
 
-            Commands.Run("call " + Main + " OnGuild");
+            Commands.Run("call " + TestGame.Main + " OnGuild");
             Assert.Equal(GScene.Main, Current);
             Assert.Contains("content label=\"公会14级开放\"", Commands.Run("show " + Main));
 
-            Commands.Run("call " + Main + " OnMail");
+            Commands.Run("call " + TestGame.Main + " OnMail");
             Commands.Run("call sdk_listener onAndoridBack");
             Assert.Equal(GScene.Main, Current);
-            Assert.Null(EngineHost.FindPath(Base + "UI_MailBox"));
+            Assert.Null(EngineHost.FindPath(TestGame.Base + "UI_MailBox"));
 
             Commands.Run("click " + Top + "HeadFrame");
             Commands.Run("click " + Options + "center/btn_2");
@@ -131,7 +93,7 @@ public class MainCityTests
     {
         Play((w, me) =>
         {
-            Assert.Contains("_label label=\"Welcome to S1\"", Commands.Run("show " + Main + "/ScrollNotice"));
+            Assert.Contains("_label label=\"Welcome to S1\"", Commands.Run("show " + TestGame.Main + "/ScrollNotice"));
             lock (w)
             {
                 w.SendMail(me, null, "Hi", "Hello");
@@ -142,8 +104,8 @@ public class MainCityTests
                 me.NotifyFlags.Add("active");
             }
             Commands.Run("wait 16");
-            Assert.Contains("_label label=\"Second notice\"", Commands.Run("show " + Main + "/ScrollNotice"));
-            Assert.Contains("tip", Commands.Run("show " + Main + "/EntryMail"));
+            Assert.Contains("_label label=\"Second notice\"", Commands.Run("show " + TestGame.Main + "/ScrollNotice"));
+            Assert.Contains("tip", Commands.Run("show " + TestGame.Main + "/EntryMail"));
             Assert.Contains("value label=\"30/61\"", Commands.Run("show " + Bar + "Ap"));
             Assert.NotNull(GameActivityFactory.Instance.GetGameActivity(7002));
             lock (w) { Assert.Equal(me.GuildId, PlayerData.Instance.guildID); Assert.Equal(0, me.Mails.Single().read); }
@@ -156,11 +118,11 @@ public class MainCityTests
     {
         Play((w, me) =>
         {
-            string notice = Base + "UI_Notice_WebView(Clone)";
+            string notice = TestGame.Base + "UI_Notice_WebView(Clone)";
             Assert.Contains("UniWebView url=" + w.NoticeUrl, Commands.Run("show " + notice));
             Commands.Run("click " + notice + "/Black");
             Assert.Null(EngineHost.FindPath(notice));
-            Commands.Run("call " + Main + " OnNotice");
+            Commands.Run("call " + TestGame.Main + " OnNotice");
             Assert.Contains("UniWebView url=" + w.NoticeUrl, Commands.Run("show " + notice));
         });
     }
@@ -174,28 +136,28 @@ public class MainCityTests
             lock (w) me.SysJewel = 300;
             Commands.Run("click " + Top + "HeadFrame");
             Commands.Run("click " + Options + "center/btn_3");
-            Commands.Run("type " + Main + "/MainOption_e(Clone)/inputlabel Hero Seven");
-            Commands.Run("click " + Main + "/MainOption_e(Clone)/btn_1");
+            Commands.Run("type " + TestGame.Main + "/MainOption_e(Clone)/inputlabel Hero Seven");
+            Commands.Run("click " + TestGame.Main + "/MainOption_e(Clone)/btn_1");
             Confirm();
             Assert.Contains("name label=\"Hero Seven\"", Commands.Run("show " + Top + "nameBox"));
             Assert.Contains("info_1 label=\"Hero Seven\"", Commands.Run("show " + Options));
             lock (w) { Assert.Equal("Hero Seven", me.Name); Assert.Equal(150, me.SysJewel); }
 
             Commands.Run("click " + Options + "center/btn_4");
-            Commands.Run("click " + Main + "/MainOption_d(Clone)/Scroll View/Grid/0/2");
-            Commands.Run("click " + Main + "/MainOption_d(Clone)/btn_1");
+            Commands.Run("click " + TestGame.Main + "/MainOption_d(Clone)/Scroll View/Grid/0/2");
+            Commands.Run("click " + TestGame.Main + "/MainOption_d(Clone)/btn_1");
             string icon = me.Heroes[2].card_key;
             Assert.Contains("face texture=" + icon, Commands.Run("show " + Top + "HeadFrame"));
             lock (w) Assert.Equal(icon, me.Icon);
 
             Commands.Run("click " + Options + "center/btn_1");
-            Assert.Contains("1 toggle=off", Commands.Run("show " + Main + "/MainOption_b(Clone)/Panel/DragObject/2"));
-            Commands.Run("click " + Main + "/MainOption_b(Clone)/Panel/DragObject/2/1");
-            Commands.Run("click " + Main + "/MainOption_b(Clone)/btn_1");
+            Assert.Contains("1 toggle=off", Commands.Run("show " + TestGame.Main + "/MainOption_b(Clone)/Panel/DragObject/2"));
+            Commands.Run("click " + TestGame.Main + "/MainOption_b(Clone)/Panel/DragObject/2/1");
+            Commands.Run("click " + TestGame.Main + "/MainOption_b(Clone)/btn_1");
             Assert.Equal("cn", PlayerPrefs.GetString("option_voice_language"));
             Commands.Run("click " + Top + "HeadFrame");
             Commands.Run("click " + Options + "center/btn_1");
-            Assert.Contains("1 toggle=on", Commands.Run("show " + Main + "/MainOption_b(Clone)/Panel/DragObject/2"));
+            Assert.Contains("1 toggle=on", Commands.Run("show " + TestGame.Main + "/MainOption_b(Clone)/Panel/DragObject/2"));
         });
     }
 
@@ -232,10 +194,10 @@ public class MainCityTests
             string before = me.Name;
             Commands.Run("click " + Top + "HeadFrame");
             Commands.Run("click " + Options + "center/btn_3");
-            Commands.Run("click " + Main + "/MainOption_e(Clone)/btn_1");
+            Commands.Run("click " + TestGame.Main + "/MainOption_e(Clone)/btn_1");
             Assert.DoesNotContain("改名需要花费", Commands.Run("show " + Main));
-            Commands.Run("type " + Main + "/MainOption_e(Clone)/inputlabel Hero Seven");
-            Commands.Run("click " + Main + "/MainOption_e(Clone)/btn_1");
+            Commands.Run("type " + TestGame.Main + "/MainOption_e(Clone)/inputlabel Hero Seven");
+            Commands.Run("click " + TestGame.Main + "/MainOption_e(Clone)/btn_1");
             Confirm();
             Assert.Contains("content label=\"Not enough diamonds\"", Commands.Run("show " + Main));
             Assert.Contains("name label=\"" + before + "\"", Commands.Run("show " + Top + "nameBox"));

@@ -7,33 +7,26 @@ using Xunit;
 [Collection("engine")]
 public class PvpTests
 {
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Arena = Base + "UI_PVP/";
+    const string Arena = TestGame.Base + "UI_PVP/";
     const string Page = Arena + "PVP/";
-    const string Ranks = Base + "UI_RankList/";
+    const string Ranks = TestGame.Base + "UI_RankList/";
 
     /// <summary>The seeded tester (level 12) logs in with the arena state the test gives, and opens the arena.</summary>
-    static void PlayArena(Action<Player> seed, Action<World, Player> job) => MailFriendsTests.Play("tester01", (w, me) =>
+    static void PlayArena(Action<Player> seed, Action<World, Player> job) => TestGame.Play("tester01", (w, me) =>
     {
-        Commands.Run("call " + Base + "MainUIPanel gotoArena");
+        Commands.Run("call " + TestGame.Main + " gotoArena");
         Commands.Run("wait 3");
         job(w, me);
     }, w =>
     {
-        var me = Named(w, "Tester");
+        var me = TestGame.Named(w, "Tester");
         me.Pvp.Dice = new System.Random(7);
         me.Pvp.Day = (int)(World.Now / 86400);
         seed?.Invoke(me);
     });
 
-    static Player Named(World w, string name) => w.Players.Find(p => p.Name == name);
-
-    /// <summary>Clicks OK on the confirmation dialog open under the arena (a dialog is named after its text).</summary>
-    static void Confirm()
-    {
-        var dialog = EngineHost.FindPath(Arena).transform.Cast<Transform>().Last(t => t.gameObject.activeSelf && t.Cast<Transform>().Any(c => c.name == "Label_info"));
-        Commands.Run("click " + Arena + dialog.name + "/btns/btn_ok");
-    }
+    /// <summary>Clicks OK on the confirmation dialog open under the arena.</summary>
+    static void Confirm() => TestGame.Confirm(Arena);
 
     /// <summary>Starts a match, lets the battle run out, closes the after-battle stats and returns to the arena; tells whether it was won.</summary>
     static bool Fight(string handler)
@@ -79,7 +72,7 @@ public class PvpTests
             {
                 Assert.Equal((won ? 70 : 40, 4, won ? 10 : 3), (me.Pvp.Score, me.Pvp.FreeCount, me.Badge));
                 Assert.NotEqual("", me.Pvp.Report);
-                var defence = Named(w, "Rival").Pvp.History.Single();
+                var defence = TestGame.Named(w, "Rival").Pvp.History.Single();
                 Assert.Equal(("Tester", won ? 0 : 1), (defence.playername, defence.win));
             }
             Assert.Contains("Point label=\"" + me.Pvp.Score + "/100\"", Commands.Run("show " + Page + "Title_1"));
@@ -137,9 +130,9 @@ public class PvpTests
     [Fact]
     public void RankingsListPlayersAndGuilds()
     {
-        MailFriendsTests.Play("tester01", (w, me) =>
+        TestGame.Play("tester01", (w, me) =>
         {
-            Commands.Run("call " + Base + "MainUIPanel gotoRankList");
+            Commands.Run("call " + TestGame.Main + " gotoRankList");
             Commands.Run("wait 3");
             string pvp = Commands.Run("show " + Ranks + "Ranks/Rank_1");
             Assert.True(pvp.IndexOf("Ally") < pvp.IndexOf("Rival") && pvp.IndexOf("Rival") < pvp.IndexOf("Tester"));
@@ -159,7 +152,7 @@ public class PvpTests
         }, w =>
         {
             w.Guilds[0].ActivePoint = 35; w.Guilds[0].RaidPvpPoint = 10;
-            w.CreateGuild(Named(w, "Rival"), "Rearguard").RaidPvpPoint = 90;
+            w.CreateGuild(TestGame.Named(w, "Rival"), "Rearguard").RaidPvpPoint = 90;
         });
     }
 

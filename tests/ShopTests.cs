@@ -7,48 +7,15 @@ using Xunit;
 [Collection("engine")]
 public class ShopTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Main = Base + "MainUIPanel";
-    const string Draw = Base + "UI_CardDraw";
+    const string Draw = TestGame.Base + "UI_CardDraw";
     const string DrawUI = Draw + "/DrawUI/Camera/UI_CardDraw/";
-    const string Shop = Base + "UI_Shop";
+    const string Shop = TestGame.Base + "UI_Shop";
     const string Rows = Shop + "/rightbox/library/records/Scroll View/WrapContent/";
-    const string Sponsor = Base + "UI_Zanzhu/";
+    const string Sponsor = TestGame.Base + "UI_Zanzhu/";
 
     /// <summary>Logs in as the seeded tester01 (level 12, 300 diamonds, 60000 gold) against a fresh stand-in, then runs the job in the main city.</summary>
-    static void Play(Action<GameServer.World, GameServer.Player> job, Action<GameServer.Player> before = null)
-    {
-        var server = GameServer.GameServerHost.Start(0);
-        try
-        {
-            GameServer.Player me;
-            lock (server.World) me = server.World.Players.Find(p => p.Name == "Tester");
-            if (before != null) lock (server.World) before(me);
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Commands.Run("call " + Login + " WarningFinished");
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("type " + Windows + "window_3/Label_2 tester01");
-            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
-            Commands.Run("click " + Windows + "window_3/btn_1");
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
-            Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
-
-    static int Jewels(GameServer.World w, GameServer.Player p) { lock (w) return p.SysJewel + p.UserJewel; }
+    static void Play(Action<GameServer.World, GameServer.Player> job, Action<GameServer.Player> before = null) =>
+        TestGame.Play("tester01", job, seed: before);
 
     /// <summary>A ten draw: confirmed, paid, skipped; the result shows the ten cards the stand-in gave; the share pays its reward once.</summary>
     [Fact]
@@ -58,14 +25,14 @@ public class ShopTests
         {
             int heroes, cards;
             lock (w) { heroes = me.Heroes.Count; cards = me.Cards.Sum(c => c.card_num); }
-            Commands.Run("call " + Main + " OnCardDraw");
+            Commands.Run("call " + TestGame.Main + " OnCardDraw");
             Assert.Contains("Label label=\"270\"", Commands.Run("show " + DrawUI + "DrawPanel/Pubs/pub1_Shop_1"));
             Commands.Run("call " + Draw + " Draw10");
             Commands.Run("click " + Draw + "/消耗270钻石进行10次招募？/btns/btn_ok");
             Commands.Run("wait 3");
             Commands.Run("click " + Draw + "/DrawAni/skip");
             string result = Commands.Run("show " + DrawUI + "DrawResult/PopopWindow_DrawTen");
-            Assert.Equal(30, Jewels(w, me));
+            Assert.Equal(30, TestGame.Jewels(w, me));
             Assert.Contains("Cost label=\"30/270\"", result);
             lock (w)
             {
@@ -75,7 +42,7 @@ public class ShopTests
                 Assert.Equal(cards + 10 - (me.Heroes.Count - heroes), me.Cards.Sum(c => c.card_num));
             }
             Commands.Run("click " + DrawUI + "DrawResult/PopopWindow_DrawTen/btn_3");
-            Assert.Equal(50, Jewels(w, me));
+            Assert.Equal(50, TestGame.Jewels(w, me));
             Assert.DoesNotContain("Cost (1)", Commands.Run("show " + DrawUI + "DrawResult/PopopWindow_DrawTen"));
         });
     }
@@ -89,14 +56,14 @@ public class ShopTests
             int heroes;
             var cards = new Dictionary<string, int>();
             lock (w) { heroes = me.Heroes.Count; me.Cards.ForEach(c => cards[c.card_key] = c.card_num); }
-            Commands.Run("call " + Main + " OnCardDraw");
+            Commands.Run("call " + TestGame.Main + " OnCardDraw");
             Commands.Run("call " + Draw + " Draw1");
             Commands.Run("wait 3");
             Commands.Run("call " + Draw + "/DrawAni/draw1Ani AniOver");
             string card;
             lock (w) card = me.Heroes.Count > heroes ? me.Heroes.Last().card_key : me.Cards.Single(c => c.card_num != cards.GetValueOrDefault(c.card_key)).card_key;
             Assert.Contains("hero texture=" + card, Commands.Run("show " + DrawUI + "DrawResult/PopopWindow_DrawOne"));
-            Assert.Equal(300, Jewels(w, me));
+            Assert.Equal(300, TestGame.Jewels(w, me));
             Commands.Run("call " + Draw + " HideResultPanel");
             Assert.Contains("后免费", Commands.Run("show " + DrawUI + "DrawPanel/Pubs/pub1_Shop_1/draw/timeLabel"));
         });
@@ -108,7 +75,7 @@ public class ShopTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " OnCardDraw");
+            Commands.Run("call " + TestGame.Main + " OnCardDraw");
             Commands.Run("call " + Draw + " Draw10");
             Assert.Contains("钻石不足，是否前往充值？", Commands.Run("show " + Draw));
             lock (w) Assert.Equal(0, me.Shop.Pubs[1].Ten);
@@ -121,7 +88,7 @@ public class ShopTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " OnCardDraw");
+            Commands.Run("call " + TestGame.Main + " OnCardDraw");
             Commands.Run("call " + Draw + " TurnRight");
             Commands.Run("call " + Draw + " TurnRight");
             Commands.Run("call " + Draw + " Draw1");
@@ -144,7 +111,7 @@ public class ShopTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " gotoMarket");
+            Commands.Run("call " + TestGame.Main + " gotoMarket");
             Commands.Run("wait 4");
             Assert.Contains("lockLV label=\"需要等级30\"", Commands.Run("show " + Rows + "10203"));
             int stones;
@@ -162,7 +129,7 @@ public class ShopTests
             Commands.Run("call " + Shop + "/rightbox/objs_refresh/btn RefreshShop");
             Commands.Run("click " + Shop + "/确定花费10钻石刷新商品？/btns/btn_ok");
             Assert.Contains("price label=\"20\"", Commands.Run("show " + Shop + "/rightbox/objs_refresh"));
-            Assert.Equal(290, Jewels(w, me));
+            Assert.Equal(290, TestGame.Jewels(w, me));
             Assert.DoesNotContain("icon_lingqu", Commands.Run("show " + Rows + "10201"));
         });
     }
@@ -173,12 +140,12 @@ public class ShopTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " OnShopMain");
-            Commands.Run("click " + Main + "/ShopLibrary/Scroll View/grid/t6");
+            Commands.Run("call " + TestGame.Main + " OnShopMain");
+            Commands.Run("click " + TestGame.Main + "/ShopLibrary/Scroll View/grid/t6");
             Commands.Run("wait 2");
-            Assert.Contains("value label=\"0\"", Commands.Run("show " + Main + "/UI_Shop/TopRight/ResourcesBar/topRitht/grid/GuildPoint"));
-            Commands.Run("call " + Main + "/UI_Shop BuyShopItem");
-            Assert.Contains("军团币不足", Commands.Run("show " + Main));
+            Assert.Contains("value label=\"0\"", Commands.Run("show " + TestGame.Main + "/UI_Shop/TopRight/ResourcesBar/topRitht/grid/GuildPoint"));
+            Commands.Run("call " + TestGame.Main + "/UI_Shop BuyShopItem");
+            Assert.Contains("军团币不足", Commands.Run("show " + TestGame.Main));
             lock (w) Assert.Empty(me.Shop.Stocks[103].Bought);
         });
     }
@@ -190,7 +157,7 @@ public class ShopTests
         Play((w, me) =>
         {
             lock (w) me.Shop.Stocks[102] = new GameServer.ShopState.Stock { Items = { 10201, 10204, 10203 }, Bought = { [10201] = 2 }, NextRestock = GameServer.World.Now + 2 };
-            Commands.Run("call " + Main + " gotoMarket");
+            Commands.Run("call " + TestGame.Main + " gotoMarket");
             Commands.Run("wait 4");
             Assert.Contains("icon texture=icon_lingqu", Commands.Run("show " + Rows + "10201"));
             System.Threading.Thread.Sleep(2100);
@@ -206,15 +173,15 @@ public class ShopTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " OnShopMain");
-            Commands.Run("click " + Main + "/ShopLibrary/Scroll View/grid/t8");
-            string row = Commands.Run("show " + Main + "/UI_Shop/rightbox/library/records/Scroll View/WrapContent/1");
+            Commands.Run("call " + TestGame.Main + " OnShopMain");
+            Commands.Run("click " + TestGame.Main + "/ShopLibrary/Scroll View/grid/t8");
+            string row = Commands.Run("show " + TestGame.Main + "/UI_Shop/rightbox/library/records/Scroll View/WrapContent/1");
             Assert.Contains("offPrice label=\"20%off\"", row);
             Assert.Contains("lb_leftNum label=\"剩余3件\"", row);
-            Commands.Run("click " + Main + "/UI_Shop/leftbox/btn");
-            Assert.Equal(220, Jewels(w, me));
+            Commands.Run("click " + TestGame.Main + "/UI_Shop/leftbox/btn");
+            Assert.Equal(220, TestGame.Jewels(w, me));
             lock (w) Assert.Equal(1, me.Items.Single(i => i.item_key == "500012").item_num);
-            Assert.Contains("lb_leftNum label=\"剩余2件\"", Commands.Run("show " + Main + "/UI_Shop/rightbox/library/records/Scroll View/WrapContent/1"));
+            Assert.Contains("lb_leftNum label=\"剩余2件\"", Commands.Run("show " + TestGame.Main + "/UI_Shop/rightbox/library/records/Scroll View/WrapContent/1"));
         });
     }
 
@@ -224,7 +191,7 @@ public class ShopTests
     {
         Play((w, me) =>
         {
-            Commands.Run("call " + Main + " gotoPub");
+            Commands.Run("call " + TestGame.Main + " gotoPub");
             Commands.Run("wait 4");
             Commands.Run("click " + Sponsor + "powers/101");
             Commands.Run("click " + Sponsor + "PopupPanel_1/Item_1/btn");

@@ -7,36 +7,19 @@ using Xunit;
 [Collection("engine")]
 public class TowerGemTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Base = "UI Root/Camera/CityMainUIBase/";
+    const string Base = TestGame.Base;
     const string Gem = Base + "UI_Jiejing/";
     const string Explore = Gem + "Explore/";
     const string Tower = Base + "UI_Tower/";
 
-    /// <summary>Logs tester01 in (raised to the level the screens open at), reaches the main city, then plays the job.</summary>
-    static void Play(Action<World, Player> job, Action<Player> before = null)
+    /// <summary>tester01 (raised to the level both screens open at, with three more red gems) plays the job from the start; before seeds the world and the player first.</summary>
+    static void Play(Action<World, Player> job, Action<World, Player> before = null) => TestGame.Play("tester01", job, w =>
     {
-        var server = GameServerHost.Start(0);
-        try
-        {
-            var me = server.World.Players.First();
-            lock (server.World) { me.Level = 30; me.Items.Add(new ItemOne { item_key = "700101", item_type = 6, item_num = 3 }); before?.Invoke(me); }
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            foreach (var line in new[] { "call " + Login + " WarningFinished", "click " + Windows + "window_2/Label_3", "click " + Windows + "window_2/btn",
-                "type " + Windows + "window_3/Label_2 tester01", "type " + Windows + "window_3/Label_3 pass1234", "click " + Windows + "window_3/btn_1",
-                "click " + Login + "basePanel/area", "click " + Login + "listPanel/scroll/WrapContent/0/0", "click " + Windows + "window_0/bottom/startBtn", "wait 5" })
-                Commands.Run(line);
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
+        var me = TestGame.PlayerOf(w, "tester01");
+        me.Level = 30;
+        GameServer.Commands.Heroes.Give(me, "700101", 6, 3);
+        before?.Invoke(w, me);
+    });
 
     static string Run(params string[] lines) => string.Concat(lines.Select(Commands.Run));
 
@@ -114,7 +97,7 @@ public class TowerGemTests
             Run("click " + Explore + "Main/slots/2/slot_add", "click " + Explore + "Popup_lanwei/btn_g");
             Assert.Contains("slot_add", Run("show " + Explore + "Main/slots/2"));
             lock (w) { Assert.Equal(500, me.Gold); Assert.Equal(0, me.Gem.Teams[1].status); }
-        }, me => me.Gold = 500);
+        }, (_, me) => me.Gold = 500);
     }
     /// <summary>A first visit builds the tower for the material chosen; a hero and the box placed on a point make the defence saved.</summary>
     [Fact]
@@ -178,7 +161,7 @@ public class TowerGemTests
             Run("click " + Tower + "OutputPanel/left/btns/btn_3", "click " + Tower + "OutputPanel/left/btns/btn_1", "click " + Tower + "花费2000金币将高塔升到2级？/btns/btn_ok");
             Assert.Contains("Lv label=\"Lv2\"", Run("show " + Tower + "OutputPanel/left"));
             lock (w) { Assert.Equal(2, me.Tower.Lv); Assert.Equal(57000, me.Gold); }
-        }, me => Built(me, 1));
+        }, (_, me) => Built(me, 1));
     }
 
     /// <summary>A tech asks for more of the tower's material than the bag holds: the server refuses and takes no gold.</summary>
@@ -191,7 +174,7 @@ public class TowerGemTests
                 "click " + Tower + "OutputPanel/left/btns/btn_tech", "click " + Tower + "OutputPanel/right_2/btn");
             Assert.Contains("Lv label=\"Lv0/5\"", Run("show " + Tower + "OutputPanel/right_2/tech_1/1"));
             lock (w) { Assert.False(me.Tower.Tech.ContainsKey("1_1")); Assert.Equal(60000, me.Gold); }
-        }, me => { Built(me, 0); me.Items.RemoveAll(i => i.item_key == "1301"); });
+        }, (_, me) => { Built(me, 0); me.Items.RemoveAll(i => i.item_key == "1301"); });
     }
 
     /// <summary>A raid: the search finds the rival's tower, a hero beats its defended point (power decided on the client), the road and the exit follow, and the box, gold and half the rival's store come home.</summary>
@@ -220,7 +203,7 @@ public class TowerGemTests
                 Assert.Equal(50, GameServer.Commands.TowerGem.Stored(rival.Tower));
                 Assert.Equal(me.Name, rival.Tower.Defends.Single().playername);
             }
-        }, me => { Built(me, 0); me.Tower.Lv = 2; });
+        }, (_, me) => { Built(me, 0); me.Tower.Lv = 2; });
     }
 
     /// <summary>With the box and king techs: the ready box opened, a hero made attack king, and the tower turned to another material (its store going to the bag).</summary>
@@ -245,20 +228,26 @@ public class TowerGemTests
             Run("click " + Tower + "Popup_6/3", "click " + Tower + "Popup_6/btn", "click " + Tower + "确定将产出从强化石改为进阶石吗？/btns/btn_ok");
             Assert.Contains("ItemIcon texture=1303", Run("show " + Tower + "MainPanel/left/output"));
             lock (w) { Assert.Equal(3, me.Tower.MaterialType); Assert.Equal(stones + 240, Held(me, "1301")); }
-        }, me => { Built(me, 1); me.Tower.Lv = 4; me.Tower.Tech["1_5"] = 1; me.Tower.Tech["4_5"] = 1; });
+        }, (_, me) => { Built(me, 1); me.Tower.Lv = 4; me.Tower.Tech["1_5"] = 1; me.Tower.Tech["4_5"] = 1; });
     }
 
-    /// <summary>From tower level 4 the league screen opens (no league running: no place yet) and its shop sells for league coins.</summary>
+    /// <summary>From tower level 4, with a league running, the league screen ranks the towers and its shop sells for league coins.</summary>
     [Fact]
-    public void TowerLeagueShopSellsForLeagueCoins()
+    public void TowerLeagueRanksTowersAndShopSells()
     {
         Play((w, me) =>
         {
             Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/right/1/btn");
-            Assert.Contains("Label_1 label=\"暂无排名\"", Run("show " + Tower + "TowerSeason/CurrentRank"));
+            Assert.Contains("Label_1 label=\"1st\"", Run("show " + Tower + "TowerSeason/CurrentRank"));
+            Assert.Contains("name label=\"Rival\"", Run("show " + Tower + "TowerSeason/Scroll View/wrap"));
             Assert.Contains("Label label=\"联盟商店\"", Run("click " + Tower + "TowerSeason/btn_1", "show " + Tower + "UI_Shop/rightbox/bg"));
             Assert.Contains("value label=\"400\"", Run("click " + Tower + "UI_Shop/leftbox/btn", "show " + Tower + "ResourcesBar"));
             lock (w) { Assert.Equal(400, me.TowerCoin); Assert.Contains(me.Items, i => i.item_num > 0 && i.item_key == "1106"); }
-        }, me => { Built(me, 0); me.Tower.Lv = 4; me.TowerCoin = 500; });
+        }, (w, me) =>
+        {
+            Built(me, 0); me.Tower.Lv = 4; me.TowerCoin = 500;
+            Rival(w);
+            w.Actives.Add(new ActiveInfo { id = 131, active_type = (int)ACTIVITY_TYPE.TowerMatches, start_time = (int)World.Now - 3600, end_time = (int)World.Now + 86400 });
+        });
     }
 }

@@ -6,14 +6,10 @@ using Xunit;
 [Collection("engine")]
 public class VipTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
-    const string Base = "UI Root/Camera/CityMainUIBase/";
-    const string Main = Base + "MainUIPanel";
-    const string Vip = Base + "UI_VIP/";
+    const string Vip = TestGame.Base + "UI_VIP/";
     const string Rows = Vip + "library/Items/Scroll View/WrapContent/";
-    const string Gift = Base + "UI_Gift/";
-    const string Events = Base + "UI_Events/";
+    const string Gift = TestGame.Base + "UI_Gift/";
+    const string Events = TestGame.Base + "UI_Events/";
     const string Fund = Events + "Patterns/HldPatternFund/Panel/Table/";
     const string Pack = Events + "Patterns/HldPatternPlayerReturn/";
 
@@ -21,48 +17,8 @@ public class VipTests
     /// Starts the game against a fresh stand-in and reaches the main city: as a new account past
     /// the tutorial, or logged in as one of the world's accounts.
     /// </summary>
-    internal static void Play(string account, bool register, Action<GameServer.World, GameServer.Player> job)
-    {
-        var server = GameServer.GameServerHost.Start(0);
-        try
-        {
-            lock (server.World) server.World.NewPlayerGuide = 500;
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Commands.Run("call " + Login + " WarningFinished");
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            if (register)
-            {
-                Commands.Run("click " + Windows + "window_3/btn_2");
-                Commands.Run("type " + Windows + "window_4/Label_2 " + account);
-                Commands.Run("type " + Windows + "window_4/Label_3 secret99");
-                Commands.Run("type " + Windows + "window_4/Label_4 secret99");
-                Commands.Run("click " + Windows + "window_4/btn_1");
-            }
-            else
-            {
-                Commands.Run("type " + Windows + "window_3/Label_2 " + account);
-                Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
-                Commands.Run("click " + Windows + "window_3/btn_1");
-            }
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
-            Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            GameServer.Player me;
-            lock (server.World) me = server.World.Players.Find(p => p.Uid == server.World.FindAccount(account).Uid);
-            job(server.World, me);
-        }
-        finally
-        {
-            server.Stop();
-            EngineHost.Reset();
-        }
-    }
-
-    static int Jewels(GameServer.World w, GameServer.Player p) { lock (w) return p.SysJewel + p.UserJewel; }
+    internal static void Play(string account, bool register, Action<GameServer.World, GameServer.Player> job) =>
+        TestGame.Play(account, job, newAccount: register);
 
     /// <summary>VIP screen: level, exp to the next level and the recharge rows; buying one orders it, the bridge answers unpaid, nothing is given.</summary>
     [Fact]
@@ -70,7 +26,7 @@ public class VipTests
     {
         Play("vipfan01", true, (w, me) =>
         {
-            Commands.Run("call " + Main + " OnRecharge");
+            Commands.Run("call " + TestGame.Main + " OnRecharge");
             string title = Commands.Run("show " + Vip + "TitileBar");
             Assert.Contains("exp label=\"0/60\"", title);
             Assert.Contains("再获得60经验可升级至VIP1", title);
@@ -85,7 +41,7 @@ public class VipTests
                 Assert.False(w.Orders.Single().Paid);
                 Assert.Equal(0, me.VipExp);
             }
-            Assert.Equal(0, Jewels(w, me));
+            Assert.Equal(0, TestGame.Jewels(w, me));
             Assert.Contains("exp label=\"0/60\"", Commands.Run("show " + Vip + "TitileBar"));
         });
     }
@@ -96,14 +52,14 @@ public class VipTests
     {
         Play("vipfan02", true, (w, me) =>
         {
-            Commands.Run("call " + Main + " OnRecharge");
+            Commands.Run("call " + TestGame.Main + " OnRecharge");
             Commands.Run("click " + Rows + "2/btn");
             lock (w) Assert.True(w.MarkPaid(w.Orders.Single().OrderId));
             Commands.Run("wait 16");
 
             Assert.Contains("exp label=\"300/1000\"", Commands.Run("show " + Vip + "TitileBar"));
             Assert.Contains("月卡剩余30天", Commands.Run("show " + Rows + "2"));
-            Assert.Equal(300, Jewels(w, me));
+            Assert.Equal(300, TestGame.Jewels(w, me));
 
             Commands.Run("click " + Rows + "2/btn");
             Assert.Contains("月卡剩余天数较多，暂时无法购买", Commands.Run("show " + Vip.TrimEnd('/')));
@@ -117,7 +73,7 @@ public class VipTests
     {
         Play("giftfan01", true, (w, me) =>
         {
-            Commands.Run("call " + Main + " OnGift");
+            Commands.Run("call " + TestGame.Main + " OnGift");
             string list = Commands.Run("show " + Gift + "PurchaseItems");
             Assert.Contains("name label=\"新手礼包\"", list);
             Assert.Contains("price label=\"￥30\"", list);
@@ -133,7 +89,7 @@ public class VipTests
                 Assert.Empty(me.Gifts);
                 Assert.Equal(0, me.Gold);
             }
-            Assert.Equal(0, Jewels(w, me));
+            Assert.Equal(0, TestGame.Jewels(w, me));
         });
     }
 
@@ -143,7 +99,7 @@ public class VipTests
     {
         Play("comeback01", false, (w, me) =>
         {
-            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("call " + TestGame.Main + " OnHoliday");
             Commands.Run("click " + Events + "Scroll View/Grid/bar");
             Assert.Contains("label=\"￥68\"", Commands.Run("show " + Fund + "3_bar"));
             Commands.Run("click " + Fund + "3_bar/btn");
@@ -152,17 +108,17 @@ public class VipTests
                 Assert.Equal("active_sdkpayfund", w.Orders.Single().Service);
                 Assert.False(me.ActiveStatus.ContainsKey("25"));
             }
-            Assert.Equal(2500, Jewels(w, me));
+            Assert.Equal(2500, TestGame.Jewels(w, me));
 
             Commands.Run("click " + Events + "Scroll View/Grid/bar(Clone)");
             Commands.Run("click " + Fund + "3_bar/btn");
             Commands.Run("click " + Events + "是否花费2000钻石购买基金？/btns/btn_ok");
             Commands.Run("click " + Fund + "4_Grid_Task/bar/btn");
             Assert.Contains("领取时间: 永久", Commands.Run("show " + Fund + "1_dateLabel"));
-            Assert.Equal(1000, Jewels(w, me));
+            Assert.Equal(1000, TestGame.Jewels(w, me));
             lock (w) Assert.Equal(new[] { "0", "10" }, me.ActiveStatus["16"]);
             Commands.Run("click " + Events + "Black");
-            Assert.Contains("value label=\"1000\"", Commands.Run("show " + Main + "/TopRight/ResourcesBar"));
+            Assert.Contains("value label=\"1000\"", Commands.Run("show " + TestGame.Main + "/TopRight/ResourcesBar"));
         });
     }
 
@@ -172,7 +128,7 @@ public class VipTests
     {
         Play("fundfan01", true, (w, me) =>
         {
-            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("call " + TestGame.Main + " OnHoliday");
             Commands.Run("click " + Events + "Scroll View/Grid/bar(Clone)");
             Commands.Run("click " + Fund + "3_bar/btn");
             Assert.Contains("钻石不足，是否前往充值？", Commands.Run("show " + Events.TrimEnd('/')));
@@ -186,7 +142,7 @@ public class VipTests
     {
         Play("comeback01", false, (w, me) =>
         {
-            Commands.Run("click " + Main + "/Left/Left/btn");
+            Commands.Run("click " + TestGame.Main + "/Left/Left/btn");
             Assert.Contains("label=\"回归奖励\"", Commands.Run("show " + Events + "box"));
             Commands.Run("click " + Pack + "get/btn_get");
             Assert.Contains("Cost label=\"300\"", Commands.Run("show " + Pack + "pay"));
@@ -199,7 +155,7 @@ public class VipTests
                 Assert.Equal(1, me.Recall.pay);
                 Assert.Equal(20000 + 5000 + 30000, me.Gold);
             }
-            Assert.Equal(2500 + 100 - 300, Jewels(w, me));
+            Assert.Equal(2500 + 100 - 300, TestGame.Jewels(w, me));
         });
     }
 }

@@ -112,10 +112,11 @@ namespace GameServer
                 if (!w.Servers.Exists(s => s.id == r.Int("gsid"))) throw new ServerError(BadRequest, "No such server");
                 return new { sid = w.StartSession(a, r.Int("gsid")).Sid };
             },
-            // No patch on the server: an empty data version, no asset or bundle URLs, size 0.
+            // The data patch is the one table the launcher's data step writes into the run folder (the server's own address):
+            // named by a version (an empty one tells the client to wipe its patch folder), with nothing to download; no asset or bundle URLs.
             ["system_checkfile"] = (w, r) => new
             {
-                data = new { version = "", verify = "", url = "", urls = new string[0], zips = new object[0], size = 0 },
+                data = new { version = r["version"] + ".1", verify = "", url = "", urls = new string[0], zips = new object[0], size = 0 },
                 assets = new { version = r["version"], verify = "", url = "", urls = new string[0], zips = new object[0], size = 0 },
                 ab = new { version = r["version"], verify = "", url = "", urls = new string[0], zips = new object[0], size = 0 },
             },
@@ -197,6 +198,7 @@ namespace GameServer
             ["pve_showmap"] = Stage.ShowMap, ["pve_showstage"] = Stage.ShowStage, ["pve_buytms"] = Stage.BuyTimes, ["pve_fighting"] = Stage.Fighting,
             ["pve_fightingresult"] = Stage.FightingResult, ["pve_sweeping"] = Stage.Sweeping, ["pve_openbox"] = Stage.OpenBox, ["pve_rank"] = Stage.Rank,
             ["friend_usefriendcaptain"] = Stage.UseFriendCaptain,
+            ["goldendungeon_show"] = Challenge.GoldShow, ["goldendungeon_battle"] = Challenge.GoldBattle, ["goldendungeon_result"] = Challenge.GoldResult,
             ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward, ["active_getconditionsum"] = Events.ConditionSum, ["active_getsome"] = Events.GetSome,
             ["overflow_getbox"] = Events.OverflowBox, ["spring_getbox"] = Events.SpringBox,
             ["question_start"] = Events.QuizStart, ["question_result"] = Events.QuizResult, ["question_rank"] = Events.QuizRank,

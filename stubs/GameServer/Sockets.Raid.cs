@@ -65,7 +65,6 @@ namespace GameServer
         bool Raid(string type, JObject j)
         {
             var room = Room;
-            Console.WriteLine("DBG raid " + type + " room " + room?.Id + " key " + room?.Key);
             switch (type)
             {
                 case "enterRaidbossSystem": Reply(type, new { }); break;

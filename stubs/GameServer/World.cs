@@ -80,6 +80,7 @@ namespace GameServer
         public readonly GemState Gem = new GemState();
         public readonly TowerState Tower = new TowerState();
         public readonly PvpState Pvp = new PvpState();
+        public readonly GoldAdventureState GoldAdventure = new GoldAdventureState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();

@@ -140,7 +140,7 @@ namespace UnityEngine
         public static GameObject FindPath(string path)
         {
             var parts = path.Trim('/').Split('/');
-            foreach (var r in roots.ToArray())
+            foreach (var r in roots.OrderBy(o => !o.activeSelf).ToArray())
             {
                 var t = Walk(r.transform, parts, 0);
                 if (t != null) return t.go;
@@ -152,9 +152,9 @@ namespace UnityEngine
         {
             if (t.go.name != Bare(parts[i], out _)) return null;
             if (i == parts.Length - 1) return t;
-            // "NAME#N" is the N-th (from 0) of the siblings named NAME.
+            // "NAME#N" is the N-th (from 0) of the siblings named NAME; of same-named ones, active objects are tried first.
             string next = Bare(parts[i + 1], out int nth);
-            foreach (var c in t.children.Where(c => nth < 0 || c.go.name == next).Skip(Math.Max(nth, 0)).Take(nth < 0 ? int.MaxValue : 1).ToArray())
+            foreach (var c in t.children.Where(c => nth < 0 || c.go.name == next).Skip(Math.Max(nth, 0)).Take(nth < 0 ? int.MaxValue : 1).OrderBy(c => !c.go.activeSelf).ToArray())
             {
                 var r = Walk(c, parts, i + 1);
                 if (r != null) return r;

@@ -1,0 +1,35 @@
+using UnityEngine;
+using Xunit;
+using static TestGame;
+
+[Collection("engine")]
+public class StoryTests
+{
+    const string Map = Base + "UI_Map/";
+    const string Avg = Base + "PrefabAVG_jp(Clone)/";
+
+    /// <summary>A stage's opening story: the dialog table's lines one by one (Next), the log of past lines, Skip ends it; once per player.</summary>
+    [Fact]
+    public void StageOpeningStoryPlaysLinesAndEnds()
+    {
+        Play("tester01", (w, me) =>
+        {
+            Commands.Run("call " + Main + " gotoQuest");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            string first = Commands.Run("show " + Avg + "dialogue");
+            Assert.Contains("Name label=\"露露\"", first);
+            Assert.Contains("Content label=\"这里就是第一章。\"", first);
+            Commands.Run("call " + Avg + "bg Next");
+            string second = Commands.Run("show " + Avg + "dialogue");
+            Assert.Contains("Name label=\"艾琳\"", second);
+            Assert.Contains("Content label=\"前方有强敌。\"", second);
+            Assert.Contains("这里就是第一章。\n[FFCA03FF]艾琳[-]\n前方有强敌。", Commands.Run("show " + Avg + "logPanel/Grid").Replace("\r", ""));
+            Commands.Run("call " + Avg + "TopRight/skip Skip");
+            Assert.Null(EngineHost.FindPath(Avg));
+            Commands.Run("click " + Map + "UI_MapStage/blackbg");
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Assert.Null(EngineHost.FindPath(Avg));
+        });
+    }
+}
