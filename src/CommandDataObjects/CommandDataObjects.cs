@@ -1,8 +1,6 @@
 using UnityEngine;
 using ProtoBuf;
 using System.Collections.Generic;
-// The replies are read as JSON, so their ProtoMember tags need no [ProtoContract].
-[assembly: System.Diagnostics.CodeAnalysis.SuppressMessage("protobuf-net", "PBN0009", Scope = "namespaceanddescendants", Target = "~N:CommandDataObjects")]
 
 namespace CommandDataObjects
 {
