@@ -223,8 +223,9 @@ public static class Launch
     public static void Start(int serverPort)
     {
         EngineHost.Reset();
-        // A fresh start holds no player yet (the bag's counts add up at load).
+        // A fresh start holds no player yet (the bag's counts add up at load), nor a raid socket.
         PlayerData.Clear();
+        SocketServerConnector.Instance.close();
         DataTables.Write(serverPort);
         foreach (var scene in scenes) EngineHost.RegisterScene(scene.Key, scene.Value);
         foreach (var child in prefabChildren)

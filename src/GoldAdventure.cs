@@ -167,7 +167,7 @@ public class GoldAdventure : MonoBehaviour
                 // returned to afterwards.
                 SceneMgr.Instance.Save();
                 PlayerData.Instance.currentStage = data.stageInfo;
-                BattleSceneController.createBattle(data.stageInfo, null, 0, BattleType.PVE,
+                BattleSceneController.createBattle(data.stageInfo, null, obj.random_number, BattleType.PVE,
                       (win, r) =>
                       {
                           if (BattleSceneController.Instance != null)

@@ -92,7 +92,7 @@ public class ChallengeTests
         Commands.Run("click " + Base + "UI_Events/Patterns/HldPatternTextBtn/btn");
         Commands.Run("wait 2");
         job(w, me);
-    }, w => w.Actives.Add(new ActiveInfo { id = 141, active_type = 41, active_order = 12, active_name = "HldPatternTextBtn", content = "Gold adventure",
+    }, w => w.Actives.Add(new ActiveInfo { id = 141, active_type = 42, active_order = 12, active_name = "HldPatternTextBtn", content = "Gold adventure",
         start_time = (int)World.Now - 60, end_time = (int)World.Now + 86400 }), seed: me =>
     {
         me.Stage.Dice = new System.Random(7);
@@ -105,15 +105,37 @@ public class ChallengeTests
     {
         PlayGold(0, (w, me) =>
         {
-            Console.WriteLine(Commands.Run("show " + Gold));
+            Assert.Contains("lb_title label=\"金币冒险·稳健\"", Commands.Run("show " + Gold + "objs_entry/0"));
             Commands.Run("click " + Gold + "objs_entry/0");
-            Console.WriteLine(Commands.Run("show " + Gold));
+            string popup = Commands.Run("show " + Gold + "AdventurePopup");
+            Assert.Contains("lb_gold_cost label=\"2000\"", popup);
+            Assert.Contains("icon texture=50401", popup);
             int gold = me.Gold;
             Commands.Run("click " + Gold + "AdventurePopup/btn_launch");
-            Console.WriteLine(EngineHost.ActiveScene);
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
             Commands.Run("wait 60");
-            Console.WriteLine(Commands.Run("show UI Root/BattleRewardPanel"));
-            lock (w) Console.WriteLine(gold + " " + me.Gold + " " + string.Join(",", me.GoldAdventure.Floors));
+            string reward = Commands.Run("show UI Root/BattleRewardPanel");
+            lock (w)
+            {
+                bool won = reward.Contains("grid_res");
+                Assert.Equal((won ? 1 : 0, null), ((me.GoldAdventure.Floors.TryGetValue(16, out int f) ? f : 0), me.GoldAdventure.Fighting));
+                if (won) Assert.Contains("0 label=\"" + (me.Gold - gold + 2000) + "\"", reward);
+                else Assert.Equal(gold - 2000, me.Gold);
+            }
+        });
+    }
+
+    /// <summary>The normal mode costs a lucky coin: without one the server refuses the run, and no gold is taken.</summary>
+    [Fact]
+    public void GoldAdventureWithoutLuckyCoinIsRefused()
+    {
+        PlayGold(0, (w, me) =>
+        {
+            Commands.Run("click " + Gold + "objs_entry/1");
+            int gold = me.Gold;
+            Commands.Run("click " + Gold + "AdventurePopup/btn_launch");
+            Assert.Equal("Main", EngineHost.ActiveScene);
+            lock (w) Assert.Equal((gold, null), (me.Gold, me.GoldAdventure.Fighting));
         });
     }
 }

@@ -113,7 +113,7 @@ public class InventoryTests
         {
             OpenExchange();
             Run("click " + Exchange + "window_1/btn", "click " + TestGame.Base + "UI_CardDraw/是否花费20钻石刷新兑换列表？/btns/btn_ok");
-            Assert.Contains("Not enough diamonds", Run("show " + Base));
+            Assert.Contains("Not enough diamonds", Run("show " + TestGame.Base));
             Assert.Contains("card texture=20301", Run("show " + Exchange + "window_1/card_1"));
             lock (w) Assert.Equal(0, me.Exchange.BuyTms);
         }, me =>
@@ -133,7 +133,7 @@ public class InventoryTests
             Run("call " + TestGame.Main + " OnPackage", "click " + Bag + "Left/tab/3", "click " + Cells + "1");
             lock (w) me.Items.Find(i => i.item_key == "600002").item_num = 1;
             Run("click " + Bag + "Right/tag_1/btn_2", "type " + Bag + "Popup_1/Label_3 3", "click " + Bag + "Popup_1/btn_2");
-            Assert.Contains("Not enough items", Run("show " + Base));
+            Assert.Contains("Not enough items", Run("show " + TestGame.Base));
             Assert.Contains("num label=\"5\"", Run("show " + Cells + "1"));
             lock (w)
             {

@@ -11,10 +11,6 @@ public class MailFriendsTests
     const string Friend = TestGame.Base + "UI_Friend/";
     const string Friends = Friend + "friend/ScrollView/wrap/";
 
-    /// <summary>Other test files still log in through here; it only forwards to TestGame.Play.</summary>
-    internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null) =>
-        TestGame.Play(account, job, before);
-
     /// <summary>The mailbox: a mail read and its gold taken, the rest taken at once, a new mail listed on player_alive's notice, one deleted.</summary>
     [Fact]
     public void MailIsTakenReloadedAndDeleted()

@@ -50,7 +50,7 @@ public class MainCityTests
                 Commands.Run("call " + TestGame.Main + " gotoMarket");
                 Commands.Run("wait 2");
                 Assert.Equal(GScene.Shop, Current);
-                Assert.Null(EngineHost.FindPath(Main));
+                Assert.Null(EngineHost.FindPath(TestGame.Main));
                 Assert.True(EngineHost.FindPath(TestGame.Base + "UI_Shop").activeSelf);
             }, w => w.Actives.Add(new GameServer.ActiveInfo { id = 7001, active_type = 1, start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400, icon = "file://" + png }));
         }
@@ -65,14 +65,14 @@ public class MainCityTests
         {
             Commands.Run("call " + TestGame.Main + " OnMail");
             Assert.Equal(GScene.MailBox, Current);
-            Assert.Null(EngineHost.FindPath(Main));
+            Assert.Null(EngineHost.FindPath(TestGame.Main));
             Commands.Run("call " + TestGame.Base + "UI_MailBox OnBack");
             Assert.Equal(GScene.Main, Current);
             Assert.False(EngineHost.FindPath(TestGame.Base + "UI_MailBox").activeSelf);
 
             Commands.Run("call " + TestGame.Main + " OnGuild");
             Assert.Equal(GScene.Main, Current);
-            Assert.Contains("content label=\"公会14级开放\"", Commands.Run("show " + Main));
+            Assert.Contains("content label=\"公会14级开放\"", Commands.Run("show " + TestGame.Main));
 
             Commands.Run("call " + TestGame.Main + " OnMail");
             Commands.Run("call sdk_listener onAndoridBack");
@@ -178,7 +178,7 @@ public class MainCityTests
             Confirm();
             Assert.Contains("value label=\"121/61\"", Commands.Run("show " + Bar + "Ap"));
             Commands.Run("click " + Bar + "Ap/value");
-            Assert.Contains("第2次购买花费100钻石", Commands.Run("show " + Main));
+            Assert.Contains("第2次购买花费100钻石", Commands.Run("show " + TestGame.Main));
             Confirm();
             Assert.Contains("value label=\"140\"", Commands.Run("show " + Bar + "Diamond"));
             lock (w) { Assert.Equal(140, me.SysJewel); Assert.Equal(5000, me.Gold); Assert.Equal(2, me.BuyApTms); }
@@ -195,11 +195,11 @@ public class MainCityTests
             Commands.Run("click " + Top + "HeadFrame");
             Commands.Run("click " + Options + "center/btn_3");
             Commands.Run("click " + TestGame.Main + "/MainOption_e(Clone)/btn_1");
-            Assert.DoesNotContain("改名需要花费", Commands.Run("show " + Main));
+            Assert.DoesNotContain("改名需要花费", Commands.Run("show " + TestGame.Main));
             Commands.Run("type " + TestGame.Main + "/MainOption_e(Clone)/inputlabel Hero Seven");
             Commands.Run("click " + TestGame.Main + "/MainOption_e(Clone)/btn_1");
             Confirm();
-            Assert.Contains("content label=\"Not enough diamonds\"", Commands.Run("show " + Main));
+            Assert.Contains("content label=\"Not enough diamonds\"", Commands.Run("show " + TestGame.Main));
             Assert.Contains("name label=\"" + before + "\"", Commands.Run("show " + Top + "nameBox"));
             lock (w) Assert.Equal(before, me.Name);
         });
@@ -218,7 +218,7 @@ public class MainCityTests
                 Confirm();
             }
             Commands.Run("click " + Bar + "Gold/value");
-            Assert.Contains("content label=\"今日购买次数已用完\"", Commands.Run("show " + Main));
+            Assert.Contains("content label=\"今日购买次数已用完\"", Commands.Run("show " + TestGame.Main));
             lock (w) { Assert.Equal(3, me.BuyGoldTms); Assert.Equal(300 - 10 - 20 - 40, me.SysJewel); Assert.Equal(15000, me.Gold); }
         });
     }
