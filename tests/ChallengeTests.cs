@@ -67,6 +67,21 @@ public class ChallengeTests
         });
     }
 
+    /// <summary>pve_buytms type 4: with no attempts left the attempts icon offers one more for the first price, which is taken.</summary>
+    [Fact]
+    public void AdventureAttemptIsBought()
+    {
+        PlayAdventure(p => p.Stage.AdventureLeft = 0, (w, me) =>
+        {
+            Commands.Run("click " + Adv + "ResourcesBar/topRitht/grid/LeftCount/bg/icon");
+            var dialog = EngineHost.FindPath(Adv).transform.Cast<Transform>().Last(t => t.gameObject.activeSelf && t.Cast<Transform>().Any(c => c.name == "Label_info"));
+            Assert.StartsWith("今日可购买冒险1次，第1次购买花费50钻石", dialog.name);
+            Commands.Run("click " + Adv + dialog.name + "/btns/btn_ok");
+            lock (w) Assert.Equal((1, 1, 250), (me.Stage.AdventureLeft, me.Stage.AdventureBought, me.SysJewel));
+            Assert.Contains("value label=\"1/4\"", Commands.Run("show " + Adv + "ResourcesBar"));
+        });
+    }
+
     /// <summary>With the day's adventure attempts used up the server refuses the fight: no battle, nothing taken.</summary>
     [Fact]
     public void AdventureWithoutAttemptsIsRefused()

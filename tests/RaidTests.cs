@@ -99,6 +99,7 @@ public class RaidTests
     public void Scratch()
     {
         if (Environment.GetEnvironmentVariable("SCRATCH14") == null) return;
+        new RaidTests().RaidBossFightFromRoomToAward();
         var log = new System.IO.StreamWriter("/tmp/job14/test.txt") { AutoFlush = true };
         Console.SetOut(log);
         GuildTests.Play("ally0001", (w, me) =>

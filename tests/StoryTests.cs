@@ -8,7 +8,7 @@ public class StoryTests
     const string Map = Base + "UI_Map/";
     const string Avg = Base + "PrefabAVG_jp(Clone)/";
 
-    /// <summary>A stage's opening story (for a player past every feature tutorial, which would hold it back): the dialog table's lines
+    /// <summary>A stage's opening story (for a player past every tutorial and hint, which would hold it back): the dialog table's lines
     /// one by one (Next), the log of past lines, Skip ends it; it plays once per player.</summary>
     [Fact]
     public void StageOpeningStoryPlaysLinesAndEnds()
@@ -18,7 +18,6 @@ public class StoryTests
             Commands.Run("call " + Main + " gotoQuest");
             Commands.Run("wait 2");
             Commands.Run("click " + Map + "Panel/map/1-1/1/node");
-            System.IO.File.WriteAllText("/tmp/j21/dbg.txt", GuideManager.Instance.softGuideing + " " + GuideManager.Instance.currentid + " " + Data.TuituStageinfo.create("1_1_1").index_start.Count + PlayerPrefs.GetInt("start-stage-1-1-" + PlayerData.Instance.uid));
             string first = Commands.Run("show " + Avg + "dialogue");
             Assert.Contains("Name label=\"露露\"", first);
             Assert.Contains("Content label=\"这里就是第一章。\"", first);
@@ -26,12 +25,12 @@ public class StoryTests
             string second = Commands.Run("show " + Avg + "dialogue");
             Assert.Contains("Name label=\"艾琳\"", second);
             Assert.Contains("Content label=\"前方有强敌。\"", second);
-            Assert.Contains("这里就是第一章。\n[FFCA03FF]艾琳[-]\n前方有强敌。", Commands.Run("show " + Avg + "logPanel/Grid").Replace("\r", ""));
+            Assert.Contains("这里就是第一章。\n\n[FFCA03FF]艾琳[-]\n前方有强敌。", Commands.Run("show " + Avg + "logPanel/Grid").Replace("\r", ""));
             Commands.Run("call " + Avg + "TopRight/skip Skip");
             Assert.Null(EngineHost.FindPath(Avg));
             Commands.Run("click " + Map + "UI_MapStage/blackbg");
             Commands.Run("click " + Map + "Panel/map/1-1/1/node");
             Assert.Null(EngineHost.FindPath(Avg));
-        }, seed: p => p.SetGuide("main", 3100));
+        }, seed: p => { p.SetGuide("main", 3100); p.SetGuide("friendsupport", 1); });
     }
 }

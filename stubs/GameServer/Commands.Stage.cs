@@ -103,10 +103,23 @@ namespace GameServer
             {
                 var p = r.Player; var row = StageRow(r.Int("mapid"), r.Int("type"), r.Int("stageid"));
                 if (Left(p, row, Key(r)) > 0) throw new ServerError(BadRequest, "Attempts left");
+                if (r.Int("type") == 4) return BuyAdventure(p);
                 if (p.SysJewel + p.UserJewel < TimesPrice) throw new ServerError(NoJewel, "str_10078");
                 TakeJewel(p, TimesPrice);
                 Rec(p, Key(r)).Bought += (int)row["times"];
                 return new { lefttms = Left(p, row, Key(r)) };
+            }
+
+            /// <summary>One more adventure attempt, up to the VIP level's "map_adventure" purchases a day, priced by their count.</summary>
+            static object BuyAdventure(Player p)
+            {
+                var costs = (JArray)Heroes.Row("vip_cost_info", "map_adventure")["cost"];
+                int price = (int)costs[Math.Min(p.Stage.AdventureBought, costs.Count - 1)];
+                if (p.Stage.AdventureBought >= ((int?)Heroes.Row("vip", p.Vip)?["count"]?["map_adventure"] ?? 0)) throw new ServerError(BadRequest, "str_10166");
+                if (p.SysJewel + p.UserJewel < price) throw new ServerError(NoJewel, "str_10078");
+                TakeJewel(p, price);
+                p.Stage.AdventureLeft++; p.Stage.AdventureBought++;
+                return new { lefttms = p.Stage.AdventureLeft };
             }
 
             static void Use(Player p, JObject row, StageState.Record rec)
