@@ -26,7 +26,13 @@ public class RaidTests
     /// <summary>Opens the raid boss screen from the guild screen once its socket is signed in, and waits for the lobby.</summary>
     static void OpenBoss()
     {
-        Commands.Run("call " + Guild + " OnGuildRaidBoss");
+        // The screen opens once the guild screen's raid socket is signed in; before that it only tips.
+        for (int i = 0; i < 50 && !EngineHost.FindPath(Guild + "/GuildRaidBoss").activeSelf; i++)
+        {
+            Commands.Run("call " + Guild + " OnGuildRaidBoss");
+            Thread.Sleep(100);
+            Commands.Run("wait 0.2");
+        }
         Assert.Contains("Title label=\"魔龙巢穴\"", Until(Boss + "Left", "魔龙巢穴"));
     }
 
@@ -89,8 +95,7 @@ public class RaidTests
             Commands.Run("click " + Boss + "PopupPanel/Panel/Create");
             Until(Boss + "Right_b", "Ally");
             Commands.Run("call " + Boss + " leaveRoom");
-            Assert.True(EngineHost.FindPath(Guild + "/GuildRaidBoss/Right_a").activeSelf);
-            Thread.Sleep(300);
+            Assert.Contains("Right_a", Until(Guild + "/GuildRaidBoss", "Right_a"));
             lock (w) Assert.Empty(w.RaidRooms);
         });
     }
@@ -99,7 +104,6 @@ public class RaidTests
     public void Scratch()
     {
         if (Environment.GetEnvironmentVariable("SCRATCH14") == null) return;
-        new RaidTests().RaidBossFightFromRoomToAward();
         var log = new System.IO.StreamWriter("/tmp/job14/test.txt") { AutoFlush = true };
         Console.SetOut(log);
         GuildTests.Play("ally0001", (w, me) =>

@@ -101,6 +101,25 @@ public class StageTests
         });
     }
 
+    /// <summary>friend_usefriendcaptain: a friend's captain picked on the team's friends tab is registered, then the fight starts.</summary>
+    [Fact]
+    public void FriendCaptainJoinsFight()
+    {
+        Play(null, (w, me) =>
+        {
+            const string Team = Map + "UI_MapStage/UI_Formation/";
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Commands.Run("call " + Map + "UI_MapStage OnChangeTeam");
+            Commands.Run("call " + Team + "Toggle_1 CardListTabChange");
+            Commands.Run("click " + Team + "Buttom/Container/Scroll View/WrapContent/50401");
+            Assert.Contains("Label_5 label=\"Ally\"", Commands.Run("show " + Team + "Buttom"));
+            Commands.Run("call " + Team + " HideSelf");
+            Commands.Run("call " + Stage + "btn_2 onChallengeStage");
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+            lock (w) Assert.Equal(new[] { GameServer.Commands.MailFriends.Captain(w.Players.Find(o => o.Name == "Ally")).heroid }, me.Stage.UsedFriendHeroes);
+        });
+    }
+
     /// <summary>The diamonds for new attempts are checked before asking: with too few, a tip and nothing bought.</summary>
     [Fact]
     public void BuyingAttemptsWithoutDiamondsIsRefused()

@@ -33,4 +33,22 @@ public class StoryTests
             Assert.Null(EngineHost.FindPath(Avg));
         }, seed: p => { p.SetGuide("main", 3100); p.SetGuide("friendsupport", 1); });
     }
+
+    /// <summary>A new player (guide 10) goes from loading into the first battle "0_1_1", whose opening story plays its lines; its end lets the battle run.</summary>
+    [Fact]
+    public void NewPlayerTutorialStartsFirstBattleAfterItsStory()
+    {
+        Play("newhero21", (w, me) =>
+        {
+            const string Story = "UI Root/PrefabAVG_jp(Clone)/";
+            Assert.Contains("Content label=\"醒醒，玩家" + me.Uid + "！敌人来了。\"", Commands.Run("show " + Story + "dialogue"));
+            for (int i = 0; i < 6; i++) Commands.Run("call " + Story + "bg Next");
+            Assert.Contains("Content label=\"上吧！\"", Commands.Run("show " + Story + "dialogue"));
+            Assert.False(BattleSceneController.Instance.enabled);
+            Commands.Run("call " + Story + "bg Next");
+            Assert.Null(EngineHost.FindPath(Story));
+            Assert.True(BattleSceneController.Instance.enabled);
+            lock (w) Assert.Equal(("0_1_1", 10), (me.Stage.Fighting?.Key, me.Guide("main")));
+        }, before: w => w.NewPlayerGuide = 10, newAccount: true, scene: "SceneBattle");
+    }
 }

@@ -14,10 +14,11 @@ internal static class TestGame
     /// <summary>
     /// Starts a fresh stand-in, runs before on its world, starts the game and reaches the main city as account, then runs the job
     /// with the account's player. The account is one of the world's (password pass1234), or with newAccount a new one it
-    /// registers (password secret99), whose player starts past the tutorial. seed runs on a world account's player before the game starts.
+    /// registers (password secret99), whose player starts past the tutorial (unless before sets the world's first guide step), and
+    /// reaches scene. seed runs on a world account's player before the game starts.
     /// </summary>
     internal static void Play(string account, Action<GameServer.World, GameServer.Player> job, Action<GameServer.World> before = null,
-        bool newAccount = false, Action<GameServer.Player> seed = null)
+        bool newAccount = false, Action<GameServer.Player> seed = null, string scene = "Main")
     {
         var server = GameServer.GameServerHost.Start(0);
         try
@@ -51,7 +52,7 @@ internal static class TestGame
             Commands.Run("click " + Login + "listPanel/black");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
+            Assert.Equal(scene, EngineHost.ActiveScene);
             GameServer.Player me;
             lock (server.World) me = PlayerOf(server.World, account);
             job(server.World, me);

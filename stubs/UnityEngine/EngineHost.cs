@@ -152,9 +152,10 @@ namespace UnityEngine
         {
             if (t.go.name != Bare(parts[i], out _)) return null;
             if (i == parts.Length - 1) return t;
-            // "NAME#N" is the N-th (from 0) of the siblings named NAME; of same-named ones, active objects are tried first.
+            // "NAME#N" is the N-th (from 0) of the siblings named NAME; of same-named ones, those shown
+            // (active, and not a slot whose children are all hidden) are tried first.
             string next = Bare(parts[i + 1], out int nth);
-            foreach (var c in t.children.Where(c => nth < 0 || c.go.name == next).Skip(Math.Max(nth, 0)).Take(nth < 0 ? int.MaxValue : 1).OrderBy(c => !c.go.activeSelf).ToArray())
+            foreach (var c in t.children.Where(c => nth < 0 || c.go.name == next).Skip(Math.Max(nth, 0)).Take(nth < 0 ? int.MaxValue : 1).OrderBy(c => !c.go.activeSelf || c.children.Count > 0 && c.children.All(k => !k.go.activeSelf)).ToArray())
             {
                 var r = Walk(c, parts, i + 1);
                 if (r != null) return r;
