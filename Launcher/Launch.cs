@@ -47,6 +47,11 @@ public static class Launch
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/0", new[] { typeof(UIWidget) } },
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/1", new[] { typeof(UIWidget) } },
+        // The library's story replay: its chapter list and a chapter's stage list, a row each.
+        { "UI/UI_Library:Library/Story/Maps/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "UI/UI_Library:Library/Story/Maps/WrapContent/0", new[] { typeof(UIWidget) } },
+        { "UI/UI_Library:Library/Story/popup_1/Stages/WrapContent", new[] { typeof(MyWrapContent) } },
+        { "UI/UI_Library:Library/Story/popup_1/Stages/WrapContent/0", new[] { typeof(UIWidget) } },
         { "c/UI_CardDraw", new[] { typeof(CardDrawPanel) } },
         { "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/ResourcesBar", new[] { typeof(ResourcesController) } },
         // The draw screen's animation (a placeholder's lookup finds it as the screen's child), with its animation events.
@@ -132,6 +137,9 @@ public static class Launch
         { "UI/UI_Adventure:container/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Adventure:ResourcesBar", new[] { typeof(ResourcesController) } },
         { "UI/UI_AdventureGold", new[] { typeof(GoldAdventure) } },
+        { "UI/UI_DevilChallenge", new[] { typeof(DevilPanel) } },
+        // The SuLa screen.
+        { "UI/UI_SuLa", new[] { typeof(SuLaPanel) } },
     };
 
     /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
@@ -182,6 +190,8 @@ public static class Launch
         "UI/UI_AdventureGold:objs_entry/0", "UI/UI_AdventureGold:objs_entry/1", "UI/UI_AdventureGold:AdventurePopup/grid_formation/0",
         "UI/UI_AdventureGold:AdventurePopup/grid_formation/1", "UI/UI_AdventureGold:AdventurePopup/grid_formation/2", "UI/UI_AdventureGold:AdventurePopup/grid_formation/3",
         "UI/UI_AdventureGold:AdventurePopup/grid_award/0", "UI/UI_AdventureGold:AdventurePopup/grid_award/1",
+        // The world boss's team slots.
+        "UI/UI_DevilChallenge:Right/team/0", "UI/UI_DevilChallenge:Right/team/1", "UI/UI_DevilChallenge:Right/team/2", "UI/UI_DevilChallenge:Right/team/3",
         "UI/UI_Adventure:AdventurePopup/Team/0", "UI/UI_Adventure:AdventurePopup/Team/1", "UI/UI_Adventure:AdventurePopup/Team/2", "UI/UI_Adventure:AdventurePopup/Team/3",
     };
 

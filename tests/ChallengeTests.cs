@@ -153,4 +153,31 @@ public class ChallengeTests
             lock (w) Assert.Equal((gold, null), (me.Gold, me.GoldAdventure.Fighting));
         });
     }
+
+    const string Devil = Base + "UI_DevilChallenge/";
+
+    /// <summary>demon_open/demon_rank, the team picked (formation_save sn 100), demon_battle → the WorldBoss battle → demon_result posted on the next open: the damage taken from the boss, ranked.</summary>
+    [Fact]
+    public void WorldBossFightIsPostedAndRanked() => TestGame.Play("tester01", (w, me) =>
+    {
+        Commands.Run("call " + Base + "MainUIPanel OnRaidBoss");
+        Commands.Run("wait 2");
+        Assert.Contains("Title label=\"上古魔神\"", Commands.Run("show " + Devil + "Left"));
+        Commands.Run("click " + Devil + "Right/btn_2");
+        Commands.Run("click " + Devil + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50401");
+        Commands.Run("call " + Devil + "UI_Formation HideSelf");
+        Commands.Run("click " + Devil + "Right/btn_3");
+        Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+        Commands.Run("wait 60");
+        Assert.Equal("Main", EngineHost.ActiveScene);
+        string result = Commands.Run("show " + Devil + "PopupClear");
+        lock (w)
+        {
+            Assert.Equal("50401", me.FormationHeroes(100).Single().card_key);
+            long dealt = w.Demon.Records[me.Id].Dps;
+            Assert.True(dealt > 0);
+            Assert.Equal(w.Demon.Blood - dealt, w.Demon.LeftBlood);
+            Assert.Contains("point label=\"" + dealt + "\"", result);
+        }
+    });
 }

@@ -111,6 +111,7 @@ public class RaidTests
             foreach (var line in System.IO.File.ReadAllLines("/tmp/job14/scratch.txt"))
             {
                 Console.WriteLine("> " + line);
+                if (line.StartsWith("mv ")) { var sv = EngineHost.FindPath(line.Substring(3)); Console.WriteLine(sv.GetComponent<UIScrollView>().movement + " " + string.Join(",", sv.transform.Find("WrapContent").Cast<Transform>().Select(t => t.name + "@" + t.localPosition))); continue; }
                 if (line.StartsWith("until ")) { Console.WriteLine(Until(line.Split('|')[0].Substring(6), line.Split('|')[1], 600)); continue; }
                 Console.WriteLine(Commands.Run(line));
             }

@@ -199,6 +199,8 @@ namespace GameServer
             ["pve_fightingresult"] = Stage.FightingResult, ["pve_sweeping"] = Stage.Sweeping, ["pve_openbox"] = Stage.OpenBox, ["pve_rank"] = Stage.Rank,
             ["friend_usefriendcaptain"] = Stage.UseFriendCaptain,
             ["goldendungeon_show"] = Challenge.GoldShow, ["goldendungeon_battle"] = Challenge.GoldBattle, ["goldendungeon_result"] = Challenge.GoldResult,
+            ["demon_open"] = Demon.Open, ["demon_rank"] = Demon.Rank, ["demon_rankbase"] = Demon.RankBase, ["demon_battle"] = Demon.Battle, ["demon_result"] = Demon.Result,
+            ["sula_open"] = Sula.Open, ["sula_formation"] = Sula.Formation, ["sula_fighting"] = Sula.Fighting, ["sula_fightingresult"] = Sula.FightingResult,
             ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward, ["active_getconditionsum"] = Events.ConditionSum, ["active_getsome"] = Events.GetSome,
             ["overflow_getbox"] = Events.OverflowBox, ["spring_getbox"] = Events.SpringBox,
             ["question_start"] = Events.QuizStart, ["question_result"] = Events.QuizResult, ["question_rank"] = Events.QuizRank,

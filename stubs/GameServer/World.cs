@@ -81,6 +81,7 @@ namespace GameServer
         public readonly TowerState Tower = new TowerState();
         public readonly PvpState Pvp = new PvpState();
         public readonly GoldAdventureState GoldAdventure = new GoldAdventureState();
+        public readonly SulaState Sula = new SulaState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();
@@ -165,6 +166,8 @@ namespace GameServer
         public readonly List<RaidRoom> RaidRooms = new List<RaidRoom>();
         public int NextRaidRoom = 1;
         public readonly List<ActiveInfo> Actives = new List<ActiveInfo>();
+        /// <summary>The world boss that all players fight.</summary>
+        public readonly DemonState Demon = new DemonState();
         public readonly List<ActiveConditionText> ConditionTexts = new List<ActiveConditionText>();
         public readonly List<ChatMsgInfo> WorldChat = new List<ChatMsgInfo>();
         public readonly Dictionary<int, List<ChatMsgInfo>> GuildChat = new Dictionary<int, List<ChatMsgInfo>>();
