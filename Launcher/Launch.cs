@@ -138,6 +138,7 @@ public static class Launch
         { "UI/UI_Adventure:ResourcesBar", new[] { typeof(ResourcesController) } },
         { "UI/UI_AdventureGold", new[] { typeof(GoldAdventure) } },
         { "UI/UI_DevilChallenge", new[] { typeof(DevilPanel) } },
+        { "UI/Devil/PopupClear:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         // The SuLa screen.
         { "UI/UI_SuLa", new[] { typeof(SuLaPanel) } },
     };
@@ -191,6 +192,7 @@ public static class Launch
         "UI/UI_AdventureGold:AdventurePopup/grid_formation/1", "UI/UI_AdventureGold:AdventurePopup/grid_formation/2", "UI/UI_AdventureGold:AdventurePopup/grid_formation/3",
         "UI/UI_AdventureGold:AdventurePopup/grid_award/0", "UI/UI_AdventureGold:AdventurePopup/grid_award/1",
         // The world boss's team slots.
+        "UI/Devil/PopupClear:Scroll View/wrap/item0", "UI/Devil/PopupClear:Scroll View/wrap/item1", "UI/UI_DevilChallenge:Left",
         "UI/UI_DevilChallenge:Right/team/0", "UI/UI_DevilChallenge:Right/team/1", "UI/UI_DevilChallenge:Right/team/2", "UI/UI_DevilChallenge:Right/team/3",
         "UI/UI_Adventure:AdventurePopup/Team/0", "UI/UI_Adventure:AdventurePopup/Team/1", "UI/UI_Adventure:AdventurePopup/Team/2", "UI/UI_Adventure:AdventurePopup/Team/3",
     };
@@ -257,7 +259,7 @@ public static class Launch
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
             "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View",
-            "UI/UI_Adventure:container/Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View" })
+            "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
         // the rankings' tabs (named after the page they show, the first on) tell the screen they changed.
@@ -293,6 +295,8 @@ public static class Launch
             EngineHost.MarkPlaceholder(guild.transform.Find(raid).gameObject);
             guild.transform.Find(raid).gameObject.SetActive(false);
         }
+        // The raid room list's clip shows its six rows from the top.
+        guild.transform.Find("GuildRaidBoss/Right_a/Scroll View").GetComponent<UIPanel>().baseClipRegion = new Vector4(0, -250, 400, 600);
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
         // The bag's tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
         var bag = (GameObject)Resources.Load("UI/UI_Inventory");
@@ -356,6 +360,10 @@ public static class Launch
         adventure.GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.LeftCount, ResType.Gold, ResType.Diamond };
         adventure.GetComponentInChildren<ResourcesController>(true).parent = ResourcesController.PanelType.Adventure;
         ((GameObject)Resources.Load("UI/UI_AdventureGold")).transform.Find("AdventurePopup").gameObject.SetActive(false);
+        // The world boss screen holds its two sides; its popups and team window are loaded when first asked for.
+        var devil = (GameObject)Resources.Load("UI/UI_DevilChallenge");
+        EngineHost.MarkPlain(devil);
+        foreach (var side in new[] { "Left", "Right" }) EngineHost.MarkPlaceholder(devil.transform.Find(side).gameObject);
         // The draw animation's ten card slots.
         var drawAni = ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find("DrawAni").GetComponent<DrawAni>();
         for (int i = 0; i < 10; i++) drawAni.card10.Add(drawAni.transform.Find("card10/" + i).gameObject);

@@ -171,6 +171,7 @@ public class ChallengeTests
         Commands.Run("wait 60");
         Assert.Equal("Main", EngineHost.ActiveScene);
         string result = Commands.Run("show " + Devil + "PopupClear");
+        foreach (Transform c in EngineHost.FindPath(Devil + "PopupClear").transform) Console.WriteLine("DBG " + c.name + " " + c.gameObject.activeSelf + " " + string.Join(",", c.GetComponents<Component>().Select(x => x.GetType().Name)) + " " + c.childCount);
         lock (w)
         {
             Assert.Equal("50401", me.FormationHeroes(100).Single().card_key);

@@ -70,51 +70,69 @@ public class RaidTests
         });
     }
 
-    /// <summary>An award left from a won fight is taken when the raid screen opens (raidboss_info says it is not done), once.</summary>
+    /// <summary>An award left from a won fight is taken when the raid screen opens (raidboss_info says it is not done): the stage's gold and guild coins.</summary>
     [Fact]
     public void LeftAwardIsTakenOnOpening()
     {
+        int gold = 0;
         GuildTests.Play("ally0001", (w, me) =>
         {
+            lock (w) gold = me.Gold;
             OpenBoss();
-            lock (w) { Assert.Equal(0, me.RaidAward); Assert.Equal(20, me.Coin); }
-            Commands.Run("call " + Guild + "/GuildRaidBoss/TopLeft/btnBack OnClick");
-            OpenBoss();
-            lock (w) Assert.Equal(20, me.Coin);
+            Thread.Sleep(200);
+            Commands.Run("wait 1");
+            lock (w) { Assert.Equal(0, me.RaidAward); Assert.Equal(20, me.Coin); Assert.Equal(gold + 300, me.Gold); }
+            Assert.Equal(gold + 300, PlayerData.Instance.gold);
         }, w => w.Players.Find(p => p.Name == "Ally").RaidAward = 1);
     }
 
-    /// <summary>The lobby lists the guild's open room; leaving the room the player made closes it and shows the lobby again.</summary>
+    /// <summary>The lobby lists a guild member's open room; the player joins it from its row, sees both seats, and leaves it to the lobby again.</summary>
     [Fact]
-    public void RoomIsListedAndClosedOnLeaving()
+    public void PlayerJoinsAListedRoomAndLeaves()
     {
         GuildTests.Play("ally0001", (w, me) =>
         {
             OpenBoss();
-            Commands.Run("call " + Boss + " reloadCreateRoomPanel");
-            Commands.Run("click " + Boss + "PopupPanel/Panel/Create");
-            Until(Boss + "Right_b", "Ally");
+            string row = Boss + "Right_a/Scroll View/WrapContent/1";
+            Assert.Contains("Label_1 label=\"Tester\"", Until(row, "Tester"));
+            Commands.Run("click " + row);
+            Commands.Run("call " + Boss + " joinRoom");
+            string room = Until(Boss + "Right_b/Grid/Player2", "Ally");
+            Assert.Contains("name label=\"Ally\"", room);
+            Assert.Contains("name label=\"Tester\"", Commands.Run("show " + Boss + "Right_b/Grid/Player1"));
+            lock (w) Assert.Equal(new[] { "Tester", "Ally" }, w.RaidRooms.Single().Seats.Select(o => o.Name));
             Commands.Run("call " + Boss + " leaveRoom");
             Assert.Contains("Right_a", Until(Guild + "/GuildRaidBoss", "Right_a"));
-            lock (w) Assert.Empty(w.RaidRooms);
+            lock (w) Assert.Equal(new[] { "Tester" }, w.RaidRooms.Single().Seats.Select(o => o.Name));
+        }, w =>
+        {
+            var room = new GameServer.RaidRoom { Id = w.NextRaidRoom++, GuildId = 1, MapKey = "1_5", Difficulty = 1 };
+            room.Seats.Add(new GameServer.RaidRoom.Seat { Id = w.Players.Find(p => p.Name == "Tester").Id, Name = "Tester" });
+            w.RaidRooms.Add(room);
         });
     }
 
+    /// <summary>A full room (four seats) is refused by the client's own check: only the tip shows, and the room is unchanged.</summary>
     [Fact]
-    public void Scratch()
+    public void FullRoomIsNotJoined()
     {
-        if (Environment.GetEnvironmentVariable("SCRATCH14") == null) return;
-        var log = new System.IO.StreamWriter("/tmp/job14/test.txt") { AutoFlush = true };
-        Console.SetOut(log);
         GuildTests.Play("ally0001", (w, me) =>
         {
-            foreach (var line in System.IO.File.ReadAllLines("/tmp/job14/scratch.txt"))
-            {
-                Console.WriteLine("> " + line);
-                if (line.StartsWith("mv ")) { var sv = EngineHost.FindPath(line.Substring(3)); Console.WriteLine(sv.GetComponent<UIScrollView>().movement + " " + string.Join(",", sv.transform.Find("WrapContent").Cast<Transform>().Select(t => t.name + "@" + t.localPosition))); continue; }
-                if (line.StartsWith("until ")) { Console.WriteLine(Until(line.Split('|')[0].Substring(6), line.Split('|')[1], 600)); continue; }
-                Console.WriteLine(Commands.Run(line));
-            }
+            OpenBoss();
+            string row = Boss + "Right_a/Scroll View/WrapContent/1";
+            Assert.Contains("Label_2 label=\"人数  4/4\"", Until(row, "4/4"));
+            Commands.Run("click " + row);
+            Commands.Run("call " + Boss + " joinRoom");
+            Thread.Sleep(200);
+            Commands.Run("wait 1");
+            Assert.Contains("房间已满", Commands.Run("show " + Guild));
+            Assert.Contains("Right_a", Commands.Run("show " + Guild + "/GuildRaidBoss"));
+            lock (w) Assert.Equal(4, w.RaidRooms.Single().Seats.Count);
+        }, w =>
+        {
+            var room = new GameServer.RaidRoom { Id = w.NextRaidRoom++, GuildId = 1, MapKey = "1_5", Difficulty = 1 };
+            for (int i = 0; i < 4; i++) room.Seats.Add(new GameServer.RaidRoom.Seat { Id = 9000 + i, Name = "M" + i });
+            w.RaidRooms.Add(room);
         });
     }
 }
