@@ -15,6 +15,8 @@ public static class Launch
     static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
     {
         { "c/LoginController330", new[] { typeof(LoginController330), typeof(ServerListPanel), typeof(GameStartController) } },
+        { "c/SDKLogin", new[] { typeof(SDKLogin), typeof(ServerListPanel), typeof(GameStartController) } },
+        { "c/SDKLoginJp", new[] { typeof(SDKLoginJp), typeof(ServerListPanel), typeof(GameStartController) } },
         { "UI/MainCity/MainUIPanel", new[] { typeof(MainCityPanel), typeof(MainCityUI) } },
         { "UI/MainCity/MainUIPanel:ScrollNotice", new[] { typeof(ScrollNoticeController) } },
         { "UI/MainCity/MainUIPanel:TopRight/ResourcesBar", new[] { typeof(ResourcesController) } },
@@ -138,7 +140,9 @@ public static class Launch
         { "UI/UI_Adventure:ResourcesBar", new[] { typeof(ResourcesController) } },
         { "UI/UI_AdventureGold", new[] { typeof(GoldAdventure) } },
         { "UI/UI_DevilChallenge", new[] { typeof(DevilPanel) } },
+        // The world boss's score list and damage ranking.
         { "UI/Devil/PopupClear:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/Devil/PopupRank:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         // The SuLa screen.
         { "UI/UI_SuLa", new[] { typeof(SuLaPanel) } },
     };
@@ -193,6 +197,7 @@ public static class Launch
         "UI/UI_AdventureGold:AdventurePopup/grid_award/0", "UI/UI_AdventureGold:AdventurePopup/grid_award/1",
         // The world boss's team slots.
         "UI/Devil/PopupClear:Scroll View/wrap/item0", "UI/Devil/PopupClear:Scroll View/wrap/item1", "UI/UI_DevilChallenge:Left",
+        "UI/Devil/PopupRank:Scroll View/wrap/item0", "UI/Devil/PopupRank:Scroll View/wrap/item1",
         "UI/UI_DevilChallenge:Right/team/0", "UI/UI_DevilChallenge:Right/team/1", "UI/UI_DevilChallenge:Right/team/2", "UI/UI_DevilChallenge:Right/team/3",
         "UI/UI_Adventure:AdventurePopup/Team/0", "UI/UI_Adventure:AdventurePopup/Team/1", "UI/UI_Adventure:AdventurePopup/Team/2", "UI/UI_Adventure:AdventurePopup/Team/3",
     };
@@ -250,16 +255,17 @@ public static class Launch
             foreach (var type in prefab.Value)
                 (parts.Length > 1 ? asset.transform.Find(parts[1]).gameObject : asset).AddComponent(type);
         }
-        // The server list's page tabs and server lines run downwards.
-        foreach (var list in new[] { "listPanel/Scroll View_2", "listPanel/scroll" })
-            ((GameObject)Resources.Load("c/LoginController330")).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        // The server list's page tabs and server lines run downwards (on each login screen that GameConfig can name).
+        foreach (var login in new[] { "c/LoginController330", "c/SDKLogin", "c/SDKLoginJp" })
+            foreach (var list in new[] { "listPanel/Scroll View_2", "listPanel/scroll" })
+                ((GameObject)Resources.Load(login)).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
         // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows, the bag's rows and the raid rooms run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
             "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View",
-            "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View" })
+            "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "UI/Devil/PopupRank:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
         // the rankings' tabs (named after the page they show, the first on) tell the screen they changed.

@@ -156,7 +156,7 @@ public class ChallengeTests
 
     const string Devil = Base + "UI_DevilChallenge/";
 
-    /// <summary>demon_open/demon_rank, the team picked (formation_save sn 100), demon_battle → the WorldBoss battle → demon_result posted on the next open: the damage taken from the boss, ranked.</summary>
+    /// <summary>demon_open/demon_rank, the team picked (formation_save sn 100), demon_battle → the WorldBoss battle → demon_result posted on the next open: the damage taken from the boss, ranked (demon_rankbase).</summary>
     [Fact]
     public void WorldBossFightIsPostedAndRanked() => TestGame.Play("tester01", (w, me) =>
     {
@@ -171,14 +171,17 @@ public class ChallengeTests
         Commands.Run("wait 60");
         Assert.Equal("Main", EngineHost.ActiveScene);
         string result = Commands.Run("show " + Devil + "PopupClear");
-        foreach (Transform c in EngineHost.FindPath(Devil + "PopupClear").transform) Console.WriteLine("DBG " + c.name + " " + c.gameObject.activeSelf + " " + string.Join(",", c.GetComponents<Component>().Select(x => x.GetType().Name)) + " " + c.childCount);
         lock (w)
         {
             Assert.Equal("50401", me.FormationHeroes(100).Single().card_key);
             long dealt = w.Demon.Records[me.Id].Dps;
             Assert.True(dealt > 0);
             Assert.Equal(w.Demon.Blood - dealt, w.Demon.LeftBlood);
-            Assert.Contains("point label=\"" + dealt + "\"", result);
+            Assert.Contains("info_3\n    point label=\"" + dealt + "\"", result);
         }
+        Assert.Contains("item0\n        name label=\"见习剑士\"", result);
+        Commands.Run("click " + Devil + "Right/btn_1");
+        Commands.Run("click " + Devil + "PopupRank/Scroll View/wrap/item0");
+        Assert.Contains("damage_2 label=\"" + w.Demon.Records[me.Id].MaxDps + "\"", Commands.Run("show " + Devil + "PopupTeam"));
     });
 }

@@ -27,13 +27,14 @@ public class RaidTests
     static void OpenBoss()
     {
         // The screen opens once the guild screen's raid socket is signed in; before that it only tips.
-        for (int i = 0; i < 50 && !EngineHost.FindPath(Guild + "/GuildRaidBoss").activeSelf; i++)
+        for (int i = 0; i < 100 && !Commands.Run("show " + Boss + "Left").Contains("魔龙巢穴"); i++)
         {
-            Commands.Run("call " + Guild + " OnGuildRaidBoss");
+            if (!EngineHost.FindPath(Guild + "/GuildRaidBoss").activeSelf) Commands.Run("call " + Guild + " OnGuildRaidBoss");
+            else if (i % 20 == 19) Commands.Run("call " + Boss + " enterRaidBoss");
             Thread.Sleep(100);
             Commands.Run("wait 0.2");
         }
-        Assert.Contains("Title label=\"魔龙巢穴\"", Until(Boss + "Left", "魔龙巢穴"));
+        Assert.Contains("Title label=\"魔龙巢穴\"", Commands.Run("show " + Boss + "Left"));
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace UnityEngine
         }
 
         // Pay answers failure (errcode 12), product queries fail, a sign-in request (login) answers with
-        // the uid it was given, logout answers done (errcode 9), share answers shared (errcode 200);
+        // the uid it was given (a fixed one when given none, as the SDK then signs in its own user), logout answers done (errcode 9), share answers shared (errcode 200);
         // runOnUiThread runs its runnable at once; anything else prints one line.
         public void Call(string methodName, params object[] args)
         {
@@ -42,7 +42,7 @@ namespace UnityEngine
                 case "login":
                     // The game reporting its own account login (the uid it already holds) is no sign-in request.
                     if (arg.Length > 0 && arg == PlayerData.Instance.uid) goto default;
-                    Answer("onLoginResult", JsonConvert.SerializeObject(new { errcode = 4, result = new { uid = arg, uname = arg } }));
+                    Answer("onLoginResult", JsonConvert.SerializeObject(new { errcode = 4, result = new { uid = arg.Length > 0 ? arg : "sdkuser", uname = arg.Length > 0 ? arg : "sdkuser" } }));
                     break;
                 default:
                     Debug.Log("AndroidJavaObject " + className + "." + methodName + "(" + arg + "): no device");
