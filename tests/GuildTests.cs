@@ -277,12 +277,13 @@ public class GuildTests
         }, w => TestGame.Named(w, "Ally").Coin = 150);
     }
 
-    /// <summary>Runs a second at a time until the text shows under path (socket pushes arrive on their own thread), at most ten.</summary>
+    /// <summary>Runs a second at a time until the text shows under path (socket pushes arrive on their own thread, in real time), at most twenty.</summary>
     static string Until(string path, string text)
     {
         string shown = Commands.Run("show " + path);
-        for (int i = 0; i < 10 && !shown.Contains(text); i++)
+        for (int i = 0; i < 20 && !shown.Contains(text); i++)
         {
+            System.Threading.Thread.Sleep(100);
             Commands.Run("wait 1");
             shown = Commands.Run("show " + path);
         }
