@@ -296,7 +296,7 @@ public class GuildTests
     {
         Play("tester01", (w, me) =>
         {
-            Assert.Contains("talkLabel label=\"Hello world\"", Commands.Run("show " + Chat + "/Panel"));
+            Assert.Contains("talkLabel label=\"Hello world\"", Until(Chat + "/Panel", "Hello world"));
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn Hi all");
             Commands.Run("call " + Chat + " sendMsg");
             Assert.Contains("talkLabel label=\"Hi all\"", Until(Chat + "/Panel", "Hi all"));
@@ -320,6 +320,7 @@ public class GuildTests
     {
         Play("tester01", (w, me) =>
         {
+            Until(Chat + "/Panel", "Hello world"); // the server's length limit comes with the chat's history
             string text = new string('x', 51);
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn " + text);
             Commands.Run("call " + Chat + " sendMsg");
