@@ -8,10 +8,10 @@ public static class Launch
 {
     public const string FirstScene = "Splash";
 
-    /// <summary>The game's own components on the prefabs (or "PREFAB:CHILD") whose code expects them (Unity keeps them in the prefab asset).</summary>
     /// <summary>The card draw's exchange page, which the draw panel looks up under itself (hidden until the page is shown).</summary>
     const string Exchange = "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/ExchangePanel";
 
+    /// <summary>The game's own components on the prefabs (or "PREFAB:CHILD") whose code expects them (Unity keeps them in the prefab asset).</summary>
     static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
     {
         { "c/LoginController330", new[] { typeof(LoginController330), typeof(ServerListPanel), typeof(GameStartController) } },
