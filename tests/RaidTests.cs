@@ -29,7 +29,8 @@ public class RaidTests
         // The screen opens once the guild screen's raid socket is signed in; before that it only tips.
         for (int i = 0; i < 100 && !Commands.Run("show " + Boss + "Left").Contains("魔龙巢穴"); i++)
         {
-            if (!EngineHost.FindPath(Guild + "/GuildRaidBoss").activeSelf) Commands.Run("call " + Guild + " OnGuildRaidBoss");
+            var boss = EngineHost.FindPath(Guild + "/GuildRaidBoss");
+            if (boss == null || !boss.activeSelf) Commands.Run("call " + Guild + " OnGuildRaidBoss");
             else if (i % 20 == 19) Commands.Run("call " + Boss + " enterRaidBoss");
             Thread.Sleep(100);
             Commands.Run("wait 0.2");

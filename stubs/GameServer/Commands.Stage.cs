@@ -54,6 +54,13 @@ namespace GameServer
                 return 0;
             }
 
+            /// <summary>Extendinfo.tuitu, as PlayerData reads it: "map_type_stage" of the next stage to fight on each map type.</summary>
+            public static string Tuitu(Player p) => string.Join(",", Heroes.Rows("tuitu_mapinfo").Where(m => (int)m["map_id"] > 0)
+                .GroupBy(m => (int)m["type_id"])
+                .Select(g => g.Select(m => (int)m["map_id"]).OrderBy(map => map).Select(map => map + "_" + g.Key + "_" + Current(p, map, g.Key))
+                    .FirstOrDefault(t => !t.EndsWith("_0")))
+                .Where(t => t != null));
+
             static bool Open(Player p, int map, int type, int stage) => Star(p, map, type, stage) > 0 || Current(p, map, type) == stage;
 
             /// <summary>Attempts left today: the table's daily times plus those bought, less those used; a stage without a daily limit always has one.</summary>

@@ -341,7 +341,7 @@ namespace GameServer
             return new
             {
                 formation = new { sn = 1, heros = p.FormationHeroes(1) },
-                formation_list = p.Formations, guideid_list = p.Guides, tuitu = "", adventure_tms = p.Stage.AdventureLeft, adventure_buy_tms = p.Stage.AdventureBought,
+                formation_list = p.Formations, guideid_list = p.Guides, tuitu = Stage.Tuitu(p), adventure_tms = p.Stage.AdventureLeft, adventure_buy_tms = p.Stage.AdventureBought,
                 notice_url = w.NoticeUrl, skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = p.Coin, buyaptms = 0, pvp_keyid = 0,
                 new_mail = p.Mails.Count(m => m.read == 0), pubs = new object[0], buy_gold_tms = p.BuyGoldTms, buy_ap_tms = p.BuyApTms, buy_sp_tms = 0,
                 buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = MainCity.Sponsors(p), towerid = p.Tower.Lv, tower_gaincd = 0, badge = p.Badge, sula_coin = p.SulaCoin,
