@@ -7,8 +7,6 @@ using Xunit;
 [Collection("engine")]
 public class StageTests
 {
-    const string Login = "GameInit/LoginController330/";
-    const string Windows = Login + "WindowPanel/";
     const string Map = "UI Root/Camera/CityMainUIBase/UI_Map/";
     const string Stage = Map + "UI_MapStage/yellow_window/";
     const string Box = Map + "Panel/BottomLeft/bottomleft/";
@@ -16,38 +14,16 @@ public class StageTests
     /// <summary>The seeded tester (level 12, fights from a fixed seed, seeded as the test asks) logs in, reaches the main city and opens the chapter map.</summary>
     static void Play(Action<Player> seed, Action<World, Player> job)
     {
-        var server = GameServerHost.Start(0);
-        try
+        TestGame.Play("tester01", (w, me) =>
         {
-            Player me;
-            lock (server.World)
-            {
-                me = server.World.Players.Find(o => o.Name == "Tester");
-                me.Stage.Dice = new System.Random(7);
-                seed?.Invoke(me);
-            }
-            PlayerPrefs.DeleteAll();
-            Launch.Start(server.Port);
-            Commands.Run("call " + Login + " WarningFinished");
-            Commands.Run("click " + Windows + "window_2/Label_3");
-            Commands.Run("click " + Windows + "window_2/btn");
-            Commands.Run("type " + Windows + "window_3/Label_2 tester01");
-            Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
-            Commands.Run("click " + Windows + "window_3/btn_1");
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
-            Commands.Run("click " + Windows + "window_0/bottom/startBtn");
-            Commands.Run("wait 5");
-            Assert.Equal("Main", EngineHost.ActiveScene);
-            Commands.Run("call UI Root/Camera/CityMainUIBase/MainUIPanel gotoQuest");
+            Commands.Run("call " + TestGame.Main + " gotoQuest");
             Commands.Run("wait 2");
-            job(server.World, me);
-        }
-        finally
+            job(w, me);
+        }, seed: me =>
         {
-            server.Stop();
-            EngineHost.Reset();
-        }
+            me.Stage.Dice = new System.Random(7);
+            seed?.Invoke(me);
+        });
     }
 
     static void Stars(Player p, string stage, int star) => p.Stage.Records[stage] = new StageState.Record { Star = star };
