@@ -49,11 +49,17 @@ public static class Launch
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/0", new[] { typeof(UIWidget) } },
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/1", new[] { typeof(UIWidget) } },
-        // The library's story replay: its chapter list and a chapter's stage list, a row each.
+        // The library's story replay: its chapter list and a chapter's stage list, two rows each.
         { "UI/UI_Library:Library/Story/Maps/WrapContent", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Library:Library/Story/Maps/WrapContent/0", new[] { typeof(UIWidget) } },
+        { "UI/UI_Library:Library/Story/Maps/WrapContent/1", new[] { typeof(UIWidget) } },
         { "UI/UI_Library:Library/Story/popup_1/Stages/WrapContent", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Library:Library/Story/popup_1/Stages/WrapContent/0", new[] { typeof(UIWidget) } },
+        { "UI/UI_Library:Library/Story/popup_1/Stages/WrapContent/1", new[] { typeof(UIWidget) } },
+        // The library's redeem code field and help list.
+        { "UI/UI_Library:Library/Main/PopupPanel_3/Label_1", new[] { typeof(UIInput) } },
+        { "UI/UI_Library:Library/Main/PopupPanel_help", new[] { typeof(LibraryHelpPanel) } },
+        { "UI/UI_Library:Library/Main/PopupPanel_help/Stages/WrapContent", new[] { typeof(MyWrapContent) } },
         { "c/UI_CardDraw", new[] { typeof(CardDrawPanel) } },
         { "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/ResourcesBar", new[] { typeof(ResourcesController) } },
         // The draw screen's animation (a placeholder's lookup finds it as the screen's child), with its animation events.
@@ -77,6 +83,9 @@ public static class Launch
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/1", new[] { typeof(UIToggle) } },
         { "UI/Holiday/HldPatternQA:Popup_ans/ans_grid/2", new[] { typeof(UIToggle) } },
         { "UI/Holiday/HldPatternPlayerReturn", new[] { typeof(HldPatternPlayerReturn) } },
+        { "UI/Holiday/HldPatternProgressBar", new[] { typeof(HldPatternProgressBar) } },
+        { "UI/Holiday/HldPatternDaySign", new[] { typeof(HldPatternDaySign) } },
+        { "UI/Holiday/HldPatternDayAP", new[] { typeof(HldPatternDayAP) } },
         // The daily tasks, achievements and challenges screen with its two lists and their cells' award grids, the task-done notice, the month sign-in.
         { "UI/UI_Daily", new[] { typeof(AchiePanel) } },
         { "UI/UI_Daily:Daily/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
@@ -103,6 +112,8 @@ public static class Launch
         // The story player (its layers fill as its fields) and its music.
         { "PrefabAVG_jp", new[] { typeof(AVGManager), typeof(AudioSource) } },
         { "PrefHeroController", new[] { typeof(HeroControlPanel) } },
+        // A hero's skill button takes taps through its collider (the tutorial turns the others' off).
+        { "PrefHeroController:btn", new[] { typeof(BoxCollider) } },
         { "UI_yindaoLULU:Label", new[] { typeof(UILabel) } },
         // The arena screen, its resource bar and battle history list; the rankings screen and its four lists.
         { "c/UI_PVP", new[] { typeof(PVPPanel), typeof(PVPUI) } },
@@ -145,6 +156,9 @@ public static class Launch
         { "UI/Devil/PopupRank:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         // The SuLa screen.
         { "UI/UI_SuLa", new[] { typeof(SuLaPanel) } },
+        // The spring outing and custom stage map, and its stage window.
+        { "c/UI_MapSpring", new[] { typeof(SpringMapPanel) } },
+        { "UI/SpringChallengeWindow", new[] { typeof(ChallengeStageSpring) } },
     };
 
     /// <summary>Children of prefabs that the code walks (LoginController330.HideBut shows one window of WindowPanel) rather than finds by name.</summary>
@@ -177,6 +191,8 @@ public static class Launch
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
         // The guild screen's four fixed children (its panel switch leaves the first four alone): the chat side, the resource bar, the back button and the backdrop.
         "c/UI_Guild:Left", "c/UI_Guild:ResourcesBar", "c/UI_Guild:TopLeft", "c/UI_Guild:bg",
+        // The raid PVP map's slots for the enemy teams.
+        "c/UI_Guild:GuildRaidPVP/UI_RaidContention/items/0", "c/UI_Guild:GuildRaidPVP/UI_RaidContention/items/1", "c/UI_Guild:GuildRaidPVP/UI_RaidContention/items/2",
         // The daily screen's tabs, task rows, progress boxes and list cells; the month sign-in's first line of days.
         "UI/UI_Daily:tabs/1", "UI/UI_Daily:tabs/2", "UI/UI_Daily:tabs/3", "UI/UI_Daily:Daily/Scroll View/wrap/item0", "UI/UI_Daily:Daily/Scroll View/wrap/item1",
         "UI/UI_Daily:Daily/Scroll View/wrap/item2", "UI/UI_Daily:Daily/Scroll View/wrap/item3", "UI/UI_Daily:Daily/bottom/ProgressBar/box/0", "UI/UI_Daily:Daily/bottom/ProgressBar/box/1",
@@ -200,6 +216,7 @@ public static class Launch
         "UI/Devil/PopupRank:Scroll View/wrap/item0", "UI/Devil/PopupRank:Scroll View/wrap/item1",
         "UI/UI_DevilChallenge:Right/team/0", "UI/UI_DevilChallenge:Right/team/1", "UI/UI_DevilChallenge:Right/team/2", "UI/UI_DevilChallenge:Right/team/3",
         "UI/UI_Adventure:AdventurePopup/Team/0", "UI/UI_Adventure:AdventurePopup/Team/1", "UI/UI_Adventure:AdventurePopup/Team/2", "UI/UI_Adventure:AdventurePopup/Team/3",
+        "UI/SpringChallengeWindow:gridTeam/0", "UI/SpringChallengeWindow:gridTeam/1", "UI/SpringChallengeWindow:gridTeam/2", "UI/SpringChallengeWindow:gridTeam/3",
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -224,12 +241,16 @@ public static class Launch
         { "SceneBattle", () =>
             {
                 // The UI camera (BattleSceneController finds it by type) and the battle's world camera (Camera.main).
-                Make("UI Root/Camera", typeof(Camera), typeof(UICamera));
+                var ui = Make("UI Root/Camera", typeof(Camera), typeof(UICamera)).transform;
                 Make("Main Camera", typeof(Camera)).tag = "MainCamera";
-                foreach (var path in new[] { "HeroLayer", "TopUI", "Wave", "Time", "TopRight/Pause", "skillAnimationPanel", "stageEvents", "bossGrid" })
+                foreach (var path in new[] { "HeroLayer", "stageEvents" })
                     Make(path);
+                // The battle's UI sits under the UI root, where the tutorial looks for its targets (the clock's Guider among them).
+                foreach (var path in new[] { "TopUI", "Wave", "Time", "TopRight/Pause", "skillAnimationPanel", "bossGrid" })
+                    ui.Find(path);
+                ui.Find("Time").gameObject.AddComponent<Guider>();
                 // The controller starts disabled in the scene; its Awake (StartAvg) enables it.
-                var go = Make("BattleScene");
+                var go = ui.Find("BattleScene").gameObject;
                 go.SetActive(false);
                 go.AddComponent<BattleSceneController>().enabled = false;
                 go.SetActive(true);
@@ -240,9 +261,10 @@ public static class Launch
     public static void Start(int serverPort)
     {
         EngineHost.Reset();
-        // A fresh start holds no player yet (the bag's counts add up at load), nor a raid socket.
+        // A fresh start holds no player yet (the bag's counts add up at load), nor a raid socket, nor a top-up seen.
         PlayerData.Clear();
         SocketServerConnector.Instance.close();
+        GameActivityFactory.Instance.buyVip = false;
         DataTables.Write(serverPort);
         foreach (var scene in scenes) EngineHost.RegisterScene(scene.Key, scene.Value);
         foreach (var child in prefabChildren)
@@ -261,11 +283,17 @@ public static class Launch
                 ((GameObject)Resources.Load(login)).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
-        // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows, the bag's rows and the raid rooms run downwards.
+        // The chapter map holds its page under Panel and its resource bar; it loads its shop and chest popup beside them when it finds them missing.
+        var chapterMap = (GameObject)Resources.Load("c/UI_Map");
+        chapterMap.transform.Find("Panel");
+        chapterMap.GetComponent<ResourcesController>().transform.Find("topRitht/grid");
+        EngineHost.MarkPlain(chapterMap);
+        // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows, the bag's rows, the raid rooms and the library's story chapters and stages and its help list run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
             "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View",
-            "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "UI/Devil/PopupRank:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View" })
+            "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "UI/Devil/PopupRank:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View",
+            "UI/UI_Library:Library/Story/Maps", "UI/UI_Library:Library/Story/popup_1/Stages", "UI/UI_Library:Library/Main/PopupPanel_help/Stages" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
         // the rankings' tabs (named after the page they show, the first on) tell the screen they changed.
@@ -304,6 +332,24 @@ public static class Launch
         // The raid room list's clip shows its six rows from the top.
         guild.transform.Find("GuildRaidBoss/Right_a/Scroll View").GetComponent<UIPanel>().baseClipRegion = new Vector4(0, -250, 400, 600);
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
+        // The library holds its pages under Library and its bar, and adds a story player or the notice beside them where it finds none.
+        var library = (GameObject)Resources.Load("UI/UI_Library");
+        library.transform.Find("ResourcesBar");
+        EngineHost.MarkPlain(library);
+        EngineHost.MarkPlaceholder(library.transform.Find("Library").gameObject);
+        EngineHost.MarkPlaceholder(library.transform.Find("ResourcesBar").gameObject);
+        // Its help list starts hidden; its two rows: a title label and a box, which gets the help listener that the list adds
+        // where the row has none.
+        var help = library.transform.Find("Library/Main/PopupPanel_help");
+        help.gameObject.SetActive(false);
+        foreach (var row in new[] { "0", "1" })
+        {
+            var cell = help.Find("Stages/WrapContent/" + row);
+            cell.Find("Label").gameObject.AddComponent<UILabel>();
+            var box = cell.Find("box").gameObject;
+            EngineHost.MarkPlain(cell.gameObject);
+            EngineHost.MarkPlaceholder(box);
+        }
         // The bag's tabs are toggles named after the ItemType they show, each telling the panel it changed, the first on.
         var bag = (GameObject)Resources.Load("UI/UI_Inventory");
         foreach (var type in new[] { "1", "2", "3", "5", "6", "7" })
@@ -348,6 +394,12 @@ public static class Launch
         var gem = (GameObject)Resources.Load("UI/UI_Jiejing");
         EngineHost.MarkPlain(gem);
         EngineHost.MarkPlaceholder(gem.GetComponent<GemPanel>().All.gameObject);
+        // The SuLa screen holds its maps, windows and bars; it loads its team picker and shop when it finds them missing.
+        var sula = (GameObject)Resources.Load("UI/UI_SuLa");
+        var sulaParts = new[] { "Maps", "Roads", "ChallengeWindow", "QuarterWindow", "AwardWindow", "Popup_result", "PopupWindow_Patrol", "UI_Formation_2",
+            "ResourcesBar", "EventBossMap", "num", "num3" }.Select(part => sula.transform.Find(part).gameObject).ToList();
+        EngineHost.MarkPlain(sula);
+        sulaParts.ForEach(EngineHost.MarkPlaceholder);
         var fusion = (GameObject)Resources.Load("UI/Gem/Fusion");
         // The bag page opens on its fusion side: the hero slot overview and the setting side start hidden.
         foreach (var hidden in new[] { "middle", "right_4" }) fusion.transform.Find(hidden).gameObject.SetActive(false);

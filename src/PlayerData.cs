@@ -770,6 +770,8 @@ public class PlayerData
                 if (one == null)
                     m.stagelist.Add(one = new CommandDataObjects.StageInfo { stageid = stage });
                 one.star = Math.Max(one.star, star);
+                if (star > 0 && m.stageid == stage)
+                    m.stageid = Data.TuituStageinfo.create(map + "_" + type + "_" + (stage + 1)) != null ? stage + 1 : 0;
             }
         }
         if (star <= 0 || DidTuituUnload(new List<int> { map, type, stage + 1 }))

@@ -1234,7 +1234,7 @@ public class SuLaPanel : UnityEngine.MonoBehaviour
     {
         if (Util.ResCount(ResType.SuLaPatrolItem) <= 0)
         {
-            Util.Tip("str_10561");
+            Util.Tip(StrUtil.GetText("str_10561"));
             return;
         }
 
@@ -1272,7 +1272,7 @@ public class SuLaPanel : UnityEngine.MonoBehaviour
                 // Energy is checked after the confirmation, against the total shown to the player.
                 if (stageApCostTotal > PlayerData.Instance.energy)
                 {
-                    Util.Tip("str_10185");
+                    Util.Tip(StrUtil.GetText("str_10185"));
                     return;
                 }
                 patrolAni(() =>

@@ -20,7 +20,8 @@ public class EventsTests
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
-            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110 }, Listed);
+            int[] before = Listed;
+            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110, 113, 114, 115, 116, 117, 118, 119 }, before);
             Commands.Run("call " + Main + " OnHoliday");
             Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
@@ -30,7 +31,7 @@ public class EventsTests
                 me.NotifyFlags.Add("active");
             }
             Commands.Run("wait 16");
-            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110, 105 }, Listed);
+            Assert.Equal(before.Take(9).Append(105).Concat(before.Skip(9)), Listed);
             Commands.Run("click " + Row(105));
             Assert.Contains("2_contentLabel label=\"Summer festival\"", Commands.Run("show " + Events + "Patterns/HldPatternText"));
         });
@@ -255,5 +256,189 @@ public class EventsTests
                 Assert.Contains(me.Gold + me.SysJewel - wealth, new[] { 3000, 80 });
             }
         });
+    }
+
+    /// <summary>A progress bar: the reached condition is claimed and fills half the bar; the half box is then opened, the full one refused.</summary>
+    [Fact]
+    public void ProgressBarConditionThenBoxClaimed()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            const string Bar = Events + "Patterns/HldPatternProgressBar/Panel/Table/";
+            const string Boxes = Bar + "3_Bar_Percent/percent_boxs/";
+            int gold, jewel;
+            lock (w) { gold = me.Gold; jewel = me.SysJewel; }
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(113));
+            Assert.Contains("box_unget", Commands.Run("show " + Boxes + "percent_box"));
+            Commands.Run("click " + Bar + "4_Grid_Percent/bar/btn");
+            Assert.Contains("progressbar value=0.5", Commands.Run("show " + Bar + "3_Bar_Percent"));
+            Assert.Contains("box_canGet", Commands.Run("show " + Boxes + "percent_box"));
+            Commands.Run("click " + Boxes + "percent_box");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Events + "Popup_ItemBox/box/btn");
+            Assert.Contains("box_alredyGet", Commands.Run("show " + Boxes + "percent_box"));
+            Commands.Run("click " + Boxes + "percent_box(Clone)");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Events + "Popup_ItemBox/box/btn");
+            Assert.Contains("content label=\"Not reached yet\"", Commands.Run("show " + Events.TrimEnd('/')));
+            lock (w)
+            {
+                Assert.Equal(new[] { gold + 2000, jewel + 20 }, new[] { me.Gold, me.SysJewel });
+                Assert.Equal("{\"condition1\":1,\"percent1\":1}", me.ActiveAwards[113]);
+            }
+        });
+    }
+
+    /// <summary>Newbie rewards in the task-list pane: the first login day is claimed, the next is not offered; 4 elite stars reach the 3-star reward alone.</summary>
+    [Fact]
+    public void NewbieLoginAndStarRewardsClaimedWhenReached()
+    {
+        TestGame.Play("tester01", (w, me) =>
+        {
+            const string Tasks = Events + "Patterns/HldPatternFund/Panel/Table/4_Grid_Task/";
+            int gold;
+            lock (w) gold = me.Gold;
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(114));
+            Assert.Contains("is not active", Commands.Run("show " + Tasks + "bar(Clone)#0/btn"));
+            Commands.Run("click " + Tasks + "bar/btn");
+            Assert.Contains("GameObject", Commands.Run("show " + Tasks + "bar"));
+            Commands.Run("click " + Row(115));
+            Assert.Contains("Label_2 label=\"3/3\"", Commands.Run("show " + Tasks + "bar"));
+            Assert.Contains("is not active", Commands.Run("show " + Tasks + "bar(Clone)#0/btn"));
+            Commands.Run("click " + Tasks + "bar/btn");
+            lock (w)
+            {
+                Assert.Equal(gold + 1000 + 3000, me.Gold);
+                Assert.Equal("1", me.ActiveStatus["13"][0]);
+                Assert.Equal(new[] { "3" }, me.ActiveStatus["15"]);
+            }
+        }, seed: p =>
+        {
+            p.Stage.Records["1_2_1"] = new GameServer.StageState.Record { Star = 3 };
+            p.Stage.Records["1_2_2"] = new GameServer.StageState.Record { Star = 1 };
+        });
+    }
+
+    /// <summary>The first top-up pane offers only the VIP screen while unpaid; a recharge the test marks paid makes its reward claimable and given.</summary>
+    [Fact]
+    public void FirstTopUpClaimableOnlyOncePaid()
+    {
+        VipTests.Play("firstpay01", true, (w, me) =>
+        {
+            const string Task = Events + "Patterns/HldPatternFund/Panel/Table/4_Grid_Task/bar/";
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(116));
+            Assert.Contains("btn_2", Commands.Run("show " + Task));
+            Assert.Contains("is not active", Commands.Run("show " + Task + "btn"));
+            Commands.Run("click " + Task + "btn_2");
+            Commands.Run("click " + TestGame.Base + "UI_VIP/library/Items/Scroll View/WrapContent/1/btn");
+            Commands.Run("wait 3");
+            int gold;
+            lock (w) { gold = me.Gold; Assert.True(w.MarkPaid(w.Orders.Single().OrderId)); }
+            Commands.Run("wait 16");
+            Commands.Run("call " + TestGame.Base + "UI_VIP OnBack");
+            Commands.Run("click " + Row(116));
+            Commands.Run("click " + Task + "btn");
+            lock (w)
+            {
+                Assert.Equal(gold + 10000, me.Gold);
+                Assert.Equal(new[] { "1" }, me.ActiveStatus["17"]);
+            }
+        });
+    }
+
+    /// <summary>The sign-ins: the newbie and the daily one each give their first day; the next day's cell offers nothing the same day.</summary>
+    [Fact]
+    public void SignInsGiveOneDayADay()
+    {
+        VipTests.Play("tester01", false, (w, me) =>
+        {
+            const string Cells = Events + "Patterns/HldPatternDaySign/ScrollView_Sign/Grid/";
+            int gold;
+            lock (w) gold = me.Gold;
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(117));
+            Assert.Contains("Label_2", Commands.Run("show " + Cells + "item (0)"));
+            Commands.Run("click " + Cells + "item (0)");
+            Commands.Run("click " + Cells + "item (0)(Clone)#0");
+            Assert.Contains("lingqu", Commands.Run("show " + Cells + "item (0)"));
+            Commands.Run("click " + Row(119));
+            Commands.Run("click " + Cells + "item (0)");
+            lock (w)
+            {
+                Assert.Equal(gold + 800 + 500, me.Gold);
+                Assert.Equal("1", me.ActiveStatus["18"][1]);
+                Assert.Equal("1", me.ActiveStatus["43"][2]);
+            }
+        });
+    }
+
+    /// <summary>Puts the world in the time zone (whole minutes, within 12 hours of UTC) where it is now about hour o'clock.</summary>
+    static void At(GameServer.World w, double hour) => w.TimezoneOffset = ((int)(hour * 3600 - GameServer.World.Now % 86400) + 86400 * 3 / 2) % 86400 / 60 * 60 - 43200;
+
+    const string Slots = Events + "Patterns/HldPatternDayAP/Button_Time/";
+
+    /// <summary>Daily stamina at 18:00: the open slot is taken free, the morning one made up for 2000 gold after a confirm, the evening one not offered.</summary>
+    [Fact]
+    public void DailyStaminaTakenOrMadeUp()
+    {
+        TestGame.Play("tester01", (w, me) =>
+        {
+            int gold, ap;
+            lock (w) { gold = me.Gold; ap = me.Ap; }
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(118));
+            Assert.Contains("is not active", Commands.Run("show " + Slots + "3/btn"));
+            Commands.Run("click " + Slots + "2/btn");
+            Assert.Contains("lingqu", Commands.Run("show " + Slots + "2/item"));
+            Commands.Run("click " + Slots + "1/btn_2");
+            Assert.Contains("第1次补领需花费2000金币", Commands.Run("show " + Events.TrimEnd('/')));
+            TestGame.Confirm(Events);
+            lock (w)
+            {
+                Assert.Equal(new[] { gold - 2000, ap + 120 }, new[] { me.Gold, me.Ap });
+                Assert.Equal(new[] { "1", "1", "0", "1" }, me.ActiveStatus["19"].Skip(1));
+            }
+        }, before: w => At(w, 18.5));
+    }
+
+    /// <summary>A make-up the player can't pay for is refused: no stamina given, the slot left open.</summary>
+    [Fact]
+    public void MakeUpWithoutGoldRefused()
+    {
+        TestGame.Play("tester01", (w, me) =>
+        {
+            Commands.Run("call " + Main + " OnHoliday");
+            Commands.Run("click " + Row(118));
+            Commands.Run("click " + Slots + "1/btn_2");
+            TestGame.Confirm(Events);
+            Assert.Contains("金币不足", Commands.Run("show " + Events.TrimEnd('/')));
+            lock (w)
+            {
+                Assert.Equal(new[] { 1000, me.MaxAp }, new[] { me.Gold, me.Ap });
+                Assert.Equal("0", me.ActiveStatus["19"][1]);
+            }
+        }, before: w => At(w, 14.5), seed: p => p.Gold = 1000);
+    }
+
+    /// <summary>A cultivate discount of half the skill cost for the swordsman: the skill screen shows the lower price and the server takes it.</summary>
+    [Fact]
+    public void CultivateDiscountHalvesSkillPrice()
+    {
+        TestGame.Play("tester01", (w, me) =>
+        {
+            const string Detail = TestGame.Base + "UI_CardDetail/";
+            int gold;
+            lock (w) gold = me.Gold;
+            Commands.Run("call " + Main + " OnCard");
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/Scroll View/Grid/0/2");
+            Commands.Run("call " + Detail + " OnSkill");
+            Assert.Contains("price label=\"125\"", Commands.Run("show " + Detail + "SkillPanel/skillList"));
+            Commands.Run("click " + Detail + "SkillPanel/skillList/btn");
+            lock (w) Assert.Equal(gold - 125, me.Gold);
+        }, before: w => w.Actives.Add(new GameServer.ActiveInfo { id = 120, active_type = 29, json_info = "{\"reduction\":\"50401,0,50,0\"}",
+            start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400 }));
     }
 }

@@ -7,11 +7,9 @@ using Xunit;
 [Collection("engine")]
 public class RaidTests
 {
-    /// <summary>In a full run the raid socket's sign-in sometimes never reaches the guild screen (passes alone); the raid issue stays open until that is found.</summary>
-    const string Flaky = "raid socket sign-in is flaky in a full run";
-
     const string Guild = "UI Root/Camera/CityMainUIBase/UI_Guild";
     const string Boss = Guild + "/GuildRaidBoss/";
+    const string Pvp = Guild + "/GuildRaidPVP/";
 
     /// <summary>Runs frames until the text shows under path (socket replies arrive on their own thread), at most about ten seconds.</summary>
     static string Until(string path, string text, int tries = 100)
@@ -25,6 +23,9 @@ public class RaidTests
         }
         return shown;
     }
+
+    /// <summary>The names in the seats of the world's one raid room.</summary>
+    static string[] Seats(GameServer.World w) { lock (w) return w.RaidRooms.Single().Seats.Select(o => o.Name).ToArray(); }
 
     /// <summary>Opens the raid boss screen from the guild screen once its socket is signed in, and waits for the lobby.</summary>
     static void OpenBoss()
@@ -41,11 +42,24 @@ public class RaidTests
         Assert.Contains("Title label=\"魔龙巢穴\"", Commands.Run("show " + Boss + "Left"));
     }
 
+    /// <summary>Opens the raid PVP screen from the guild screen once its socket is signed in, and waits for the lobby to show the fights left.</summary>
+    static void OpenPvp(string left)
+    {
+        for (int i = 0; i < 100 && !Commands.Run("show " + Pvp + "Left").Contains(left); i++)
+        {
+            var pvp = EngineHost.FindPath(Guild + "/GuildRaidPVP");
+            if (pvp == null || !pvp.activeSelf) Commands.Run("call " + Guild + " OnGuildRaidBossPvp");
+            Thread.Sleep(100);
+            Commands.Run("wait 0.2");
+        }
+        Assert.Contains(left, Commands.Run("show " + Pvp + "Left"));
+    }
+
     /// <summary>
     /// The leader creates a room, picks a hero (the team joins with its bonds), adds the bot and starts: the fight is
     /// created, entered and started over the socket, the battle runs on the stand-in's turns to its end, and the award is taken.
     /// </summary>
-    [Fact(Skip = Flaky)]
+    [Fact]
     public void RaidBossFightFromRoomToAward()
     {
         GuildTests.Play("ally0001", (w, me) =>
@@ -75,8 +89,65 @@ public class RaidTests
         });
     }
 
+    /// <summary>
+    /// The leader takes a room onto the PVP map, picks the other guild's team (its power sets the award) and starts: the fight is
+    /// created, entered and started over the socket, runs on the stand-in's turns to a win, and the award is taken.
+    /// </summary>
+    [Fact]
+    public void RaidPvpFightFromMapToAward()
+    {
+        GuildTests.Play("ally0001", (w, me) =>
+        {
+            int gold;
+            lock (w) gold = me.Gold;
+            OpenPvp("label_2 label=\"3\"");
+            Commands.Run("call " + Pvp + " createRoom");
+            Assert.Contains("State sprite=bag_leader", Until(Pvp + "Right_b/Grid/Player1", "Ally"));
+            Commands.Run("call " + Pvp + " OnChangeTeam");
+            Commands.Run("click " + Pvp + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50401");
+            Commands.Run("call " + Pvp + " closeFormation");
+            Until(Pvp + "Right_b/Grid/Player1", "50401_a");
+            // The leader alone takes the room onto the map (the prefab's start button), which lists the Raiders' team by its guild id.
+            Commands.Run("call " + Pvp + " ready");
+            string map = Pvp + "UI_RaidContention/";
+            int raiders;
+            lock (w) raiders = w.Guilds.Find(g => g.Name == "Raiders").Id;
+            Until(map + "items", raiders.ToString());
+            Commands.Run("click " + map + "items/" + raiders);
+            string detail = Commands.Run("show " + map + "popupInfo/detail");
+            Assert.Contains("Title label=\"Raiders\"", detail);
+            Assert.Contains("num label=\"2000\"", detail);
+            Commands.Run("click " + map + "popupInfo/detail/btn_2");
+            Assert.Contains("name_1 label=\"Ally\"", Until(map + "items/" + raiders + "/mark", "Ally"));
+            Commands.Run("click " + map + "popupInfo/detail/btn_1");
+            string reward = Until("UI Root/BattleRewardPanel", "grid_res", 600);
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+            Assert.Contains("0 label=\"2000\"", reward);
+            lock (w)
+            {
+                Assert.Empty(w.RaidRooms);
+                Assert.Equal((gold + 2000, 2, 0), (me.Gold, me.RaidPvpLeft, me.RaidPvpAward));
+                Assert.Equal(40, w.Guilds.Find(g => g.Id == me.GuildId).RaidPvpPoint);
+            }
+        }, w => w.CreateGuild(TestGame.Named(w, "Rival"), "Raiders"));
+    }
+
+    /// <summary>With no raid PVP fights left the lobby shows none, and making a room is refused by the client's own check: only the tip shows.</summary>
+    [Fact]
+    public void PvpRoomIsRefusedWithoutFightsLeft()
+    {
+        GuildTests.Play("ally0001", (w, me) =>
+        {
+            OpenPvp("label_2 label=\"0\"");
+            Commands.Run("call " + Pvp + " createRoom");
+            Assert.Contains("今日挑战次数已用完", Commands.Run("show " + Guild));
+            Assert.DoesNotContain("Right_b", Commands.Run("show " + Pvp));
+            lock (w) Assert.Empty(w.RaidRooms);
+        }, w => TestGame.Named(w, "Ally").RaidPvpLeft = 0);
+    }
+
     /// <summary>An award left from a won fight is taken when the raid screen opens (raidboss_info says it is not done): the stage's gold and guild coins.</summary>
-    [Fact(Skip = Flaky)]
+    [Fact]
     public void LeftAwardIsTakenOnOpening()
     {
         int gold = 0;
@@ -92,7 +163,7 @@ public class RaidTests
     }
 
     /// <summary>The lobby lists a guild member's open room; the player joins it from its row, sees both seats, and leaves it to the lobby again.</summary>
-    [Fact(Skip = Flaky)]
+    [Fact]
     public void PlayerJoinsAListedRoomAndLeaves()
     {
         GuildTests.Play("ally0001", (w, me) =>
@@ -105,10 +176,12 @@ public class RaidTests
             string room = Until(Boss + "Right_b/Grid/Player2", "Ally");
             Assert.Contains("name label=\"Ally\"", room);
             Assert.Contains("name label=\"Tester\"", Commands.Run("show " + Boss + "Right_b/Grid/Player1"));
-            lock (w) Assert.Equal(new[] { "Tester", "Ally" }, w.RaidRooms.Single().Seats.Select(o => o.Name));
+            Assert.Equal(new[] { "Tester", "Ally" }, Seats(w));
             Commands.Run("call " + Boss + " leaveRoom");
-            Assert.Contains("Right_a", Until(Guild + "/GuildRaidBoss", "Right_a"));
-            lock (w) Assert.Equal(new[] { "Tester" }, w.RaidRooms.Single().Seats.Select(o => o.Name));
+            Assert.Contains("Right_a", Commands.Run("show " + Guild + "/GuildRaidBoss"));
+            // The lobby shows at once; the stand-in has the player leave when the socket's message arrives.
+            for (int i = 0; i < 50 && Seats(w).Length > 1; i++) Thread.Sleep(100);
+            Assert.Equal(new[] { "Tester" }, Seats(w));
         }, w =>
         {
             var room = new GameServer.RaidRoom { Id = w.NextRaidRoom++, GuildId = 1, MapKey = "1_5", Difficulty = 1 };
@@ -118,7 +191,7 @@ public class RaidTests
     }
 
     /// <summary>A full room (four seats) is refused by the client's own check: only the tip shows, and the room is unchanged.</summary>
-    [Fact(Skip = Flaky)]
+    [Fact]
     public void FullRoomIsNotJoined()
     {
         GuildTests.Play("ally0001", (w, me) =>

@@ -51,4 +51,45 @@ public class StoryTests
             lock (w) Assert.Equal(("0_1_1", 10), (me.Stage.Fighting?.Key, me.Guide("main")));
         }, before: w => w.NewPlayerGuide = 10, newAccount: true, scene: "SceneBattle");
     }
+
+    /// <summary>The tutorial through the first battle: each step's tip points at its target (the skill button, the clock) with the
+    /// other buttons blocked, and a tap on the tip moves on; the skill step waits for the energy and its button; the won battle
+    /// saves the next checkpoint (15), and the guide goes on in the main city.</summary>
+    [Fact]
+    public void TutorialGuidesFirstBattleToItsEnd()
+    {
+        Play("newhero23", (w, me) =>
+        {
+            const string Tip = "UI Root/miniAVG_yindao(Clone)";
+            const string Buttons = "UI Root/Camera/BattleScene/controlPanel/PrefHeroController(Clone)/";
+            Commands.Run("call UI Root/PrefabAVG_jp(Clone)/TopRight/skip Skip");
+            Assert.Contains("label=\"这是队员的技能按钮，能量蓄满后就能释放技能。\"", Commands.Run("show " + Tip));
+            Assert.Contains("is disabled", Commands.Run("click " + Buttons + "Btn50602"));
+            Commands.Run("click " + Tip);
+            Assert.Contains("label=\"要在倒计时结束前击败所有敌人。\"", Commands.Run("show " + Tip));
+            Commands.Run("click " + Tip);
+            for (int i = 0; i < 30 && EngineHost.FindPath(Tip) == null; i++) Commands.Run("wait 1");
+            Assert.Contains("label=\"能量满了，点击释放技能！\"", Commands.Run("show " + Tip));
+            Assert.Contains("is disabled", Commands.Run("click " + Buttons + "Btn50602"));
+            Assert.Equal("", Commands.Run("click " + Buttons + "Btn50102"));
+            Assert.Null(EngineHost.FindPath(Tip));
+            Commands.Run("wait 40");
+            lock (w) Assert.Equal((15, null, true), (me.Guide("main"), me.Stage.Fighting, me.Stage.Records["0_1_1"].Star > 0));
+            Commands.Run("click UI Root/BattleRewardPanel/black");
+            Commands.Run("wait 3");
+            Assert.Equal(("Main", 15), (EngineHost.ActiveScene, PlayerPrefs.GetInt("guide_key_step")));
+        }, before: w => w.NewPlayerGuide = 10, newAccount: true, scene: "SceneBattle");
+    }
+
+    /// <summary>A player whose saved progress is past the first battle (15) resumes from it: the main city, without the story or the battle again.</summary>
+    [Fact]
+    public void SavedProgressResumesPastFirstBattle()
+    {
+        Play("newhero24", (w, me) =>
+        {
+            Assert.Equal(15, PlayerPrefs.GetInt("guide_key_step"));
+            Assert.Null(EngineHost.FindPath("UI Root/PrefabAVG_jp(Clone)"));
+            lock (w) Assert.Equal((null, 15), (me.Stage.Fighting, me.Guide("main")));
+        }, before: w => w.NewPlayerGuide = 15, newAccount: true);
+    }
 }

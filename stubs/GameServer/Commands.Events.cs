@@ -1,4 +1,4 @@
-// Stands in for the game server's activity commands: the condition progress, one type's refresh and the days-task claims.
+// Stands in for the game server's activity commands: the condition progress, one type's refresh, the claims of each kind of activity and the discounts they give.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,13 @@ namespace GameServer
     {
         internal static class Events
         {
-            public const int DaysTasks = 2, ApSale = 5, LevelUp = 14, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
+            public const int DaysTasks = 2, Progress = 4, ApSale = 5, LevelUp = 14, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
+            public const int NewbieLogin = 13, NewbieStars = 15, NewbieFeed = 17, NewbieSign = 18, NewbieAp = 19, CustomSign = 43, CultivateDiscount = 29;
+            /// <summary>The rate activities: sponsors' gold, the arena's attempts (and its later kind), items sold, the SuLa stamina, gold and coins.</summary>
+            public const int SponsorGold = 6, PvpSale = 7, PvpSaleJp = 39, ItemSale = 10, SulaAp = 33, SulaGold = 36, SulaCoin = 37;
+            /// <summary>A game day starts at 05:00; the daily stamina slots open at 11, 17 and 21 o'clock for two hours, 60 stamina each.</summary>
+            const int DayStart = 18000, SlotAp = 60;
+            static readonly int[] SlotHours = { 11, 17, 21 };
             public const string SpringCoin = "600024";
             static readonly Random random = new Random();
 
@@ -48,19 +54,41 @@ namespace GameServer
                 w.Actives.Add(new ActiveInfo { id = 112, active_type = LevelUp, active_order = 5, start_time = now - 86400, end_time = now + 7 * 86400 });
                 w.Actives.Add(new ActiveInfo { id = 108, active_type = Quiz, active_order = 8, active_name = "HldPatternQA", content = "Daily quiz",
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"point\":\"0\",\"duration\":\"86400\"}" });
+                // A progress bar: two conditions, each worth 50 percent of the bar, and boxes at 50 and 100 percent.
+                const string progress = "{\"condition_count\":2,\"condition1\":{\"type\":2,\"need\":2,\"percent\":50,\"award\":{\"money\":\"2000\"}},"
+                    + "\"condition2\":{\"type\":1,\"need\":5,\"percent\":50,\"award\":{\"money\":\"0,30\"}},"
+                    + "\"percent_count\":2,\"percent1\":{\"percent\":50,\"award\":{\"money\":\"0,20\"}},\"percent2\":{\"percent\":100,\"award\":{\"money\":\"0,100\"}}}";
+                w.Actives.Add(new ActiveInfo { id = 113, active_type = Progress, active_order = 12, active_name = "HldPatternProgressBar", content = "Stage sprint",
+                    start_time = now - 86400, end_time = now + 7 * 86400, json_info = progress });
+                // The newbie rewards (their panes and rows from the activity tables), and a daily sign-in of three days.
+                int order = 13;
+                foreach (var (id, type) in new[] { (114, NewbieLogin), (115, NewbieStars), (116, NewbieFeed), (117, NewbieSign), (118, NewbieAp) })
+                    w.Actives.Add(new ActiveInfo { id = id, active_type = type, active_order = order++, start_time = now - 86400, end_time = now + 30 * 86400 });
+                w.Actives.Add(new ActiveInfo { id = 119, active_type = CustomSign, active_order = order, active_name = "HldPatternDaySign", content = "Daily sign-in",
+                    start_time = now - 86400, end_time = now + 30 * 86400,
+                    json_info = "{\"day_count\":3,\"reward_list\":{\"day_1\":{\"money\":\"500\"},\"day_2\":{\"money\":\"0,10\"},\"day_3\":{\"money\":\"1500\"}}}" });
                 foreach (var p in w.Players)
                 {
                     p.ConditionSums.Add(new ActiveConditionSum { id = 104, day_index = 1, index = 1, type = 1, sum = 3 });
                     p.ConditionSums.Add(new ActiveConditionSum { id = 104, day_index = 1, index = 2, type = 2, sum = 2 });
+                    p.ConditionSums.Add(new ActiveConditionSum { id = 113, index = 1, type = 2, sum = 2 });
+                    p.ConditionSums.Add(new ActiveConditionSum { id = 113, index = 2, type = 1, sum = 3 });
                 }
             }
 
-            /// <summary>An activity as the player gets it: the guild boss ranking carries the player's guild name ("False" without one) and the guilds by score.</summary>
+            /// <summary>
+            /// An activity as the player gets it: the guild boss ranking carries the player's guild name ("False" without one) and the
+            /// guilds by score; the star rewards the player's elite stage stars; the first top-up "1" once the player has topped up, else "0".
+            /// The daily stamina's status starts afresh on a new game day.
+            /// </summary>
             public static ActiveInfo Live(World w, ActiveInfo a, Player p)
             {
-                if (a.active_type != GuildBoss) return a;
+                if (a.active_type == NewbieAp) ApStatus(w, p);
+                if (a.active_type != GuildBoss && a.active_type != NewbieStars && a.active_type != NewbieFeed) return a;
                 var live = (ActiveInfo)a.MemberwiseCopy();
-                live.json_info = JsonConvert.SerializeObject(new
+                if (a.active_type == NewbieStars) live.json_info = "{\"stars\":" + Stars(p) + "}";
+                else if (a.active_type == NewbieFeed) live.json_info = p.VipExp > 0 ? "1" : "0";
+                else live.json_info = JsonConvert.SerializeObject(new
                 {
                     name = w.Guilds.Find(g => g.Id == p.GuildId)?.Name ?? "False",
                     list = w.Guilds.OrderByDescending(g => g.BossScore).ToDictionary(g => g.Id.ToString(), g => new[] { g.Name, g.BossScore.ToString() }),
@@ -81,6 +109,33 @@ namespace GameServer
                 cost = (int)(cost * ((float)JObject.Parse(sale.json_info)["rate"] / 100f));
                 if (cost <= 0) p.ActiveStatus[sale.active_type.ToString()] = new List<string> { "0" };
                 return cost;
+            }
+
+            /// <summary>
+            /// The part of a value that the first running activity of the types leaves or gives (json_info "rate", a percent), as the
+            /// client reckons it; one whose status reads "0" is used up. 1 without one.
+            /// </summary>
+            public static float Rate(World w, Player p, params int[] types)
+            {
+                foreach (int type in types)
+                {
+                    var a = w.Actives.Find(o => o.active_type == type && o.start_time <= World.Now && World.Now <= o.end_time);
+                    var rate = a == null || (p.ActiveStatus.TryGetValue(type.ToString(), out var s) && s.Count > 0 && s[0] == "0") ? null : JObject.Parse(a.json_info)["rate"];
+                    if (rate != null) return (float)rate / 100f;
+                }
+                return 1f;
+            }
+
+            /// <summary>
+            /// The part of a hero cost (part 1 level and stars, 2 skills, 3 equipment) that a running cultivate discount leaves for
+            /// the card: json_info "card,hero,skill,equip" groups split by ';', each a percent taken off, read as the client reads it.
+            /// </summary>
+            public static float Discount(World w, string card, int part)
+            {
+                var a = w.Actives.Find(o => o.active_type == CultivateDiscount && o.start_time <= World.Now && World.Now <= o.end_time);
+                var one = a?.json_info.Replace("\"", "").Replace("reduction", "").Replace(":", "").Replace("{", "").Replace("}", "")
+                    .Split(';').Select(g => g.Split(',')).FirstOrDefault(g => g.Length == 4 && g[0] == card);
+                return one == null ? 1f : (100 - int.Parse(one[part])) / 100f;
             }
 
             public static object ConditionSum(World w, Request r) => new { sumlist = r.Player.ConditionSums };
@@ -172,19 +227,34 @@ namespace GameServer
             }
 
             /// <summary>
-            /// A days-task condition (index the day, param the condition): once its progress
-            /// reaches its need, gives its award's money once and marks it in the player's json_award.
-            /// A level reward (index the level): once reached, gives its level_reward row once, kept in the type's status.
+            /// A claim (index and param as the pane sends them), once each and only when reached: a days-task condition (index the day,
+            /// param the condition) kept in the player's json_award; a level reward (index the level); a progress bar's condition
+            /// (index 1) or box (index 2, reached by the percents of the conditions taken); the sign-ins (index the day); the star
+            /// rewards (index the stars); the first top-up (index its row, once the player has topped up); a daily stamina slot.
             /// </summary>
             public static object GetAward(World w, Request r)
             {
                 var p = r.Player;
-                var a = w.Actives.Find(o => o.id == r.Int("id") && o.active_type == r.Int("type"));
-                if (a != null && a.active_type == LevelUp) return LevelReward(p, r.Int("index"));
-                if (a == null || a.active_type != DaysTasks) throw new ServerError(BadRequest, "No such award");
-                string dayKey = "day" + r.Int("index"), key = "condition" + r.Int("param");
+                var a = w.Actives.Find(o => o.id == r.Int("id") && o.active_type == r.Int("type")) ?? throw new ServerError(BadRequest, "No such award");
+                int index = r.Int("index");
+                switch (a.active_type)
+                {
+                    case LevelUp: return Reached(p, a, index, p.Level >= index, Heroes.Row("level_reward", index));
+                    case NewbieStars: return Reached(p, a, index, Stars(p) >= index, Heroes.Row("stars_reward", index));
+                    case NewbieFeed: return Reached(p, a, index, p.VipExp > 0, Heroes.Row("first_charge_reward", index));
+                    case NewbieLogin: return Sign(w, p, a, index, 0, 1, Heroes.Row("login_reward", index));
+                    case NewbieSign: return Sign(w, p, a, index, 1, 0, Heroes.Row("daily_reward", index));
+                    case CustomSign:
+                        var day = JObject.Parse(a.json_info)["reward_list"]?["day_" + index] as JObject ?? throw new ServerError(BadRequest, "No such day");
+                        return Sign(w, p, a, index, 2, 1, new JObject { ["money"] = day["money"] });
+                    case Progress: return ProgressAward(p, a, index, r.Int("param"));
+                    case NewbieAp: return ApSlot(w, p, index);
+                    case DaysTasks: break;
+                    default: throw new ServerError(BadRequest, "No such award");
+                }
+                string dayKey = "day" + index, key = "condition" + r.Int("param");
                 var cond = JObject.Parse(a.json_info)[dayKey]?[key] ?? throw new ServerError(BadRequest, "No such condition");
-                var done = p.ConditionSums.Find(s => s.id == a.id && s.day_index == r.Int("index") && s.index == r.Int("param"));
+                var done = p.ConditionSums.Find(s => s.id == a.id && s.day_index == index && s.index == r.Int("param"));
                 if ((done?.sum ?? 0) < (int)cond["need"]) throw new ServerError(Vip.NotYet, "Not reached yet");
                 var state = JObject.Parse(p.ActiveAwards.TryGetValue(a.id, out var s) ? s : "{}");
                 if ((int?)state[dayKey]?[key] == 1) throw new ServerError(Vip.Taken, "Already taken");
@@ -194,14 +264,91 @@ namespace GameServer
                 return Give(p, ((string)cond["award"]?["money"] ?? "").Split(','));
             }
 
-            static object LevelReward(Player p, int level)
+            static List<string> Status(Player p, int type)
             {
-                var row = Heroes.Row("level_reward", level);
-                if (row == null || p.Level < level) throw new ServerError(Vip.NotYet, "Not reached yet");
-                if (!p.ActiveStatus.TryGetValue(LevelUp.ToString(), out var claimed)) p.ActiveStatus[LevelUp.ToString()] = claimed = new List<string>();
-                if (claimed.Contains(level.ToString())) throw new ServerError(Vip.Taken, "Already taken");
-                claimed.Add(level.ToString());
+                if (!p.ActiveStatus.TryGetValue(type.ToString(), out var s)) p.ActiveStatus[type.ToString()] = s = new List<string>();
+                return s;
+            }
+
+            /// <summary>The stars of the player's elite stages (stage records "map_2_stage").</summary>
+            static int Stars(Player p) => p.Stage.Records.Where(o => o.Key.Split('_')[1] == "2").Sum(o => o.Value.Star);
+
+            /// <summary>A table row's reward (gold, diamond) once reached, its key then kept in the type's status.</summary>
+            static object Reached(Player p, ActiveInfo a, int key, bool reached, JObject row)
+            {
+                if (row == null || !reached) throw new ServerError(Vip.NotYet, "Not reached yet");
+                var claimed = Status(p, a.active_type);
+                if (claimed.Contains(key.ToString())) throw new ServerError(Vip.Taken, "Already taken");
+                claimed.Add(key.ToString());
                 return Give(p, new[] { row["gold"].ToString(), row["diamond"].ToString() });
+            }
+
+            /// <summary>The game day (from 05:00, in the world's time zone) of a time.</summary>
+            static long GameDay(World w, long time) => (time + w.TimezoneOffset - DayStart) / 86400;
+
+            /// <summary>
+            /// A sign-in: the day after the last one taken, once a game day; the type's status keeps the day and the time at
+            /// its places (dayAt, timeAt), as the client reads them.
+            /// </summary>
+            static object Sign(World w, Player p, ActiveInfo a, int day, int dayAt, int timeAt, JObject row)
+            {
+                var s = Status(p, a.active_type);
+                int last = s.Count > dayAt ? int.Parse(s[dayAt]) : 0;
+                if (row == null || day != last + 1 || (s.Count > timeAt && GameDay(w, long.Parse(s[timeAt])) >= GameDay(w, World.Now)))
+                    throw new ServerError(Vip.NotYet, "Not reached yet");
+                while (s.Count <= Math.Max(dayAt, timeAt)) s.Add("0");
+                s[dayAt] = day.ToString();
+                s[timeAt] = World.Now.ToString();
+                return Give(p, row["money"] != null ? row["money"].ToString().Split(',') : new[] { row["gold"].ToString(), row["diamond"].ToString() });
+            }
+
+            /// <summary>A progress bar's condition (kind 1, its progress reaching its need) or box (kind 2, the percents of the conditions taken reaching its percent).</summary>
+            static object ProgressAward(Player p, ActiveInfo a, int kind, int n)
+            {
+                var info = JObject.Parse(a.json_info);
+                var state = JObject.Parse(p.ActiveAwards.TryGetValue(a.id, out var s) ? s : "{}");
+                string key = (kind == 1 ? "condition" : "percent") + n;
+                var row = info[key] as JObject ?? throw new ServerError(BadRequest, "No such award");
+                if ((int?)state[key] == 1) throw new ServerError(Vip.Taken, "Already taken");
+                bool reached = kind == 1
+                    ? (p.ConditionSums.Find(c => c.id == a.id && c.index == n)?.sum ?? 0) >= (int)row["need"]
+                    : info.Properties().Where(o => o.Value is JObject && o.Name.StartsWith("condition") && (int?)state[o.Name] == 1).Sum(o => (int)o.Value["percent"]) >= (int)row["percent"];
+                if (!reached) throw new ServerError(Vip.NotYet, "Not reached yet");
+                state[key] = 1;
+                p.ActiveAwards[a.id] = state.ToString(Formatting.None);
+                return Give(p, ((string)row["award"]?["money"] ?? "").Split(','));
+            }
+
+            /// <summary>
+            /// A daily stamina slot: free in its two hours, made up after them (the day's first make-up 2000 gold, the second
+            /// 50 diamonds, then 200), refused before. Status: the game day, each slot's "1" once taken, the make-ups done.
+            /// </summary>
+            static object ApSlot(World w, Player p, int slot)
+            {
+                if (slot < 1 || slot > SlotHours.Length) throw new ServerError(BadRequest, "No such slot");
+                var s = ApStatus(w, p);
+                double hour = (World.Now + w.TimezoneOffset - GameDay(w, World.Now) * 86400) / 3600.0;
+                if (s[slot] == "1") throw new ServerError(Vip.Taken, "Already taken");
+                int start = SlotHours[slot - 1];
+                if (hour <= start) throw new ServerError(Vip.NotYet, "Not reached yet");
+                if (hour >= start + 2)
+                {
+                    int made = int.Parse(s[4]);
+                    if (made == 0) { if (p.Gold < 2000) throw new ServerError(Heroes.NoGold, "str_10013"); p.Gold -= 2000; }
+                    else TakeJewel(p, made == 1 ? 50 : 200);
+                    s[4] = (made + 1).ToString();
+                }
+                s[slot] = "1";
+                return Give(p, new[] { "0", "0", "0", "0", SlotAp.ToString() });
+            }
+
+            /// <summary>The daily stamina's status, started afresh on a new game day.</summary>
+            static List<string> ApStatus(World w, Player p)
+            {
+                var s = Status(p, NewbieAp);
+                string day = GameDay(w, World.Now).ToString();
+                if (s.Count < 5 || s[0] != day) { s.Clear(); s.AddRange(new[] { day, "0", "0", "0", "0" }); }
+                return s;
             }
 
             /// <summary>An award's money, "gold,diamond,guild,pvp,ap,sula,exp" as the client's AvtAward reads it.</summary>

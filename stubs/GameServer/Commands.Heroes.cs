@@ -127,11 +127,11 @@ namespace GameServer
                     exp += (int)Math.Floor((int)Card(k)["exp"] * (ClassType(k) == cls ? 1.5 : 1));
                     TakeCard(p, k, 1);
                 }
-                int need = At(Row("base_attribute", h.lv)["exp"], color - 1);
+                int need = (int)Math.Ceiling(At(Row("base_attribute", h.lv)["exp"], color - 1) * Events.Discount(w, h.card_key, 1));
                 while (exp > need && h.lv < p.Level)
                 {
                     exp -= need; h.lv++;
-                    need = At(Row("base_attribute", h.lv)["exp"], color - 1);
+                    need = (int)Math.Ceiling(At(Row("base_attribute", h.lv)["exp"], color - 1) * Events.Discount(w, h.card_key, 1));
                 }
                 h.exp = Math.Min(exp, need);
                 Rate(h);
@@ -149,7 +149,7 @@ namespace GameServer
                 if (subs > need || (subs > 0 && subKey == "")) throw new ServerError(BadRequest, "Bad substitutes");
                 if ((p.Cards.Find(c => c.card_key == h.card_key)?.card_num ?? 0) < need - subs) throw new ServerError(NoFood, "str_10016");
                 if (subs > 0 && Count(p, subKey, ItemKind) < subs) throw new ServerError(NoItem, "Not enough substitutes");
-                TakeGold(p, At(Row("star_bonus", h.star)["cost"], color - 1));
+                TakeGold(p, Convert.ToInt32(At(Row("star_bonus", h.star)["cost"], color - 1) * Events.Discount(w, color.ToString(), 1)));
                 if (need > subs) TakeCard(p, h.card_key, need - subs);
                 if (subs > 0) Take(p, subKey, ItemKind, subs);
                 var replace = subKey == "" ? null : new ItemOne { item_key = subKey, item_type = ItemKind, item_num = Count(p, subKey, ItemKind) };
@@ -211,10 +211,10 @@ namespace GameServer
             }
 
             // ---- skills: gold by the card's colour and books, up to five levels a rank ----
-            public static object SkillUp(World w, Request r) => SkillUp(r, false);
-            public static object SkillUpAll(World w, Request r) => SkillUp(r, true);
+            public static object SkillUp(World w, Request r) => SkillUp(w, r, false);
+            public static object SkillUpAll(World w, Request r) => SkillUp(w, r, true);
 
-            static object SkillUp(Request r, bool all)
+            static object SkillUp(World w, Request r, bool all)
             {
                 var p = r.Player; var h = Find(r);
                 var s = h.skills.Find(o => o.skill_key == r["skill_key"]) ?? throw new ServerError(BadRequest, "No such skill");
@@ -222,8 +222,8 @@ namespace GameServer
                 while (s.skilllv < h.rank_lv * 5 && (steps == 0 || all))
                 {
                     var cost = Row("skill_cost", s.skilllv) ?? throw new ServerError(AtMax, "str_10025");
-                    int gold = At(cost[s.skilltype == 1 ? "active_skill_cost" : "passive_skill_cost"], color - 1);
-                    int book = (int)cost[s.skilltype == 1 ? "active_skill_book" : "passive_skill_book"];
+                    int gold = (int)Math.Ceiling(At(cost[s.skilltype == 1 ? "active_skill_cost" : "passive_skill_cost"], color - 1) * Events.Discount(w, h.card_key, 2));
+                    int book = (int)Math.Ceiling((int)cost[s.skilltype == 1 ? "active_skill_book" : "passive_skill_book"] * Events.Discount(w, h.card_key, 2));
                     if (p.Gold < gold || Count(p, SkillBook.ToString(), Material) < book)
                     {
                         if (steps == 0) throw new ServerError(p.Gold < gold ? NoGold : NoItem, p.Gold < gold ? "str_10013" : "Not enough skill books");
@@ -279,9 +279,10 @@ namespace GameServer
                 var p = r.Player; var h = Find(r); var e = Worn(h, r); var d = Eqp(e.eqp_key);
                 if (e.eqplv >= MaxEquipLv) throw new ServerError(AtMax, "Max level");
                 bool special = e.eqplv == 4 || e.eqplv == 9;
-                var mats = d[special ? "strengthen_special" : "strengthen_normal"];
+                float off = e.eqp_type == 6 ? Events.Discount(w, h.card_key, 3) : 1f;
+                var mats = new JObject(((JObject)d[special ? "strengthen_special" : "strengthen_normal"]).Properties().Select(m => new JProperty(m.Name, (int)Math.Ceiling((int)m.Value * off))));
                 if (((JObject)mats).Properties().Any(m => Count(p, m.Name, Material) < (int)m.Value)) throw new ServerError(NoItem, "Not enough items");
-                TakeGold(p, At(d[special ? "strengthen_special_cost" : "strengthen_normal_cost"], EquipColor(h, e) - 1));
+                TakeGold(p, (int)Math.Ceiling(At(d[special ? "strengthen_special_cost" : "strengthen_normal_cost"], EquipColor(h, e) - 1) * off));
                 Spend(p, mats);
                 e.eqplv++;
                 Rate(h);

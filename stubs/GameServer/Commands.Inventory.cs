@@ -93,7 +93,7 @@ namespace GameServer
                 int price = (int)Row(tableOf[held.item_type], held.item_key)["sold"];
                 if (price == 0) throw new ServerError(NotForSale, "This cannot be sold");
                 var one = TakeItem(p, held.item_key, n, held.item_type);
-                p.Gold += price * n;
+                p.Gold += (int)(price * Events.Rate(w, p, Events.ItemSale)) * n;
                 return new { one.item_key, one.item_type, item_num = p.Items.Contains(one) ? one.item_num : 0 };
             }
 

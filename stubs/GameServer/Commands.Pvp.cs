@@ -176,7 +176,7 @@ namespace GameServer
                 var vip = Heroes.Row("vip", p.Vip);
                 if (s.BuyTmsDay >= ((int?)vip?["count"]?["pvp"] ?? 0)) throw new ServerError(BuyLimit, "str_10166");
                 var costs = Heroes.Row("vip_cost_info", "pvp")?["cost"] as Newtonsoft.Json.Linq.JArray;
-                int cost = costs == null || costs.Count == 0 ? 0 : (int)costs[Math.Min(s.BuyTmsDay, costs.Count - 1)];
+                int cost = (int)((costs == null || costs.Count == 0 ? 0 : (int)costs[Math.Min(s.BuyTmsDay, costs.Count - 1)]) * Events.Rate(w, p, Events.PvpSale, Events.PvpSaleJp));
                 if (p.SysJewel + p.UserJewel < cost) throw new ServerError(MainCity.NotEnoughJewel, "str_10078");
                 TakeJewel(p, cost);
                 s.BuyTmsDay++; s.BuyCount++;

@@ -1,4 +1,4 @@
-// Stands in for the game server's raid boss commands: whether a won raid fight's award waits, and taking it by the raid stage's row.
+// Stands in for the game server's raid commands: whether a won raid fight's award waits, taking it by the raid stage's row, and taking a won raid PVP fight's award.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -31,6 +31,21 @@ namespace GameServer
                 var g = w.Guilds.Find(o => o.Id == p.GuildId);
                 if (g != null) { g.Exp += Bracket(row["guildExp"], p.Level); g.ActivePoint += (int)row["contribution"]; }
                 return new { gold, exp, guildCoin = coin, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
+            }
+
+            /// <summary>The waiting award of a won raid PVP fight, by the beaten team's guild_boss_pvp row: its gold and skill points; the guild its active points.</summary>
+            public static object PvpGetAward(World w, Request r)
+            {
+                var p = r.Player;
+                if (p.RaidPvpAward == 0) throw new ServerError(NoAward, "No award to take");
+                var row = Heroes.Row("guild_boss_pvp", p.RaidPvpAward);
+                p.RaidPvpAward = 0;
+                int gold = (int)row["gold"], contribution = (int)row["contribution"], skillpoint = (int)row["skillPoint"];
+                p.Gold += gold;
+                Heroes.Give(p, Heroes.SkillBook.ToString(), Heroes.Material, skillpoint);
+                var g = w.Guilds.Find(o => o.Id == p.GuildId);
+                if (g != null) g.ActivePoint += contribution;
+                return new { gold, contribution, skillpoint, pvppoint = (int)row["score_all"], itemlist = new object[0] };
             }
         }
     }

@@ -57,7 +57,7 @@ namespace GameServer
                     case 9: return p.SulaCoin;
                     case 11: return p.FriendValue;
                     case 500026: return p.TowerCoin;
-                    default: return Heroes.Count(p, res.ToString(), 2);
+                    default: return Heroes.Count(p, res.ToString(), ItemKind(res));
                 }
             }
 
@@ -73,9 +73,12 @@ namespace GameServer
                     case 9: p.SulaCoin += n; break;
                     case 11: p.FriendValue += n; break;
                     case 500026: p.TowerCoin += n; break;
-                    default: Heroes.Give(p, res.ToString(), 2, n); break;
+                    default: Heroes.Give(p, res.ToString(), ItemKind(res), n); break;
                 }
             }
+
+            /// <summary>A currency held as an item: an other item (type 3, like the Sakura coin) or an item (type 2).</summary>
+            static int ItemKind(int res) => Heroes.Row("other_item", res) != null ? 3 : 2;
 
             static void Pay(Player p, int res, int n)
             {
@@ -325,7 +328,8 @@ namespace GameServer
                 s.Bought[id] = bought + 1;
                 var heros = new List<object>(); var items = new List<object>(); var eqps = new List<object>();
                 foreach (var g in (JObject)item["gain"]) Grant(w, p, g.Key, At(g.Value, 0), At(g.Value, 1), heros, items, eqps);
-                return new { herolist = heros, itemlist = items, eqplist = eqps, badge = p.Badge, coin = p.Coin, sula_coin = p.SulaCoin, towerleague_coin = p.TowerCoin, item_coin_list = new object[0] };
+                return new { herolist = heros, itemlist = items, eqplist = eqps, badge = p.Badge, coin = p.Coin, sula_coin = p.SulaCoin, towerleague_coin = p.TowerCoin,
+                    item_coin_list = p.Items.Where(i => i.item_key == res.ToString()).ToList() };
             }
 
             // ---- diamond store (the Diamond_Shop activity) ----
@@ -405,7 +409,7 @@ namespace GameServer
                 if (p.Level < At(row["apply_limit"], term)) throw new ServerError(Locked, "Level too low");
                 float value = At(row["base_free_value"], p.Level - 1) * (1 + Bonus(row["sponsor_lv_free_bonus"], "percent", s.Lv) + Bonus(row["cd_choice_free_bonus"], "percent", term))
                     + Bonus(row["sponsor_lv_free_bonus"], "num", s.Lv) + Bonus(row["cd_choice_free_bonus"], "num", term);
-                int res = (int)row["sponsor_item"], n = (int)value;
+                int res = (int)row["sponsor_item"], n = (int)(res == 1 ? value * Events.Rate(w, p, Events.SponsorGold) : value);
                 var items = new List<ItemOne>();
                 if (res == 7) items.Add(new ItemOne { item_key = Heroes.SkillBook.ToString(), item_type = 1, item_num = n });
                 if (res == 7) Heroes.Give(p, Heroes.SkillBook.ToString(), 1, n); else Add(p, res, n);

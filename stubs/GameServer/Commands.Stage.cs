@@ -15,6 +15,8 @@ namespace GameServer
         public readonly HashSet<string> Boxes = new HashSet<string>();
         public Fight Fighting;
         public List<int> UsedFriendHeroes = new List<int>();
+        /// <summary>Heroes that won a Sakura challenge.</summary>
+        public readonly List<int> SakuraHeroes = new List<int>();
         /// <summary>Adventure (type 4) attempts left today, shared by its stages, and those bought today.</summary>
         public int AdventureLeft = 4, AdventureBought;
         /// <summary>Where fight seeds come from (a test seeds it to replay the same battles).</summary>
@@ -95,7 +97,7 @@ namespace GameServer
                 {
                     unlock = p.Level >= (int)info["unlock_lv"] ? 1 : 0, mapid = map, starnum, stageid = Current(p, map, type), stagelist = stages,
                     boxlist = Enumerable.Range(1, 3).Select(sn => new { sn, needstarnum = sn * num, get = starnum >= sn * num ? 1 : 0, open = p.Stage.Boxes.Contains(map + "_" + type + "_" + sn) ? 1 : 0 }).ToList(),
-                    challenged = 0, sakura_challenge = new object[0],
+                    challenged = 0, sakura_challenge = type == Sakura.MapType ? Sakura.Challenges(p, map) : new object[0],
                 };
             }
 
@@ -169,7 +171,7 @@ namespace GameServer
                 return (gold, exp);
             }
 
-            /// <summary>Ends the fight under way: a win takes the stage's stamina and an attempt, keeps the best stars and time, and gives the reward; a loss only ends it.</summary>
+            /// <summary>Ends the fight under way: a win takes the stage's stamina and an attempt, keeps the best stars and time, saves the tutorial step it names and gives the reward; a loss only ends it.</summary>
             public static object FightingResult(World w, Request r)
             {
                 var p = r.Player; var row = StageRow(r.Int("mapid"), r.Int("type"), r.Int("stageid"));
@@ -177,6 +179,7 @@ namespace GameServer
                 if (fight == null || fight.Key != Key(r)) throw new ServerError(NoFight, "No fight under way");
                 p.Stage.Fighting = null;
                 if (r.Int("result") != 1) return new { star = 0, gold = 0, exp = 0, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
+                if (r["guidetype"] != "") p.SetGuide(r["guidetype"], r.Int("guideid"));
                 int star = Math.Clamp(r.Int("star"), 1, 3);
                 p.Ap -= (int)row["ap"];
                 var rec = Rec(p, Key(r));

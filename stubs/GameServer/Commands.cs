@@ -137,15 +137,15 @@ namespace GameServer
                 var p = w.FindPlayer(r.Int("playerid"));
                 if (p == null || p.Uid != r.Session.Uid || p.GsId != r.Session.GsId) throw new ServerError(BadRequest, "No such player");
                 r.Session.PlayerId = p.Id;
-                return new { playerid = p.Id, createtm = p.CreateTm, overflow_exp = p.OverflowExp, time = (int)World.Now, timezone_offset = "0", sakura_oldaccount_award = 0 };
+                return new { playerid = p.Id, createtm = p.CreateTm, overflow_exp = p.OverflowExp, time = (int)World.Now, timezone_offset = w.TimezoneOffset.ToString(), sakura_oldaccount_award = p.Library.SakuraAward ? 1 : 0 };
             },
-            ["player_info"] = (w, r) => new { playerinfo = Playerinfo(r.Player), extendinfo = Extendinfo(w, r.Player), switchinfo = Switchinfo() },
+            ["player_info"] = (w, r) => new { playerinfo = Playerinfo(r.Player), extendinfo = Extendinfo(w, r.Player), switchinfo = Switchinfo(w) },
             ["player_alldata"] = (w, r) =>
             {
                 var p = r.Player;
                 return new
                 {
-                    playerinfo = Playerinfo(p), extendinfo = Extendinfo(w, p), switchinfo = Switchinfo(),
+                    playerinfo = Playerinfo(p), extendinfo = Extendinfo(w, p), switchinfo = Switchinfo(w),
                     friendinfo = new { friends = p.Friends.Select(w.FindPlayer).Where(f => f != null).Select(f => MailFriends.Friend(p, f)).ToList(), today_used_heroid = p.Stage.UsedFriendHeroes },
                     heros = p.Heroes, simple_equips = p.Equips, items = p.Items, cards = p.Cards,
                 };
@@ -170,7 +170,7 @@ namespace GameServer
             ["exchange_open"] = Inventory.ExchangeOpen, ["exchange_refreshcard"] = Inventory.ExchangeRefresh, ["exchange_getexchange"] = Inventory.ExchangeGet,
             ["guide_save"] = (w, r) => { r.Player.SetGuide(r["guidetype"], r.Int("guideid")); return new { }; },
             ["recall_info"] = Vip.RecallState, ["recall_getrecallpackage"] = Vip.RecallPack,
-            ["active_getall"] = (w, r) => new { actives = w.Actives.Select(a => Events.Live(w, a, r.Player)), active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus) },
+            ["active_getall"] = (w, r) => new { actives = w.Actives.Select(a => Events.Live(w, a, r.Player)).ToList(), active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus) },
             ["active_getconditiontext"] = (w, r) => new { textlist = w.ConditionTexts },
             ["active_playereward"] = (w, r) => new
             {
@@ -197,12 +197,17 @@ namespace GameServer
             ["vip_sdkpay"] = Vip.Pay, ["gift_sdkpaygift"] = Vip.PayGift, ["active_sdkpayfund"] = Vip.PayFund,
             ["pve_showmap"] = Stage.ShowMap, ["pve_showstage"] = Stage.ShowStage, ["pve_buytms"] = Stage.BuyTimes, ["pve_fighting"] = Stage.Fighting,
             ["pve_fightingresult"] = Stage.FightingResult, ["pve_sweeping"] = Stage.Sweeping, ["pve_openbox"] = Stage.OpenBox, ["pve_rank"] = Stage.Rank,
+            ["pve_sakurachallengeshowstage"] = Sakura.ShowStage, ["pve_sakurachallengefightingresult"] = Sakura.FightingResult,
             ["friend_usefriendcaptain"] = Stage.UseFriendCaptain,
             ["goldendungeon_show"] = Challenge.GoldShow, ["goldendungeon_battle"] = Challenge.GoldBattle, ["goldendungeon_result"] = Challenge.GoldResult,
             ["demon_open"] = Demon.Open, ["demon_rank"] = Demon.Rank, ["demon_rankbase"] = Demon.RankBase, ["demon_battle"] = Demon.Battle, ["demon_result"] = Demon.Result,
             ["sula_open"] = Sula.Open, ["sula_formation"] = Sula.Formation, ["sula_fighting"] = Sula.Fighting, ["sula_fightingresult"] = Sula.FightingResult,
+            ["sula_live"] = Sula.Live, ["sula_awardinfo"] = Sula.AwardInfo, ["sula_getaward"] = Sula.GetAward, ["sula_reset"] = Sula.Reset, ["sula_sweeping"] = Sula.Sweeping,
+            ["sula_aflist"] = Sula.AfList, ["sula_afbattle"] = Sula.AfBattle, ["sula_afresult"] = Sula.AfResult,
             ["vip_open"] = Vip.Open, ["gift_getall"] = Vip.Gifts, ["active_getaward"] = Vip.GetAward, ["active_getconditionsum"] = Events.ConditionSum, ["active_getsome"] = Events.GetSome,
             ["overflow_getbox"] = Events.OverflowBox, ["spring_getbox"] = Events.SpringBox,
+            ["spring_show"] = Spring.Show, ["spring_battle"] = Spring.Battle, ["spring_result"] = Spring.Result, ["custompve_open"] = Spring.CustomOpen,
+            ["custompve_show"] = Spring.CustomShow, ["custompve_battle"] = Spring.CustomBattle, ["custompve_result"] = Spring.CustomResult,
             ["question_start"] = Events.QuizStart, ["question_result"] = Events.QuizResult, ["question_rank"] = Events.QuizRank,
             ["gem_openplay"] = TowerGem.GemOpen, ["gem_unlockteam"] = TowerGem.UnlockTeam, ["gem_unlockstage"] = TowerGem.UnlockStage, ["gem_fighting"] = TowerGem.Fighting,
             ["tower_open"] = TowerGem.TowerOpen, ["tower_create"] = TowerGem.TowerCreate, ["tower_save"] = TowerGem.TowerSave, ["tower_gain"] = TowerGem.TowerGain,
@@ -218,7 +223,10 @@ namespace GameServer
             ["pvp_open"] = Pvp.Open, ["pvp_formationsave"] = Pvp.SaveTeam, ["pvp_normalmatch"] = Pvp.NormalMatch, ["pvp_levelupmatch"] = Pvp.LevelUpMatch,
             ["pvp_fightingresult"] = Pvp.FightingResult, ["pvp_buymatchtms"] = Pvp.BuyTimes, ["pvp_showotherplayer"] = Pvp.ShowOtherPlayer,
             ["ranking_pvp"] = Pvp.RankingPvp, ["ranking_ce"] = Pvp.RankingCe, ["ranking_guild"] = Pvp.RankingGuild, ["ranking_raidbosspvp"] = Pvp.RankingRaidPvp,
-            ["raidboss_info"] = Raid.Info, ["raidboss_getaward"] = Raid.GetAward,
+            ["raidboss_info"] = Raid.Info, ["raidboss_getaward"] = Raid.GetAward, ["raidbosspvp_getaward"] = Raid.PvpGetAward,
+            ["legend_stage"] = Library.LegendStage, ["legend_award"] = Library.LegendAward, ["redeemcode_redeem"] = Library.Redeem,
+            ["player_bindmail"] = Library.BindMail, ["player_betarechargeaccount"] = Library.BetaRecharge,
+            ["player_sakuraoldaccount"] = Library.SakuraOldAccount, ["account_sdkbind"] = Library.SdkBind,
             ["guild_completetaskusejewel"] = Guilds.CompleteTask, ["guild_gettaskaward"] = Guilds.TaskAward, ["guild_memberfight"] = Guilds.MemberFight,
         };
 
@@ -345,18 +353,18 @@ namespace GameServer
                 notice_url = w.NoticeUrl, skip_story = 0, guildid = p.GuildId, guild_lv = g?.Lv ?? 0, guildcoin = p.Coin, buyaptms = 0, pvp_keyid = 0,
                 new_mail = p.Mails.Count(m => m.read == 0), pubs = new object[0], buy_gold_tms = p.BuyGoldTms, buy_ap_tms = p.BuyApTms, buy_sp_tms = 0,
                 buy_badge_tms = 0, buy_sula_coin_tms = 0, sponsors = MainCity.Sponsors(p), towerid = p.Tower.Lv, tower_gaincd = 0, badge = p.Badge, sula_coin = p.SulaCoin,
-                sula_list = new object[0], legend_list = new object[0], active_list = Newtonsoft.Json.JsonConvert.SerializeObject(p.ActiveStatus),
-                share_setting = Shop.ShareSetting(p), sakura_challenge_heroids = "", bind_mail = 0,
+                sula_list = new object[0], legend_list = Library.Legends(p), active_list = Newtonsoft.Json.JsonConvert.SerializeObject(p.ActiveStatus),
+                share_setting = Shop.ShareSetting(p), sakura_challenge_heroids = Sakura.HeroIds(p), bind_mail = p.Library.Mail == "" ? 0 : 1,
                 pick10_tms = 0, pay_tms = 0, sponsor_enable_num = 0,
             };
         }
 
-        static object Switchinfo() => new
+        static object Switchinfo(World w) => new
         {
             voice = 1, city_fireworks = 0, ios_check = 0, swich_showvip = 1, switch_shownotice = 1, alive_interval = 15, switch_redeemcode = 1,
-            switch_showactivebannar = 1, legend_card_list = "", open_chapter = 20, switch_kumoraaward = 0, open_bind = 1,
+            switch_showactivebannar = 1, legend_card_list = Library.LegendCards(), open_chapter = 20, switch_kumoraaward = 0, open_bind = 1,
             second_pick10_free_lv = 0, second_pick10_free_guide = 0, switch_exchangecard = 1, switch_sakura = 0, switch_voicechat = 0,
-            switch_sakura_oldaccount = 0, switch_gift_purchase = 1, switch_fund_purchase = 1, switch_month_sign = 1,
+            switch_sakura_oldaccount = w.SakuraOldAccountSwitch, switch_gift_purchase = 1, switch_fund_purchase = 1, switch_month_sign = 1,
             switch_menu_linkage_label = 1, switch_vip = 1, switch_sold_equip = 1, switch_friendvalue_pickcard = 1, switch_ranking_ce = 1,
             switch_show_walkthrough = 1, switch_gem = 1, switch_helpcenter = 1, switch_sendmail = 1, switch_openweb = 0, switch_exchangecode = 1,
         };

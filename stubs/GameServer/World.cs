@@ -70,6 +70,8 @@ namespace GameServer
         public int Id, GsId, Level = 1, Exp, Gold, SysJewel, UserJewel, Ap, Vip, CreateTm, LastLevelupTm, GuildId, OverflowExp;
         /// <summary>Raid boss difficulties passed (bit d-1), and the difficulty of a won raid fight whose award is not taken yet (0 none).</summary>
         public int RaidPass, RaidAward;
+        /// <summary>Raid PVP fights left, and the reward row (guild_boss_pvp) of a won raid PVP fight whose award is not taken yet (0 none).</summary>
+        public int RaidPvpLeft = 3, RaidPvpAward;
         /// <summary>Gold and stamina bought with diamonds (sponsor_jewel), counted per player.</summary>
         public int BuyGoldTms, BuyApTms;
         /// <summary>Friendship points, PVP badges, guild coins, team coins and league coins; the draw, shop and sponsor state.</summary>
@@ -82,6 +84,8 @@ namespace GameServer
         public readonly PvpState Pvp = new PvpState();
         public readonly GoldAdventureState GoldAdventure = new GoldAdventureState();
         public readonly SulaState Sula = new SulaState();
+        public readonly LibraryState Library = new LibraryState();
+        public readonly SpringState Spring = new SpringState();
         public long ApTime;
         public string Uid, Name, Icon = "100";
         public List<GuideOne> Guides = new List<GuideOne>();
@@ -166,6 +170,8 @@ namespace GameServer
         public readonly List<RaidRoom> RaidRooms = new List<RaidRoom>();
         public int NextRaidRoom = 1;
         public readonly List<ActiveInfo> Actives = new List<ActiveInfo>();
+        /// <summary>The custom stages on offer, numbered from 1.</summary>
+        public readonly List<CustomPveStage> CustomStages = new List<CustomPveStage>();
         /// <summary>The world boss that all players fight.</summary>
         public readonly DemonState Demon = new DemonState();
         public readonly List<ActiveConditionText> ConditionTexts = new List<ActiveConditionText>();
@@ -179,6 +185,10 @@ namespace GameServer
         public readonly List<GiftInfo> Gifts = new List<GiftInfo>();
         /// <summary>The web notice page shown after login (extendinfo notice_url); the marquee broadcast each player_alive carries, "id|delay|text".</summary>
         public string NoticeUrl = "", Marquee = "";
+        /// <summary>Switchinfo.switch_sakura_oldaccount: 1 offers the old account's award in the library.</summary>
+        public int SakuraOldAccountSwitch;
+        /// <summary>The redeem codes the world knows, and the goods each sends by mail.</summary>
+        public readonly Dictionary<string, MailMoney> RedeemCodes = new Dictionary<string, MailMoney> { ["WELCOME100"] = new MailMoney { jewel = 100 } };
         /// <summary>Cards a new player starts with, in formation 1.</summary>
         public readonly List<string> StarterCards = new List<string> { "50401", "50602", "30501", "50102" };
         /// <summary>Runs on each new player, for a test to give it what its job needs.</summary>
@@ -189,6 +199,8 @@ namespace GameServer
         int nextUid = 100001, nextPlayerId = 1001, nextHeroId = 1, nextMailId = 1, nextGuildId = 1, nextOrder = 1;
 
         public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        /// <summary>The server's time zone, seconds east of UTC, as the client gets it at login.</summary>
+        public int TimezoneOffset;
 
         public static string Md5(string s) => Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(s)));
 
@@ -225,6 +237,7 @@ namespace GameServer
             Commands.Events.Seed(this);
             Commands.Daily.Seed(this);
             Commands.Pvp.Seed(this);
+            Commands.Spring.Seed(this);
         }
 
         public Account AddAccount(string name, string pwdHash, bool visitor = false)
