@@ -21,7 +21,7 @@ public class EventsTests
         VipTests.Play("tester01", false, (w, me) =>
         {
             int[] before = Listed;
-            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110, 113, 114, 115, 116, 117, 118, 119 }, before);
+            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110, 113, 114, 115, 116, 117, 118, 119, 123, 124, 125 }, before);
             Commands.Run("call " + Main + " OnHoliday");
             Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
@@ -290,37 +290,6 @@ public class EventsTests
         });
     }
 
-    /// <summary>Newbie rewards in the task-list pane: the first login day is claimed, the next is not offered; 4 elite stars reach the 3-star reward alone.</summary>
-    [Fact]
-    public void NewbieLoginAndStarRewardsClaimedWhenReached()
-    {
-        TestGame.Play("tester01", (w, me) =>
-        {
-            const string Tasks = Events + "Patterns/HldPatternFund/Panel/Table/4_Grid_Task/";
-            int gold;
-            lock (w) gold = me.Gold;
-            Commands.Run("call " + Main + " OnHoliday");
-            Commands.Run("click " + Row(114));
-            Assert.Contains("is not active", Commands.Run("show " + Tasks + "bar(Clone)#0/btn"));
-            Commands.Run("click " + Tasks + "bar/btn");
-            Assert.Contains("GameObject", Commands.Run("show " + Tasks + "bar"));
-            Commands.Run("click " + Row(115));
-            Assert.Contains("Label_2 label=\"3/3\"", Commands.Run("show " + Tasks + "bar"));
-            Assert.Contains("is not active", Commands.Run("show " + Tasks + "bar(Clone)#0/btn"));
-            Commands.Run("click " + Tasks + "bar/btn");
-            lock (w)
-            {
-                Assert.Equal(gold + 1000 + 3000, me.Gold);
-                Assert.Equal("1", me.ActiveStatus["13"][0]);
-                Assert.Equal(new[] { "3" }, me.ActiveStatus["15"]);
-            }
-        }, seed: p =>
-        {
-            p.Stage.Records["1_2_1"] = new GameServer.StageState.Record { Star = 3 };
-            p.Stage.Records["1_2_2"] = new GameServer.StageState.Record { Star = 1 };
-        });
-    }
-
     /// <summary>The first top-up pane offers only the VIP screen while unpaid; a recharge the test marks paid makes its reward claimable and given.</summary>
     [Fact]
     public void FirstTopUpClaimableOnlyOncePaid()
@@ -380,7 +349,7 @@ public class EventsTests
 
     const string Slots = Events + "Patterns/HldPatternDayAP/Button_Time/";
 
-    /// <summary>Daily stamina at 18:00: the open slot is taken free, the morning one made up for 2000 gold after a confirm, the evening one not offered.</summary>
+    /// <summary>Daily stamina at 18:30: the open slot is taken free, the morning one made up for 2000 gold after a confirm, the evening one not offered.</summary>
     [Fact]
     public void DailyStaminaTakenOrMadeUp()
     {

@@ -25,7 +25,7 @@ public class LibraryTests
         Commands.Run("click " + Cards + "Cards/Grid/card (3)");
     }
 
-    /// <summary>The card library: owned cards by picture and name, the others hidden; a card's page, its voice and its skins.</summary>
+    /// <summary>The card library: owned cards by picture and name, the others hidden; a card's page and its skins.</summary>
     [Fact]
     public void CardLibraryShowsCardsDetailVoiceAndSkins()
     {
@@ -60,7 +60,7 @@ public class LibraryTests
         });
     }
 
-    /// <summary>A card's personal story ("50401_7"): its first stage plays its lines, then legend_stage marks it and legend_award gives its gold once.</summary>
+    /// <summary>A card's personal story ("50401_7"): its first stage plays its lines, then legend_stage marks it and legend_award gives its gold.</summary>
     [Fact]
     public void PersonalStoryPlaysAndGivesItsAward()
     {
@@ -112,7 +112,7 @@ public class LibraryTests
         }, seed: p => p.Stage.Records["1_1_1"] = new GameServer.StageState.Record { Star = 3 });
     }
 
-    /// <summary>A redeem code the world knows sends its goods by mail, once.</summary>
+    /// <summary>A redeem code the world knows sends its goods by mail.</summary>
     [Fact]
     public void RedeemCodeSendsItsGoodsByMail()
     {
@@ -152,5 +152,53 @@ public class LibraryTests
             Commands.Run("click " + Rows + "1/box");
             Assert.Contains("每天可以挑战五次\n赛季结束时按段位发放奖励", Commands.Run("show " + Lib + "help/panel").Replace("\r", ""));
         });
+    }
+
+    /// <summary>A personal story's battle stage, once the stage before it and main stage 1-1 are passed: the story battle with the stage's own
+    /// team runs in the battle scene, its win marks the stage and gives its award, and the library opens again at the card.</summary>
+    [Fact]
+    public void PersonalStoryBattleGivesItsAward()
+    {
+        Play("tester01", (w, me) =>
+        {
+            int gold; lock (w) gold = me.Gold;
+            OpenSwordsman();
+            Commands.Run("click " + Cards + "Character/biography/btn");
+            Commands.Run("click " + Cards + "Character/PopupStory/Scroll View/Table/1/tween/btn");
+            Commands.Run("wait 10");
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+            Assert.NotNull(EngineHost.FindPath("UI Root/Camera/BattleScene/heroLayer/l_见习剑士"));
+            Assert.Contains("0 label=\"1000\"", Commands.Run("show UI Root/BattleRewardPanel/grid_res"));
+            Commands.Run("click UI Root/BattleRewardPanel/black");
+            Commands.Run("wait 5");
+            Assert.Equal("Main", EngineHost.ActiveScene);
+            Assert.Contains("name label=\"  见习剑士\"", Commands.Run("show " + Cards + "Character/title"));
+            Commands.Run("call " + Lib + " OnBack");
+            Assert.NotNull(EngineHost.FindPath(Cards + "Cards/Grid"));
+            lock (w)
+            {
+                var s = me.Library.Legends["50401_2"];
+                Assert.Equal((1, 1), (s.battle, s.award));
+                Assert.Equal(gold + 1000, me.Gold);
+            }
+        }, seed: p =>
+        {
+            p.Stage.Records["1_1_1"] = new GameServer.StageState.Record { Star = 3 };
+            p.Library.Legends["50401_1"] = new GameServer.LibraryState.Stage { stageid = 1, story = 1, award = 1 };
+        });
+    }
+
+    /// <summary>The old account's award, where the server offers it: taken once, then its entry goes.</summary>
+    [Fact]
+    public void OldAccountAwardIsTakenOnce()
+    {
+        Play("tester01", (w, me) =>
+        {
+            Open("11");
+            Assert.NotNull(EngineHost.FindPath(Lib + "领取成功"));
+            Commands.Run("wait 1");
+            Assert.DoesNotContain("11", Commands.Run("show " + Entry));
+            lock (w) Assert.True(me.Library.SakuraAward);
+        }, before: w => w.SakuraOldAccountSwitch = 1);
     }
 }

@@ -16,12 +16,7 @@ public class SakuraTests
 
     /// <summary>The tester (level 12, fights from a fixed seed, seeded as the test asks) logs in while the Sakura activity runs.</summary>
     static void Play(Action<Player> seed, Action<World, Player> job) =>
-        TestGame.Play("tester01", job, before: w =>
-        {
-            int now = (int)World.Now;
-            w.Actives.Add(new ActiveInfo { id = 123, active_type = 23, active_order = 3, active_name = "HldPatternTextBtn", content = "Sakura journey",
-                start_time = now - 86400, end_time = now + 7 * 86400 });
-        }, seed: me => { me.Stage.Dice = new System.Random(7); seed?.Invoke(me); });
+        TestGame.Play("tester01", job, seed: me => { me.Stage.Dice = new System.Random(7); seed?.Invoke(me); });
 
     static void Stars(Player p, string stage, int star) => p.Stage.Records[stage] = new StageState.Record { Star = star };
 
@@ -107,6 +102,28 @@ public class SakuraTests
             Commands.Run("click " + Nodes + "B");
             Assert.Contains("content label=\"通关樱花2后解锁\"", Commands.Run("show " + Map.TrimEnd('/')));
             Assert.Null(EngineHost.FindPath(Window));
+        });
+    }
+
+    /// <summary>A lost challenge gives nothing and keeps no heroes out; it stays open.</summary>
+    [Fact]
+    public void LostChallengeStaysOpen()
+    {
+        Play(p => { Stars(p, "1_10_1", 3); p.Heroes.ForEach(h => h.lv = 1); }, (w, me) =>
+        {
+            int gold = me.Gold;
+            OpenSakuraMap();
+            Commands.Run("click " + Nodes + "A");
+            Commands.Run("click " + Window + "btnFormation");
+            Commands.Run("click " + Window + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50401");
+            Commands.Run("call " + Window + "UI_Formation HideSelf");
+            Commands.Run("click " + Window + "btnFight");
+            Assert.Equal("SceneBattle", EngineHost.ActiveScene);
+            Commands.Run("wait 60");
+            Assert.Equal("Main", EngineHost.ActiveScene);
+            lock (w) Assert.Equal((false, gold, 0), (me.Stage.Records.ContainsKey("1_11_1"), me.Gold, me.Stage.SakuraHeroes.Count));
+            Commands.Run("click " + Nodes + "A");
+            Assert.Contains("name label=\"交流赛A\"", Commands.Run("show " + Window));
         });
     }
 

@@ -16,13 +16,12 @@ public class SpringTests
     static void Play(ACTIVITY_TYPE type, Action<Player> seed, Action<World, Player> job) => TestGame.Play("tester01", (w, me) =>
     {
         Commands.Run("call " + TestGame.Main + " OnHoliday");
-        int i = GameActivityFactory.Instance.gameActivities.FindIndex(a => a.id == 150);
+        int i = GameActivityFactory.Instance.gameActivities.FindIndex(a => a.typeInt == (int)type);
         Commands.Run("click " + Events + "Scroll View/Grid/" + (i == 0 ? "bar" : "bar(Clone)#" + (i - 1)));
         Commands.Run("click " + Events + "Patterns/HldPatternTextBtn/btn");
         Commands.Run("wait 2");
         job(w, me);
-    }, w => w.Actives.Add(new ActiveInfo { id = 150, active_type = (int)type, active_order = 12, active_name = "HldPatternTextBtn", content = type.ToString(),
-        start_time = (int)World.Now - 60, end_time = (int)World.Now + 86400 }), seed: me =>
+    }, seed: me =>
     {
         me.Stage.Dice = new System.Random(7);
         seed?.Invoke(me);

@@ -54,7 +54,7 @@ public class StoryTests
 
     /// <summary>The tutorial through the first battle: each step's tip points at its target (the skill button, the clock) with the
     /// other buttons blocked, and a tap on the tip moves on; the skill step waits for the energy and its button; the won battle
-    /// saves the next checkpoint (15), and the guide goes on in the main city.</summary>
+    /// saves the next checkpoint (15) on the server and locally, and the reward leads on to the main city.</summary>
     [Fact]
     public void TutorialGuidesFirstBattleToItsEnd()
     {
@@ -81,7 +81,8 @@ public class StoryTests
         }, before: w => w.NewPlayerGuide = 10, newAccount: true, scene: "SceneBattle");
     }
 
-    /// <summary>A player whose saved progress is past the first battle (15) resumes from it: the main city, without the story or the battle again.</summary>
+    /// <summary>A player whose saved progress is past the first battle (15) resumes from it: the main city, without the story or
+    /// the battle again, still in the tutorial (the head opens the naming dialog rather than the options).</summary>
     [Fact]
     public void SavedProgressResumesPastFirstBattle()
     {
@@ -89,6 +90,9 @@ public class StoryTests
         {
             Assert.Equal(15, PlayerPrefs.GetInt("guide_key_step"));
             Assert.Null(EngineHost.FindPath("UI Root/PrefabAVG_jp(Clone)"));
+            Commands.Run("click " + Main + "/TopLeft/TopLeft/HeadFrame");
+            Assert.NotNull(EngineHost.FindPath(Main + "/MainOption_e(Clone)"));
+            Assert.Null(EngineHost.FindPath(Main + "/MainOption_a(Clone)"));
             lock (w) Assert.Equal((null, 15), (me.Stage.Fighting, me.Guide("main")));
         }, before: w => w.NewPlayerGuide = 15, newAccount: true);
     }

@@ -28,7 +28,7 @@ namespace GameServer
                 return p.Stage.Records.TryGetValue(map + "_" + MapType + "_" + key, out var r) && r.Star > 0 ? 1 : 0;
             }
 
-            /// <summary>pve_showmap's challenge list for a Sakura map, and whether any was won.</summary>
+            /// <summary>pve_showmap's challenge list for a Sakura map.</summary>
             public static object[] Challenges(Player p, int map) =>
                 new[] { 1, 2 }.Select(n => (object)new { stageid = n, status = Status(p, map, n) }).ToArray();
 

@@ -137,12 +137,21 @@ namespace GameServer
                 return new { status = 3, heroid = hero, livecd = cd };
             }
 
-            /// <summary>A station's award: the stage's base gold and coins, the coins raised by the hero's star bonus.</summary>
+            /// <summary>
+            /// A station's award, as the station window reckons it: the stage's base coins raised by the hero's star bonus, and its base
+            /// gold raised by the hero's power against the stage's gold_influence {"power": [k, t, s]} (k·power/t up to t, then k·log10((power-t)/s+1)+k).
+            /// </summary>
             static (int gold, int coin) Award(Player p, string key)
             {
                 var row = StageRow(key); var hero = p.Heroes.Find(h => h.heroid == p.Sula.Posts[key].HeroId);
-                double bonus = hero == null ? 0 : (double?)Heroes.Row("star_bonus", hero.star)?["sula_coin"] ?? 0;
-                return ((int)row["gold_on_hook"], (int)row["sula_coin_on_hook"] + (int)((int)row["sula_coin_on_hook"] * bonus));
+                float coinBonus = hero == null ? 0 : (float?)Heroes.Row("star_bonus", hero.star)?["sula_coin"] ?? 0, goldBonus = 0;
+                if (hero != null && row["gold_influence"]?["power"] is JArray inf && inf.Count > 2)
+                {
+                    float k = (float)inf[0], t = (float)inf[1], s = (float)inf[2], power = hero.ce;
+                    goldBonus = power > t ? k * (float)Math.Log10((power - t) / s + 1) + k : k * power / t;
+                }
+                int gold = (int)row["gold_on_hook"], coin = (int)row["sula_coin_on_hook"];
+                return (gold + (int)(gold * goldBonus), coin + (int)(coin * coinBonus));
             }
 
             static string Reachedkey(Request r)

@@ -6,16 +6,16 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
-using WebSocketSharp.Server;
 
 namespace GameServer
 {
     public sealed class GameServerHost
     {
         static readonly JsonSerializerSettings ascii = new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii };
-        readonly HttpListener http = new HttpListener();
-        readonly WebSocketServer sockets;
+        readonly HttpListener http = new HttpListener(), sockets = new HttpListener();
+        readonly List<SocketEndpoint> endpoints = new List<SocketEndpoint>();
         Timer pinger;
 
         public int Port { get; }
@@ -25,9 +25,7 @@ namespace GameServer
         {
             Port = port;
             World = new World(port);
-            sockets = new WebSocketServer(IPAddress.Loopback, port + 1);
-            sockets.AddWebSocketService("/raid", () => new SocketEndpoint(World, false));
-            sockets.AddWebSocketService("/chat", () => new SocketEndpoint(World, true));
+            sockets.Prefixes.Add("http://127.0.0.1:" + (port + 1) + "/");
         }
 
         /// <summary>Starts the stand-in on port (and port+1); port 0 picks a free pair.</summary>
@@ -38,6 +36,7 @@ namespace GameServer
             host.http.Start();
             host.sockets.Start();
             new Thread(host.Listen) { IsBackground = true }.Start();
+            new Thread(host.ListenSockets) { IsBackground = true }.Start();
             // The server pings every socket; the client answers with its own ping.
             host.pinger = new Timer(_ => host.Ping(), null, 20000, 20000);
             return host;
@@ -47,13 +46,41 @@ namespace GameServer
         {
             pinger?.Dispose();
             http.Close();
-            sockets.Stop();
+            sockets.Close();
+            foreach (var ep in Endpoints()) ep.Close();
         }
+
+        SocketEndpoint[] Endpoints() { lock (endpoints) return endpoints.ToArray(); }
 
         void Ping()
         {
-            foreach (var path in new[] { "/raid", "/chat" })
-                sockets.WebSocketServices[path].Sessions.BroadcastAsync("{\"type\":\"ping\",\"result\":{}}", null);
+            foreach (var ep in Endpoints()) ep.Send("{\"type\":\"ping\",\"result\":{}}");
+        }
+
+        /// <summary>Takes the WebSocket connections at /raid and /chat, each read on its own until it closes.</summary>
+        void ListenSockets()
+        {
+            while (sockets.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = sockets.GetContext(); } catch (Exception) { return; }
+                string path = ctx.Request.Url.AbsolutePath;
+                if (!ctx.Request.IsWebSocketRequest || (path != "/raid" && path != "/chat"))
+                {
+                    ctx.Response.StatusCode = 404;
+                    ctx.Response.Close();
+                    continue;
+                }
+                Task.Run(async () =>
+                {
+                    var ws = (await ctx.AcceptWebSocketAsync(null, Timeout.InfiniteTimeSpan)).WebSocket;
+                    var ep = new SocketEndpoint(World, path == "/chat", ws, endpoints);
+                    lock (endpoints) endpoints.Add(ep);
+                    await ep.Run();
+                    lock (endpoints) endpoints.Remove(ep);
+                    ws.Dispose();
+                });
+            }
         }
 
         void Listen()

@@ -35,7 +35,7 @@ namespace GameServer
         RaidRoom Room => world.RaidRooms.Find(r => r.Seats.Exists(s => !s.Bot && s.Id == player.Id));
 
         IEnumerable<SocketEndpoint> Peers(RaidRoom room) =>
-            Sessions.Sessions.OfType<SocketEndpoint>().Where(ep => !ep.chat && ep.player != null && room.Humans.Any(s => s.Id == ep.player.Id));
+            Sessions.Where(ep => !ep.chat && ep.player != null && room.Humans.Any(s => s.Id == ep.player.Id));
 
         object Cells(bool pvp) => world.RaidRooms.Where(r => r.GuildId == player.GuildId && r.Key == null && r.Pvp == pvp)
             .Select(r => new { id = r.Id, leader_name = r.Seats[0].Name, count = r.Seats.Count.ToString(), difficulty = r.Difficulty }).ToList();

@@ -3,33 +3,81 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Net.WebSockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WebSocketSharp;
-using WebSocketSharp.Server;
 
 namespace GameServer
 {
     /// <summary>
     /// One connection. The client sends {"type": name, ...fields}; the server answers
     /// {"type": name, "result": {...}}. Nothing but auth and ping is answered before auth.
+    /// (On .NET, websocket-sharp's server drops a connection whose first message comes in while it opens, as a client's
+    /// sign-in right after connecting may: it hands that message on with Delegate.BeginInvoke. So the endpoints use System.Net.WebSockets.)
     /// </summary>
-    sealed partial class SocketEndpoint : WebSocketBehavior
+    sealed partial class SocketEndpoint
     {
         static readonly JsonSerializerSettings ascii = new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii };
         readonly World world;
         readonly bool chat;
+        readonly WebSocket socket;
+        /// <summary>The host's open connections, chat and raid.</summary>
+        readonly List<SocketEndpoint> all;
         Player player;
 
-        public SocketEndpoint(World world, bool chat) { this.world = world; this.chat = chat; }
+        public SocketEndpoint(World world, bool chat, WebSocket socket, List<SocketEndpoint> all) { this.world = world; this.chat = chat; this.socket = socket; this.all = all; }
+
+        IEnumerable<SocketEndpoint> Sessions { get { lock (all) return all.ToList(); } }
 
         public void Reply(string type, object result) => Send(JsonConvert.SerializeObject(new { type, result }, ascii));
 
-        protected override void OnMessage(MessageEventArgs e)
+        /// <summary>Sends one text message; a connection already gone takes nothing.</summary>
+        public void Send(string text)
+        {
+            lock (socket)
+                try { socket.SendAsync(Encoding.UTF8.GetBytes(text), WebSocketMessageType.Text, true, CancellationToken.None).Wait(); }
+                catch (Exception) { }
+        }
+
+        /// <summary>Reads the client's text messages until it closes, and answers each.</summary>
+        public async Task Run()
+        {
+            var buffer = new byte[8192];
+            try
+            {
+                while (socket.State == WebSocketState.Open)
+                {
+                    var ms = new MemoryStream();
+                    WebSocketReceiveResult r;
+                    do
+                    {
+                        r = await socket.ReceiveAsync(buffer, CancellationToken.None);
+                        if (r.MessageType == WebSocketMessageType.Close) { await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None); return; }
+                        ms.Write(buffer, 0, r.Count);
+                    } while (!r.EndOfMessage);
+                    try { OnMessage(Encoding.UTF8.GetString(ms.ToArray())); }
+                    catch (Exception e) { Console.WriteLine("socket error: " + e.Message); }
+                }
+            }
+            catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException || e is OperationCanceledException) { }
+        }
+
+        /// <summary>Tells the client the server goes away.</summary>
+        public void Close()
+        {
+            lock (socket)
+                try { socket.CloseOutputAsync(WebSocketCloseStatus.EndpointUnavailable, "", CancellationToken.None).Wait(1000); }
+                catch (Exception) { }
+        }
+
+        void OnMessage(string data)
         {
             JObject j;
-            try { j = JObject.Parse(e.Data); } catch (JsonException) { return; }
+            try { j = JObject.Parse(data); } catch (JsonException) { return; }
             string type = (string)j["type"] ?? "";
             lock (world)
             {
@@ -62,8 +110,8 @@ namespace GameServer
         {
             if (msg.Length == 0 || (guild && player.GuildId == 0)) return;
             var m = world.Say(player, guild, msgType, msg);
-            foreach (var s in Sessions.Sessions)
-                if (s is SocketEndpoint ep && ep.player != null && (!guild || ep.player.GuildId == player.GuildId))
+            foreach (var ep in Sessions)
+                if (ep.chat && ep.player != null && (!guild || ep.player.GuildId == player.GuildId))
                     ep.Reply(guild ? "guild_chatMsg" : "world_chatMsg", m);
         }
 
