@@ -913,9 +913,7 @@ public class SuLaPanel : UnityEngine.MonoBehaviour
                     }
                 }
             }
-            // This removes heroes from PlayerData's own list, not from a copy, so stationed heroes
-            // drop out of originCards itself.
-            List<HeroCard> hl = PlayerData.Instance.originCards;
+            List<HeroCard> hl = new List<HeroCard>(PlayerData.Instance.originCards);
             foreach (var card in ownedHeroes)
             {
                 hl.Remove(card);

@@ -88,6 +88,24 @@ public class LibraryTests
         });
     }
 
+    /// <summary>A personal story stage whose award was taken plays again without a second award.</summary>
+    [Fact]
+    public void ReplayedPersonalStoryGivesNoSecondAward()
+    {
+        Play("tester01", (w, me) =>
+        {
+            int gold; lock (w) gold = me.Gold;
+            OpenSwordsman();
+            Commands.Run("click " + Cards + "Character/biography/btn");
+            Commands.Run("click " + Cards + "Character/PopupStory/Scroll View/Table/0/tween/btn");
+            Commands.Run("call " + Avg + "bg Next");
+            Commands.Run("call " + Avg + "bg Next");
+            Assert.Null(EngineHost.FindPath(Avg));
+            Assert.Null(EngineHost.FindPath(Cards + "Character/PopupStory/BattleRewardPanel"));
+            lock (w) Assert.Equal(gold, me.Gold);
+        }, seed: p => p.Library.Legends["50401_1"] = new GameServer.LibraryState.Stage { stageid = 1, story = 1, award = 1 });
+    }
+
     /// <summary>The story replay: the chapters open to the player, a chapter's passed stages, and a stage's opening lines (Next, the log, Skip).</summary>
     [Fact]
     public void StoryReplayPlaysAPassedStagesLines()

@@ -27,33 +27,23 @@ public class RaidTests
     /// <summary>The names in the seats of the world's one raid room.</summary>
     static string[] Seats(GameServer.World w) { lock (w) return w.RaidRooms.Single().Seats.Select(o => o.Name).ToArray(); }
 
-    /// <summary>Opens the raid boss screen from the guild screen once its socket is signed in, and waits for the lobby.</summary>
-    static void OpenBoss()
+    /// <summary>Opens a raid screen from the guild screen once its socket is signed in (before that it only tips), and waits for its lobby to show text.</summary>
+    static void Open(string handler, string screen, string text)
     {
-        // The screen opens once the guild screen's raid socket is signed in; before that it only tips.
-        for (int i = 0; i < 100 && !Commands.Run("show " + Boss + "Left").Contains("魔龙巢穴"); i++)
+        for (int i = 0; i < 100 && !Commands.Run("show " + Guild + "/" + screen + "/Left").Contains(text); i++)
         {
-            var boss = EngineHost.FindPath(Guild + "/GuildRaidBoss");
-            if (boss == null || !boss.activeSelf) Commands.Run("call " + Guild + " OnGuildRaidBoss");
-            else if (i % 20 == 19) Commands.Run("call " + Boss + " enterRaidBoss");
+            var panel = EngineHost.FindPath(Guild + "/" + screen);
+            if (panel == null || !panel.activeSelf) Commands.Run("call " + Guild + " " + handler);
             Thread.Sleep(100);
             Commands.Run("wait 0.2");
         }
-        Assert.Contains("Title label=\"魔龙巢穴\"", Commands.Run("show " + Boss + "Left"));
+        Assert.Contains(text, Commands.Run("show " + Guild + "/" + screen + "/Left"));
     }
 
-    /// <summary>Opens the raid PVP screen from the guild screen once its socket is signed in, and waits for the lobby to show the fights left.</summary>
-    static void OpenPvp(string left)
-    {
-        for (int i = 0; i < 100 && !Commands.Run("show " + Pvp + "Left").Contains(left); i++)
-        {
-            var pvp = EngineHost.FindPath(Guild + "/GuildRaidPVP");
-            if (pvp == null || !pvp.activeSelf) Commands.Run("call " + Guild + " OnGuildRaidBossPvp");
-            Thread.Sleep(100);
-            Commands.Run("wait 0.2");
-        }
-        Assert.Contains(left, Commands.Run("show " + Pvp + "Left"));
-    }
+    static void OpenBoss() => Open("OnGuildRaidBoss", "GuildRaidBoss", "Title label=\"魔龙巢穴\"");
+
+    /// <summary>Opens the raid PVP screen; its lobby shows the fights left.</summary>
+    static void OpenPvp(int left) => Open("OnGuildRaidBossPvp", "GuildRaidPVP", "sprite_1\n      label_2 label=\"" + left + "\"");
 
     /// <summary>
     /// The leader creates a room, picks a hero (the team joins with its bonds), adds the bot and starts: the fight is
@@ -100,7 +90,7 @@ public class RaidTests
         {
             int gold;
             lock (w) gold = me.Gold;
-            OpenPvp("label_2 label=\"3\"");
+            OpenPvp(3);
             Commands.Run("call " + Pvp + " createRoom");
             Assert.Contains("State sprite=bag_leader", Until(Pvp + "Right_b/Grid/Player1", "Ally"));
             Commands.Run("call " + Pvp + " OnChangeTeam");
@@ -138,7 +128,7 @@ public class RaidTests
     {
         GuildTests.Play("ally0001", (w, me) =>
         {
-            OpenPvp("label_2 label=\"0\"");
+            OpenPvp(0);
             Commands.Run("call " + Pvp + " createRoom");
             Assert.Contains("今日挑战次数已用完", Commands.Run("show " + Guild));
             Assert.DoesNotContain("Right_b", Commands.Run("show " + Pvp));

@@ -52,15 +52,21 @@ public class SulaTests
         }, seed: me => { me.Level = 30; me.Stage.Dice = new System.Random(7); });
     }
 
-    /// <summary>sula_live: a hero picked for a cleared stage (its star and power bonuses added to the coins and gold shown) is stationed for the VIP level's hour.</summary>
+    /// <summary>sula_live: a hero picked (one stationed elsewhere not offered) for a cleared stage, its star and power bonuses added to the
+    /// coins and gold shown, is stationed for the VIP level's hour.</summary>
     [Fact]
     public void HeroIsStationedOnAClearedStage()
     {
-        Play(me => me.Sula.Status["1_1"] = 2, (w, me) =>
+        Play(me =>
+        {
+            me.Sula.Status["1_1"] = 2; me.Sula.Status["1_2"] = 3;
+            me.Sula.Posts["1_2"] = new SulaState.Post { HeroId = HeroId(me, "50401"), End = World.Now + 3600 };
+        }, (w, me) =>
         {
             Assert.Contains("name label=\"可驻守\"", Commands.Run("show " + Stage1));
             Commands.Run("click " + Stage1);
             Commands.Run("click " + Sula + "QuarterWindow/btn2");
+            Assert.DoesNotContain("texture=50401", Commands.Run("show " + Sula + "UI_Formation_2/Buttom/Container"));
             Commands.Run("click " + Sula + "UI_Formation_2/Buttom/Container/Scroll View/WrapContent/50602");
             Commands.Run("click " + Sula + "UI_Formation_2/black");
             string window = Commands.Run("show " + Sula + "QuarterWindow");
