@@ -20,6 +20,9 @@ public static class Launch
         { "UI/MainCity/MainUIPanel", new[] { typeof(MainCityPanel), typeof(MainCityUI) } },
         { "UI/MainCity/MainUIPanel:ScrollNotice", new[] { typeof(ScrollNoticeController) } },
         { "UI/MainCity/MainUIPanel:TopRight/ResourcesBar", new[] { typeof(ResourcesController) } },
+        // The main panel's tutorial targets: the hero and map buttons (with their colliders).
+        { "UI/MainCity/MainUIPanel:card", new[] { typeof(Guider), typeof(BoxCollider) } },
+        { "UI/MainCity/MainUIPanel:Quest", new[] { typeof(Guider), typeof(BoxCollider) } },
         { "c/UI_Notice_WebView", new[] { typeof(NoticeWeb) } },
         // The hero screens: the card list and its grid (one row of cards; a placeholder's lookup finds the grid
         // layer as its child), the detail frame and the panels it loads.
@@ -317,6 +320,10 @@ public static class Launch
             tab.value = type == "1";
             tab.onChange.Add(new EventDelegate(ranks.GetComponent<RankListPanel>(), "ChangeTag") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
         }
+        // The main panel's tutorial box, in a layer that holds only what the code adds: the tutorial's dialogs open beside it.
+        var avgBox = ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).transform.Find("Guide/AvgBox").gameObject;
+        avgBox.AddComponent<Guider>();
+        EngineHost.MarkPlain(avgBox.transform.parent.gameObject);
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
         // The guild screen holds its fixed children and the panels it loads (its raid panels only once opened).

@@ -21,7 +21,7 @@ public class EventsTests
         VipTests.Play("tester01", false, (w, me) =>
         {
             int[] before = Listed;
-            Assert.Equal(new[] { 102, 101, 4101, 104, 112, 107, 108, 109, 110, 113, 114, 115, 116, 117, 118, 119, 123, 124, 125 }, before);
+            Assert.Equal(new[] { 102, 101, 4101, 3201, 104, 112, 107, 108, 109, 110, 113, 114, 115, 116, 117, 118, 119, 123, 124, 125 }, before);
             Commands.Run("call " + Main + " OnHoliday");
             Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
@@ -31,7 +31,7 @@ public class EventsTests
                 me.NotifyFlags.Add("active");
             }
             Commands.Run("wait 16");
-            Assert.Equal(before.Take(9).Append(105).Concat(before.Skip(9)), Listed);
+            Assert.Equal(before.Take(10).Append(105).Concat(before.Skip(10)), Listed);
             Commands.Run("click " + Row(105));
             Assert.Contains("2_contentLabel label=\"Summer festival\"", Commands.Run("show " + Events + "Patterns/HldPatternText"));
         });

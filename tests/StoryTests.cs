@@ -7,8 +7,10 @@ public class StoryTests
 {
     const string Map = Base + "UI_Map/";
     const string Avg = Base + "PrefabAVG_jp(Clone)/";
+    /// <summary>The story that a tutorial step opens beside the main panel's box.</summary>
+    const string Story = Main + "/Guide/PrefabAVG_jp/";
 
-    /// <summary>A stage's opening story (for a player past every tutorial and hint, which would hold it back): the dialog table's lines
+    /// <summary>A stage's opening story (for a player past every tutorial and hint, as the world's players are): the dialog table's lines
     /// one by one (Next), the log of past lines, Skip ends it; it plays once per player.</summary>
     [Fact]
     public void StageOpeningStoryPlaysLinesAndEnds()
@@ -31,7 +33,7 @@ public class StoryTests
             Commands.Run("click " + Map + "UI_MapStage/blackbg");
             Commands.Run("click " + Map + "Panel/map/1-1/1/node");
             Assert.Null(EngineHost.FindPath(Avg));
-        }, seed: p => { p.SetGuide("main", 3100); p.SetGuide("friendsupport", 1); });
+        });
     }
 
     /// <summary>A new player (guide 10) goes from loading into the first battle "0_1_1", whose opening story plays its lines; its end lets the battle run.</summary>
@@ -54,7 +56,7 @@ public class StoryTests
 
     /// <summary>The tutorial through the first battle: each step's tip points at its target (the skill button, the clock) with the
     /// other buttons blocked, and a tap on the tip moves on; the skill step waits for the energy and its button; the won battle
-    /// saves the next checkpoint (15) on the server and locally, and the reward leads on to the main city.</summary>
+    /// saves the next checkpoint (15) on the server and locally, and the reward leads on to the main city, where the tutorial's story goes on.</summary>
     [Fact]
     public void TutorialGuidesFirstBattleToItsEnd()
     {
@@ -78,11 +80,13 @@ public class StoryTests
             Commands.Run("click UI Root/BattleRewardPanel/black");
             Commands.Run("wait 3");
             Assert.Equal(("Main", 15), (EngineHost.ActiveScene, PlayerPrefs.GetInt("guide_key_step")));
+            Assert.Contains("Content label=\"我们赢了！这是主城。\"", Commands.Run("show " + Story + "dialogue"));
         }, before: w => w.NewPlayerGuide = 10, newAccount: true, scene: "SceneBattle");
     }
 
-    /// <summary>A player whose saved progress is past the first battle (15) resumes from it: the main city, without the story or
-    /// the battle again, still in the tutorial (the head opens the naming dialog rather than the options).</summary>
+    /// <summary>A player whose saved progress is past the first battle (15) resumes from it: the main city, without the battle
+    /// again, where the tutorial's story beside the main panel's box plays its ten lines with the other buttons blocked, and
+    /// after it the player is still in the tutorial (the head opens the naming dialog rather than the options).</summary>
     [Fact]
     public void SavedProgressResumesPastFirstBattle()
     {
@@ -90,10 +94,36 @@ public class StoryTests
         {
             Assert.Equal(15, PlayerPrefs.GetInt("guide_key_step"));
             Assert.Null(EngineHost.FindPath("UI Root/PrefabAVG_jp(Clone)"));
+            Assert.Contains("Content label=\"我们赢了！这是主城。\"", Commands.Run("show " + Story + "dialogue"));
+            Assert.Contains("is disabled", Commands.Run("click " + Main + "/Quest"));
+            for (int i = 0; i < 9; i++) Commands.Run("call " + Story + "bg Next");
+            Assert.Contains("Content label=\"点击酒馆，开始招募。\"", Commands.Run("show " + Story + "dialogue"));
+            Commands.Run("call " + Story + "bg Next");
+            Assert.Null(EngineHost.FindPath(Story));
+            Assert.Equal("", Commands.Run("click " + Main + "/Quest"));
             Commands.Run("click " + Main + "/TopLeft/TopLeft/HeadFrame");
             Assert.NotNull(EngineHost.FindPath(Main + "/MainOption_e(Clone)"));
             Assert.Null(EngineHost.FindPath(Main + "/MainOption_a(Clone)"));
             lock (w) Assert.Equal((null, 15), (me.Stage.Fighting, me.Guide("main")));
         }, before: w => w.NewPlayerGuide = 15, newAccount: true);
+    }
+
+    /// <summary>A player past the main tutorial (500) whose level opened the next feature tutorial (the heroes, from level 5): its
+    /// story beside the main panel's box, then the hero button is the one target; its click saves the next step (600) on the
+    /// server and locally and opens the hero's detail.</summary>
+    [Fact]
+    public void FeatureTutorialSavesItsStep()
+    {
+        Play("tester01", (w, me) =>
+        {
+            Assert.Contains("Content label=\"技能可以升级了。\"", Commands.Run("show " + Story + "dialogue"));
+            Commands.Run("call " + Story + "TopRight/skip Skip");
+            Assert.NotNull(EngineHost.FindPath(Main + "/card/finger"));
+            Assert.Contains("is disabled", Commands.Run("click " + Main + "/Quest"));
+            Commands.Run("click " + Main + "/card");
+            Assert.Equal(600, PlayerPrefs.GetInt("guide_key_step"));
+            Assert.NotNull(EngineHost.FindPath(Base + "UI_CardDetail"));
+            lock (w) Assert.Equal(600, me.Guide("main"));
+        }, seed: p => p.SetGuide("main", 500));
     }
 }

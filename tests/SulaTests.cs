@@ -80,17 +80,20 @@ public class SulaTests
         });
     }
 
-    /// <summary>sula_awardinfo / sula_getaward: a station whose time is up offers its award (with the hero's bonuses), taken once.</summary>
+    /// <summary>sula_awardinfo / sula_getaward: a station whose countdown ends offers its award (with the hero's bonuses), taken once.</summary>
     [Fact]
     public void StationAwardIsTakenWhenItsTimeIsUp()
     {
         Play(me =>
         {
             me.Sula.Status["1_1"] = 3; me.Sula.Status["1_2"] = 1;
-            me.Sula.Posts["1_1"] = new SulaState.Post { HeroId = HeroId(me, "50602"), End = World.Now - 1 };
+            me.Sula.Posts["1_1"] = new SulaState.Post { HeroId = HeroId(me, "50602"), End = World.Now + 3 };
         }, (w, me) =>
         {
             int gold = me.Gold;
+            Assert.Contains("name label=\"驻守中\"", Commands.Run("show " + Stage1));
+            System.Threading.Thread.Sleep(3100);
+            Commands.Run("wait 3");
             Assert.Contains("name label=\"领取\"", Commands.Run("show " + Stage1));
             Commands.Run("click " + Stage1);
             Assert.Contains("Label label=\"6\"", Commands.Run("show " + Sula + "AwardWindow/Grid/item"));
@@ -173,12 +176,6 @@ public class SulaTests
         });
     }
 
-    static void Forest(World w) => w.Actives.Add(new ActiveInfo
-    {
-        id = 3201, active_type = (int)ACTIVITY_TYPE.Sula_TrippyForrest, start_time = (int)World.Now - 86400, end_time = (int)World.Now + 86400,
-        json_info = "{\"current_floor\":1}",
-    });
-
     /// <summary>The trippy forest: sula_aflist → the floor's window, a team picked, sula_afbattle → the battle → sula_afresult: the floor climbed, its rewards given.</summary>
     [Fact]
     public void TrippyForestFloorIsClimbed()
@@ -200,7 +197,7 @@ public class SulaTests
             Commands.Run("wait 5");
             Commands.Run("click " + Sula + "EventBossMap");
             Assert.Contains("name label=\"迷幻森林第2层\"", Commands.Run("show " + Window + "name"));
-        }, Forest);
+        });
     }
 
     /// <summary>A floor lost: the floor stays, the heroes fielded fall and leave the team the window restores.</summary>
@@ -219,7 +216,7 @@ public class SulaTests
             Commands.Run("wait 5");
             Commands.Run("click " + Sula + "EventBossMap");
             Assert.DoesNotContain("icon texture", Commands.Run("show " + Window + "Team"));
-        }, Forest);
+        });
     }
 
     /// <summary>The SuLa shop (105): an item bought for SuLa coins, the balance shown and kept.</summary>

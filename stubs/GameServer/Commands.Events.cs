@@ -14,7 +14,7 @@ namespace GameServer
         internal static class Events
         {
             public const int DaysTasks = 2, Progress = 4, ApSale = 5, LevelUp = 14, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
-            public const int NewbieLogin = 13, NewbieStars = 15, NewbieFeed = 17, NewbieSign = 18, NewbieAp = 19, CustomSign = 43, CultivateDiscount = 29, Sakura = 23, Spring = 26, CustomPve = 44;
+            public const int NewbieLogin = 13, NewbieStars = 15, NewbieFeed = 17, NewbieSign = 18, NewbieAp = 19, CustomSign = 43, CultivateDiscount = 29, Sakura = 23, Spring = 26, CustomPve = 44, SulaForest = 32;
             /// <summary>The rate activities: sponsors' gold, the arena's attempts (and its later kind), items sold, the SuLa stamina, gold and coins.</summary>
             public const int SponsorGold = 6, PvpSale = 7, PvpSaleJp = 39, ItemSale = 10, SulaAp = 33, SulaGold = 36, SulaCoin = 37;
             /// <summary>A game day starts at 05:00; the daily stamina slots open at 11, 17 and 21 o'clock for two hours, 60 stamina each.</summary>
@@ -54,6 +54,8 @@ namespace GameServer
                 foreach (var (id, type, name) in new[] { (123, Sakura, "Sakura journey"), (124, Spring, "Spring outing"), (125, CustomPve, "Custom stages") })
                     w.Actives.Add(new ActiveInfo { id = id, active_type = type, active_order = 20, active_name = "HldPatternTextBtn", content = name,
                         start_time = now - 86400, end_time = now + 7 * 86400 });
+                // SuLa's trippy forest, from its first floor.
+                w.Actives.Add(new ActiveInfo { id = 3201, active_type = SulaForest, start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"current_floor\":1}" });
                 // The level rewards, and the daily quiz, open all day from midnight.
                 w.Actives.Add(new ActiveInfo { id = 112, active_type = LevelUp, active_order = 5, start_time = now - 86400, end_time = now + 7 * 86400 });
                 w.Actives.Add(new ActiveInfo { id = 108, active_type = Quiz, active_order = 8, active_name = "HldPatternQA", content = "Daily quiz",

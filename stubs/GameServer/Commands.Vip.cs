@@ -23,7 +23,7 @@ namespace GameServer
             static JObject Row(string table, object key) => Heroes.Row(table, key);
             static int Today => (int)(World.Now / Day);
 
-            /// <summary>The world's offers and a returning player ("comeback01", 10 days away, with diamonds for the fund).</summary>
+            /// <summary>The world's offers and a returning player ("comeback01", level 30, 10 days away, with diamonds for the fund).</summary>
             public static void Seed(World w)
             {
                 int now = (int)World.Now;
@@ -36,7 +36,7 @@ namespace GameServer
                 w.Gifts.Add(new GiftInfo { id = 2, gift_id = "gift_daily", gift_name = "每日礼包", gift_order = 2, start_time = now - Day, end_time = now + 30 * Day,
                     json_info = "{\"reset_count_type\":2,\"count\":1,\"exist_day\":30,\"award\":{\"money\":\"5000,60,0,0,0,0,0\"}}" });
                 var p = w.CreatePlayer(w.AddAccount("comeback01", World.Md5("pass1234")), 1, "Veteran", "103");
-                p.Level = 20; p.Ap = p.MaxAp; p.Gold = 20000; p.SysJewel = 2500;
+                p.Level = 30; p.Ap = p.MaxAp; p.Gold = 20000; p.SysJewel = 2500;
                 p.SetGuide("main", 500);
                 p.Recall = new RecallInfo { is_recall_player = 1, offline_time = 10 * Day, recall_end_time = now + 7 * Day };
             }

@@ -157,6 +157,14 @@ namespace GameServer
             if (g == null) Guides.Add(g = new GuideOne { guidetype = type });
             g.guideid = id;
         }
+
+        /// <summary>Marks every tutorial seen: the main line with the level tutorials after it (3000, the last one's save) and each feature tutorial (1).</summary>
+        public void PastTutorials()
+        {
+            SetGuide("main", 3000);
+            foreach (var type in "pvp rankup rankitem equipone shoumo zhenduo phonebind pveequip pverank sula sula2 tower1 tower2 tower3 adv cardpick1 friendsupport".Split(' '))
+                SetGuide(type, 1);
+        }
     }
 
     public sealed class World
@@ -220,7 +228,6 @@ namespace GameServer
             foreach (var (p, lv) in new[] { (tester, 12), (rival, 15), (ally, 20) })
             {
                 p.Level = lv; p.Ap = p.MaxAp; p.Gold = 5000 * lv; p.SysJewel = 300;
-                p.SetGuide("main", 500);
                 p.Heroes.ForEach(h => { h.lv = lv; h.ce = 100 * lv; });
             }
             Commands.Heroes.GiveKit(tester);
@@ -238,6 +245,8 @@ namespace GameServer
             Commands.Daily.Seed(this);
             Commands.Pvp.Seed(this);
             Commands.Spring.Seed(this);
+            // The seeded players have played every tutorial their levels opened.
+            Players.ForEach(p => p.PastTutorials());
         }
 
         public Account AddAccount(string name, string pwdHash, bool visitor = false)
