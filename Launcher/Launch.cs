@@ -20,9 +20,15 @@ public static class Launch
         { "UI/MainCity/MainUIPanel", new[] { typeof(MainCityPanel), typeof(MainCityUI) } },
         { "UI/MainCity/MainUIPanel:ScrollNotice", new[] { typeof(ScrollNoticeController) } },
         { "UI/MainCity/MainUIPanel:TopRight/ResourcesBar", new[] { typeof(ResourcesController) } },
-        // The main panel's tutorial targets: the hero and map buttons (with their colliders).
+        // The main panel's tutorial targets: the hero, map and card draw buttons (with their colliders).
         { "UI/MainCity/MainUIPanel:card", new[] { typeof(Guider), typeof(BoxCollider) } },
         { "UI/MainCity/MainUIPanel:Quest", new[] { typeof(Guider), typeof(BoxCollider) } },
+        { "UI/MainCity/MainUIPanel:bar", new[] { typeof(Guider), typeof(BoxCollider) } },
+        // The tutorial's targets on the card draw: the first pool's single draw, the single result's draw again and back.
+        { "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawPanel/Pubs/pub1_Shop_1/draw/BTNs/Button_1", new[] { typeof(Guider) } },
+        { "c/UI_CardDraw:DrawUI/Camera/UI_CardDraw/DrawResult", new[] { typeof(DrawResultPanel) } },
+        { "draw/PopopWindow_DrawOne:btn_1", new[] { typeof(Guider) } },
+        { "draw/PopopWindow_DrawOne:btn_2", new[] { typeof(Guider) } },
         { "c/UI_Notice_WebView", new[] { typeof(NoticeWeb) } },
         // The hero screens: the card list and its grid (one row of cards; a placeholder's lookup finds the grid
         // layer as its child), the detail frame and the panels it loads.
@@ -339,6 +345,8 @@ public static class Launch
         // The raid room list's clip shows its six rows from the top.
         guild.transform.Find("GuildRaidBoss/Right_a/Scroll View").GetComponent<UIPanel>().baseClipRegion = new Vector4(0, -250, 400, 600);
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
+        // The draw result holds only the windows it loads (and wires) when a draw shows them.
+        EngineHost.MarkPlain(((GameObject)Resources.Load("c/UI_CardDraw")).GetComponentInChildren<DrawResultPanel>(true).gameObject);
         // The library holds its pages under Library and its bar, and adds a story player or the notice beside them where it finds none.
         var library = (GameObject)Resources.Load("UI/UI_Library");
         library.transform.Find("ResourcesBar");

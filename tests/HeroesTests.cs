@@ -45,7 +45,7 @@ public class HeroesTests
             Assert.Contains("label=\"以等级降序排序\"", list);
             Assert.DoesNotContain("texture=50102", list);
             Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/bottomRightPanel/backBtn");
-            Assert.Contains("Label label=\"拥有：3\"", Commands.Run("show " + TestGame.Base + "UI_CardPackage/info"));
+            Assert.Contains("lv label=\"12\"", Commands.Run("show " + TestGame.Base + "UI_CardPackage/info"));
             Commands.Run("click " + TestGame.Base + "UI_CardPackage/Right/CardListBtn");
             Commands.Run("click " + Grid + "0");
             Assert.Contains("strLevel label=\"8\"", Commands.Run("show " + Detail + "InfoPanel"));
@@ -82,6 +82,7 @@ public class HeroesTests
             Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_1");
             Assert.Contains("Pirce label=\"600\"", Commands.Run("show " + Detail + "LevelUpPanel"));
             Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_2");
+            TestGame.Confirm(Detail);
             string panel = Commands.Run("show " + Detail + "LevelUpPanel");
             Assert.Contains("lvCur label=\"9\"", panel);
             Assert.Contains("EXPnumber label=\"110/720\"", panel);
@@ -105,6 +106,7 @@ public class HeroesTests
             Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_1");
             lock (w) me.Gold = 100;
             Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/Button_2");
+            TestGame.Confirm(Detail);
             Assert.Contains("lvCur label=\"8\"", Commands.Run("show " + Detail + "LevelUpPanel"));
             Assert.Contains("金币不足", Commands.Run("show"));
             lock (w)

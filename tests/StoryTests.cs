@@ -85,26 +85,43 @@ public class StoryTests
     }
 
     /// <summary>A player whose saved progress is past the first battle (15) resumes from it: the main city, without the battle
-    /// again, where the tutorial's story beside the main panel's box plays its ten lines with the other buttons blocked, and
-    /// after it the player is still in the tutorial (the head opens the naming dialog rather than the options).</summary>
+    /// again, where the tutorial's story beside the main panel's box plays its ten lines with the other buttons blocked; then the
+    /// tutorial leads to the card draw: the main panel's draw button, the first pool's free single draw (its request saves the
+    /// next checkpoint, 20, on the server and locally), the animation's skip, the result's draw again (free, as the tutorial
+    /// leads to it; it saves 30) and back, each the one target with a finger on it; back in the main city the next story plays.</summary>
     [Fact]
     public void SavedProgressResumesPastFirstBattle()
     {
         Play("newhero24", (w, me) =>
         {
+            const string Draw = Base + "UI_CardDraw";
+            const string Pool = Draw + "/DrawUI/Camera/UI_CardDraw/DrawPanel/Pubs/pub1_Shop_1/draw/BTNs/Button_1";
+            const string Result = Draw + "/DrawUI/Camera/UI_CardDraw/DrawResult/PopopWindow_DrawOne/";
             Assert.Equal(15, PlayerPrefs.GetInt("guide_key_step"));
             Assert.Null(EngineHost.FindPath("UI Root/PrefabAVG_jp(Clone)"));
             Assert.Contains("Content label=\"我们赢了！这是主城。\"", Commands.Run("show " + Story + "dialogue"));
-            Assert.Contains("is disabled", Commands.Run("click " + Main + "/Quest"));
             for (int i = 0; i < 9; i++) Commands.Run("call " + Story + "bg Next");
             Assert.Contains("Content label=\"点击酒馆，开始招募。\"", Commands.Run("show " + Story + "dialogue"));
             Commands.Run("call " + Story + "bg Next");
             Assert.Null(EngineHost.FindPath(Story));
-            Assert.Equal("", Commands.Run("click " + Main + "/Quest"));
-            Commands.Run("click " + Main + "/TopLeft/TopLeft/HeadFrame");
-            Assert.NotNull(EngineHost.FindPath(Main + "/MainOption_e(Clone)"));
-            Assert.Null(EngineHost.FindPath(Main + "/MainOption_a(Clone)"));
-            lock (w) Assert.Equal((null, 15), (me.Stage.Fighting, me.Guide("main")));
+            Assert.NotNull(EngineHost.FindPath(Main + "/bar/finger"));
+            Assert.Contains("is disabled", Commands.Run("click " + Main + "/Quest"));
+            Commands.Run("click " + Main + "/bar");
+            Commands.Run("call " + Main + "/bar OnCardDraw");
+            Assert.NotNull(EngineHost.FindPath(Pool + "/finger"));
+            Commands.Run("click " + Pool);
+            Commands.Run("call " + Draw + " Draw1");
+            Commands.Run("wait 3");
+            lock (w) Assert.Equal((null, 20, 20), (me.Stage.Fighting, me.Guide("main"), PlayerPrefs.GetInt("guide_key_step")));
+            Assert.NotNull(EngineHost.FindPath(Draw + "/DrawAni/skip/finger"));
+            Commands.Run("click " + Draw + "/DrawAni/skip");
+            Assert.NotNull(EngineHost.FindPath(Result + "btn_1/finger"));
+            Commands.Run("click " + Result + "btn_1");
+            Commands.Run("wait 3");
+            lock (w) Assert.Equal((30, 30, 0), (me.Guide("main"), PlayerPrefs.GetInt("guide_key_step"), Jewels(w, me)));
+            Commands.Run("click " + Draw + "/DrawAni/skip");
+            Commands.Run("click " + Result + "btn_2");
+            Assert.Contains("Content label=\"新伙伴来了！\"", Commands.Run("show " + Story + "dialogue"));
         }, before: w => w.NewPlayerGuide = 15, newAccount: true);
     }
 
@@ -125,5 +142,18 @@ public class StoryTests
             Assert.NotNull(EngineHost.FindPath(Base + "UI_CardDetail"));
             lock (w) Assert.Equal(600, me.Guide("main"));
         }, seed: p => p.SetGuide("main", 500));
+    }
+
+    [Fact]
+    public void ZDiag()
+    {
+        string png = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
+        System.IO.File.WriteAllBytes(png, new Texture2D(4, 3).EncodeToPNG());
+        Play("citizen09", (w, me) =>
+        {
+            for (int i = 0; i < 10; i++) Commands.Run("wait 3");
+            System.Console.WriteLine("DIAG banner: " + Commands.Run("show " + Main + "/BannerNode") + " acts=" + GameActivityFactory.Instance.gameActivities.Count + " idx=" + HldMain.BannerIndex + " guide=" + GuideManager.Instance.softGuideing + "/" + GuideManager.Instance.guideing);
+            System.Console.WriteLine("DIAG all: " + Commands.Run("show"));
+        }, w => w.Actives.Add(new GameServer.ActiveInfo { id = 7001, active_type = 1, start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400, icon = "file://" + png }), newAccount: true);
     }
 }

@@ -235,4 +235,56 @@ public class SulaTests
             lock (w) Assert.Equal((150, 8), (me.SulaCoin, me.Items.Where(i => i.item_key == "1104").Sum(i => i.item_num) - stones));
         });
     }
+
+    /// <summary>Running SuLa welfare activities (33 a fight's stamina, 35 its coins, 36 a station's gold), each json_info "rate" a percent.</summary>
+    static Action<World> Welfare(params (int type, int rate)[] rates) => w =>
+    {
+        foreach (var (type, rate) in rates)
+            w.Actives.Add(new ActiveInfo { id = 3300 + type, active_type = type, json_info = "{\"rate\":" + rate + "}",
+                start_time = (int)World.Now - 60, end_time = (int)World.Now + 86400 });
+    };
+
+    /// <summary>Half-stamina and double-coin welfare: the window shows the stage's stamina halved; the fight takes 3 and gives 20 coins.</summary>
+    [Fact]
+    public void SulaWelfareHalvesFightStaminaAndDoublesCoins()
+    {
+        Play(me => me.Sula.Team = string.Join("_", new[] { "50401", "30501", "50602", "50102" }.Select(c => HeroId(me, c))), (w, me) =>
+        {
+            int ap = me.Ap;
+            Commands.Run("click " + Stage1);
+            string window = Commands.Run("show " + Window);
+            Assert.Contains("Label_3 label=\"3\"", window);
+            Assert.Contains("icon_Hot_1", window);
+            Commands.Run("click " + Window + "btn_2");
+            Commands.Run("wait 60");
+            Assert.Contains("1 label=\"20\"", Commands.Run("show UI Root/BattleRewardPanel"));
+            lock (w) Assert.Equal((ap - 3, 20, 2), (me.Ap, me.SulaCoin, me.Sula.Status["1_1"]));
+        }, Welfare((33, 50), (35, 200)));
+    }
+
+    /// <summary>Double station gold: the station window shows the stage's base gold doubled, and a station's award gives its base doubled
+    /// (the hero's power bonus not).</summary>
+    [Fact]
+    public void SulaWelfareDoublesStationBaseGold()
+    {
+        Play(me =>
+        {
+            me.Sula.Status["1_1"] = 2; me.Sula.Status["1_2"] = 3;
+            me.Sula.Posts["1_2"] = new SulaState.Post { HeroId = HeroId(me, "50602"), End = World.Now + 3 };
+        }, (w, me) =>
+        {
+            int gold = me.Gold;
+            Commands.Run("click " + Stage1);
+            string window = Commands.Run("show " + Sula + "QuarterWindow/bar_3");
+            Assert.Contains("Label_2 label=\"200\"", window);
+            Assert.Contains("icon_Hot_1", window);
+            Commands.Run("click " + Sula + "QuarterWindow/black");
+            System.Threading.Thread.Sleep(3100);
+            Commands.Run("wait 3");
+            Commands.Run("click " + Sula + "Maps/1/Stages/2");
+            Assert.Contains("Label label=\"520\"", Commands.Run("show " + Sula + "AwardWindow/Grid/item (1)"));
+            Commands.Run("click " + Sula + "AwardWindow/btn");
+            lock (w) Assert.Equal(gold + 520, me.Gold);
+        }, Welfare((36, 200)));
+    }
 }

@@ -15,8 +15,8 @@ namespace GameServer
         {
             public const int DaysTasks = 2, Progress = 4, ApSale = 5, LevelUp = 14, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
             public const int NewbieLogin = 13, NewbieStars = 15, NewbieFeed = 17, NewbieSign = 18, NewbieAp = 19, CustomSign = 43, CultivateDiscount = 29, Sakura = 23, Spring = 26, CustomPve = 44, SulaForest = 32;
-            /// <summary>The rate activities: sponsors' gold, the arena's attempts (and its later kind), items sold, the SuLa stamina, gold and coins.</summary>
-            public const int SponsorGold = 6, PvpSale = 7, PvpSaleJp = 39, ItemSale = 10, SulaAp = 33, SulaGold = 36, SulaCoin = 37;
+            /// <summary>The rate activities: sponsors' gold, the arena's attempts (and its later kind), items sold, a SuLa fight's stamina, gold and coins, a station's gold and coins.</summary>
+            public const int SponsorGold = 6, PvpSale = 7, PvpSaleJp = 39, ItemSale = 10, SulaAp = 33, SulaFightGold = 34, SulaFightCoin = 35, SulaGold = 36, SulaCoin = 37;
             /// <summary>A game day starts at 05:00; the daily stamina slots open at 11, 17 and 21 o'clock for two hours, 60 stamina each.</summary>
             const int DayStart = 18000, SlotAp = 60;
             static readonly int[] SlotHours = { 11, 17, 21 };

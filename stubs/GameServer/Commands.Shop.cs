@@ -154,7 +154,8 @@ namespace GameServer
                 if (!ten && freeCd > 0 && s.FreeAt <= World.Now) s.FreeAt = World.Now + freeCd;
                 else if ((int)draw["ticket_usage"] == 1 && res == 2 && Heroes.Count(p, ten ? "500013" : "500012", 2) > 0)
                     items.Add(Heroes.Give(p, ten ? "500013" : "500012", 2, -1));
-                else Pay(p, res, ten ? At(draw["tenCost"], s.Ten + 1) : At(draw["singleCost"], 1));
+                // A draw the tutorial leads to carries its step and costs nothing (the client skips the cost check then).
+                else if (r["guidetype"] == "") Pay(p, res, ten ? At(draw["tenCost"], s.Ten + 1) : At(draw["singleCost"], 1));
                 if (ten) s.Ten++; else s.Single++;
                 Daily.Count(p, Daily.DrawDo);
                 var tiers = ((JObject)draw["display"]).Properties().Where(t => ((JArray)t.Value).Count > 0).ToList();

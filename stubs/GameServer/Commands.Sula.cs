@@ -78,13 +78,20 @@ namespace GameServer
 
             static JObject Row(Request r) => Heroes.Row("tuitu_stageinfo", r.Int("mapid") + "_" + Type + "_" + r.Int("stageid")) ?? throw new ServerError(BadRequest, "No such stage");
 
-            /// <summary>A fight's reward: the stamina taken, gold in the stage's range (picked by the seed), exp and the stage's coins.</summary>
-            static (int gold, int exp, int coin) Win(Player p, JObject row, int seed)
+            /// <summary>A SuLa stage's stamina, as its challenge window shows it under a running stamina welfare.</summary>
+            static int Ap(World w, Player p, JObject row) => (int)((int)row["ap"] * Events.Rate(w, p, Events.SulaAp));
+
+            /// <summary>
+            /// A fight's reward: the stamina taken, gold in the stage's range (picked by the seed), exp and the stage's coins; on a SuLa
+            /// stage (w given, not the forest's) the stamina, gold and coins under the running welfare activities.
+            /// </summary>
+            static (int gold, int exp, int coin) Win(Player p, JObject row, int seed, World w = null)
             {
-                p.Ap -= (int)row["ap"];
+                p.Ap -= w == null ? (int)row["ap"] : Ap(w, p, row);
                 var g = (JArray)row["gold"];
                 int lo = g.Count > 0 ? (int)g[0] : 0, hi = g.Count > 1 ? (int)g[1] : lo;
                 int gold = lo + (int)((uint)seed % (uint)(hi - lo + 1)), exp = (int)row["player_exp"], coin = (int)row["sula_coin"];
+                if (w != null) { gold = (int)(gold * Events.Rate(w, p, Events.SulaFightGold)); coin = (int)(coin * Events.Rate(w, p, Events.SulaFightCoin)); }
                 p.Gold += gold; p.Exp += exp; p.SulaCoin += coin;
                 while (p.Exp >= p.MaxExp) { p.Exp -= p.MaxExp; p.Level++; p.LastLevelupTm = (int)World.Now; }
                 return (gold, exp, coin);
@@ -105,7 +112,7 @@ namespace GameServer
                 var p = r.Player; var row = Row(r); var st = State(p);
                 if (st.Status[Key(r)] != 1) throw new ServerError(NotOpen, "Stage not open");
                 if (st.Team == "") throw new ServerError(NoTeam, "str_10183");
-                if (p.Ap < (int)row["ap"]) throw new ServerError(NoAp, "str_10185");
+                if (p.Ap < Ap(w, p, row)) throw new ServerError(NoAp, "str_10185");
                 int seed = p.Stage.Dice.Next(1, int.MaxValue);
                 st.Fighting = new SulaState.Fight { Map = r.Int("mapid"), Stage = r.Int("stageid"), Seed = seed };
                 return new { random_number = seed };
@@ -119,7 +126,7 @@ namespace GameServer
                 st.Fighting = null;
                 string key = Key(r);
                 if (r.Int("result") != 1) return new { status = st.Status[key], sula_coin = p.SulaCoin, gold = 0, exp = 0, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
-                var (gold, exp, _) = Win(p, row, fight.Seed);
+                var (gold, exp, _) = Win(p, row, fight.Seed, w);
                 Clear(st, key);
                 return new { status = 2, sula_coin = p.SulaCoin, gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
             }
@@ -139,9 +146,10 @@ namespace GameServer
 
             /// <summary>
             /// A station's award, as the station window reckons it: the stage's base coins raised by the hero's star bonus, and its base
-            /// gold raised by the hero's power against the stage's gold_influence {"power": [k, t, s]} (k·power/t up to t, then k·log10((power-t)/s+1)+k).
+            /// gold raised by the hero's power against the stage's gold_influence {"power": [k, t, s]} (k·power/t up to t, then k·log10((power-t)/s+1)+k);
+            /// the running welfare activities scale the base parts alone.
             /// </summary>
-            static (int gold, int coin) Award(Player p, string key)
+            static (int gold, int coin) Award(World w, Player p, string key)
             {
                 var row = StageRow(key); var hero = p.Heroes.Find(h => h.heroid == p.Sula.Posts[key].HeroId);
                 float coinBonus = hero == null ? 0 : (float?)Heroes.Row("star_bonus", hero.star)?["sula_coin"] ?? 0, goldBonus = 0;
@@ -151,7 +159,7 @@ namespace GameServer
                     goldBonus = power > t ? k * (float)Math.Log10((power - t) / s + 1) + k : k * power / t;
                 }
                 int gold = (int)row["gold_on_hook"], coin = (int)row["sula_coin_on_hook"];
-                return (gold + (int)(gold * goldBonus), coin + (int)(coin * coinBonus));
+                return ((int)(gold * Events.Rate(w, p, Events.SulaGold)) + (int)(gold * goldBonus), (int)(coin * Events.Rate(w, p, Events.SulaCoin)) + (int)(coin * coinBonus));
             }
 
             static string Reachedkey(Request r)
@@ -163,14 +171,14 @@ namespace GameServer
 
             public static object AwardInfo(World w, Request r)
             {
-                var (gold, coin) = Award(r.Player, Reachedkey(r));
+                var (gold, coin) = Award(w, r.Player, Reachedkey(r));
                 return new { gold, sula_coin = coin };
             }
 
             /// <summary>Gives the station's award; the hero leaves and the stage is done until a reset.</summary>
             public static object GetAward(World w, Request r)
             {
-                var p = r.Player; string key = Reachedkey(r); var (gold, coin) = Award(p, key);
+                var p = r.Player; string key = Reachedkey(r); var (gold, coin) = Award(w, p, key);
                 p.Gold += gold; p.SulaCoin += coin;
                 p.Sula.Posts.Remove(key);
                 p.Sula.Status[key] = 4;
@@ -201,11 +209,11 @@ namespace GameServer
                 if (Heroes.Count(p, PatrolItem.ToString(), 2) <= 0) throw new ServerError(NoPatrol, "str_10561");
                 var keys = st.Status.Keys.Where(k => st.Before.TryGetValue(k, out var b) && b >= 2 && st.Status[k] <= 1).ToList();
                 if (keys.Count == 0) throw new ServerError(NothingToSweep, "str_10547");
-                if (keys.Sum(k => (int)StageRow(k)["ap"]) > p.Ap) throw new ServerError(NoAp, "str_10185");
+                if (keys.Sum(k => Ap(w, p, StageRow(k))) > p.Ap) throw new ServerError(NoAp, "str_10185");
                 int gold = 0, exp = 0;
                 foreach (var k in keys)
                 {
-                    var won = Win(p, StageRow(k), p.Stage.Dice.Next(1, int.MaxValue));
+                    var won = Win(p, StageRow(k), p.Stage.Dice.Next(1, int.MaxValue), w);
                     gold += won.gold; exp += won.exp;
                     Clear(st, k);
                 }
