@@ -270,10 +270,11 @@ public static class Launch
     public static void Start(int serverPort)
     {
         EngineHost.Reset();
-        // A fresh start holds no player yet (the bag's counts add up at load), nor a raid socket, nor a top-up seen.
+        // A fresh start holds no player yet (the bag's counts add up at load), nor a raid socket, nor a top-up seen, nor a banner shown.
         PlayerData.Clear();
         SocketServerConnector.Instance.close();
         GameActivityFactory.Instance.buyVip = false;
+        HldMain.BannerIndex = -1;
         DataTables.Write(serverPort);
         foreach (var scene in scenes) EngineHost.RegisterScene(scene.Key, scene.Value);
         foreach (var child in prefabChildren)

@@ -143,17 +143,4 @@ public class StoryTests
             lock (w) Assert.Equal(600, me.Guide("main"));
         }, seed: p => p.SetGuide("main", 500));
     }
-
-    [Fact]
-    public void ZDiag()
-    {
-        string png = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
-        System.IO.File.WriteAllBytes(png, new Texture2D(4, 3).EncodeToPNG());
-        Play("citizen09", (w, me) =>
-        {
-            for (int i = 0; i < 10; i++) Commands.Run("wait 3");
-            System.Console.WriteLine("DIAG banner: " + Commands.Run("show " + Main + "/BannerNode") + " acts=" + GameActivityFactory.Instance.gameActivities.Count + " idx=" + HldMain.BannerIndex + " guide=" + GuideManager.Instance.softGuideing + "/" + GuideManager.Instance.guideing);
-            System.Console.WriteLine("DIAG all: " + Commands.Run("show"));
-        }, w => w.Actives.Add(new GameServer.ActiveInfo { id = 7001, active_type = 1, start_time = (int)GameServer.World.Now - 60, end_time = (int)GameServer.World.Now + 86400, icon = "file://" + png }), newAccount: true);
-    }
 }
