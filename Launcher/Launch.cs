@@ -112,6 +112,8 @@ public static class Launch
         { "UI_Friend", new[] { typeof(FriendPanel) } },
         // The stage map, its stage window, team picker, ranking and sweep, and the battle's hero, its control button and the pause layer.
         { "c/UI_Map", new[] { typeof(MapPanel) } },
+        // The map's tutorial box: the tutorial's dialogs on the map open beside it.
+        { "c/UI_Map:AvgBox_map", new[] { typeof(Guider) } },
         { "c/UI_MapStage", new[] { typeof(StagePanel) } },
         { "c/UI_Formation", new[] { typeof(FormationPanel) } },
         { "UI/UI_MapRank", new[] { typeof(MapRankPanel) } },

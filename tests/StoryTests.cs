@@ -125,6 +125,33 @@ public class StoryTests
         }, before: w => w.NewPlayerGuide = 15, newAccount: true);
     }
 
+    /// <summary>A player whose saved progress is past the first draws (30) resumes at the map: the main panel's map button, then
+    /// stage 1-1's node on the chapter map (open to a level-1 player), each the one target; the node opens the stage window and the
+    /// tutorial's story beside the map's box, whose end points at the window's team button, which opens the team picker.</summary>
+    [Fact]
+    public void SavedProgressResumesAtTheMap()
+    {
+        Play("newhero25", (w, me) =>
+        {
+            const string Stage = Map + "UI_MapStage/";
+            Assert.NotNull(EngineHost.FindPath(Main + "/Quest/finger"));
+            Commands.Run("click " + Main + "/Quest");
+            Commands.Run("call " + Main + " gotoQuest");
+            Commands.Run("wait 2");
+            Assert.NotNull(EngineHost.FindPath(Map + "Panel/map/1-1/1/node/finger"));
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Assert.Contains("name label=\"1-1\"", Commands.Run("show " + Stage + "yellow_window"));
+            Assert.Contains("Content label=\"这就是冒险地图。\"", Commands.Run("show " + Map + "PrefabAVG_jp/dialogue"));
+            Commands.Run("call " + Map + "PrefabAVG_jp/TopRight/skip Skip");
+            Assert.Null(EngineHost.FindPath(Map + "PrefabAVG_jp"));
+            Assert.NotNull(EngineHost.FindPath(Stage + "yellow_window/btn_4/finger"));
+            Commands.Run("click " + Stage + "yellow_window/btn_4");
+            Commands.Run("call " + Stage + " OnChangeTeam");
+            Assert.Contains("Label_1 label=\"3/3\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
+            lock (w) Assert.Equal((1, 30, null), (me.Level, me.Guide("main"), me.Stage.Fighting));
+        }, before: w => w.NewPlayerGuide = 30, newAccount: true);
+    }
+
     /// <summary>A player past the main tutorial (500) whose level opened the next feature tutorial (the heroes, from level 5): its
     /// story beside the main panel's box, then the hero button is the one target; its click saves the next step (600) on the
     /// server and locally and opens the hero's detail.</summary>
