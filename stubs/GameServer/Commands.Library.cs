@@ -69,8 +69,7 @@ namespace GameServer
                 if (s.award == 1) throw new ServerError(Taken, "Award already taken");
                 s.award = 1;
                 int gold = ((JArray)row["gold"]).Select(t => (int)t).FirstOrDefault(), exp = (int)row["player_exp"];
-                p.Gold += gold; p.Exp += exp;
-                while (p.Exp >= p.MaxExp) { p.Exp -= p.MaxExp; p.Level++; p.LastLevelupTm = (int)World.Now; }
+                p.Gold += gold; p.GainExp(exp);
                 return new { legend_stage = s, gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
             }
 

@@ -61,8 +61,7 @@ namespace GameServer
                 foreach (var id in r["formation"].Split('_').Select(s => int.TryParse(s, out var n) ? n : 0))
                     if (p.Heroes.Exists(h => h.heroid == id) && !p.Stage.SakuraHeroes.Contains(id)) p.Stage.SakuraHeroes.Add(id);
                 int gold = (int)((JArray)row["gold"])[0], exp = (int)row["player_exp"];
-                p.Gold += gold; p.Exp += exp;
-                while (p.Exp >= p.MaxExp) { p.Exp -= p.MaxExp; p.Level++; p.LastLevelupTm = (int)World.Now; }
+                p.Gold += gold; p.GainExp(exp);
                 Heroes.Give(p, Coin, 3, CoinReward);
                 return new
                 {

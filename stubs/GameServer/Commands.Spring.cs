@@ -67,12 +67,6 @@ namespace GameServer
                 return fight;
             }
 
-            static void GainExp(Player p, int exp)
-            {
-                p.Exp += exp;
-                while (p.Exp >= p.MaxExp) { p.Exp -= p.MaxExp; p.Level++; p.LastLevelupTm = (int)World.Now; }
-            }
-
             public static object Show(World w, Request r) => new { stageid = r.Player.Spring.Cleared };
 
             /// <summary>
@@ -103,7 +97,7 @@ namespace GameServer
                 int lo = g.Count > 0 ? (int)g[0] : 0, hi = g.Count > 1 ? (int)g[1] : lo;
                 int gold = lo + (int)((uint)fight.Seed % (uint)(hi - lo + 1)), exp = (int)row["player_exp"];
                 p.Gold += gold;
-                GainExp(p, exp);
+                p.GainExp(exp);
                 if (fight.Type == Once && fight.Stage == p.Spring.Cleared + 1) p.Spring.Cleared++;
                 return new { star = r.Int("star"), gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
             }

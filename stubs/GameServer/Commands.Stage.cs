@@ -166,8 +166,7 @@ namespace GameServer
                 var g = (JArray)row["gold"];
                 int lo = g.Count > 0 ? (int)g[0] : 0, hi = g.Count > 1 ? (int)g[1] : lo;
                 int gold = lo + (int)((uint)seed % (uint)(hi - lo + 1)), exp = (int)row["player_exp"];
-                p.Gold += gold; p.Exp += exp;
-                while (p.Exp >= p.MaxExp) { p.Exp -= p.MaxExp; p.Level++; p.LastLevelupTm = (int)World.Now; }
+                p.Gold += gold; p.GainExp(exp);
                 return (gold, exp);
             }
 

@@ -92,8 +92,7 @@ namespace GameServer
                 int lo = g.Count > 0 ? (int)g[0] : 0, hi = g.Count > 1 ? (int)g[1] : lo;
                 int gold = lo + (int)((uint)seed % (uint)(hi - lo + 1)), exp = (int)row["player_exp"], coin = (int)row["sula_coin"];
                 if (w != null) { gold = (int)(gold * Events.Rate(w, p, Events.SulaFightGold)); coin = (int)(coin * Events.Rate(w, p, Events.SulaFightCoin)); }
-                p.Gold += gold; p.Exp += exp; p.SulaCoin += coin;
-                while (p.Exp >= p.MaxExp) { p.Exp -= p.MaxExp; p.Level++; p.LastLevelupTm = (int)World.Now; }
+                p.Gold += gold; p.GainExp(exp); p.SulaCoin += coin;
                 return (gold, exp, coin);
             }
 

@@ -128,6 +128,13 @@ namespace GameServer
 
         public int MaxAp => 60 + Level;
         public int MaxExp => 100 * Level;
+
+        /// <summary>Adds player exp, levelling up each time it fills the level.</summary>
+        public void GainExp(int exp)
+        {
+            Exp += exp;
+            while (Exp >= MaxExp) { Exp -= MaxExp; Level++; LastLevelupTm = (int)World.Now; }
+        }
         public int Ce => FormationHeroes(1).Sum(h => h.ce);
 
         public List<Hero> FormationHeroes(int sn)
