@@ -1,10 +1,14 @@
 // Plays the player's and the UI camera's part: typed commands, one a line, that click, type, call, wait and show.
 // A PATH is names joined by '/'; a part "NAME#N" picks the N-th (from 0) of same-named siblings, such as list rows cloned as "bar(Clone)".
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 
 public static class Commands
@@ -14,6 +18,14 @@ public static class Commands
     public static bool QuitRequested { get; private set; }
 
     const string Usage = "commands: click PATH | type PATH TEXT | wait SECONDS | show [PATH] | call PATH METHOD | quit";
+
+    /// <summary>The frames wait for the game's socket answers as they wait for its WWW requests: SocketLog reads them from the game's log.</summary>
+    static Commands()
+    {
+        var log = new SocketLog(Console.Out);
+        Console.SetOut(log);
+        EngineHost.WaitForSockets = log.Wait;
+    }
 
     /// <summary>Runs one command line; prints and returns what the command itself reports.</summary>
     public static string Run(string line)
@@ -150,5 +162,49 @@ public static class Commands
         output.AppendLine();
         for (int i = 0; i < t.childCount; i++)
             if (t.GetChild(i).gameObject.activeSelf) Print(t.GetChild(i), depth + 1, output);
+    }
+}
+
+/// <summary>
+/// The game logs each socket message it sends ("socket send {json}") and each one it receives ("socket receiver {json}", off the main
+/// thread, once for each of its handlers, before the one for that message is queued on Loom for the main thread's next Update). After a
+/// send that awaits an answer (all but the pings), Wait lets real time pass until an answer has come in and is queued (at most a second
+/// after it came in, should the queue have been drained at once), at most five seconds from the send, so the simulated clock does not run
+/// ahead of the answer.
+/// </summary>
+sealed class SocketLog : TextWriter
+{
+    static readonly List<Action> queued = (List<Action>)typeof(Loom).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+    readonly TextWriter output;
+    DateTime? sent, received;
+
+    public SocketLog(TextWriter output) { this.output = output; }
+
+    public override Encoding Encoding { get { return output.Encoding; } }
+    public override void Write(char value) { output.Write(value); }
+    public override void Write(char[] buffer, int index, int count) { output.Write(buffer, index, count); }
+    public override void Write(string value) { output.Write(value); }
+    public override void Flush() { output.Flush(); }
+
+    public override void WriteLine(string value)
+    {
+        string line = value ?? "";
+        lock (this)
+        {
+            if (line.StartsWith("socket send ") && !Regex.IsMatch(line, "\"type\":\"\\w*[Pp]ing\"")) { sent = DateTime.UtcNow; received = null; }
+            else if (line.StartsWith("socket receiver ")) received = received ?? DateTime.UtcNow;
+            else if (line == "socket close" || line.StartsWith("socket error ")) sent = null;
+        }
+        output.WriteLine(value);
+    }
+
+    public void Wait()
+    {
+        lock (this)
+            while (sent != null && DateTime.UtcNow < (received?.AddSeconds(1) ?? sent.Value.AddSeconds(5)))
+            {
+                if (received != null) lock (queued) if (queued.Count > 0) sent = null;
+                if (sent != null) Monitor.Wait(this, 2);
+            }
     }
 }

@@ -37,6 +37,17 @@ public static class Launch
         { "c/UI_CardPackage:CardPackageList/Scroll View/Grid/0", new[] { typeof(UIWidget) } },
         { "c/UI_CardDetail", new[] { typeof(CardDetialController) } },
         { "c/UI_CardDetail:CardBasePanel", new[] { typeof(CardBasePanel) } },
+        // The tutorial's targets on the hero screens: the level and star tabs, the back buttons, the level-up's first material slot and
+        // buttons, the star-up's first copy and button.
+        { "c/UI_CardDetail:CardBasePanel/tab/3", new[] { typeof(Guider) } },
+        { "c/UI_CardDetail:CardBasePanel/tab/4", new[] { typeof(Guider) } },
+        { "c/UI_CardDetail:CardBasePanel/TopLeft/btnBack", new[] { typeof(Guider) } },
+        { "c/UI_CardPackage:TopLeft/btnBack_package", new[] { typeof(Guider) } },
+        { "UI/CardDetail/LevelUpPanel:cardSlot/0", new[] { typeof(Guider) } },
+        { "UI/CardDetail/LevelUpPanel:BottomRight/Button_1", new[] { typeof(Guider) } },
+        { "UI/CardDetail/LevelUpPanel:BottomRight/Button_2", new[] { typeof(Guider) } },
+        { "UI/CardDetail/EvolutionPanel:SourceInfo/head (0)", new[] { typeof(Guider) } },
+        { "UI/CardDetail/EvolutionPanel:BottomRight/Button", new[] { typeof(Guider) } },
         { "UI/CardDetail/InfoPanel", new[] { typeof(CardInfoPanel) } },
         { "UI/CardDetail/LevelUpPanel", new[] { typeof(CardLevelUp) } },
         { "UI/CardDetail/LevelUpPanel:display/hp", new[] { typeof(UIWidget) } },
@@ -50,14 +61,20 @@ public static class Launch
         { "UI/CardDetail/SkillPanel", new[] { typeof(CardSkillPanel) } },
         { "UI/CardDetail/BrowsePanel", new[] { typeof(CardBrowsePanel) } },
         { "UI/CardDetail/BondsPanel", new[] { typeof(BondsPanel) } },
+        // The equipment chooser's rows.
         { "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View/WrapContent/0", new[] { typeof(UIWidget) } },
+        { "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View/WrapContent/1", new[] { typeof(UIWidget) } },
+        { "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View/WrapContent/2", new[] { typeof(UIWidget) } },
+        { "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View/WrapContent/3", new[] { typeof(UIWidget) } },
         { "UI/CardDetail/ChooseEquipment", new[] { typeof(EquipmentChoosePanel) } },
         { "UI/CardDetail/EquipLevelUP", new[] { typeof(EquipmentLevelUpPanel) } },
-        // The library's dress-up view: its two skin cells.
+        // The library's dress-up view: its four skin cells.
         { "UI/UI_Library", new[] { typeof(LibraryPanel) } },
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/0", new[] { typeof(UIWidget) } },
         { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/1", new[] { typeof(UIWidget) } },
+        { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/2", new[] { typeof(UIWidget) } },
+        { "UI/UI_Library:Library/Profiles/Dressup/Scroll View/WrapContent/3", new[] { typeof(UIWidget) } },
         // The library's story replay: its chapter list and a chapter's stage list, two rows each.
         { "UI/UI_Library:Library/Story/Maps/WrapContent", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Library:Library/Story/Maps/WrapContent/0", new[] { typeof(UIWidget) } },
@@ -116,6 +133,8 @@ public static class Launch
         { "c/UI_Map:AvgBox_map", new[] { typeof(Guider) } },
         { "c/UI_MapStage", new[] { typeof(StagePanel) } },
         { "c/UI_Formation", new[] { typeof(FormationPanel) } },
+        // The team picker's backdrop (a tap anywhere closes it: HideSelf), a tutorial target.
+        { "c/UI_Formation:black", new[] { typeof(Guider), typeof(BoxCollider) } },
         { "UI/UI_MapRank", new[] { typeof(MapRankPanel) } },
         { "c/UI_SweepResult", new[] { typeof(SweepResultPaenl) } },
         { "BoxOpenAni", new[] { typeof(OpenBoxController) } },
@@ -141,6 +160,7 @@ public static class Launch
         { "c/UI_Guild:GuildRaidBoss", new[] { typeof(GuildRaidBossPanel) } },
         { "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
         { "c/UI_Guild:GuildRaidPVP", new[] { typeof(GuildRaidPvpPanel) } },
+        { "c/UI_Guild:GuildRaidPVP/Right_a/Scroll View/WrapContent", new[] { typeof(MyWrapContent) } },
         { "MainLeftChat", new[] { typeof(GuildChatPanel) } },
         { "MainLeftChat:talkBtn_2/labelBtn", new[] { typeof(UIInput) } },
         // The gem screen: its entry page, and the expedition page it loads with its two lists.
@@ -160,15 +180,24 @@ public static class Launch
         { "UI/UI_Adventure", new[] { typeof(AdventurePanel) } },
         { "UI/UI_Adventure:container/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/UI_Adventure:ResourcesBar", new[] { typeof(ResourcesController) } },
+        // The stage window's four team slots, each with its stars.
+        { "UI/UI_Adventure:AdventurePopup/Team/0/Star", new[] { typeof(StarLayer) } },
+        { "UI/UI_Adventure:AdventurePopup/Team/1/Star", new[] { typeof(StarLayer) } },
+        { "UI/UI_Adventure:AdventurePopup/Team/2/Star", new[] { typeof(StarLayer) } },
+        { "UI/UI_Adventure:AdventurePopup/Team/3/Star", new[] { typeof(StarLayer) } },
         { "UI/UI_AdventureGold", new[] { typeof(GoldAdventure) } },
         { "UI/UI_DevilChallenge", new[] { typeof(DevilPanel) } },
         // The world boss's score list and damage ranking.
         { "UI/Devil/PopupClear:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/Devil/PopupRank:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        // Its rank reward and bonus lists.
+        { "UI/Devil/PopupEvent:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/Devil/PopupAddition:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         // The SuLa screen.
         { "UI/UI_SuLa", new[] { typeof(SuLaPanel) } },
-        // The spring outing and custom stage map, and its stage window.
+        // The spring outing and custom stage map, its resource bar, and its stage window.
         { "c/UI_MapSpring", new[] { typeof(SpringMapPanel) } },
+        { "c/UI_MapSpring:ResourcesBar", new[] { typeof(ResourcesController) } },
         { "UI/SpringChallengeWindow", new[] { typeof(ChallengeStageSpring) } },
     };
 
@@ -200,9 +229,11 @@ public static class Launch
         "UI/Holiday/HldPatternDemonHunter:rank/ScrollView_rank/WrapContent/item0", "UI/Holiday/HldPatternDemonHunter:rank/ScrollView_rank/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item0", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item1",
         "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item2", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item3",
+        "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item4", "c/UI_Formation:Buttom/Container/Scroll View/WrapContent/item5",
         // The guild screen's four fixed children (its panel switch leaves the first four alone): the chat side, the resource bar, the back button and the backdrop.
         "c/UI_Guild:Left", "c/UI_Guild:ResourcesBar", "c/UI_Guild:TopLeft", "c/UI_Guild:bg",
-        // The raid PVP map's slots for the enemy teams.
+        // The raid boss's create-room difficulty buttons (named by the difficulty that changeRoomDiffculty reads); the raid PVP map's slots for the enemy teams.
+        "c/UI_Guild:GuildRaidBoss/PopupPanel/Panel/btns/1", "c/UI_Guild:GuildRaidBoss/PopupPanel/Panel/btns/2", "c/UI_Guild:GuildRaidBoss/PopupPanel/Panel/btns/3",
         "c/UI_Guild:GuildRaidPVP/UI_RaidContention/items/0", "c/UI_Guild:GuildRaidPVP/UI_RaidContention/items/1", "c/UI_Guild:GuildRaidPVP/UI_RaidContention/items/2",
         // The daily screen's tabs, task rows, progress boxes and list cells; the month sign-in's first line of days.
         "UI/UI_Daily:tabs/1", "UI/UI_Daily:tabs/2", "UI/UI_Daily:tabs/3", "UI/UI_Daily:Daily/Scroll View/wrap/item0", "UI/UI_Daily:Daily/Scroll View/wrap/item1",
@@ -213,7 +244,7 @@ public static class Launch
         // The arena's top five.
         "c/UI_PVP:PVP/LeftPage/rank_other/0", "c/UI_PVP:PVP/LeftPage/rank_other/1", "c/UI_PVP:PVP/LeftPage/rank_other/2",
         "c/UI_PVP:PVP/LeftPage/rank_other/3", "c/UI_PVP:PVP/LeftPage/rank_other/4",
-        // The adventure's map rows, and its stage window's four difficulty toggles, eight award slots and four team slots.
+        // The adventure's map rows, and its stage window's four difficulty toggles and eight award slots.
         "UI/UI_Adventure:container/Scroll View/wrap/item0", "UI/UI_Adventure:container/Scroll View/wrap/item1", "UI/UI_Adventure:container/Scroll View/wrap/item2",
         "UI/UI_Adventure:AdventurePopup/Tips/1", "UI/UI_Adventure:AdventurePopup/Tips/2", "UI/UI_Adventure:AdventurePopup/Tips/3", "UI/UI_Adventure:AdventurePopup/Tips/4",
         "UI/UI_Adventure:AdventurePopup/Item/0", "UI/UI_Adventure:AdventurePopup/Item/1", "UI/UI_Adventure:AdventurePopup/Item/2", "UI/UI_Adventure:AdventurePopup/Item/3",
@@ -226,8 +257,9 @@ public static class Launch
         "UI/Devil/PopupClear:Scroll View/wrap/item0", "UI/Devil/PopupClear:Scroll View/wrap/item1", "UI/UI_DevilChallenge:Left",
         "UI/Devil/PopupRank:Scroll View/wrap/item0", "UI/Devil/PopupRank:Scroll View/wrap/item1",
         "UI/UI_DevilChallenge:Right/team/0", "UI/UI_DevilChallenge:Right/team/1", "UI/UI_DevilChallenge:Right/team/2", "UI/UI_DevilChallenge:Right/team/3",
-        "UI/UI_Adventure:AdventurePopup/Team/0", "UI/UI_Adventure:AdventurePopup/Team/1", "UI/UI_Adventure:AdventurePopup/Team/2", "UI/UI_Adventure:AdventurePopup/Team/3",
         "UI/SpringChallengeWindow:gridTeam/0", "UI/SpringChallengeWindow:gridTeam/1", "UI/SpringChallengeWindow:gridTeam/2", "UI/SpringChallengeWindow:gridTeam/3",
+        // The world boss's bonus rows.
+        "UI/Devil/PopupAddition:Scroll View/wrap/item0", "UI/Devil/PopupAddition:Scroll View/wrap/item1",
     };
 
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>
@@ -272,13 +304,17 @@ public static class Launch
     public static void Start(int serverPort)
     {
         EngineHost.Reset();
-        // A fresh start holds no player yet (the bag's counts add up at load), nor a raid socket, nor a top-up seen, nor a banner shown.
+        // A fresh start holds no player yet (the bag's counts add up at load), nor a raid socket, nor a top-up seen, nor a banner shown, nor a hero list.
         PlayerData.Clear();
+        PackageScroll.pool.Clear();
         SocketServerConnector.Instance.close();
         GameActivityFactory.Instance.buyVip = false;
         HldMain.BannerIndex = -1;
         DataTables.Write(serverPort);
         foreach (var scene in scenes) EngineHost.RegisterScene(scene.Key, scene.Value);
+        // The fields that point at a hero hold one only once the code sets it; a screen adds its shop and team picker where it finds none.
+        EngineHost.LeaveUnfilled(typeof(HeroController));
+        EngineHost.MarkMissing("UI_Shop", "UI_Formation");
         foreach (var child in prefabChildren)
             ((GameObject)Resources.Load(child.Split(':')[0])).transform.Find(child.Split(':')[1]);
         foreach (var prefab in prefabs)
@@ -289,10 +325,16 @@ public static class Launch
             foreach (var type in prefab.Value)
                 (parts.Length > 1 ? asset.transform.Find(parts[1]).gameObject : asset).AddComponent(type);
         }
+        // On the login screen the chosen server's area is the start window and the server list a window of its own, so showing the
+        // start window again closes the list.
+        var servers = ((GameObject)Resources.Load("c/LoginController330")).GetComponent<ServerListPanel>();
+        foreach (var blank in new[] { servers.basePanel, servers.listPanel }) UnityEngine.Object.DestroyImmediate(blank.gameObject);
+        servers.basePanel = servers.transform.Find("WindowPanel/window_0");
+        servers.listPanel = servers.transform.Find("WindowPanel/window_1");
         // The server list's page tabs and server lines run downwards (on each login screen that GameConfig can name).
         foreach (var login in new[] { "c/LoginController330", "c/SDKLogin", "c/SDKLoginJp" })
-            foreach (var list in new[] { "listPanel/Scroll View_2", "listPanel/scroll" })
-                ((GameObject)Resources.Load(login)).transform.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+            foreach (var list in new[] { "Scroll View_2", "scroll" })
+                ((GameObject)Resources.Load(login)).GetComponent<ServerListPanel>().listPanel.Find(list).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The events screen keeps the panes it has loaded under Patterns, and loads one it finds missing.
         EngineHost.MarkPlain(((GameObject)Resources.Load("UI/UI_Events")).transform.Find("Patterns").gameObject);
         // The chapter map holds its page under Panel and its resource bar; it loads its shop and chest popup beside them when it finds them missing.
@@ -300,11 +342,14 @@ public static class Launch
         chapterMap.transform.Find("Panel");
         chapterMap.GetComponent<ResourcesController>().transform.Find("topRitht/grid");
         EngineHost.MarkPlain(chapterMap);
-        // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows, the bag's rows, the raid rooms and the library's story chapters and stages and its help list run downwards.
-        foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View",
+        // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows, the bag's rows, the world boss's lists, the raid rooms,
+        // the city chat, the equipment and material pickers and the library's story chapters and stages and its help list run downwards.
+        foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View", "MainLeftChat:Panel/Scroll View",
+            "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View", "UI/CardDetail/ChooseCard_library:Scroll View",
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
             "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View",
-            "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "UI/Devil/PopupRank:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View",
+            "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "UI/Devil/PopupRank:Scroll View", "UI/Devil/PopupEvent:Scroll View",
+            "UI/Devil/PopupAddition:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View", "c/UI_Guild:GuildRaidPVP/Right_a/Scroll View",
             "UI/UI_Library:Library/Story/Maps", "UI/UI_Library:Library/Story/popup_1/Stages", "UI/UI_Library:Library/Main/PopupPanel_help/Stages" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
@@ -329,10 +374,32 @@ public static class Launch
             tab.value = type == "1";
             tab.onChange.Add(new EventDelegate(ranks.GetComponent<RankListPanel>(), "ChangeTag") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
         }
+        // A battle's ring-out edge: a hero knocked past it spins away (the tutorial's first stage waits for an enemy's).
+        ((GameObject)Resources.Load("Effect/Environment/Fall")).AddComponent<DeathController>().action = DeathAction.Rotate;
         // The main panel's tutorial box, in a layer that holds only what the code adds: the tutorial's dialogs open beside it.
         var avgBox = ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).transform.Find("Guide/AvgBox").gameObject;
         avgBox.AddComponent<Guider>();
         EngineHost.MarkPlain(avgBox.transform.parent.gameObject);
+        // The settings' four sound switches: "no" seen means on, "off" seen means off; a click fades one out and the other in.
+        var sound = ((GameObject)Resources.Load("UI/OptionWindow/MainOption_b")).transform.Find("Panel/DragObject/1");
+        for (int i = 1; i <= 4; i++)
+        {
+            var button = sound.Find("toggleBtn_" + i);
+            var sides = new[] { button.Find("no"), button.Find("off") };
+            EngineHost.MarkPlain(button.gameObject);
+            button.gameObject.AddComponent<UITempSwitch>();
+            foreach (var side in sides)
+            {
+                var fade = side.gameObject.AddComponent<TweenAlpha>();
+                side.gameObject.AddComponent<UISprite>().alpha = fade.from = side.name == "no" ? 1 : 0;
+                fade.to = 1 - fade.from;
+                fade.duration = 0.2f;
+                fade.enabled = false;
+                var play = button.gameObject.AddComponent<UIPlayTween>();
+                play.tweenTarget = side.gameObject;
+                play.playDirection = AnimationOrTween.Direction.Toggle;
+            }
+        }
         // The main city's resource bar lists stamina, gold and diamonds.
         ((GameObject)Resources.Load("UI/MainCity/MainUIPanel")).GetComponentInChildren<ResourcesController>(true).needs = new List<ResType> { ResType.Ap, ResType.Gold, ResType.Diamond };
         // The guild screen holds its fixed children and the panels it loads (its raid panels only once opened).
@@ -345,9 +412,16 @@ public static class Launch
             EngineHost.MarkPlaceholder(guild.transform.Find(raid).gameObject);
             guild.transform.Find(raid).gameObject.SetActive(false);
         }
-        // The raid room list's clip shows its six rows from the top.
-        guild.transform.Find("GuildRaidBoss/Right_a/Scroll View").GetComponent<UIPanel>().baseClipRegion = new Vector4(0, -250, 400, 600);
+        // The raid room lists' clips show their six rows from the top.
+        foreach (var raid in new[] { "GuildRaidBoss", "GuildRaidPVP" })
+            guild.transform.Find(raid + "/Right_a/Scroll View").GetComponent<UIPanel>().baseClipRegion = new Vector4(0, -250, 400, 600);
+        // Its create-room popup starts hidden.
+        guild.transform.Find("GuildRaidBoss/PopupPanel").gameObject.SetActive(false);
         ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find(Exchange.Split(':')[1]).gameObject.SetActive(false);
+        // The first pool's single draw button draws one (Draw1, its flag left at false).
+        var drawScreen = (GameObject)Resources.Load("c/UI_CardDraw");
+        drawScreen.transform.Find("DrawUI/Camera/UI_CardDraw/DrawPanel/Pubs/pub1_Shop_1/draw/BTNs/Button_1").gameObject.AddComponent<UIButton>().onClick
+            .Add(new EventDelegate(drawScreen.GetComponent<CardDrawPanel>(), "Draw1") { parameters = new[] { new EventDelegate.Parameter() } });
         // The draw result holds only the windows it loads (and wires) when a draw shows them.
         EngineHost.MarkPlain(((GameObject)Resources.Load("c/UI_CardDraw")).GetComponentInChildren<DrawResultPanel>(true).gameObject);
         // The library holds its pages under Library and its bar, and adds a story player or the notice beside them where it finds none.
@@ -356,8 +430,9 @@ public static class Launch
         EngineHost.MarkPlain(library);
         EngineHost.MarkPlaceholder(library.transform.Find("Library").gameObject);
         EngineHost.MarkPlaceholder(library.transform.Find("ResourcesBar").gameObject);
-        // Its help list starts hidden; its two rows: a title label and a box, which gets the help listener that the list adds
-        // where the row has none.
+        // Its redeem popup and help list start hidden; the help list's two rows: a title label and a box, which gets the help listener
+        // that the list adds where the row has none.
+        library.transform.Find("Library/Main/PopupPanel_3").gameObject.SetActive(false);
         var help = library.transform.Find("Library/Main/PopupPanel_help");
         help.gameObject.SetActive(false);
         foreach (var row in new[] { "0", "1" })
@@ -377,6 +452,19 @@ public static class Launch
             tab.value = type == "1";
             tab.onChange.Add(new EventDelegate(bag.GetComponent<InventoryPanel>(), "OnTabValueChanged") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
         }
+        // The card list's filter popup starts hidden; its sort toggles: one sort key (Toggle_1 to 4) and one direction (Toggle_5, 6) on at a time.
+        var sorts = ((GameObject)Resources.Load("c/UI_CardPackage")).transform.Find("CardPackageList/PopupPanel/Left");
+        for (int i = 1; i <= 6; i++) sorts.Find("Toggle_" + i).gameObject.AddComponent<UIToggle>().group = i <= 4 ? 8 : 9;
+        sorts.parent.gameObject.SetActive(false);
+        // The hero detail's tabs (named by the view they open, the first on) open their view.
+        var cardTabs = ((GameObject)Resources.Load("c/UI_CardDetail")).GetComponentInChildren<CardBasePanel>(true);
+        foreach (var type in new[] { "1", "2", "3", "4", "5", "6" })
+        {
+            var tab = cardTabs.transform.Find("tab/" + type).gameObject.AddComponent<UIToggle>();
+            tab.group = 9;
+            tab.value = type == "1";
+            tab.onChange.Add(new EventDelegate(cardTabs, "OnTabClick") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
+        }
         // The daily screen's tabs (1 daily tasks, on; 2 achievements; 3 challenges) tell the screen they changed.
         var daily = (GameObject)Resources.Load("UI/UI_Daily");
         foreach (var type in new[] { "1", "2", "3" })
@@ -386,6 +474,24 @@ public static class Launch
             tab.value = type == "1";
             tab.onChange.Add(new EventDelegate(daily.GetComponent<AchiePanel>(), "onTagValueChange") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
         }
+        // Its task rows, its progress boxes' popups and the boxes' reward window (hidden until a box is opened) have three award slots each.
+        foreach (var slots in new[] { "Daily/Scroll View/wrap/item0/loots", "Daily/Scroll View/wrap/item1/loots", "Daily/Scroll View/wrap/item2/loots", "Daily/Scroll View/wrap/item3/loots",
+            "Daily/bottom/ProgressBar/box/0/popup/grid", "Daily/bottom/ProgressBar/box/1/popup/grid", "Daily/bottom/ProgressBar/box/2/popup/grid", "PopupWindow_Reward/box/grid" })
+            for (int i = 0; i < 3; i++) daily.transform.Find(slots + "/" + i);
+        daily.transform.Find("PopupWindow_Reward").gameObject.SetActive(false);
+        // The team picker's class tabs, named by the class they show, all off (every class shown) until one is clicked.
+        var taps = ((GameObject)Resources.Load("c/UI_Formation")).transform.Find("Right/Taps").gameObject.AddComponent<MyToggle>();
+        UnityEngine.Object.DestroyImmediate(taps.DefaultTab);
+        taps.DefaultTab = null;
+        foreach (var type in new[] { "1", "2", "4", "5", "6" })
+        {
+            taps.tabs.Add(taps.transform.Find(type).gameObject);
+            taps.transform.Find(type + "/Checkmark").gameObject.SetActive(false);
+        }
+        // The tutorial's team steps pick a card from the mages' and the casters' tabs.
+        foreach (var type in new[] { "4", "6" }) taps.transform.Find(type).gameObject.AddComponent<Guider>();
+        // Its backdrop's button closes it (then the tutorial's tap on it goes on, with the stage window's buttons shown again).
+        taps.transform.parent.parent.Find("black").gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(taps.GetComponentInParent<FormationPanel>(), "HideSelf"));
         // The rank panel's six slots, named by their index, as its slot handler reads them.
         foreach (var asset in new[] { Resources.Load("UI/CardDetail/RankUpPanel"), Resources.Load<GameObject>("UI/CardDetail/RankUpPanel") })
         {
@@ -393,6 +499,11 @@ public static class Launch
             rank.itemSlots = new List<GameObject>();
             for (int i = 0; i < 6; i++) rank.itemSlots.Add(rank.transform.Find("slots").GetChild(i).gameObject);
         }
+        // The level-up material picker holds its filter, count and price, and the place of its list, which it loads where it finds none.
+        var picker = (GameObject)Resources.Load("UI/CardDetail/ChooseCardPanel");
+        foreach (var part in new[] { "Screen", "PickNumber", "Price" }) picker.transform.Find(part);
+        EngineHost.MarkPlain(picker.transform.Find("library").gameObject);
+        EngineHost.MarkPlain(picker);
         // The gem bag's and the hero list's tabs: toggles named after the gem type or hero class they show, each telling the gem screen through its sender.
         // The tower screen holds its bars and its material change window (hidden until asked for, offering the two other
         // materials as toggles); it loads its popups, maps, team picker and shop when it finds them missing.
@@ -440,6 +551,10 @@ public static class Launch
         var devil = (GameObject)Resources.Load("UI/UI_DevilChallenge");
         EngineHost.MarkPlain(devil);
         foreach (var side in new[] { "Left", "Right" }) EngineHost.MarkPlaceholder(devil.transform.Find(side).gameObject);
+        // Its rank reward popup: the player's own award slots and four reward rows, four award slots each.
+        var devilAwards = (GameObject)Resources.Load("UI/Devil/PopupEvent");
+        foreach (var slots in new[] { "Reward/items", "Scroll View/wrap/item0/items", "Scroll View/wrap/item1/items", "Scroll View/wrap/item2/items", "Scroll View/wrap/item3/items" })
+            for (int i = 0; i < 4; i++) devilAwards.transform.Find(slots + "/" + i);
         // The draw animation's ten card slots.
         var drawAni = ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find("DrawAni").GetComponent<DrawAni>();
         for (int i = 0; i < 10; i++) drawAni.card10.Add(drawAni.transform.Find("card10/" + i).gameObject);

@@ -749,7 +749,9 @@ public class PlayerData
     }
 
     /// <summary>
-    /// A won stage: its best star is kept in the caches, and the stage after it is unlocked.
+    /// A won stage: the stage is asked again when next opened (its attempts left), its best star
+    /// and the chests it reaches are kept in the cached map, a Sakura map is asked again (its
+    /// challenges), and the stage after it is unlocked.
     /// </summary>
     public void FightStage(int map, int type, int stage, int star)
     {
@@ -757,9 +759,7 @@ public class PlayerData
         if (info != null)
         {
             int added = GetStageStarAddedNum(info, star);
-            PveShowstageResponce s = GetStageOne(info);
-            if (s != null && star > s.star)
-                s.star = star;
+            stageCache.Remove(StageKey(info));
             PveShowmapResponce m = GetMapOne(map, type);
             if (m != null)
             {
@@ -772,8 +772,11 @@ public class PlayerData
                 one.star = Math.Max(one.star, star);
                 if (star > 0 && m.stageid == stage)
                     m.stageid = Data.TuituStageinfo.create(map + "_" + type + "_" + (stage + 1)) != null ? stage + 1 : 0;
+                m.boxlist.ForEach(b => b.get = m.starnum >= b.needstarnum ? 1 : 0);
             }
         }
+        if (type == 10 || type == 11)
+            mapCache.Remove(map + "_10");
         if (star <= 0 || DidTuituUnload(new List<int> { map, type, stage + 1 }))
             return;
         bool last = Data.TuituStageinfo.create(map + "_" + type + "_" + (stage + 1)) == null;

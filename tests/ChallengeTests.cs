@@ -98,7 +98,7 @@ public class ChallengeTests
 
     const string Gold = Base + "UI_AdventureGold/";
 
-    /// <summary>Opens the gold adventure from its activity's button in the events screen, with the activity and lucky coins the test gives.</summary>
+    /// <summary>Opens the gold adventure from its activity's button in the events screen, with the lucky coins the test gives.</summary>
     static void PlayGold(int coins, Action<World, Player> job) => TestGame.Play("tester01", (w, me) =>
     {
         Commands.Run("call " + Base + "MainUIPanel OnHoliday");
@@ -107,8 +107,7 @@ public class ChallengeTests
         Commands.Run("click " + Base + "UI_Events/Patterns/HldPatternTextBtn/btn");
         Commands.Run("wait 2");
         job(w, me);
-    }, w => w.Actives.Add(new ActiveInfo { id = 141, active_type = 42, active_order = 12, active_name = "HldPatternTextBtn", content = "Gold adventure",
-        start_time = (int)World.Now - 60, end_time = (int)World.Now + 86400 }), seed: me =>
+    }, seed: me =>
     {
         me.Stage.Dice = new System.Random(7);
         if (coins > 0) me.Items.Add(new ItemOne { item_key = GameServer.Commands.Challenge.LuckyCoin, item_type = 3, item_num = coins });
@@ -156,7 +155,8 @@ public class ChallengeTests
 
     const string Devil = Base + "UI_DevilChallenge/";
 
-    /// <summary>demon_open/demon_rank, the team picked (formation_save sn 100), demon_battle → the WorldBoss battle → demon_result posted on the next open: the damage taken from the boss, ranked (demon_rankbase).</summary>
+    /// <summary>demon_open/demon_rank, the team picked (formation_save sn 100), demon_battle → the WorldBoss battle → demon_result posted on the next open: the damage taken from the boss
+    /// and paid in gold, ranked (demon_rankbase); once the boss's hour is over, the rank reward comes by mail.</summary>
     [Fact]
     public void WorldBossFightIsPostedAndRanked() => TestGame.Play("tester01", (w, me) =>
     {
@@ -170,11 +170,14 @@ public class ChallengeTests
         Assert.Equal("SceneBattle", EngineHost.ActiveScene);
         Commands.Run("wait 60");
         Assert.Equal("Main", EngineHost.ActiveScene);
+        string loot = Commands.Run("show " + Devil + "BattleRewardPanel/grid_res");
+        Commands.Run("click " + Devil + "BattleRewardPanel/black");
         string result = Commands.Run("show " + Devil + "PopupClear");
         lock (w)
         {
             Assert.Equal("50401", me.FormationHeroes(100).Single().card_key);
             long dealt = w.Demon.Records[me.Id].Dps;
+            Assert.Contains("0 label=\"" + dealt + "\"", loot);
             Assert.True(dealt > 0);
             Assert.Equal(w.Demon.Blood - dealt, w.Demon.LeftBlood);
             Assert.Contains("info_3\n    point label=\"" + dealt + "\"", result);
@@ -183,5 +186,11 @@ public class ChallengeTests
         Commands.Run("click " + Devil + "Right/btn_1");
         Commands.Run("click " + Devil + "PopupRank/Scroll View/wrap/item0");
         Assert.Contains("damage_2 label=\"" + w.Demon.Records[me.Id].MaxDps + "\"", Commands.Run("show " + Devil + "PopupTeam"));
+        // The rank rewards list each row's awards, down to the last row's gold.
+        Commands.Run("click " + Devil + "PopupRank/i_btn");
+        Assert.Contains("Label label=\"10000\"", Commands.Run("show " + Devil + "PopupEvent/Scroll View"));
+        lock (w) w.Demon.StartTime -= 3600;
+        Commands.Run("call " + Devil.TrimEnd('/') + " OnEnable");
+        lock (w) Assert.Equal("魔神排名奖励", me.Mails.Last().title);
     });
 }

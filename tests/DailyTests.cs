@@ -34,6 +34,7 @@ public class DailyTests
             Commands.Run("click " + Base + "UI_Daily_Popup/info");
             Assert.Equal(GScene.DailyTask, Current);
             Assert.Contains("progress label=\"1/1\"", Commands.Run("show " + Tasks + "item0"));
+            Assert.Contains("Label label=\"1000\"", Commands.Run("show " + Tasks + "item0/loots"));
 
             int gold = Gold(w, me);
             Commands.Run("click " + Tasks + "item0/btn");
@@ -41,6 +42,7 @@ public class DailyTests
             Assert.Contains("value label=\"20\"", Commands.Run("show " + Daily + "Daily/bottom"));
             Commands.Run("click " + Daily + "Daily/bottom/ProgressBar/box/0");
             Commands.Run("wait 2");
+            Assert.Contains("Label label=\"5000\"", Commands.Run("show " + Daily + "PopupWindow_Reward/box/grid"));
             Commands.Run("click " + Daily + "PopupWindow_Reward/box/btn");
             Assert.Contains("box_2", Commands.Run("show " + Daily + "Daily/bottom/ProgressBar/box/0"));
             lock (w)
@@ -126,7 +128,7 @@ public class DailyTests
         });
     }
 
-    /// <summary>Month sign-in: today's first day is signed, and the next day waits for tomorrow; a second sign today is refused by the world's check.</summary>
+    /// <summary>Month sign-in: last month's days are gone when the screen opens; today's first day is signed, and the next day waits for tomorrow; a second sign today is refused by the world's check.</summary>
     [Fact]
     public void MonthDaySignedOnceADay()
     {
@@ -151,7 +153,7 @@ public class DailyTests
             EngineHost.RunFor(1);
             Assert.Contains("Already signed in today", Commands.Run("show " + Base));
             lock (w) { Assert.Equal(signed, me.ActiveStatus["30"]); Assert.Equal(gold + 5000, me.Gold); }
-        });
+        }, seed: p => p.ActiveStatus["30"] = new List<string> { (GameServer.World.Now - 18000 - 40 * 86400).ToString(), "5", "1" });
     }
 
     /// <summary>Month sign-in's first box, after seven days signed (the last today), is opened; the next box waits for day 14.</summary>

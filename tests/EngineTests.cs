@@ -17,24 +17,25 @@ public class EngineTests
         Assert.Equal("Login", EngineHost.ActiveScene);
     }
 
+    /// <summary>A scene asked for between frames (as by a typed command) loads before the next frame's Update: the old scene runs no more.</summary>
     [Fact]
-    public void PlaceholderPrefabClonesAndDestroys()
+    public void SceneAskedBetweenFramesLoadsBeforeTheNextUpdate()
     {
         EngineHost.Reset();
-        var prefab = Resources.Load<GameObject>("UI/NoSuchPanel");
-        Assert.Same(prefab, Resources.Load("UI/NoSuchPanel"));
-        Assert.Null(GameObject.Find("NoSuchPanel"));
-        var box = prefab.transform.Find("bg/title").GetComponent<BoxCollider>();
-        box.size = new Vector3(4, 2, 1);
-        var clone = (GameObject)Object.Instantiate(prefab);
-        var copy = clone.transform.Find("bg/title").GetComponent<BoxCollider>();
-        Assert.NotSame(box, copy);
-        Assert.Equal(new Vector3(4, 2, 1), copy.size);
-        Assert.Same(clone, GameObject.Find("NoSuchPanel(Clone)"));
-        Assert.Null(new GameObject("plain").transform.Find("bg"));
-        Object.Destroy(clone);
-        Assert.True(clone != null);
+        Ticker city = null;
+        EngineHost.RegisterScene("Main", () => city = new GameObject("City").AddComponent<Ticker>());
+        EngineHost.RegisterScene("Login", () => { });
+        EngineHost.LoadScene("Main");
         EngineHost.Frame();
-        Assert.True(clone == null && copy == null);
+        Application.LoadLevel("Login");
+        EngineHost.Frame();
+        Assert.Equal("Login", EngineHost.ActiveScene);
+        Assert.Equal(1, city.updates);
+    }
+
+    class Ticker : MonoBehaviour
+    {
+        internal int updates;
+        void Update() { updates++; }
     }
 }

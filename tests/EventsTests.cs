@@ -21,7 +21,7 @@ public class EventsTests
         VipTests.Play("tester01", false, (w, me) =>
         {
             int[] before = Listed;
-            Assert.Equal(new[] { 102, 101, 4101, 3201, 104, 112, 107, 108, 109, 110, 113, 114, 115, 116, 117, 118, 119, 123, 124, 125 }, before);
+            Assert.Equal(new[] { 102, 101, 4101, 3201, 104, 112, 107, 108, 109, 110, 113, 114, 115, 116, 117, 118, 119, 123, 124, 125, 141, 131 }, before);
             Commands.Run("call " + Main + " OnHoliday");
             Assert.Contains("no object at", Commands.Run("show " + Rows + "bar(Clone)#" + (Listed.Length - 1)));
             lock (w)
@@ -52,7 +52,7 @@ public class EventsTests
         });
     }
 
-    /// <summary>A reached condition is claimed: its gold is given and the row stamped; the unreached one only offers its screen.</summary>
+    /// <summary>A reached condition is claimed: its gold is given and the row stamped; the unreached one only offers its screen; the days done claim the grand award.</summary>
     [Fact]
     public void ReachedConditionClaimedUnreachedNot()
     {
@@ -71,6 +71,8 @@ public class EventsTests
             }
             Assert.Contains("GameObject", Commands.Run("show " + Days + "bar"));
             Assert.Contains("is not active", Commands.Run("show " + Days + "bar/btn"));
+            Commands.Run("click " + Events + "Patterns/HldPatternDaysTask/task_sum/task_show_btn");
+            lock (w) Assert.Equal(("{\"day1\":{\"condition1\":1},\"award\":\"1\"}", gold + 1000 + 2000), (me.ActiveAwards[104], me.Gold));
         });
     }
 
@@ -120,7 +122,7 @@ public class EventsTests
         });
     }
 
-    /// <summary>The guild boss ranking: opening the events screen refreshes it alone (active_getsome), so a score changed since login shows in its pane.</summary>
+    /// <summary>The guild boss ranking: opening the events screen refreshes it alone (active_getsome), so a score changed since login shows in its pane, with its rank's rewards.</summary>
     [Fact]
     public void GuildBossRankingRefreshedOnOpen()
     {
@@ -138,6 +140,7 @@ public class EventsTests
             Assert.Contains("name label=\"Vanguard\"", mine);
             Assert.Contains("score label=\"1500\"", mine);
             Assert.Contains("rank_sp sprite=1st", mine);
+            Assert.Contains("Label label=\"30000\"", Commands.Run("show " + Events + "Patterns/HldPatternDemonHunter/awards"));
             Assert.Contains("score label=\"1500\"", Commands.Run("show " + Rank + "ScrollView_rank/WrapContent/item0"));
         });
     }

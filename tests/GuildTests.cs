@@ -105,7 +105,7 @@ public class GuildTests
             Commands.Run("type " + List + "PopopPanel_1/name Falcons");
             Commands.Run("click " + List + "PopopPanel_1/btn_1");
             Assert.Contains("content label=\"钻石不足\"", Commands.Run("show " + Guild));
-            lock (w) { Assert.Single(w.Guilds); Assert.Equal(99, me.SysJewel); }
+            lock (w) { Assert.DoesNotContain(w.Guilds, g => g.Name == "Falcons"); Assert.Equal(99, me.SysJewel); }
         }, w => TestGame.Named(w, "Rival").SysJewel = 99);
     }
 
@@ -247,7 +247,7 @@ public class GuildTests
             Commands.Run("call " + Guild + " OnLeaveGuild");
             Confirm();
             Assert.True(EngineHost.FindPath(List).activeSelf);
-            lock (w) { Assert.Empty(w.Guilds); Assert.Equal(0, me.GuildId); }
+            lock (w) { Assert.DoesNotContain(w.Guilds, g => g.Name == "Vanguard"); Assert.Equal(0, me.GuildId); }
         }, w => { var t = TestGame.Named(w, "Tester"); w.Guilds[0].Members.Remove(t.Id); t.GuildId = 0; });
     }
 
@@ -277,35 +277,22 @@ public class GuildTests
         }, w => TestGame.Named(w, "Ally").Coin = 150);
     }
 
-    /// <summary>Runs a second at a time until the text shows under path (socket pushes arrive on their own thread, in real time), at most twenty.</summary>
-    static string Until(string path, string text)
-    {
-        string shown = Commands.Run("show " + path);
-        for (int i = 0; i < 20 && !shown.Contains(text); i++)
-        {
-            System.Threading.Thread.Sleep(100);
-            Commands.Run("wait 1");
-            shown = Commands.Run("show " + path);
-        }
-        return shown;
-    }
-
     /// <summary>The chat side in the main city: the world history, a world message and a guild message sent and pushed back into their lists.</summary>
     [Fact]
     public void ChatSendsToWorldAndGuild()
     {
         Play("tester01", (w, me) =>
         {
-            Assert.Contains("talkLabel label=\"Hello world\"", Until(Chat + "/Panel", "Hello world"));
+            Assert.Contains("talkLabel label=\"Hello world\"", Commands.Run("show " + Chat + "/Panel"));
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn Hi all");
             Commands.Run("call " + Chat + " sendMsg");
-            Assert.Contains("talkLabel label=\"Hi all\"", Until(Chat + "/Panel", "Hi all"));
+            Assert.Contains("talkLabel label=\"Hi all\"", Commands.Run("show " + Chat + "/Panel"));
 
             Commands.Run("call " + Chat + "/Scroll View/guild OnTabChange");
             Assert.DoesNotContain("Hi all", Commands.Run("show " + Chat + "/Panel"));
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn Raid tonight");
             Commands.Run("call " + Chat + " sendMsg");
-            Assert.Contains("talkLabel label=\"Raid tonight\"", Until(Chat + "/Panel", "Raid tonight"));
+            Assert.Contains("talkLabel label=\"Raid tonight\"", Commands.Run("show " + Chat + "/Panel"));
             lock (w)
             {
                 Assert.Equal("Hi all", w.WorldChat.Last().msg);
@@ -320,7 +307,6 @@ public class GuildTests
     {
         Play("tester01", (w, me) =>
         {
-            Until(Chat + "/Panel", "Hello world"); // the server's length limit comes with the chat's history
             string text = new string('x', 51);
             Commands.Run("type " + Chat + "/talkBtn_2/labelBtn " + text);
             Commands.Run("call " + Chat + " sendMsg");

@@ -39,6 +39,7 @@ public class HeroesTests
             Assert.Contains("lv label=\"Lv.8\"", list);
             Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/screenBtn");
             Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/PopupPanel/Job/Toggle_3");
+            Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/PopupPanel/Left/Toggle_1");
             Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/PopupPanel/Left/Toggle_2");
             Commands.Run("click " + TestGame.Base + "UI_CardPackage/CardPackageList/PopupPanel/done_btn");
             list = Commands.Run("show " + TestGame.Base + "UI_CardPackage/CardPackageList");
@@ -193,6 +194,7 @@ public class HeroesTests
         {
             OpenSwordsman();
             Commands.Run("click " + Detail + "InfoPanel/equip/eqp1");
+            Assert.Contains("icon texture=2002", Commands.Run("show " + Detail + "ChooseEquipment/Choose/library/equips"));
             Commands.Run("click " + Detail + "ChooseEquipment/Choose/library/equips/Scroll View/WrapContent/0/Button");
             Assert.Contains("icon texture=2001", Commands.Run("show " + Detail + "InfoPanel/equip/eqp1"));
             Commands.Run("click " + Detail + "InfoPanel/equip/eqp1");
@@ -223,6 +225,11 @@ public class HeroesTests
             Commands.Run("click " + TestGame.Base + "UI_Map/Panel/map/1-1/1/node");
             Commands.Run("call " + Stage + " OnChangeTeam");
             Assert.Contains("Label_1 label=\"4/4\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
+            Commands.Run("click " + Stage + "UI_Formation/Right/Taps/2");
+            string mages = Commands.Run("show " + Stage + "UI_Formation/Buttom/Container/Scroll View/WrapContent");
+            Assert.Contains("texture=50602", mages);
+            Assert.DoesNotContain("type sprite=F1", mages);
+            Commands.Run("click " + Stage + "UI_Formation/Right/Taps/2");
             Commands.Run("click " + Stage + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50602");
             Assert.Contains("Label_1 label=\"3/4\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
             Commands.Run("call " + Stage + "UI_Formation HideSelf");

@@ -42,6 +42,8 @@ public class LibraryTests
             Commands.Run("click " + Cards + "Character/dressBtn");
             string skins = Commands.Run("show " + Cards + "Dressup/Scroll View/WrapContent");
             Assert.Contains("hero texture=5040101", skins);
+            Commands.Run("click " + Cards + "Dressup/Scroll View/WrapContent/2");
+            Assert.Contains("title label=\"见习剑士·夏日\"", Commands.Run("show " + Cards + "Dressup"));
         });
     }
 
@@ -173,7 +175,7 @@ public class LibraryTests
     }
 
     /// <summary>A personal story's battle stage, once the stage before it and main stage 1-1 are passed: the story battle with the stage's own
-    /// team runs in the battle scene, its win marks the stage and gives its award, and the library opens again at the card.</summary>
+    /// team fights the stage's two waves in the battle scene, its win marks the stage and gives its award, and the library opens again at the card.</summary>
     [Fact]
     public void PersonalStoryBattleGivesItsAward()
     {
@@ -183,9 +185,12 @@ public class LibraryTests
             OpenSwordsman();
             Commands.Run("click " + Cards + "Character/biography/btn");
             Commands.Run("click " + Cards + "Character/PopupStory/Scroll View/Table/1/tween/btn");
-            Commands.Run("wait 10");
+            Commands.Run("wait 5");
             Assert.Equal("SceneBattle", EngineHost.ActiveScene);
             Assert.NotNull(EngineHost.FindPath("UI Root/Camera/BattleScene/heroLayer/l_见习剑士"));
+            Assert.NotNull(EngineHost.FindPath("UI Root/Camera/BattleScene/heroLayer/r_木盾卫兵"));
+            Assert.Contains("Wave label=\"波次 1/2\"", Commands.Run("show UI Root/Camera/TopUI"));
+            Commands.Run("wait 40");
             Assert.Contains("0 label=\"1000\"", Commands.Run("show UI Root/BattleRewardPanel/grid_res"));
             Commands.Run("click UI Root/BattleRewardPanel/black");
             Commands.Run("wait 5");
@@ -206,7 +211,7 @@ public class LibraryTests
         });
     }
 
-    /// <summary>The old account's award, where the server offers it: taken once, then its entry goes.</summary>
+    /// <summary>The old account's award, which the world offers: taken once, its diamonds by mail, then its entry goes.</summary>
     [Fact]
     public void OldAccountAwardIsTakenOnce()
     {
@@ -216,7 +221,7 @@ public class LibraryTests
             Assert.NotNull(EngineHost.FindPath(Lib + "领取成功"));
             Commands.Run("wait 1");
             Assert.DoesNotContain("11", Commands.Run("show " + Entry));
-            lock (w) Assert.True(me.Library.SakuraAward);
-        }, before: w => w.SakuraOldAccountSwitch = 1);
+            lock (w) Assert.Equal((true, 100), (me.Library.SakuraAward, me.Mails.Last().money.jewel));
+        });
     }
 }

@@ -127,7 +127,7 @@ public class MainCityTests
         });
     }
 
-    /// <summary>Rename for diamonds and a new head icon show on the panel and in the world; the voice language is kept in PlayerPrefs.</summary>
+    /// <summary>The random name button fills the name; rename for diamonds and a new head icon show on the panel and in the world; the voice language and the sound switched off are kept in PlayerPrefs.</summary>
     [Fact]
     public void ProfileRenameIconAndSettings()
     {
@@ -136,6 +136,8 @@ public class MainCityTests
             lock (w) me.SysJewel = 300;
             Commands.Run("click " + Top + "HeadFrame");
             Commands.Run("click " + Options + "center/btn_3");
+            Commands.Run("click " + TestGame.Main + "/MainOption_e(Clone)/randomBtn");
+            Assert.Matches("inputlabel label=\"\\w{3,}\"", Commands.Run("show " + TestGame.Main + "/MainOption_e(Clone)/inputlabel"));
             Commands.Run("type " + TestGame.Main + "/MainOption_e(Clone)/inputlabel Hero Seven");
             Commands.Run("click " + TestGame.Main + "/MainOption_e(Clone)/btn_1");
             Confirm();
@@ -153,8 +155,10 @@ public class MainCityTests
             Commands.Run("click " + Options + "center/btn_1");
             Assert.Contains("1 toggle=off", Commands.Run("show " + TestGame.Main + "/MainOption_b(Clone)/Panel/DragObject/2"));
             Commands.Run("click " + TestGame.Main + "/MainOption_b(Clone)/Panel/DragObject/2/1");
+            foreach (var sound in new[] { "toggleBtn_1", "toggleBtn_3" }) Commands.Run("click " + TestGame.Main + "/MainOption_b(Clone)/Panel/DragObject/1/" + sound);
             Commands.Run("click " + TestGame.Main + "/MainOption_b(Clone)/btn_1");
             Assert.Equal("cn", PlayerPrefs.GetString("option_voice_language"));
+            Assert.Equal(("False", "False"), (PlayerPrefs.GetString("option_main_audio"), PlayerPrefs.GetString("option_bgm_audio")));
             Commands.Run("click " + Top + "HeadFrame");
             Commands.Run("click " + Options + "center/btn_1");
             Assert.Contains("1 toggle=on", Commands.Run("show " + TestGame.Main + "/MainOption_b(Clone)/Panel/DragObject/2"));

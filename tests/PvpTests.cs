@@ -61,7 +61,7 @@ public class PvpTests
         });
     }
 
-    /// <summary>pvp_normalmatch → the VS screen → the battle on the client → pvp_fightingresult with the report → the stats → the arena's result.</summary>
+    /// <summary>pvp_normalmatch → the VS screen → the battle on the client → pvp_fightingresult with the report → the stats → the arena's result; the fight counts for the day's task and challenge.</summary>
     [Fact]
     public void ScoreMatchFightsAndReportsResult()
     {
@@ -71,6 +71,7 @@ public class PvpTests
             lock (w)
             {
                 Assert.Equal((won ? 70 : 40, 4, won ? 10 : 3), (me.Pvp.Score, me.Pvp.FreeCount, me.Badge));
+                Assert.Equal((1, 1), (me.DayTasks.Find(t => t.taskid == 2).count, me.Challenges.Find(c => c.id == 2).count));
                 Assert.NotEqual("", me.Pvp.Report);
                 var defence = TestGame.Named(w, "Rival").Pvp.History.Single();
                 Assert.Equal(("Tester", won ? 0 : 1), (defence.playername, defence.win));

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -11,33 +10,16 @@ public class RaidTests
     const string Boss = Guild + "/GuildRaidBoss/";
     const string Pvp = Guild + "/GuildRaidPVP/";
 
-    /// <summary>Runs frames until the text shows under path (socket replies arrive on their own thread), at most about ten seconds.</summary>
-    static string Until(string path, string text, int tries = 100)
-    {
-        string shown = Commands.Run("show " + path);
-        for (int i = 0; i < tries && !shown.Contains(text); i++)
-        {
-            Thread.Sleep(100);
-            Commands.Run("wait 0.2");
-            shown = Commands.Run("show " + path);
-        }
-        return shown;
-    }
+    static string Show(string path) => Commands.Run("show " + path);
 
     /// <summary>The names in the seats of the world's one raid room.</summary>
     static string[] Seats(GameServer.World w) { lock (w) return w.RaidRooms.Single().Seats.Select(o => o.Name).ToArray(); }
 
-    /// <summary>Opens a raid screen from the guild screen once its socket is signed in (before that it only tips), and waits for its lobby to show text.</summary>
+    /// <summary>Opens a raid screen from the guild screen (whose socket signed in as it opened); its lobby shows text.</summary>
     static void Open(string handler, string screen, string text)
     {
-        for (int i = 0; i < 100 && !Commands.Run("show " + Guild + "/" + screen + "/Left").Contains(text); i++)
-        {
-            var panel = EngineHost.FindPath(Guild + "/" + screen);
-            if (panel == null || !panel.activeSelf) Commands.Run("call " + Guild + " " + handler);
-            Thread.Sleep(100);
-            Commands.Run("wait 0.2");
-        }
-        Assert.Contains(text, Commands.Run("show " + Guild + "/" + screen + "/Left"));
+        Commands.Run("call " + Guild + " " + handler);
+        Assert.Contains(text, Show(Guild + "/" + screen + "/Left"));
     }
 
     static void OpenBoss() => Open("OnGuildRaidBoss", "GuildRaidBoss", "Title label=\"魔龙巢穴\"");
@@ -57,16 +39,17 @@ public class RaidTests
             OpenBoss();
             Commands.Run("call " + Boss + " reloadCreateRoomPanel");
             Commands.Run("click " + Boss + "PopupPanel/Panel/Create");
-            Assert.Contains("State sprite=bag_leader", Until(Boss + "Right_b", "Ally"));
+            Assert.Contains("State sprite=bag_leader", Show(Boss + "Right_b"));
             Commands.Run("call " + Boss + " OnChangeTeam");
             Commands.Run("click " + Boss + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50401");
             Commands.Run("call " + Boss + " closeFormation");
-            Assert.Contains("Character texture=50401_a", Until(Boss + "Right_b/Grid/Player1", "50401_a"));
+            Assert.Contains("Character texture=50401_a", Show(Boss + "Right_b/Grid/Player1"));
             Commands.Run("call " + Boss + " askForSupport");
-            Assert.Contains("State sprite=bag_bot", Until(Boss + "Right_b/Grid/Player2", "bag_bot"));
+            Assert.Contains("State sprite=bag_bot", Show(Boss + "Right_b/Grid/Player2"));
             lock (w) Assert.Equal(2, w.RaidRooms.Single().Seats.Count);
             Commands.Run("call " + Boss + " ready");
-            string reward = Until("UI Root/BattleRewardPanel", "grid_res", 600);
+            Commands.Run("wait 60");
+            string reward = Show("UI Root/BattleRewardPanel");
             Assert.Equal("SceneBattle", EngineHost.ActiveScene);
             Assert.Contains("0 label=\"300\"", reward);
             lock (w)
@@ -92,25 +75,24 @@ public class RaidTests
             lock (w) gold = me.Gold;
             OpenPvp(3);
             Commands.Run("call " + Pvp + " createRoom");
-            Assert.Contains("State sprite=bag_leader", Until(Pvp + "Right_b/Grid/Player1", "Ally"));
+            Assert.Contains("State sprite=bag_leader", Show(Pvp + "Right_b/Grid/Player1"));
             Commands.Run("call " + Pvp + " OnChangeTeam");
             Commands.Run("click " + Pvp + "UI_Formation/Buttom/Container/Scroll View/WrapContent/50401");
             Commands.Run("call " + Pvp + " closeFormation");
-            Until(Pvp + "Right_b/Grid/Player1", "50401_a");
             // The leader alone takes the room onto the map (the prefab's start button), which lists the Raiders' team by its guild id.
             Commands.Run("call " + Pvp + " ready");
             string map = Pvp + "UI_RaidContention/";
             int raiders;
             lock (w) raiders = w.Guilds.Find(g => g.Name == "Raiders").Id;
-            Until(map + "items", raiders.ToString());
             Commands.Run("click " + map + "items/" + raiders);
             string detail = Commands.Run("show " + map + "popupInfo/detail");
             Assert.Contains("Title label=\"Raiders\"", detail);
             Assert.Contains("num label=\"2000\"", detail);
             Commands.Run("click " + map + "popupInfo/detail/btn_2");
-            Assert.Contains("name_1 label=\"Ally\"", Until(map + "items/" + raiders + "/mark", "Ally"));
+            Assert.Contains("name_1 label=\"Ally\"", Show(map + "items/" + raiders + "/mark"));
             Commands.Run("click " + map + "popupInfo/detail/btn_1");
-            string reward = Until("UI Root/BattleRewardPanel", "grid_res", 600);
+            Commands.Run("wait 60");
+            string reward = Show("UI Root/BattleRewardPanel");
             Assert.Equal("SceneBattle", EngineHost.ActiveScene);
             Assert.Contains("0 label=\"2000\"", reward);
             lock (w)
@@ -119,7 +101,7 @@ public class RaidTests
                 Assert.Equal((gold + 2000, 2, 0), (me.Gold, me.RaidPvpLeft, me.RaidPvpAward));
                 Assert.Equal(40, w.Guilds.Find(g => g.Id == me.GuildId).RaidPvpPoint);
             }
-        }, w => w.CreateGuild(TestGame.Named(w, "Rival"), "Raiders"));
+        });
     }
 
     /// <summary>With no raid PVP fights left the lobby shows none, and making a room is refused by the client's own check: only the tip shows.</summary>
@@ -136,7 +118,7 @@ public class RaidTests
         }, w => TestGame.Named(w, "Ally").RaidPvpLeft = 0);
     }
 
-    /// <summary>An award left from a won fight is taken when the raid screen opens (raidboss_info says it is not done): the stage's gold and guild coins.</summary>
+    /// <summary>An award left from a won fight is taken when the raid screen opens (raidboss_info says it is not done): the stage's gold and guild coins; a first entry shows the raid guide's steps.</summary>
     [Fact]
     public void LeftAwardIsTakenOnOpening()
     {
@@ -145,11 +127,12 @@ public class RaidTests
         {
             lock (w) gold = me.Gold;
             OpenBoss();
-            Thread.Sleep(200);
-            Commands.Run("wait 1");
             lock (w) { Assert.Equal(0, me.RaidAward); Assert.Equal(20, me.Coin); Assert.Equal(gold + 300, me.Gold); }
             Assert.Equal(gold + 300, PlayerData.Instance.gold);
-        }, w => w.Players.Find(p => p.Name == "Ally").RaidAward = 1);
+            Commands.Run("click " + Boss + "yindao_raid/btnRight");
+            Assert.Contains("content label=\"在房间里选择难度", Commands.Run("show " + Boss + "yindao_raid"));
+            lock (w) Assert.Equal(1, me.Guide("shoumo"));
+        }, w => { var ally = w.Players.Find(p => p.Name == "Ally"); ally.RaidAward = 1; ally.Guides.RemoveAll(g => g.guidetype == "shoumo"); });
     }
 
     /// <summary>The lobby lists a guild member's open room; the player joins it from its row, sees both seats, and leaves it to the lobby again.</summary>
@@ -160,17 +143,15 @@ public class RaidTests
         {
             OpenBoss();
             string row = Boss + "Right_a/Scroll View/WrapContent/1";
-            Assert.Contains("Label_1 label=\"Tester\"", Until(row, "Tester"));
+            Assert.Contains("Label_1 label=\"Tester\"", Show(row));
             Commands.Run("click " + row);
             Commands.Run("call " + Boss + " joinRoom");
-            string room = Until(Boss + "Right_b/Grid/Player2", "Ally");
+            string room = Show(Boss + "Right_b/Grid/Player2");
             Assert.Contains("name label=\"Ally\"", room);
             Assert.Contains("name label=\"Tester\"", Commands.Run("show " + Boss + "Right_b/Grid/Player1"));
             Assert.Equal(new[] { "Tester", "Ally" }, Seats(w));
             Commands.Run("call " + Boss + " leaveRoom");
             Assert.Contains("Right_a", Commands.Run("show " + Guild + "/GuildRaidBoss"));
-            // The lobby shows at once; the stand-in has the player leave when the socket's message arrives.
-            for (int i = 0; i < 50 && Seats(w).Length > 1; i++) Thread.Sleep(100);
             Assert.Equal(new[] { "Tester" }, Seats(w));
         }, w =>
         {
@@ -188,11 +169,9 @@ public class RaidTests
         {
             OpenBoss();
             string row = Boss + "Right_a/Scroll View/WrapContent/1";
-            Assert.Contains("Label_2 label=\"人数  4/4\"", Until(row, "4/4"));
+            Assert.Contains("Label_2 label=\"人数  4/4\"", Show(row));
             Commands.Run("click " + row);
             Commands.Run("call " + Boss + " joinRoom");
-            Thread.Sleep(200);
-            Commands.Run("wait 1");
             Assert.Contains("房间已满", Commands.Run("show " + Guild));
             Assert.Contains("Right_a", Commands.Run("show " + Guild + "/GuildRaidBoss"));
             lock (w) Assert.Equal(4, w.RaidRooms.Single().Seats.Count);

@@ -167,7 +167,7 @@ public class ShopTests
         });
     }
 
-    /// <summary>The diamond shop (the activity's): the discounted price taken, the item given, one fewer left.</summary>
+    /// <summary>The diamond shop (the activity's): the discounted price taken, the item given, one fewer left; its hero sold too.</summary>
     [Fact]
     public void DiamondShopSellsAtItsDiscount()
     {
@@ -182,6 +182,10 @@ public class ShopTests
             Assert.Equal(220, TestGame.Jewels(w, me));
             lock (w) Assert.Equal(1, me.Items.Single(i => i.item_key == "500012").item_num);
             Assert.Contains("lb_leftNum label=\"剩余2件\"", Commands.Run("show " + TestGame.Main + "/UI_Shop/rightbox/library/records/Scroll View/WrapContent/1"));
+            Commands.Run("click " + TestGame.Main + "/UI_Shop/rightbox/library/records/Scroll View/WrapContent/2");
+            Commands.Run("click " + TestGame.Main + "/UI_Shop/leftbox/btn");
+            Assert.Equal(20, TestGame.Jewels(w, me));
+            lock (w) Assert.Contains(me.Heroes, h => h.card_key == "30401");
         });
     }
 

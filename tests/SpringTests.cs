@@ -108,6 +108,23 @@ public class SpringTests
         });
     }
 
+    /// <summary>A repeat round won: its spring coin taken on the server shows on the map's bar as well (the result's item list).</summary>
+    [Fact]
+    public void SpringRepeatRoundTakesItsCoin()
+    {
+        Play(ACTIVITY_TYPE.Spring_Battle, me => { me.Spring.Cleared = 2; me.Items.Add(new ItemOne { item_key = GameServer.Commands.Spring.Coin, item_type = 3, item_num = 12 }); }, (w, me) =>
+        {
+            Commands.Run("click " + Map + "point_eff");
+            PickTeam("50401", "30501", "50602", "50102");
+            Commands.Run("click " + Window + "btnFight");
+            Commands.Run("wait 60");
+            Commands.Run("click UI Root/BattleRewardPanel/black");
+            Commands.Run("wait 3");
+            Assert.Contains("SpringCoin\n        value label=\"11\"", Commands.Run("show " + Spring + "ResourcesBar").Replace("\r", ""));
+            lock (w) Assert.Equal(11, Coins(me));
+        });
+    }
+
     /// <summary>The second custom stage's limit (female heroes only) keeps the tester's male heroes out of the team, so it is not fought and costs nothing.</summary>
     [Fact]
     public void CustomStageLimitKeepsHeroesOut()

@@ -11,10 +11,10 @@ public class StageTests
     const string Stage = Map + "UI_MapStage/yellow_window/";
     const string Box = Map + "Panel/BottomLeft/bottomleft/";
 
-    /// <summary>The seeded tester (level 12, fights from a fixed seed, seeded as the test asks) logs in, reaches the main city and opens the chapter map.</summary>
-    static void Play(Action<Player> seed, Action<World, Player> job)
+    /// <summary>The seeded tester (level 12, fights from a fixed seed, seeded as the test asks), or another account, logs in, reaches the main city and opens the chapter map.</summary>
+    static void Play(Action<Player> seed, Action<World, Player> job, string account = "tester01")
     {
-        TestGame.Play("tester01", (w, me) =>
+        TestGame.Play(account, (w, me) =>
         {
             Commands.Run("call " + TestGame.Main + " gotoQuest");
             Commands.Run("wait 2");
@@ -123,7 +123,7 @@ public class StageTests
         });
     }
 
-    /// <summary>pve_fighting → the two-wave battle on the client (paused, a skill cast) → pve_fightingresult → the reward → the map with the stars.</summary>
+    /// <summary>pve_fighting → the two-wave battle on the client (paused, a skill cast) → pve_fightingresult → the reward → the map with the stars and the chest they reach opened at once; then a won fight on 1-2 leaves the server's attempts in its window.</summary>
     [Fact]
     public void WonBattleReportsStarsAndMapShowsThem()
     {
@@ -149,6 +149,18 @@ public class StageTests
             Commands.Run("click UI Root/BattleRewardPanel/black");
             Commands.Run("wait 3");
             Assert.Contains("Label_1 label=\"" + star + "/2\"", Commands.Run("show " + Box));
+            Commands.Run("click " + Box + "Btn_1");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Map + "PopupWindow_Reward/box/btn");
+            Assert.Contains("Label_1 label=\"已领取\"", Commands.Run("show " + Box));
+            Commands.Run("click " + Map + "Panel/map/1-1/2/node");
+            Assert.Contains("Label_1 label=\"3\"", Commands.Run("show " + Stage + "info"));
+            Commands.Run("call " + Stage + "btn_2 onChallengeStage");
+            Commands.Run("wait 40");
+            Commands.Run("click UI Root/BattleRewardPanel/black");
+            Commands.Run("wait 3");
+            Commands.Run("click " + Map + "Panel/map/1-1/2/node");
+            Assert.Contains("Label_1 label=\"2\"", Commands.Run("show " + Stage + "info"));
         });
     }
 
@@ -168,11 +180,11 @@ public class StageTests
         });
     }
 
-    /// <summary>pve_sweeping: a 3-star elite stage cleared once from the chest's animation, for its stamina and an attempt.</summary>
+    /// <summary>pve_sweeping: a 3-star elite stage of the seeded VIP 1 keeper01 cleared once from the chest's animation, for its stamina and an attempt.</summary>
     [Fact]
     public void SweepClearsThreeStarStage()
     {
-        Play(p => { Stars(p, "1_1_1", 3); Stars(p, "1_1_2", 3); p.Vip = 1; }, (w, me) =>
+        Play(null, (w, me) =>
         {
             int ap = me.Ap, gold = me.Gold;
             Commands.Run("click " + Map + "Panel/map/1-1/2/node");
@@ -182,7 +194,7 @@ public class StageTests
             Commands.Run("wait 2");
             lock (w) Assert.Equal((ap - 8, 1), (me.Ap, me.Stage.Records["1_1_2"].Used));
             Assert.Contains("gold label=\"" + (me.Gold - gold) + "\"", Commands.Run("show " + Map + "UI_SweepResult(Clone)"));
-        });
+        }, "keeper01");
     }
 
     /// <summary>pve_rank: the players who cleared the stage, by team power.</summary>
@@ -191,7 +203,7 @@ public class StageTests
     {
         Play(p => Stars(p, "1_1_1", 1), (w, me) =>
         {
-            lock (w) w.Players.Find(o => o.Name == "Rival").Stage.Records["1_1_1"] = new StageState.Record { Star = 3, BestTime = 41 };
+            lock (w) { w.Players.Find(o => o.Name == "Rival").Stage.Records["1_1_1"] = new StageState.Record { Star = 3, BestTime = 41 }; TestGame.Named(w, "Keeper").Stage.Records.Clear(); }
             Commands.Run("click " + Map + "Panel/map/1-1/1/node");
             Commands.Run("click " + Stage + "btn_rank");
             string rank = Commands.Run("show UI Root/Camera/CityMainUIBase/UI_MapRank/scroll/WrapContent");

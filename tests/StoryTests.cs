@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestGame;
@@ -88,7 +90,13 @@ public class StoryTests
     /// again, where the tutorial's story beside the main panel's box plays its ten lines with the other buttons blocked; then the
     /// tutorial leads to the card draw: the main panel's draw button, the first pool's free single draw (its request saves the
     /// next checkpoint, 20, on the server and locally), the animation's skip, the result's draw again (free, as the tutorial
-    /// leads to it; it saves 30) and back, each the one target with a finger on it; back in the main city the next story plays.</summary>
+    /// leads to it; it saves 30) and back, each the one target with a finger on it; back in the main city the next story plays.
+    /// The draws gave the cards the team steps pick: they join the mage alone in the team for stage 1-1, whose fight the new
+    /// swordsman's charge turns, throwing an enemy off the arena (the tutorial holds its fall with a tip); the win saves 70, and the
+    /// second round of free draws (the next two cards and a copy) saves 90, 110 and 120. Then the hero screens (the mage from the
+    /// carousel, its level tab and level-up: 140, its star tab and star-up: 150, back twice), stage 1-2's team picker (the first
+    /// two cards out, the next two in from their class tabs: 180) and fight (two tips hold it; won: 190), and the squad's naming
+    /// prompt, whose free name saves the tutorial's end, 500, before its last story.</summary>
     [Fact]
     public void SavedProgressResumesPastFirstBattle()
     {
@@ -110,7 +118,6 @@ public class StoryTests
             Commands.Run("call " + Main + "/bar OnCardDraw");
             Assert.NotNull(EngineHost.FindPath(Pool + "/finger"));
             Commands.Run("click " + Pool);
-            Commands.Run("call " + Draw + " Draw1");
             Commands.Run("wait 3");
             lock (w) Assert.Equal((null, 20, 20), (me.Stage.Fighting, me.Guide("main"), PlayerPrefs.GetInt("guide_key_step")));
             Assert.NotNull(EngineHost.FindPath(Draw + "/DrawAni/skip/finger"));
@@ -122,6 +129,91 @@ public class StoryTests
             Commands.Run("click " + Draw + "/DrawAni/skip");
             Commands.Run("click " + Result + "btn_2");
             Assert.Contains("Content label=\"新伙伴来了！\"", Commands.Run("show " + Story + "dialogue"));
+
+            const string Stage = Map + "UI_MapStage/", Tip = "UI Root/miniAVG_yindao(Clone)";
+            Commands.Run("call " + Story + "TopRight/skip Skip");
+            Commands.Run("click " + Main + "/Quest");
+            Commands.Run("call " + Main + " gotoQuest");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Map + "Panel/map/1-1/1/node");
+            Commands.Run("call " + Map + "PrefabAVG_jp/TopRight/skip Skip");
+            Commands.Run("click " + Stage + "yellow_window/btn_4");
+            Commands.Run("call " + Stage + " OnChangeTeam");
+            foreach (var card in new[] { "30101", "30201" }) Commands.Run("click " + Stage + "UI_Formation/Buttom/Container/Scroll View/WrapContent/" + card);
+            Assert.Contains("Label_1 label=\"3/3\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
+            Commands.Run("click " + Stage + "UI_Formation/black");
+            Commands.Run("click " + Stage + "yellow_window/btn_2");
+            Commands.Run("call " + Stage + "yellow_window/btn_2 onChallengeStage");
+            const string Heroes = "UI Root/Camera/BattleScene/controlPanel/";
+            string charge = Heroes + "PrefHeroController(Clone)#" + EngineHost.FindPath(Heroes).transform.Cast<Transform>().ToList().FindIndex(t => t.Cast<Transform>().Any(c => c.name == "Btn30101")) + "/Btn30101";
+            for (int i = 0; i < 30 && EngineHost.FindPath(Tip) == null; i++) Commands.Run("click " + charge);
+            Assert.Contains("label=\"敌人倒下了，继续战斗吧！\"", Commands.Run("show " + Tip));
+            Commands.Run("click " + Tip);
+            for (int i = 0; i < 90 && EngineHost.FindPath("UI Root/BattleRewardPanel") == null; i++) Commands.Run("wait 1");
+            lock (w) Assert.Equal((70, 70, true), (me.Guide("main"), PlayerPrefs.GetInt("guide_key_step"), me.Stage.Records["1_1_1"].Star > 0));
+            Commands.Run("click UI Root/BattleRewardPanel/black");
+            Commands.Run("wait 3");
+
+            Commands.Run("call " + Story + "TopRight/skip Skip");
+            Commands.Run("click " + Main + "/bar");
+            Commands.Run("call " + Main + "/bar OnCardDraw");
+            Commands.Run("click " + Pool);
+            foreach (var again in new[] { "btn_1", "btn_1", "btn_2" })
+            {
+                Commands.Run("wait 3");
+                Commands.Run("click " + Draw + "/DrawAni/skip");
+                Commands.Run("click " + Result + again);
+            }
+            lock (w) Assert.Equal((120, 120, 0), (me.Guide("main"), PlayerPrefs.GetInt("guide_key_step"), Jewels(w, me)));
+            lock (w) Assert.Subset(me.Heroes.Select(h => h.card_key).ToHashSet(), new HashSet<string> { "30101", "30201", "30401", "30601" });
+            Commands.Run("call " + Story + "TopRight/skip Skip");
+
+            const string Cards = Base + "UI_CardPackage/", Detail = Base + "UI_CardDetail/";
+            Commands.Run("click " + Main + "/card");
+            Commands.Run("call " + Main + " OnCard");
+            Commands.Run("click " + Cards + "CardPackageList/bottomRightPanel/backBtn");
+            Commands.Run("click " + Cards + "scroll/wrap/30501");
+            Commands.Run("call " + Cards + "scroll/wrap/30501 OnCellClick");
+            Commands.Run("click " + Detail + "CardBasePanel/tab/3");
+            Assert.Contains("label=\"选择一张卡牌作为材料。\"", Commands.Run("show " + Tip));
+            Commands.Run("click " + Tip);
+            foreach (var button in new[] { "Button_1", "Button_2" }) Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/" + button);
+            Assert.Equal(140, PlayerPrefs.GetInt("guide_key_step"));
+            Commands.Run("click " + Detail + "CardBasePanel/tab/4");
+            Commands.Run("click " + Tip);
+            Commands.Run("click " + Detail + "EvolutionPanel/BottomRight/Button");
+            Commands.Run("click " + Detail + "CardBasePanel/TopLeft/btnBack");
+            Commands.Run("click " + Cards + "TopLeft/btnBack_package");
+            Commands.Run("call " + Cards + "TopLeft/btnBack_package OnBack");
+            Assert.Equal(150, PlayerPrefs.GetInt("guide_key_step"));
+
+            Commands.Run("click " + Main + "/Quest");
+            Commands.Run("call " + Main + " gotoQuest");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Map + "Panel/map/1-1/2/node");
+            Commands.Run("call " + Map + "PrefabAVG_jp/TopRight/skip Skip");
+            Commands.Run("click " + Stage + "yellow_window/btn_4");
+            Commands.Run("call " + Stage + " OnChangeTeam");
+            foreach (var pick in new[] { "30101", "30201", "Right/Taps/4", "30401", "Right/Taps/6", "30601" })
+                Commands.Run("click " + Stage + "UI_Formation/" + (pick.StartsWith("Right") ? pick : "Buttom/Container/Scroll View/WrapContent/" + pick));
+            Commands.Run("click " + Stage + "UI_Formation/black");
+            Assert.Equal(180, PlayerPrefs.GetInt("guide_key_step"));
+            Commands.Run("click " + Stage + "yellow_window/btn_2");
+            Commands.Run("call " + Stage + "yellow_window/btn_2 onChallengeStage");
+            Commands.Run("click UI Root/yindao_3/black");
+            Commands.Run("click UI Root/yindao_4(Clone)/black");
+            for (int i = 0; i < 90 && EngineHost.FindPath("UI Root/BattleRewardPanel") == null; i++) Commands.Run("wait 1");
+            lock (w) Assert.Equal((190, 190, true), (me.Guide("main"), PlayerPrefs.GetInt("guide_key_step"), me.Stage.Records["1_1_2"].Star > 0));
+            Commands.Run("click UI Root/BattleRewardPanel/black");
+            Commands.Run("wait 3");
+
+            Assert.Contains("Content label=\"1-2也拿下了！\"", Commands.Run("show " + Story + "dialogue"));
+            Commands.Run("call " + Story + "TopRight/skip Skip");
+            Commands.Run("type " + Main + "/MainOption_e(Clone)/inputlabel Lantern Squad");
+            Commands.Run("click " + Main + "/MainOption_e(Clone)/btn_1");
+            Confirm(Main);
+            Assert.Contains("Content label=\"好名字！\"", Commands.Run("show " + Story + "dialogue"));
+            lock (w) Assert.Equal(("Lantern Squad", 500, 500, 0), (me.Name, me.Guide("main"), PlayerPrefs.GetInt("guide_key_step"), Jewels(w, me)));
         }, before: w => w.NewPlayerGuide = 15, newAccount: true);
     }
 
@@ -147,7 +239,7 @@ public class StoryTests
             Assert.NotNull(EngineHost.FindPath(Stage + "yellow_window/btn_4/finger"));
             Commands.Run("click " + Stage + "yellow_window/btn_4");
             Commands.Run("call " + Stage + " OnChangeTeam");
-            Assert.Contains("Label_1 label=\"3/3\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
+            Assert.Contains("Label_1 label=\"1/3\"", Commands.Run("show " + Stage + "UI_Formation/Buttom"));
             lock (w) Assert.Equal((1, 30, null), (me.Level, me.Guide("main"), me.Stage.Fighting));
         }, before: w => w.NewPlayerGuide = 30, newAccount: true);
     }

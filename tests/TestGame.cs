@@ -48,8 +48,8 @@ internal static class TestGame
                 Commands.Run("type " + Windows + "window_3/Label_3 pass1234");
                 Commands.Run("click " + Windows + "window_3/btn_1");
             }
-            Commands.Run("click " + Login + "basePanel/area");
-            Commands.Run("click " + Login + "listPanel/black");
+            Commands.Run("click " + Windows + "window_0/area");
+            Commands.Run("click " + Windows + "window_1/black");
             Commands.Run("click " + Windows + "window_0/bottom/startBtn");
             Commands.Run("wait 5");
             Assert.Equal(scene, EngineHost.ActiveScene);

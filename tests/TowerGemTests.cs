@@ -161,6 +161,7 @@ public class TowerGemTests
             Run("click " + Tower + "OutputPanel/left/btns/btn_3", "click " + Tower + "OutputPanel/left/btns/btn_1", "click " + Tower + "花费2000金币将高塔升到2级？/btns/btn_ok");
             Assert.Contains("Lv label=\"Lv2\"", Run("show " + Tower + "OutputPanel/left"));
             lock (w) { Assert.Equal(2, me.Tower.Lv); Assert.Equal(57000, me.Gold); }
+            Assert.Equal(57000, PlayerData.Instance.gold);
         }, (_, me) => Built(me, 1));
     }
 
@@ -231,23 +232,18 @@ public class TowerGemTests
         }, (_, me) => { Built(me, 1); me.Tower.Lv = 4; me.Tower.Tech["1_5"] = 1; me.Tower.Tech["4_5"] = 1; });
     }
 
-    /// <summary>From tower level 4, with a league running, the league screen ranks the towers and its shop sells for league coins.</summary>
+    /// <summary>From tower level 4 (the seeded keeper01), in the world's league season, the league screen ranks the towers and its shop sells for league coins.</summary>
     [Fact]
     public void TowerLeagueRanksTowersAndShopSells()
     {
-        Play((w, me) =>
+        TestGame.Play("keeper01", (w, me) =>
         {
             Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/right/1/btn");
             Assert.Contains("Label_1 label=\"1st\"", Run("show " + Tower + "TowerSeason/CurrentRank"));
-            Assert.Contains("name label=\"Rival\"", Run("show " + Tower + "TowerSeason/Scroll View/wrap"));
+            Assert.Contains("name label=\"Veteran\"", Run("show " + Tower + "TowerSeason/Scroll View/wrap"));
             Assert.Contains("Label label=\"联盟商店\"", Run("click " + Tower + "TowerSeason/btn_1", "show " + Tower + "UI_Shop/rightbox/bg"));
             Assert.Contains("value label=\"400\"", Run("click " + Tower + "UI_Shop/leftbox/btn", "show " + Tower + "ResourcesBar"));
             lock (w) { Assert.Equal(400, me.TowerCoin); Assert.Contains(me.Items, i => i.item_num > 0 && i.item_key == "1106"); }
-        }, (w, me) =>
-        {
-            Built(me, 0); me.Tower.Lv = 4; me.TowerCoin = 500;
-            Rival(w);
-            w.Actives.Add(new ActiveInfo { id = 131, active_type = (int)ACTIVITY_TYPE.TowerMatches, start_time = (int)World.Now - 3600, end_time = (int)World.Now + 86400 });
-        });
+        }, seed: me => me.TowerCoin = 500);
     }
 }

@@ -75,7 +75,7 @@ namespace CommandDataObjects
     /// Same seventeen fields and numbers as TowerCreateResponce.
     /// </summary>
     [ProtoContract]
-    public class TowerOpenResponce
+    public class TowerOpenResponce : ResponceBase
     {
         [ProtoMember(1)]
         public int tower_lv;

@@ -14,8 +14,14 @@ namespace GameServer
         internal static class Daily
         {
             public const int NotYet = 20901, Taken = 20902, SignedToday = 20903;
-            /// <summary>The daily task conditions of drawing cards and buying stamina; the level achievement; a paid challenge refresh's diamonds; the game's day starts 5 hours after midnight.</summary>
-            public const int DrawDo = 3, ApBuy = 4, LevelType = 1, RefreshCost = 20, DayShift = 18000;
+            /// <summary>The daily task conditions (day_task "condition", as the client's DAILY_PROGRESS_TYPE names them); the level achievement; a paid challenge refresh's diamonds; the game's day starts 5 hours after midnight.</summary>
+            public const int StageWin = 1, PvpDo = 2, DrawDo = 3, ApBuy = 4, EquipWin = 5, BossWin = 6, EquipResolve = 7, ItemSold = 8, AdventureWin = 9, SulaRest = 10, RankWin = 11, TowerGo = 12;
+            public const int LevelType = 1, RefreshCost = 20, DayShift = 18000;
+            /// <summary>The condition of a stage win by its map type (main, elite, equipment, adventure).</summary>
+            public static readonly int[] StageWins = { 0, StageWin, RankWin, EquipWin, AdventureWin };
+            /// <summary>The achievement types and the challenges (by their rows' texts) that a condition's plays count toward.</summary>
+            static readonly Dictionary<int, int> AchievementOf = new Dictionary<int, int> { [DrawDo] = 9 },
+                ChallengeOf = new Dictionary<int, int> { [StageWin] = 1, [PvpDo] = 2, [BossWin] = 4, [AdventureWin] = 11, [TowerGo] = 14 };
             const int Held = 3;
             const string MonthSignType = "30";
 
@@ -62,10 +68,12 @@ namespace GameServer
                 return p.Challenges;
             }
 
-            /// <summary>Counts a done deed toward the daily tasks of its condition.</summary>
+            /// <summary>Counts a play toward the daily tasks of its condition, and the achievement and challenges it counts toward.</summary>
             public static void Count(Player p, int condition, int n = 1)
             {
                 foreach (var t in Tasks(p).Where(t => (int?)Heroes.Row("day_task", t.taskid)?["condition"] == condition)) t.count += n;
+                foreach (var a in Achievements(p).Where(a => AchievementOf.TryGetValue(condition, out int type) && a.type == type)) a.count += n;
+                foreach (var c in Challenges(p).Where(c => ChallengeOf.TryGetValue(condition, out int id) && c.id == id)) c.count += n;
             }
 
             /// <summary>Gives a row's gold, diamonds and items ({key: [kind, n]}), listing the items as the reply does.</summary>
@@ -182,14 +190,25 @@ namespace GameServer
             }
 
             // ---- month sign-in: active_list "30" holds [the last sign's game-day time, days signed, boxes taken] ----
+            /// <summary>The month sign-in's state, its days and boxes started afresh when a new month begins (kept so, for the screen to read).</summary>
+            public static List<long> MonthState(Player p)
+            {
+                var today = DateTimeOffset.FromUnixTimeSeconds(World.Now - DayShift).UtcDateTime;
+                if (!p.ActiveStatus.TryGetValue(MonthSignType, out var s)) return new List<long> { 0, 0, 0 };
+                var state = s.Select(v => long.TryParse(v, out long n) ? n : 0).ToList();
+                var last = DateTimeOffset.FromUnixTimeSeconds(state[0]).UtcDateTime;
+                if (last.Year == today.Year && last.Month == today.Month) return state;
+                p.ActiveStatus[MonthSignType] = new List<string> { state[0].ToString(), "0", "0" };
+                return new List<long> { state[0], 0, 0 };
+            }
+
             public static object MonthSign(World w, Request r)
             {
                 var p = r.Player;
                 long now = World.Now - DayShift;
                 var today = DateTimeOffset.FromUnixTimeSeconds(now).UtcDateTime;
-                var state = p.ActiveStatus.TryGetValue(MonthSignType, out var s) ? s.Select(v => long.TryParse(v, out long n) ? n : 0).ToList() : new List<long> { 0, 0, 0 };
+                var state = MonthState(p);
                 var last = DateTimeOffset.FromUnixTimeSeconds(state[0]).UtcDateTime;
-                if (last.Year != today.Year || last.Month != today.Month) state = new List<long> { state[0], 0, 0 };
                 var row = Heroes.Row("month_login", today.Month + "_" + r.Int("type") + "_" + r.Int("index"));
                 if (row == null) throw new ServerError(BadRequest, "No such day");
                 if (r.Int("type") == 1)

@@ -6,12 +6,13 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    /// <summary>The world boss: its stage (map 1, type 20, stage 1), health, the hour it started, each player's damage and best fight, and the fights under way.</summary>
+    /// <summary>The world boss: its stage (map 1, type 20, stage 1), health, the hour it started, each player's damage and best fight, the fights under way, and whether its rank rewards went out.</summary>
     public sealed class DemonState
     {
         public sealed class HeroOne { public int card_key, star, lv, ce; }
         public sealed class Record { public long Dps, MaxDps; public List<HeroOne> MaxFormation = new List<HeroOne>(); }
         public int MapId = 1, TypeId = 20, StageId = 1, StartTime = (int)World.Now - 600;
+        public bool Settled;
         public long Blood = 100000, LeftBlood = 100000;
         public readonly Dictionary<int, Record> Records = new Dictionary<int, Record>();
         public readonly Dictionary<int, string> Fighting = new Dictionary<int, string>();
@@ -36,8 +37,25 @@ namespace GameServer
                     dps = rec.Dps.ToString(), rank = Ranked(w).IndexOf(p) + 1 };
             }
 
+            /// <summary>Once the boss is killed or its hour is over, each ranked player's world_boss_rank_reward row (max ≤ rank ≤ min) comes by mail.</summary>
+            static void Settle(World w)
+            {
+                var d = w.Demon;
+                if (d.Settled || d.LeftBlood > 0 && World.Now <= d.StartTime + 3600) return;
+                d.Settled = true;
+                var ranked = Ranked(w);
+                for (int rank = 1; rank <= ranked.Count; rank++)
+                {
+                    var row = Heroes.Rows("world_boss_rank_reward").FirstOrDefault(o => (int)o["max"] <= rank && rank <= (int)o["min"]);
+                    if (row == null) continue;
+                    var mail = w.SendMail(ranked[rank - 1], null, "魔神排名奖励", "伤害排名第" + rank + "名", new MailMoney { gold = (int)row["gold"], jewel = (int)row["diamond"], coin = (int)row["guild_coin"] });
+                    mail.goods.itemlist.AddRange(((JObject)row["reward"]).Properties().Select(o => new ItemOne { item_key = o.Name, item_type = (int)o.Value[0], item_num = (int)o.Value[1] }));
+                }
+            }
+
             public static object Open(World w, Request r)
             {
+                Settle(w);
                 var top = Ranked(w).FirstOrDefault();
                 return new { champion = top == null ? null : Base(w, top), demon = One(w.Demon) };
             }
@@ -64,7 +82,8 @@ namespace GameServer
 
             /// <summary>
             /// Ends the fight: each hero of the team scores its damage (the score list's dmg), raised by its bonus from the stage's bp_bonus
-            /// (base + 2% a star, in percent); the total is taken from the boss's health and added to the player's damage.
+            /// (base + 2% a star, in percent); the total is taken from the boss's health and added to the player's damage. The damage dealt
+            /// is paid in gold, raised by 200% for the kill (as the result shows), and a kill sends the rank rewards.
             /// </summary>
             public static object Result(World w, Request r)
             {
@@ -90,7 +109,10 @@ namespace GameServer
                     rec.MaxDps = dealt;
                     rec.MaxFormation = heroes.Select(h => new DemonState.HeroOne { card_key = int.Parse(h.card_key), star = h.star, lv = h.lv, ce = h.ce }).ToList();
                 }
-                return new { reward = 0, accumulate, kill = d.LeftBlood == 0 ? 1 : 0, score, gold = 0, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
+                int gold = (int)dealt * (d.LeftBlood == 0 ? 3 : 1);
+                p.Gold += gold;
+                Settle(w);
+                return new { reward = gold > 0 ? 2 : 0, accumulate, kill = d.LeftBlood == 0 ? 1 : 0, score, gold, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
             }
         }
     }

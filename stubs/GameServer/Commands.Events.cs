@@ -14,7 +14,7 @@ namespace GameServer
         internal static class Events
         {
             public const int DaysTasks = 2, Progress = 4, ApSale = 5, LevelUp = 14, ApSaleJp = 38, GuildBoss = 12, DemonChallenge = 20, MaxLevel = 21, RedPacket = 27, Quiz = 28, QuizPoints = 10, QuizGold = 100;
-            public const int NewbieLogin = 13, NewbieStars = 15, NewbieFeed = 17, NewbieSign = 18, NewbieAp = 19, CustomSign = 43, CultivateDiscount = 29, Sakura = 23, Spring = 26, CustomPve = 44, SulaForest = 32;
+            public const int NewbieLogin = 13, NewbieStars = 15, NewbieFeed = 17, NewbieSign = 18, NewbieAp = 19, CustomSign = 43, CultivateDiscount = 29, Sakura = 23, Spring = 26, CustomPve = 44, SulaForest = 32, GoldAdventure = 42, TowerLeague = 31;
             /// <summary>The rate activities: sponsors' gold, the arena's attempts (and its later kind), items sold, a SuLa fight's stamina, gold and coins, a station's gold and coins.</summary>
             public const int SponsorGold = 6, PvpSale = 7, PvpSaleJp = 39, ItemSale = 10, SulaAp = 33, SulaFightGold = 34, SulaFightCoin = 35, SulaGold = 36, SulaCoin = 37;
             /// <summary>A game day starts at 05:00; the daily stamina slots open at 11, 17 and 21 o'clock for two hours, 60 stamina each.</summary>
@@ -33,7 +33,7 @@ namespace GameServer
                 const string day = "{\"condition_count\":2,\"condition1\":{\"type\":1,\"need\":3,\"award\":{\"money\":\"1000,0,0,0,0,0,0\"}},"
                     + "\"condition2\":{\"type\":2,\"need\":5,\"award\":{\"money\":\"0,20,0,0,0,0,0\"}}}";
                 w.Actives.Add(new ActiveInfo { id = 104, active_type = DaysTasks, active_order = 4, active_name = "HldPatternDaysTask", content = "str_10562",
-                    start_time = now - 18000, end_time = now + 7 * 86400, json_info = "{\"day_count\":1,\"need\":1,\"day1\":" + day + "}" });
+                    start_time = now - 18000, end_time = now + 7 * 86400, json_info = "{\"day_count\":1,\"need\":1,\"day1\":" + day + ",\"award\":{\"money\":\"2000,50\"}}" });
                 w.ConditionTexts.Add(new ActiveConditionText { type = 1, text = "登录{0}次" });
                 w.ConditionTexts.Add(new ActiveConditionText { type = 2, module = 3, text = "通关关卡{0}次" });
                 // The level cap's award box for level 20, and the red packets that spring coins open (the ally has 250 exp past the cap and 12 coins).
@@ -50,12 +50,16 @@ namespace GameServer
                 // A button-only entry that leads to the demon challenge.
                 w.Actives.Add(new ActiveInfo { id = 110, active_type = DemonChallenge, active_order = 10, active_name = "HldPatternTextBtn", content = "Demon challenge",
                     start_time = now - 86400, end_time = now + 7 * 86400 });
-                // The button-only entries of the Sakura journey, the spring outing and the custom stages.
-                foreach (var (id, type, name) in new[] { (123, Sakura, "Sakura journey"), (124, Spring, "Spring outing"), (125, CustomPve, "Custom stages") })
+                // The button-only entries of the Sakura journey, the spring outing, the custom stages and the gold adventure.
+                foreach (var (id, type, name) in new[] { (123, Sakura, "Sakura journey"), (124, Spring, "Spring outing"), (125, CustomPve, "Custom stages"), (141, GoldAdventure, "Gold adventure") })
                     w.Actives.Add(new ActiveInfo { id = id, active_type = type, active_order = 20, active_name = "HldPatternTextBtn", content = name,
                         start_time = now - 86400, end_time = now + 7 * 86400 });
-                // SuLa's trippy forest, from its first floor.
-                w.Actives.Add(new ActiveInfo { id = 3201, active_type = SulaForest, start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"current_floor\":1}" });
+                // The tower league's season, whose ranking and shop open on the tower screen from tower level 4.
+                w.Actives.Add(new ActiveInfo { id = 131, active_type = TowerLeague, active_order = 21, active_name = "HldPatternText", content = "Tower league: towers of level 4 rank on the tower screen",
+                    start_time = now - 86400, end_time = now + 7 * 86400 });
+                // SuLa's trippy forest, from its first floor; its entry only tells of it.
+                w.Actives.Add(new ActiveInfo { id = 3201, active_type = SulaForest, active_name = "HldPatternText", content = "SuLa's trippy forest, on the SuLa map",
+                    start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"current_floor\":1}" });
                 // The level rewards, and the daily quiz, open all day from midnight.
                 w.Actives.Add(new ActiveInfo { id = 112, active_type = LevelUp, active_order = 5, start_time = now - 86400, end_time = now + 7 * 86400 });
                 w.Actives.Add(new ActiveInfo { id = 108, active_type = Quiz, active_order = 8, active_name = "HldPatternQA", content = "Daily quiz",
@@ -255,7 +259,7 @@ namespace GameServer
                         return Sign(w, p, a, index, 2, 1, new JObject { ["money"] = day["money"] });
                     case Progress: return ProgressAward(p, a, index, r.Int("param"));
                     case NewbieAp: return ApSlot(w, p, index);
-                    case DaysTasks: break;
+                    case DaysTasks: if (index == 0) return DaysAward(p, a); break;
                     default: throw new ServerError(BadRequest, "No such award");
                 }
                 string dayKey = "day" + index, key = "condition" + r.Int("param");
@@ -268,6 +272,20 @@ namespace GameServer
                 state[dayKey][key] = 1;
                 p.ActiveAwards[a.id] = state.ToString(Formatting.None);
                 return Give(p, ((string)cond["award"]?["money"] ?? "").Split(','));
+            }
+
+            /// <summary>A days-task's grand award (json_info "award") once its days done reach its need: a day is done when its day conditions (type 21) are all taken, as the pane counts them.</summary>
+            static object DaysAward(Player p, ActiveInfo a)
+            {
+                var info = JObject.Parse(a.json_info);
+                var state = JObject.Parse(p.ActiveAwards.TryGetValue(a.id, out var s) ? s : "{}");
+                if ((string)state["award"] == "1") throw new ServerError(Vip.Taken, "Already taken");
+                int done = Enumerable.Range(1, (int?)info["day_count"] ?? 0).Count(d => info["day" + d] is JObject day
+                    && day.Properties().Where(c => c.Value is JObject && (int?)c.Value["type"] == 21).All(c => (int?)state["day" + d]?[c.Name] == 1));
+                if (done < ((int?)info["need"] ?? 0)) throw new ServerError(Vip.NotYet, "Not reached yet");
+                state["award"] = "1";
+                p.ActiveAwards[a.id] = state.ToString(Formatting.None);
+                return Give(p, ((string)info["award"]?["money"] ?? "").Split(','));
             }
 
             static List<string> Status(Player p, int type)

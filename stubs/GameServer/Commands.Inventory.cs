@@ -63,6 +63,7 @@ namespace GameServer
                 if (price == 0) throw new ServerError(NotForSale, "This cannot be sold");
                 TakeEquip(r.Player, r, r.Int("num"));
                 r.Player.Gold += price * r.Int("num");
+                Daily.Count(r.Player, Daily.ItemSold, r.Int("num"));
                 return new { gold = price * r.Int("num") };
             }
 
@@ -83,6 +84,7 @@ namespace GameServer
                 Add(d["resolve"], 1);
                 var items = back.Where(m => m.Value > 0).Select(m => new ItemOne { item_key = m.Key, item_type = Material, item_num = m.Value * n }).ToList();
                 items.ForEach(i => Heroes.Give(r.Player, i.item_key, Material, i.item_num));
+                Daily.Count(r.Player, Daily.EquipResolve);
                 return new { items };
             }
 
@@ -94,6 +96,7 @@ namespace GameServer
                 if (price == 0) throw new ServerError(NotForSale, "This cannot be sold");
                 var one = TakeItem(p, held.item_key, n, held.item_type);
                 p.Gold += (int)(price * Events.Rate(w, p, Events.ItemSale)) * n;
+                Daily.Count(p, Daily.ItemSold, n);
                 return new { one.item_key, one.item_type, item_num = p.Items.Contains(one) ? one.item_num : 0 };
             }
 

@@ -22,7 +22,7 @@ namespace GameServer
         public static class Library
         {
             public const int BadCode = 20801, CodeUsed = 20802, Locked = 20803, NotDone = 20804, Taken = 20805;
-            const int LegendType = 7;
+            const int LegendType = 7, SakuraJewel = 100;
 
             static IEnumerable<JObject> Maps() => Heroes.Rows("tuitu_mapinfo").Where(m => (int)m["type_id"] == LegendType);
 
@@ -100,10 +100,12 @@ namespace GameServer
                 return new { };
             }
 
+            /// <summary>The old account's award, once a player: its SakuraJewel diamonds come by mail (the reply holds nothing).</summary>
             public static object SakuraOldAccount(World w, Request r)
             {
                 if (r.Player.Library.SakuraAward) throw new ServerError(Taken, "Award already taken");
                 r.Player.Library.SakuraAward = true;
+                w.SendMail(r.Player, null, "老账号奖励", r["account"], new MailMoney { jewel = SakuraJewel });
                 return new { };
             }
 

@@ -159,6 +159,7 @@ namespace GameServer
                 if (win) s.Wins++;
                 s.Report = r["report"];
                 p.Badge += win ? WinBadge : LoseBadge;
+                Daily.Count(p, Daily.PvpDo);
                 var o = w.FindPlayer(f.OpponentId);
                 s.History.Add(new HistoryOne { fight_type = f.Type, playerid = o.Id, playername = o.Name, lv = o.Level, win = win ? 1 : 0, time = (int)World.Now });
                 o.Pvp.History.Add(new HistoryOne { fight_type = f.Type, playerid = p.Id, playername = p.Name, lv = p.Level, win = win ? 0 : 1, time = (int)World.Now });

@@ -30,6 +30,8 @@ namespace GameServer
             public const int NotEnough = 20201, Locked = 20202, SoldOut = 20203, NoRefresh = 20204, SignFull = 20205, NotOpen = 20206;
             public const int DiamondShopType = 41, ShareJewel = 20;
             static readonly Random random = new Random();
+            /// <summary>The cards the tutorial's team steps pick, in the order its draws give them (then a copy of the first: its level-up's material).</summary>
+            static readonly string[] TutorialCards = { "30101", "30201", "30401", "30601" };
 
             /// <summary>The pools, the diamond store and its activity that a new world opens with.</summary>
             public static void Seed(World w)
@@ -40,7 +42,7 @@ namespace GameServer
                 w.Products.Add(new ProductItem { id = 1, item_type = "itemlist", item_id = "500012:2", item_price = 100, item_count = 3, item_order = 2, item_discount = 80 });
                 w.Products.Add(new ProductItem { id = 2, item_type = "herolist", item_id = "30401", item_price = 200, item_count = 1, item_order = 1 });
                 string span = "\"start_time\":\"" + (now - 86400) + "\",\"end_time\":\"" + (now + 7 * 86400) + "\"";
-                w.Actives.Add(new ActiveInfo { id = 4101, active_type = DiamondShopType, active_name = "DiamondShop", start_time = (int)now - 86400, end_time = (int)now + 7 * 86400,
+                w.Actives.Add(new ActiveInfo { id = 4101, active_type = DiamondShopType, active_name = "HldPatternTextBtn", start_time = (int)now - 86400, end_time = (int)now + 7 * 86400,
                     json_info = "{" + span + ",\"discount_start_time\":\"" + (now - 3600) + "\",\"discount_end_time\":\"" + (now + 86400) + "\",\"is_show_discount_time\":\"1\"}" });
             }
 
@@ -165,7 +167,9 @@ namespace GameServer
                 {
                     var tier = Pick(tiers, t => double.TryParse((string)draw["total_chance"][t.Name], out var c) ? c : 1);
                     var list = (JArray)tier.Value;
-                    GiveCard(w, p, (string)list[random.Next(list.Count)], heros, cards);
+                    // A single draw the tutorial leads to, before its end, gives the next card its steps pick.
+                    string guided = !ten && r["guidetype"] != "" && p.Guide("main") < 500 ? TutorialCards.FirstOrDefault(c => !p.Heroes.Exists(h => h.card_key == c)) ?? TutorialCards[0] : null;
+                    GiveCard(w, p, guided ?? (string)list[random.Next(list.Count)], heros, cards);
                 }
                 if (r["guidetype"] != "") p.SetGuide(r["guidetype"], r.Int("guideid"));
                 p.Items.RemoveAll(o => o.item_num == 0);

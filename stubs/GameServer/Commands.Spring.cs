@@ -87,7 +87,7 @@ namespace GameServer
                 return new { stageid = stage, random_number = seed };
             }
 
-            /// <summary>Ends a spring fight: a win gives the stage's exp and gold (picked by the seed); a first-time stage counts as won.</summary>
+            /// <summary>Ends a spring fight: a win gives the stage's exp and gold (picked by the seed), its item list the repeat round's coin taken (as the client adds it); a first-time stage counts as won.</summary>
             public static object Result(World w, Request r)
             {
                 var p = r.Player; var fight = EndFight(p, t => t != Custom);
@@ -99,7 +99,8 @@ namespace GameServer
                 p.Gold += gold;
                 p.GainExp(exp);
                 if (fight.Type == Once && fight.Stage == p.Spring.Cleared + 1) p.Spring.Cleared++;
-                return new { star = r.Int("star"), gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
+                var coin = new ItemOne { item_key = Coin, item_type = 3, item_num = -1 };
+                return new { star = r.Int("star"), gold, exp, itemlist = fight.Type == Repeat ? new[] { coin } : new ItemOne[0], herolist = new object[0], eqplist = new object[0] };
             }
 
             public static object CustomOpen(World w, Request r) => new { count = r.Player.Spring.CustomCleared };

@@ -186,6 +186,7 @@ namespace GameServer
                 rec.Star = Math.Max(rec.Star, star);
                 if (rec.BestTime == 0 || r.Int("passtime") < rec.BestTime) rec.BestTime = Math.Max(1, r.Int("passtime"));
                 var (gold, exp) = Reward(p, row, fight.Seed);
+                Daily.Count(p, Daily.StageWins.ElementAtOrDefault(r.Int("type")));
                 return new { star, gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] };
             }
 
@@ -207,6 +208,7 @@ namespace GameServer
                     var (gold, exp) = Reward(p, row, seed);
                     results.Add(new { sn = i, gold, exp, itemlist = new object[0], herolist = new object[0], eqplist = new object[0] });
                 }
+                Daily.Count(p, Daily.StageWins.ElementAtOrDefault(r.Int("type")), count);
                 return new { resultlist = results };
             }
 

@@ -140,6 +140,7 @@ namespace GameServer
                 int cd = (int?)Heroes.Row("vip", p.Vip)?["sula_hook_cd"] ?? 3600;
                 st.Posts[key] = new SulaState.Post { HeroId = hero, End = World.Now + cd };
                 st.Status[key] = 3;
+                Daily.Count(p, Daily.SulaRest);
                 return new { status = 3, heroid = hero, livecd = cd };
             }
 

@@ -270,6 +270,7 @@ namespace GameServer
                         o.Tower.GainFrom = World.Now - (long)(stored - taken) * 3600 / ((int)TowerRow(o.Tower.Lv)["output"] + TechValue(o.Tower, "3_4"));
                     }
                 }
+                Daily.Count(p, Daily.TowerGo);
                 o.Tower.Defends.Add(new TowerState.Defend { win = r.Int("result") == 1 ? 0 : 1, lose = taken, time = (int)World.Now, material_key = TowerMaterial(o.Tower), playername = p.Name });
                 return new { boxnum = boxes, gold, jewel = 0, tower_lv = o.Tower.Lv, material_type = o.Tower.MaterialType, material_num = taken };
             }

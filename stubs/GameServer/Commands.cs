@@ -130,6 +130,9 @@ namespace GameServer
                 if (w.Players.Exists(p => p.Uid == r.Session.Uid && p.GsId == r.Session.GsId)) throw new ServerError(AccountTaken, "This account already has a player");
                 if (r["playername"] == "" || w.Players.Exists(p => p.Name == r["playername"])) throw new ServerError(AccountTaken, "Name taken");
                 var p = w.CreatePlayer(w.FindUid(r.Session.Uid), r.Session.GsId, r["playername"], r["iconid"] == "" ? "100" : r["iconid"]);
+                // A player who starts in the tutorial has the mage its steps train first and alone in the team: they add the cards its draws give.
+                var mage = p.Heroes.Find(h => h.card_key == "30501");
+                if (w.NewPlayerGuide < 500 && p.Heroes.Remove(mage)) { p.Heroes.Insert(0, mage); p.Formations[0].list = mage.heroid.ToString(); }
                 return new { playerid = p.Id };
             },
             ["player_select"] = (w, r) =>
@@ -170,7 +173,7 @@ namespace GameServer
             ["exchange_open"] = Inventory.ExchangeOpen, ["exchange_refreshcard"] = Inventory.ExchangeRefresh, ["exchange_getexchange"] = Inventory.ExchangeGet,
             ["guide_save"] = (w, r) => { r.Player.SetGuide(r["guidetype"], r.Int("guideid")); return new { }; },
             ["recall_info"] = Vip.RecallState, ["recall_getrecallpackage"] = Vip.RecallPack,
-            ["active_getall"] = (w, r) => new { actives = w.Actives.Select(a => Events.Live(w, a, r.Player)).ToList(), active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus) },
+            ["active_getall"] = (w, r) => { Daily.MonthState(r.Player); return new { actives = w.Actives.Select(a => Events.Live(w, a, r.Player)).ToList(), active_list = Newtonsoft.Json.JsonConvert.SerializeObject(r.Player.ActiveStatus) }; },
             ["active_getconditiontext"] = (w, r) => new { textlist = w.ConditionTexts },
             ["active_playereward"] = (w, r) => new
             {

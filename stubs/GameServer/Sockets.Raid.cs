@@ -212,8 +212,12 @@ namespace GameServer
                     Reply(type, new { check = 1, msg = "" });
                     if (room.Humans.All(s => s.Ended)) world.RaidRooms.Remove(room);
                     break;
+                case "pc": case "end":
+                    // The fight's room is gone (left or ended): the turn or result is refused.
+                    Reply("error", new { msg = "The fight is over", code = 3 });
+                    break;
                 case "addPing": case "inPing": break;
-                default: return new[] { "changeFormation", "getReady", "addBot", "enterMap", "mapOp", "exitMap", "startFight", "enterFight", "loadFightPlayer", "pc", "end" }.Contains(t);
+                default: return new[] { "changeFormation", "getReady", "addBot", "enterMap", "mapOp", "exitMap", "startFight", "enterFight", "loadFightPlayer" }.Contains(t);
             }
             return true;
         }

@@ -201,7 +201,7 @@ namespace GameServer
         /// <summary>The web notice page shown after login (extendinfo notice_url); the marquee broadcast each player_alive carries, "id|delay|text".</summary>
         public string NoticeUrl = "", Marquee = "";
         /// <summary>Switchinfo.switch_sakura_oldaccount: 1 offers the old account's award in the library.</summary>
-        public int SakuraOldAccountSwitch;
+        public int SakuraOldAccountSwitch = 1;
         /// <summary>The redeem codes the world knows, and the goods each sends by mail.</summary>
         public readonly Dictionary<string, MailMoney> RedeemCodes = new Dictionary<string, MailMoney> { ["WELCOME100"] = new MailMoney { jewel = 100 } };
         /// <summary>Cards a new player starts with, in formation 1.</summary>
@@ -244,10 +244,28 @@ namespace GameServer
             var guild = CreateGuild(ally, "Vanguard");
             guild.Notice = "Welcome";
             JoinGuild(tester, guild);
+            // A second guild, whose team the Vanguard's raid PVP fights.
+            var raider = CreatePlayer(AddAccount("raider01", Md5("pass1234")), 1, "Raider", "103");
+            raider.Level = 15; raider.Ap = raider.MaxAp; raider.Heroes.ForEach(h => { h.lv = 15; h.ce = 1500; });
+            CreateGuild(raider, "Raiders");
             tester.Friends.Add(ally.Id); ally.Friends.Add(tester.Id);
             SendMail(tester, ally, "Hello", "A gift for the road.", new MailMoney { gold = 1000 });
             Say(ally, false, 1, "Hello world");
             Commands.Vip.Seed(this);
+            // The returning player's heroes at its level (the gem expedition's power) and a SuLa patrol token; a VIP 1 player of
+            // level 34 with three-star stages (sweep); both with a saved tower with a box (level 2 and 4: the tower raid and league).
+            var veteran = Players.Find(o => o.Name == "Veteran");
+            var keeper = CreatePlayer(AddAccount("keeper01", Md5("pass1234")), 1, "Keeper", "104");
+            keeper.Level = 34; keeper.Ap = keeper.MaxAp; keeper.Gold = 5000 * 34; keeper.SysJewel = 300; keeper.Vip = 1;
+            foreach (var s in new[] { "1_1_1", "1_1_2" }) keeper.Stage.Records[s] = new StageState.Record { Star = 3 };
+            foreach (var (p, lv) in new[] { (veteran, 2), (keeper, 4) })
+            {
+                p.Heroes.ForEach(h => { h.lv = p.Level; h.ce = 100 * p.Level; });
+                p.Tower.Lv = lv; p.Tower.MaterialType = 1; p.Tower.Saved = 1; p.Tower.GainFrom = Now - 3600;
+                p.Tower.Points.Add(new TowerState.Point { id = 1, box = 1, heroid_list = p.Heroes[0].heroid.ToString(), card_key_list = p.Heroes[0].card_key, ce = p.Heroes[0].ce });
+                p.Tower.Points.AddRange(new[] { 0, 2, 3 }.Select(id => new TowerState.Point { id = id }));
+            }
+            Commands.Heroes.Give(veteran, Commands.Sula.PatrolItem.ToString(), 2, 1);
             Commands.Events.Seed(this);
             Commands.Daily.Seed(this);
             Commands.Pvp.Seed(this);

@@ -152,6 +152,10 @@ namespace UnityEngine
     internal static class Placeholders
     {
         static int depth;
+        /// <summary>The game's scripts that a field points at only once the code sets it: a blank one would run without its data.</summary>
+        internal static readonly HashSet<Type> unfilled = new HashSet<Type>();
+        /// <summary>The names of the children that the code adds itself where a lookup finds none.</summary>
+        internal static readonly HashSet<string> missing = new HashSet<string>();
 
         /// <summary>Gives a component on a placeholder what its prefab would have held: blank children for its object fields, empty lists and serializable objects, "" strings.</summary>
         internal static void Fill(Component c)
@@ -175,7 +179,7 @@ namespace UnityEngine
                     }
                     bool isGo = ft == typeof(GameObject);
                     if (!isGo && ft != typeof(Transform) && !GameObject.CanAdd(ft)) continue;
-                    if (cur is Object o && o) continue;
+                    if (cur is Object o && o || unfilled.Contains(ft)) continue;
                     var t = c.transform.FindChildNamed(f.Name);
                     if (t == null)
                     {

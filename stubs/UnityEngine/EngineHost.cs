@@ -9,6 +9,8 @@ namespace UnityEngine
     public static class EngineHost
     {
         public static float FrameStep = 1f / 30f;
+        /// <summary>Set by the host: lets real time pass (bounded) while a socket message the game sent awaits its answer.</summary>
+        public static Action WaitForSockets;
 
         static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -32,6 +34,7 @@ namespace UnityEngine
             foreach (var go in roots.ToArray()) SafeDestroy(go);
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); scenes.Clear();
             pendingScene = null; pendingOp = null; ActiveScene = "";
+            Placeholders.unfilled.Clear(); Placeholders.missing.Clear();
             clock = unscaledClock = fixedClock = 0;
             Time.Reset();
             Application.QuitRequested = false;
@@ -90,12 +93,15 @@ namespace UnityEngine
             try
             {
                 WWW.WaitForPending(FrameStep);
+                WaitForSockets?.Invoke();
                 Time.frameCount++;
                 Time.unscaledDeltaTime = FrameStep;
                 Time.deltaTime = FrameStep * Time.timeScale;
                 clock += Time.deltaTime;
                 unscaledClock += FrameStep;
 
+                // A scene requested between frames (by a command or a message) loads before this frame's Update, as in Unity.
+                SwitchScene();
                 RunStarts();
                 float dt = Time.deltaTime;
                 while (Time.fixedDeltaTime > 0 && fixedClock + Time.fixedDeltaTime <= clock + 1e-6)
@@ -129,6 +135,12 @@ namespace UnityEngine
             go.placeholder = false;
             go.plain = true;
         }
+
+        /// <summary>Children that the code adds itself where it finds none: lookups under placeholders answer null for them.</summary>
+        public static void MarkMissing(params string[] names) { Placeholders.missing.UnionWith(names); }
+
+        /// <summary>Game scripts that the placeholder rules leave out of fields: the code sets them.</summary>
+        public static void LeaveUnfilled(params Type[] scripts) { Placeholders.unfilled.UnionWith(scripts); }
 
         public static void MarkPlaceholder(GameObject go)
         {

@@ -129,8 +129,9 @@ namespace UnityEngine
             {
                 if (part.Length == 0) continue;
                 var next = t.FindChildNamed(part);
-                // Blank children are made where the placeholder rules apply at the start, or from a placeholder below a plain start on.
-                if (next == null && !blank && !t.go.UnderPlaceholder) return null;
+                // Blank children are made where the placeholder rules apply at the start, or from a placeholder below a plain start on,
+                // but for the names of the children that the code adds itself.
+                if (next == null && (!blank && !t.go.UnderPlaceholder || Placeholders.missing.Contains(part))) return null;
                 if (next == null)
                 {
                     var child = new GameObject(part, t.go.inScene);

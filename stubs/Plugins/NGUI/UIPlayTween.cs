@@ -4,10 +4,8 @@ using UnityEngine;
 
 public class UIPlayTween : MonoBehaviour
 {
-	GameObject mTarget;
-
 	/// <summary>The object whose tweens play; this one when unset.</summary>
-	public GameObject tweenTarget { get { return mTarget; } set { mTarget = value; } }
+	public GameObject tweenTarget;
 	public int tweenGroup = 0;
 	public Direction playDirection = Direction.Forward;
 	public EnableCondition ifDisabledOnPlay = EnableCondition.DoNothing;
@@ -20,7 +18,7 @@ public class UIPlayTween : MonoBehaviour
 	/// <summary>Plays the target's tweens of this group, forward or back (the other way for a Reverse direction).</summary>
 	public void Play(bool forward)
 	{
-		GameObject go = mTarget == null ? gameObject : mTarget;
+		GameObject go = tweenTarget == null ? gameObject : tweenTarget;
 		if (!go.activeInHierarchy)
 		{
 			if (ifDisabledOnPlay != EnableCondition.EnableThenPlay) return;

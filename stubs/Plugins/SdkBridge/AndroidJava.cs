@@ -17,7 +17,7 @@ namespace UnityEngine
 
         // Pay answers failure (errcode 12), product queries fail, a sign-in request (login) answers with
         // the uid it was given (a fixed one when given none, as the SDK then signs in its own user), logout answers done (errcode 9), share answers shared (errcode 200);
-        // runOnUiThread runs its runnable at once; anything else prints one line.
+        // getIdfa answers the device id, made once and kept in a file of the run folder; runOnUiThread runs its runnable at once; anything else prints one line.
         public void Call(string methodName, params object[] args)
         {
             string arg = args.Length > 0 && args[0] != null ? args[0].ToString() : string.Empty;
@@ -43,6 +43,14 @@ namespace UnityEngine
                     // The game reporting its own account login (the uid it already holds) is no sign-in request.
                     if (arg.Length > 0 && arg == PlayerData.Instance.uid) goto default;
                     Answer("onLoginResult", JsonConvert.SerializeObject(new { errcode = 4, result = new { uid = arg.Length > 0 ? arg : "sdkuser", uname = arg.Length > 0 ? arg : "sdkuser" } }));
+                    break;
+                case "getIdfa":
+                    string idFile = System.IO.Path.Combine(Application.persistentDataPath, "device_id.txt");
+                    if (!System.IO.File.Exists(idFile)) System.IO.File.WriteAllText(idFile, Guid.NewGuid().ToString("N"));
+                    string id = System.IO.File.ReadAllText(idFile);
+                    // Answered on a later frame, as the device's messages come: the listener is made after this call.
+                    Loom.Reset();
+                    Loom.QueueOnMainThread(() => Answer("onIdfa", id));
                     break;
                 default:
                     Debug.Log("AndroidJavaObject " + className + "." + methodName + "(" + arg + "): no device");
