@@ -58,6 +58,7 @@ public class RaidTests
                 Assert.Equal(1, me.RaidPass);
                 Assert.Equal(0, me.RaidAward);
                 Assert.Equal(20, me.Coin);
+                Assert.Equal(1, me.Challenges.Find(c => c.id == 4).count);
             }
         });
     }

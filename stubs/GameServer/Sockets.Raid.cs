@@ -208,6 +208,7 @@ namespace GameServer
                         var mg = world.Guilds.Find(o => o.Id == player.GuildId);
                         if (mg != null) mg.RaidPvpPoint += (int)Commands.Heroes.Row("guild_boss_pvp", player.RaidPvpAward)["score_all"];
                     }
+                    if ((string)j["result"] == "1") Commands.Daily.Count(player, Commands.Daily.BossWin);
                     room.Seats.Find(s => s.Id == player.Id && !s.Bot).Ended = true;
                     Reply(type, new { check = 1, msg = "" });
                     if (room.Humans.All(s => s.Ended)) world.RaidRooms.Remove(room);

@@ -253,12 +253,12 @@ namespace GameServer
             Say(ally, false, 1, "Hello world");
             Commands.Vip.Seed(this);
             // The returning player's heroes at its level (the gem expedition's power) and a SuLa patrol token; a VIP 1 player of
-            // level 34 with three-star stages (sweep); both with a saved tower with a box (level 2 and 4: the tower raid and league).
+            // level 34 with three-star stages (sweep); both with a saved tower with a box (level 1, which its player can raise, and 4: the tower raid and league).
             var veteran = Players.Find(o => o.Name == "Veteran");
             var keeper = CreatePlayer(AddAccount("keeper01", Md5("pass1234")), 1, "Keeper", "104");
             keeper.Level = 34; keeper.Ap = keeper.MaxAp; keeper.Gold = 5000 * 34; keeper.SysJewel = 300; keeper.Vip = 1;
             foreach (var s in new[] { "1_1_1", "1_1_2" }) keeper.Stage.Records[s] = new StageState.Record { Star = 3 };
-            foreach (var (p, lv) in new[] { (veteran, 2), (keeper, 4) })
+            foreach (var (p, lv) in new[] { (veteran, 1), (keeper, 4) })
             {
                 p.Heroes.ForEach(h => { h.lv = p.Level; h.ce = 100 * p.Level; });
                 p.Tower.Lv = lv; p.Tower.MaterialType = 1; p.Tower.Saved = 1; p.Tower.GainFrom = Now - 3600;
