@@ -43,7 +43,9 @@ namespace GameServer
                     start_time = now - 86400, end_time = now + 7 * 86400, json_info = "{\"consume\":5}" });
                 var ally = w.Players.Find(o => o.Name == "Ally");
                 ally.OverflowExp = 250;
+                // Past the spring outing's two stages (the second takes women only), with coins for its repeat rounds.
                 ally.Items.Add(new ItemOne { item_key = SpringCoin, item_type = 3, item_num = 12 });
+                ally.Spring.Cleared = 2;
                 // The guild boss ranking, its list made at each request (Live).
                 w.Actives.Add(new ActiveInfo { id = 109, active_type = GuildBoss, active_order = 10, start_time = now - 86400, end_time = now + 7 * 86400 });
                 w.Guilds.ForEach(g => g.BossScore = 1200);
