@@ -167,6 +167,7 @@ public static class Launch
         // The tower screen, its league ranking list and the cells of its first map.
         { "UI/UI_Tower", new[] { typeof(TowerPanel) } },
         { "UI/UI_Tower:TowerSeason/Scroll View/wrap", new[] { typeof(MyWrapContent) } },
+        { "UI/Tower/TowerSeason:Scroll View/wrap", new[] { typeof(MyWrapContent) } },
         { "UI/Tower/Map_1:0", new[] { typeof(TowerCell) } },
         { "UI/Tower/Map_1:1", new[] { typeof(TowerCell) } },
         { "UI/Tower/Map_1:2", new[] { typeof(TowerCell) } },
@@ -241,6 +242,7 @@ public static class Launch
         "UI/UI_Daily:Daily/bottom/ProgressBar/box/2", "UI_DailyCheck:Scroll View/Wrap Content/line0",
         // The stage ranking's rows.
         "UI/UI_MapRank:scroll/WrapContent/item0", "UI/UI_MapRank:scroll/WrapContent/item1", "UI/UI_MapRank:scroll/WrapContent/item2",
+        "UI/UI_MapRank:scroll/WrapContent/item3", "UI/UI_MapRank:scroll/WrapContent/item4",
         // The arena's top five.
         "c/UI_PVP:PVP/LeftPage/rank_other/0", "c/UI_PVP:PVP/LeftPage/rank_other/1", "c/UI_PVP:PVP/LeftPage/rank_other/2",
         "c/UI_PVP:PVP/LeftPage/rank_other/3", "c/UI_PVP:PVP/LeftPage/rank_other/4",
@@ -343,13 +345,13 @@ public static class Launch
         chapterMap.GetComponent<ResourcesController>().transform.Find("topRitht/grid");
         EngineHost.MarkPlain(chapterMap);
         // The recharge rows, the gift pack rows, the mails, the friend lists, the shop's rows, the bag's rows, the world boss's lists, the raid rooms,
-        // the city chat, the equipment and material pickers and the library's story chapters and stages and its help list run downwards.
+        // the city chat, the equipment and material pickers, the stage ranking and the library's story chapters and stages and its help list run downwards.
         foreach (var list in new[] { "c/UI_VIP:library/Items/Scroll View", "c/UI_Gift:PurchaseItems", "c/UI_MailBox:Mail_a/Scroll View", "MainLeftChat:Panel/Scroll View",
             "UI/CardDetail/ChooseEquipment:Choose/library/equips/Scroll View", "UI/CardDetail/ChooseCard_library:Scroll View",
             "UI_Friend:friend/ScrollView", "UI_Friend:add/ScrollView", "UI_Friend:approval/ScrollView", "c/UI_Shop:rightbox/library/records/Scroll View",
-            "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_Inventory:Left/Scroll View",
+            "UI/UI_Daily:Daily/Scroll View", "UI/UI_Daily:Achievement/ScrollView", "UI_DailyCheck:Scroll View", "UI/UI_MapRank:scroll", "UI/UI_Inventory:Left/Scroll View",
             "UI/UI_Adventure:container/Scroll View", "UI/Devil/PopupClear:Scroll View", "UI/Devil/PopupRank:Scroll View", "UI/Devil/PopupEvent:Scroll View",
-            "UI/Devil/PopupAddition:Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View", "c/UI_Guild:GuildRaidPVP/Right_a/Scroll View",
+            "UI/Devil/PopupAddition:Scroll View", "UI/Tower/TowerSeason:Scroll View", "c/UI_PVP:PVP/PopupSeason/Scroll View", "UI/Holiday/HldPatternDemonHunter:Popup_GuildAward/Scroll View", "c/UI_Guild:GuildRaidBoss/Right_a/Scroll View", "c/UI_Guild:GuildRaidPVP/Right_a/Scroll View",
             "UI/UI_Library:Library/Story/Maps", "UI/UI_Library:Library/Story/popup_1/Stages", "UI/UI_Library:Library/Main/PopupPanel_help/Stages" })
             ((GameObject)Resources.Load(list.Split(':')[0])).transform.Find(list.Split(':')[1]).GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         // The arena's resource bar lists match attempts, badges, gold and diamonds; its history and the rankings' lists run downwards;
@@ -555,6 +557,18 @@ public static class Launch
         var devilAwards = (GameObject)Resources.Load("UI/Devil/PopupEvent");
         foreach (var slots in new[] { "Reward/items", "Scroll View/wrap/item0/items", "Scroll View/wrap/item1/items", "Scroll View/wrap/item2/items", "Scroll View/wrap/item3/items" })
             for (int i = 0; i < 4; i++) devilAwards.transform.Find(slots + "/" + i);
+        // The arena's season reward popup: the player's own award slots and four reward rows, four award slots each.
+        foreach (var slots in new[] { "Reward/items", "Scroll View/WrapContent/0/items", "Scroll View/WrapContent/1/items", "Scroll View/WrapContent/2/items", "Scroll View/WrapContent/3/items" })
+            for (int i = 0; i < 4; i++) arena.transform.Find("PVP/PopupSeason/" + slots + "/" + i);
+        // The guild boss ranking's reward popup, hidden until asked for: the player's own award slots and four reward rows, four award slots each.
+        var guildAwards = ((GameObject)Resources.Load("UI/Holiday/HldPatternDemonHunter")).transform.Find("Popup_GuildAward");
+        foreach (var slots in new[] { "Reward/items", "Scroll View/WrapContent/0/items", "Scroll View/WrapContent/1/items", "Scroll View/WrapContent/2/items", "Scroll View/WrapContent/3/items" })
+            for (int i = 0; i < 4; i++) guildAwards.Find(slots + "/" + i);
+        guildAwards.gameObject.SetActive(false);
+        // The tower league's reward popup: the player's own award slots and four reward rows, two award slots each.
+        var towerAwards = (GameObject)Resources.Load("UI/Tower/TowerSeason");
+        foreach (var slots in new[] { "Reward/items", "Scroll View/wrap/item0/items", "Scroll View/wrap/item1/items", "Scroll View/wrap/item2/items", "Scroll View/wrap/item3/items" })
+            for (int i = 0; i < 2; i++) towerAwards.transform.Find(slots + "/" + i);
         // The draw animation's ten card slots.
         var drawAni = ((GameObject)Resources.Load("c/UI_CardDraw")).transform.Find("DrawAni").GetComponent<DrawAni>();
         for (int i = 0; i < 10; i++) drawAni.card10.Add(drawAni.transform.Find("card10/" + i).gameObject);

@@ -142,6 +142,8 @@ public class EventsTests
             Assert.Contains("rank_sp sprite=1st", mine);
             Assert.Contains("Label label=\"30000\"", Commands.Run("show " + Events + "Patterns/HldPatternDemonHunter/awards"));
             Assert.Contains("score label=\"1500\"", Commands.Run("show " + Rank + "ScrollView_rank/WrapContent/item0"));
+            Commands.Run("click " + Rank + "player_rank/i_btn");
+            Assert.Contains("Label label=\"25000\"", Commands.Run("show " + Events + "Patterns/HldPatternDemonHunter/Popup_GuildAward/Scroll View/WrapContent/1/items"));
         });
     }
 

@@ -107,12 +107,15 @@ public class PvpTests
         });
     }
 
-    /// <summary>pvp_showotherplayer from the top five, and pvp_formationsave: a hero out of the defence team is saved.</summary>
+    /// <summary>The season reward popup lists the rank rewards; pvp_showotherplayer from the top five, and pvp_formationsave: a hero out of the defence team is saved.</summary>
     [Fact]
     public void ShowsPlayerAndSavesDefenceTeam()
     {
         PlayArena(null, (w, me) =>
         {
+            Commands.Run("click " + Page + "Title_1/season_bar/i_btn");
+            Assert.Contains("Label label=\"25000\"", Commands.Run("show " + Page + "PopupSeason/Scroll View/WrapContent/1/items"));
+            Commands.Run("click " + Page + "PopupSeason/black");
             Commands.Run("click " + Page + "LeftPage/rank_other/0");
             string team = Commands.Run("show " + Page + "Team");
             Assert.Contains("Name label=\"Ally\"", team);

@@ -203,12 +203,11 @@ public class StageTests
     {
         Play(p => Stars(p, "1_1_1", 1), (w, me) =>
         {
-            lock (w) { w.Players.Find(o => o.Name == "Rival").Stage.Records["1_1_1"] = new StageState.Record { Star = 3, BestTime = 41 }; TestGame.Named(w, "Keeper").Stage.Records.Clear(); }
+            lock (w) w.Players.Find(o => o.Name == "Rival").Stage.Records["1_1_1"] = new StageState.Record { Star = 3, BestTime = 41 };
             Commands.Run("click " + Map + "Panel/map/1-1/1/node");
             Commands.Run("click " + Stage + "btn_rank");
             string rank = Commands.Run("show UI Root/Camera/CityMainUIBase/UI_MapRank/scroll/WrapContent");
-            Assert.Contains("name label=\"Rival\"", rank);
-            Assert.Contains("name label=\"" + me.Name + "\"", rank);
+            foreach (var name in new[] { "Keeper", "Rival", me.Name }) Assert.Contains("name label=\"" + name + "\"", rank);
             Assert.DoesNotContain("Ally", rank);
         });
     }

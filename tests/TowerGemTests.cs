@@ -232,7 +232,7 @@ public class TowerGemTests
         }, (_, me) => { Built(me, 1); me.Tower.Lv = 4; me.Tower.Tech["1_5"] = 1; me.Tower.Tech["4_5"] = 1; });
     }
 
-    /// <summary>From tower level 4 (the seeded keeper01), in the world's league season, the league screen ranks the towers and its shop sells for league coins.</summary>
+    /// <summary>From tower level 4 (the seeded keeper01), in the world's league season, the league screen ranks the towers, its reward popup lists the rank rewards, and its shop sells for league coins.</summary>
     [Fact]
     public void TowerLeagueRanksTowersAndShopSells()
     {
@@ -241,6 +241,8 @@ public class TowerGemTests
             Run("call " + Base + "MainUIPanel OnTower", "click " + Tower + "MainPanel/right/1/btn");
             Assert.Contains("Label_1 label=\"1st\"", Run("show " + Tower + "TowerSeason/CurrentRank"));
             Assert.Contains("name label=\"Veteran\"", Run("show " + Tower + "TowerSeason/Scroll View/wrap"));
+            Assert.Contains("rankSp sprite=3rd", Run("click " + Tower + "TowerSeason/CurrentRank/i_btn", "show " + Tower + "TowerSeasonAward/Scroll View/wrap"));
+            Run("click " + Tower + "TowerSeasonAward/black");
             Assert.Contains("Label label=\"联盟商店\"", Run("click " + Tower + "TowerSeason/btn_1", "show " + Tower + "UI_Shop/rightbox/bg"));
             Assert.Contains("value label=\"400\"", Run("click " + Tower + "UI_Shop/leftbox/btn", "show " + Tower + "ResourcesBar"));
             lock (w) { Assert.Equal(400, me.TowerCoin); Assert.Contains(me.Items, i => i.item_num > 0 && i.item_key == "1106"); }
