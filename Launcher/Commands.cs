@@ -1,7 +1,6 @@
 // Plays the player's and the UI camera's part: typed commands, one a line, that click, type, call, wait and show.
 // A PATH is names joined by '/'; a part "NAME#N" picks the N-th (from 0) of same-named siblings, such as list rows cloned as "bar(Clone)".
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -174,7 +173,6 @@ public static class Commands
 /// </summary>
 sealed class SocketLog : TextWriter
 {
-    static readonly List<Action> queued = (List<Action>)typeof(Loom).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
     readonly TextWriter output;
     DateTime? sent, received;
 
@@ -203,7 +201,7 @@ sealed class SocketLog : TextWriter
         lock (this)
             while (sent != null && DateTime.UtcNow < (received?.AddSeconds(1) ?? sent.Value.AddSeconds(5)))
             {
-                if (received != null) lock (queued) if (queued.Count > 0) sent = null;
+                if (received != null && Loom.Pending > 0) sent = null;
                 if (sent != null) Monitor.Wait(this, 2);
             }
     }

@@ -28,6 +28,9 @@ public class Loom : MonoBehaviour
         }
     }
 
+    /// <summary>How many queued actions wait for the main thread (the host waits on socket answers by it).</summary>
+    public static int Pending { get { lock (queue) return queue.Count; } }
+
     public static void QueueOnMainThread(Action action)
     {
         lock (queue)
