@@ -11,12 +11,12 @@ public class ChallengeTests
     const string Adv = Base + "UI_Adventure/";
     const string Popup = Adv + "AdventurePopup/";
 
-    /// <summary>The seeded tester, raised to level 20 (fights from a fixed seed, seeded as the test asks), logs in, opens the adventure and its first map.</summary>
-    static void PlayAdventure(Action<Player> seed, Action<World, Player> job) => TestGame.Play("tester01", (w, me) =>
+    /// <summary>The seeded tester, raised to level 20 (fights from a fixed seed, seeded as the test asks), logs in, opens the adventure and a map (the first, the lowest of the list, unless asked).</summary>
+    static void PlayAdventure(Action<Player> seed, Action<World, Player> job, string map = "item2") => TestGame.Play("tester01", (w, me) =>
     {
         Commands.Run("call " + Base + "MainUIPanel gotoRisk");
         Commands.Run("wait 3");
-        Commands.Run("click " + Adv + "container/Scroll View/wrap/item2");
+        Commands.Run("click " + Adv + "container/Scroll View/wrap/" + map);
         Commands.Run("wait 2");
         job(w, me);
     }, seed: me =>
@@ -25,14 +25,14 @@ public class ChallengeTests
         seed?.Invoke(me);
     });
 
-    /// <summary>pve_showmap/pve_showstage type 4, the team picked (formation_save sn 2), pve_fighting → the battle → pve_fightingresult: an attempt and the stamina taken, the stars kept.</summary>
+    /// <summary>pve_showmap/pve_showstage type 4 on the second map (level 30), the team picked (formation_save sn 3, the map id + 1), pve_fighting → the battle → pve_fightingresult: an attempt and the stamina taken, the stars kept.</summary>
     [Fact]
     public void AdventureTeamIsPickedAndStageFought()
     {
-        PlayAdventure(null, (w, me) =>
+        PlayAdventure(p => p.Level = 30, (w, me) =>
         {
-            Assert.Contains("Title label=\"冒险1\"", Commands.Run("show " + Popup));
-            Assert.Contains("2 label=\"需要等级30\"", Commands.Run("show " + Popup + "Tips"));
+            Assert.Contains("Title label=\"冒险2-1\"", Commands.Run("show " + Popup));
+            Assert.Contains("2 label=\"需要等级40\"", Commands.Run("show " + Popup + "Tips"));
             Assert.Contains("value label=\"4/4\"", Commands.Run("show " + Adv + "ResourcesBar"));
             Commands.Run("click " + Popup + "btn");
             foreach (var hero in new[] { "50401", "30501", "50602", "50102" }) Commands.Run("click " + Adv + "UI_Formation/Buttom/Container/Scroll View/WrapContent/" + hero);
@@ -45,12 +45,12 @@ public class ChallengeTests
             string reward = Commands.Run("show UI Root/BattleRewardPanel");
             lock (w)
             {
-                Assert.Equal(4, me.FormationHeroes(2).Count());
+                Assert.Equal(4, me.FormationHeroes(3).Count());
                 Assert.Equal((3, ap - 6), (me.Stage.AdventureLeft, me.Ap));
-                Assert.Equal(reward.Contains("Sprite3") ? 3 : 2, me.Stage.Records["1_4_1"].Star);
+                Assert.Equal(reward.Contains("Sprite3") ? 3 : 2, me.Stage.Records["2_4_1"].Star);
             }
             Assert.Contains("0 label=\"" + (me.Gold - gold) + "\"", reward);
-        });
+        }, "item1");
     }
 
     /// <summary>pve_sweeping: a 3-star adventure stage cleared at once, for an attempt of the day and its stamina.</summary>
