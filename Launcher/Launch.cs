@@ -467,6 +467,9 @@ public static class Launch
             tab.value = type == "1";
             tab.onChange.Add(new EventDelegate(cardTabs, "OnTabClick") { parameters = new[] { new EventDelegate.Parameter(tab.gameObject, null) } });
         }
+        // Its back button's press goes back to the list (as the panel's code also binds it), so the tutorial's tap, added to the press,
+        // outlives the panel's rebinding of the button when a star-up's answer changes the card.
+        cardTabs.transform.Find("TopLeft/btnBack").gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(cardTabs, "OnBack"));
         // The daily screen's tabs (1 daily tasks, on; 2 achievements; 3 challenges) tell the screen they changed.
         var daily = (GameObject)Resources.Load("UI/UI_Daily");
         foreach (var type in new[] { "1", "2", "3" })

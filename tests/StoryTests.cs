@@ -86,17 +86,18 @@ public class StoryTests
         }, before: w => w.NewPlayerGuide = 10, newAccount: true, scene: "SceneBattle");
     }
 
-    /// <summary>A player whose saved progress is past the first battle (15) resumes from it: the main city, without the battle
-    /// again, where the tutorial's story beside the main panel's box plays its ten lines with the other buttons blocked; then the
+    /// <summary>A player whose saved progress is past the first battle (15), with its gold, resumes from it: the main city, without the
+    /// battle again, where the tutorial's story beside the main panel's box plays its ten lines with the other buttons blocked; then the
     /// tutorial leads to the card draw: the main panel's draw button, the first pool's free single draw (its request saves the
     /// next checkpoint, 20, on the server and locally), the animation's skip, the result's draw again (free, as the tutorial
     /// leads to it; it saves 30) and back, each the one target with a finger on it; back in the main city the next story plays.
     /// The draws gave the cards the team steps pick: they join the mage alone in the team for stage 1-1, whose fight the new
     /// swordsman's charge turns, throwing an enemy off the arena (the tutorial holds its fall with a tip); the win saves 70, and the
-    /// second round of free draws (the next two cards and a copy) saves 90, 110 and 120. Then the hero screens (the mage from the
-    /// carousel, its level tab and level-up: 140, its star tab and star-up: 150, back twice), stage 1-2's team picker (the first
-    /// two cards out, the next two in from their class tabs: 180) and fight (two tips hold it; won: 190), and the squad's naming
-    /// prompt, whose free name saves the tutorial's end, 500, before its last story.</summary>
+    /// second round of free draws (the next two cards and a copy of the mage) saves 90, 110 and 120. Then the hero screens (the mage
+    /// from the carousel, its level tab and level-up, which feeds it a spare starter copy up to the player's level, 2 since 1-1: 140,
+    /// its star tab and star-up, which takes the mage's copy: 150, back twice), stage 1-2's team picker (the first two cards out,
+    /// the next two in from their class tabs: 180) and fight (two tips hold it; won: 190), and the squad's naming prompt, whose free
+    /// name saves the tutorial's end, 500, before its last story.</summary>
     [Fact]
     public void SavedProgressResumesPastFirstBattle()
     {
@@ -179,9 +180,13 @@ public class StoryTests
             Commands.Run("click " + Tip);
             foreach (var button in new[] { "Button_1", "Button_2" }) Commands.Run("click " + Detail + "LevelUpPanel/BottomRight/" + button);
             Assert.Equal(140, PlayerPrefs.GetInt("guide_key_step"));
+            var mage = me.Heroes.Find(h => h.card_key == "30501");
+            int star = mage.star;
+            lock (w) Assert.Equal(2, mage.lv);
             Commands.Run("click " + Detail + "CardBasePanel/tab/4");
             Commands.Run("click " + Tip);
             Commands.Run("click " + Detail + "EvolutionPanel/BottomRight/Button");
+            lock (w) Assert.Equal(star + 1, mage.star);
             Commands.Run("click " + Detail + "CardBasePanel/TopLeft/btnBack");
             Commands.Run("click " + Cards + "TopLeft/btnBack_package");
             Commands.Run("call " + Cards + "TopLeft/btnBack_package OnBack");
@@ -214,7 +219,7 @@ public class StoryTests
             Confirm(Main);
             Assert.Contains("Content label=\"好名字！\"", Commands.Run("show " + Story + "dialogue"));
             lock (w) Assert.Equal(("Lantern Squad", 500, 500, 0), (me.Name, me.Guide("main"), PlayerPrefs.GetInt("guide_key_step"), Jewels(w, me)));
-        }, before: w => w.NewPlayerGuide = 15, newAccount: true);
+        }, before: w => { w.NewPlayerGuide = 15; w.NewPlayer = p => p.Gold = 100; }, newAccount: true);
     }
 
     /// <summary>A player whose saved progress is past the first draws (30) resumes at the map: the main panel's map button, then

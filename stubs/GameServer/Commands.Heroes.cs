@@ -115,7 +115,7 @@ namespace GameServer
             {
                 var p = r.Player; var h = Find(r);
                 var keys = r["card_keys"].Split(',', StringSplitOptions.RemoveEmptyEntries);
-                if (keys.Length == 0) throw new ServerError(NoFood, "str_10019");
+                if (keys.Length == 0) throw new ServerError(NoFood, "str_10027");
                 if (keys.Length > MaxFood) throw new ServerError(TooMany, "Too many cards");
                 if (h.lv >= p.Level) throw new ServerError(AtMax, "str_10021");
                 foreach (var g in keys.GroupBy(k => k))
@@ -147,7 +147,7 @@ namespace GameServer
                 int need = starNeeds[h.star];
                 string subKey = color == 5 ? "500023" : color == 4 ? "500024" : "";
                 if (subs > need || (subs > 0 && subKey == "")) throw new ServerError(BadRequest, "Bad substitutes");
-                if ((p.Cards.Find(c => c.card_key == h.card_key)?.card_num ?? 0) < need - subs) throw new ServerError(NoFood, "str_10016");
+                if ((p.Cards.Find(c => c.card_key == h.card_key)?.card_num ?? 0) < need - subs) throw new ServerError(NoFood, "str_10539");
                 if (subs > 0 && Count(p, subKey, ItemKind) < subs) throw new ServerError(NoItem, "Not enough substitutes");
                 TakeGold(p, Convert.ToInt32(At(Row("star_bonus", h.star)["cost"], color - 1) * Events.Discount(w, color.ToString(), 1)));
                 if (need > subs) TakeCard(p, h.card_key, need - subs);

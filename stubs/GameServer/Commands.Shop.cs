@@ -167,8 +167,8 @@ namespace GameServer
                 {
                     var tier = Pick(tiers, t => double.TryParse((string)draw["total_chance"][t.Name], out var c) ? c : 1);
                     var list = (JArray)tier.Value;
-                    // A single draw the tutorial leads to, before its end, gives the next card its steps pick.
-                    string guided = !ten && r["guidetype"] != "" && p.Guide("main") < 500 ? TutorialCards.FirstOrDefault(c => !p.Heroes.Exists(h => h.card_key == c)) ?? TutorialCards[0] : null;
+                    // A single draw the tutorial leads to, before its end, gives the next card its steps pick, then a copy of the mage for its star step.
+                    string guided = !ten && r["guidetype"] != "" && p.Guide("main") < 500 ? TutorialCards.FirstOrDefault(c => !p.Heroes.Exists(h => h.card_key == c)) ?? "30501" : null;
                     GiveCard(w, p, guided ?? (string)list[random.Next(list.Count)], heros, cards);
                 }
                 if (r["guidetype"] != "") p.SetGuide(r["guidetype"], r.Int("guideid"));

@@ -131,8 +131,9 @@ namespace GameServer
                 if (r["playername"] == "" || w.Players.Exists(p => p.Name == r["playername"])) throw new ServerError(AccountTaken, "Name taken");
                 var p = w.CreatePlayer(w.FindUid(r.Session.Uid), r.Session.GsId, r["playername"], r["iconid"] == "" ? "100" : r["iconid"]);
                 // A player who starts in the tutorial has the mage its steps train first and alone in the team: they add the cards its draws give.
+                // A spare copy of a starter is the material that its level step feeds the mage.
                 var mage = p.Heroes.Find(h => h.card_key == "30501");
-                if (w.NewPlayerGuide < 500 && p.Heroes.Remove(mage)) { p.Heroes.Insert(0, mage); p.Formations[0].list = mage.heroid.ToString(); }
+                if (w.NewPlayerGuide < 500 && p.Heroes.Remove(mage)) { p.Heroes.Insert(0, mage); p.Formations[0].list = mage.heroid.ToString(); p.Cards.Add(new SimpleCard { card_key = "50602", card_num = 1 }); }
                 return new { playerid = p.Id };
             },
             ["player_select"] = (w, r) =>
