@@ -266,6 +266,10 @@ namespace GameServer
                 p.Tower.Points.AddRange(new[] { 0, 2, 3 }.Select(id => new TowerState.Point { id = id }));
             }
             Commands.Heroes.Give(veteran, Commands.Sula.PatrolItem.ToString(), 2, 1);
+            // A player just past the tower's level, with no tower yet: its first visit builds one.
+            var builder = CreatePlayer(AddAccount("builder01", Md5("pass1234")), 1, "Builder", "100");
+            builder.Level = 28; builder.Ap = builder.MaxAp; builder.Gold = 5000 * 28; builder.SysJewel = 300;
+            builder.Heroes.ForEach(h => { h.lv = 28; h.ce = 2800; });
             Commands.Events.Seed(this);
             Commands.Daily.Seed(this);
             Commands.Pvp.Seed(this);
