@@ -232,7 +232,9 @@ namespace GameServer
             var tester = CreatePlayer(AddAccount("tester01", Md5("pass1234")), 1, "Tester", "100");
             var rival = CreatePlayer(AddAccount("rival001", Md5("pass1234")), 1, "Rival", "101");
             var ally = CreatePlayer(AddAccount("ally0001", Md5("pass1234")), 1, "Ally", "102");
-            foreach (var (p, lv) in new[] { (tester, 12), (rival, 15), (ally, 20) })
+            // A player just past the tower's level, with no tower yet: its first visit builds one.
+            var builder = CreatePlayer(AddAccount("builder01", Md5("pass1234")), 1, "Builder", "100");
+            foreach (var (p, lv) in new[] { (tester, 12), (rival, 15), (ally, 20), (builder, 28) })
             {
                 p.Level = lv; p.Ap = p.MaxAp; p.Gold = 5000 * lv; p.SysJewel = 300;
                 p.Heroes.ForEach(h => { h.lv = lv; h.ce = 100 * lv; });
@@ -266,10 +268,6 @@ namespace GameServer
                 p.Tower.Points.AddRange(new[] { 0, 2, 3 }.Select(id => new TowerState.Point { id = id }));
             }
             Commands.Heroes.Give(veteran, Commands.Sula.PatrolItem.ToString(), 2, 1);
-            // A player just past the tower's level, with no tower yet: its first visit builds one.
-            var builder = CreatePlayer(AddAccount("builder01", Md5("pass1234")), 1, "Builder", "100");
-            builder.Level = 28; builder.Ap = builder.MaxAp; builder.Gold = 5000 * 28; builder.SysJewel = 300;
-            builder.Heroes.ForEach(h => { h.lv = 28; h.ce = 2800; });
             Commands.Events.Seed(this);
             Commands.Daily.Seed(this);
             Commands.Pvp.Seed(this);
