@@ -31,9 +31,9 @@ public class AVGDialogueBOX : MonoBehaviour {
         }
         if (tween != null)
         {
-            // Pauses every DOTween tween, not only this one, so the running typewriter stops
-            // before the text is overwritten.
-            DG.Tweening.DOTween.PauseAll();
+            // Stops the running typewriter tween before the text is overwritten.
+            tween.Kill();
+            tween = null;
         }
         Content.text = currentStr;
         if (cbk != null)
@@ -63,7 +63,7 @@ public class AVGDialogueBOX : MonoBehaviour {
 		int length = str.Length;
 		if(tween!=null)
         {
-            DG.Tweening.DOTween.PauseAll();
+            tween.Kill();
         }
         // Duration grows with length: 40 characters at 0.1 s each gives a 4 s tween. The callback
         // fires only if typing finishes on its own.

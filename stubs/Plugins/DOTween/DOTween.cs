@@ -50,20 +50,6 @@ namespace DG.Tweening
             return Add(new Sequence());
         }
 
-        public static int PauseAll()
-        {
-            int n = 0;
-            foreach (Tween t in tweens)
-            {
-                if (t.isPlaying)
-                {
-                    t.isPlaying = false;
-                    n++;
-                }
-            }
-            return n;
-        }
-
         // Kills every tween without calling its callbacks; destroy also removes the runner.
         public static void Clear(bool destroy = false)
         {

@@ -61,6 +61,15 @@ namespace DG.Tweening
             }
             return t;
         }
+
+        // Stops the tween for good without calling its callbacks; a null tween is let through.
+        public static void Kill(this Tween t)
+        {
+            if (t != null)
+            {
+                t.active = false;
+            }
+        }
     }
 
     public static class ShortcutExtensions
