@@ -240,7 +240,7 @@ public class AchieListener : MonoBehaviour
             {
                 achies.ForEach(one =>
                     {
-                        ret = !ret ? one.data.count >= one.require : true;
+                        ret = !ret ? !one.ended && one.data.count >= one.require : true;
                     });
             }
             return ret;
