@@ -393,7 +393,7 @@ public abstract class GameActivity
         {
             // The local file name is the string hash of the URL. When there is no URL, the
             // resource path built from the table is used instead.
-            string v = Application.persistentDataPath + "/Image/" + bannerUrl.GetHashCode();
+            string v = string.IsNullOrEmpty(bannerUrl) ? null : Application.persistentDataPath + "/Image/" + bannerUrl.GetHashCode();
             if (!string.IsNullOrEmpty(bannerUrl))
                 return v;
            
@@ -405,7 +405,7 @@ public abstract class GameActivity
     {
         get
         {
-            string v = Application.persistentDataPath + "/Image/" + iconUrl.GetHashCode();
+            string v = string.IsNullOrEmpty(iconUrl) ? null : Application.persistentDataPath + "/Image/" + iconUrl.GetHashCode();
             if (!string.IsNullOrEmpty(iconUrl))
                return v;
             return _iconPath;
