@@ -8,6 +8,7 @@ public class BattleTrap : MonoBehaviour
     /// <summary>
     /// Never assigned in this class, so the trap plays whatever value this holds.
     /// </summary>
+    [SerializeField]
     private string AnimationName;
 
     private bool active = false;
