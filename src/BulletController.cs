@@ -32,12 +32,12 @@ public class BulletController: MonoBehaviour
     }
 
     /// <summary>
-    /// Targets are matched by card.typeId, so two enemies sharing a type count as one hit target.
+    /// Targets are matched by instance, so two enemies sharing a type count as separate hit targets.
     /// </summary>
     private bool isTargetHitted(HeroController target)
     {
         return (hittedTargets.Find((t) => {
-            return target.card.typeId == t.card.typeId;
+            return target == t;
         }) != null);
     }
 
@@ -51,8 +51,8 @@ public class BulletController: MonoBehaviour
             hittedTargets.Add(target);
 
             // A non-penetrating bullet finishes on its first hit; a penetrating one also finishes
-            // once totalHit is at most the hit count, which holds at once while totalHit is 0.
-            if (!penetratable || totalHit <= hittedTargets.Count) {
+            // once a positive totalHit is at most the hit count, and has no limit while totalHit is 0.
+            if (!penetratable || (totalHit > 0 && totalHit <= hittedTargets.Count)) {
                 finished = true;
             }
         }
