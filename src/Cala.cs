@@ -29,6 +29,10 @@ public static class Cala {
             }
         }
 
+        if (stages.Count > 0) {
+            return true;
+        }
+
         int count = 0;
         int compose = 0;
         foreach (int key in m.part1.Keys) {
@@ -38,8 +42,7 @@ public static class Cala {
             if (canLoot(Material.create(key))) {
                 compose++;
             } else {
-                // Any one part that cannot be looted fails the whole material at once, even when a
-                // cleared stage was already found above.
+                // Any one part that cannot be looted fails the whole material at once.
                 return false;
             }
         }
@@ -85,17 +88,19 @@ public static class Cala {
 					return m.key == part.needkey;
 				});
 				int num = findMat == null ? 0 : findMat.num;
-				// Only the first need is ever examined: both branches return, so the loop never
-				// reaches a second need.
+				// Every need is examined; the material is composable only if all needs are covered.
 				if (part.neednum > num) {
-					// When the first need is short, the answer and the yellow flag come from that
-					// needed material instead.
-					return Cala.canCompose4EqpMat (Material.create(int.Parse(part.needkey)), out yellow);
-				} else {
-					yellow = false;
-					return true;
+					// When a need is short, it is covered only if that needed material can be
+					// composed; its yellow flag is carried over.
+					bool partYellow;
+					if (!Cala.canCompose4EqpMat (Material.create(int.Parse(part.needkey)), out partYellow)) {
+						yellow = false;
+						return false;
+					}
+					yellow = yellow || partYellow;
 				}
 			}
+			return true;
 		} else {
 			if (item.recommend_stage.Count > 0) {
 				foreach (var one in item.recommend_stage) {
@@ -240,6 +245,10 @@ public static class Cala {
 		for (int i = 0; i < keys.Count; i++) 
 		{
 			result.Add(keys[i],0);
+		}
+
+		if (card.hero.ranks == null || card.hero.ranks.Count == 0) {
+			return result;
 		}
 
 		// Exactly six slots are read, so ranks and rank_id must each hold at least six entries.
