@@ -72,7 +72,8 @@ public class CardManager
 			EventMgr.Ins.DoEvent(EvtType.Card_CardChange, Instance.currentCard);
 			return;
 		}
-		if(selectIndex != PackageScroll.pool.Count - 1) {
+		int lastIndex = (PackageScroll.pool != null && PackageScroll.pool.Count > 0 ? PackageScroll.pool.Count : PlayerData.Instance.originCards.Count) - 1;
+		if(selectIndex < lastIndex) {
 			selectIndex += 1;
 			EventMgr.Ins.DoEvent(EvtType.Card_CardChange, Instance.currentCard);
 		}
