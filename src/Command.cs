@@ -71,15 +71,17 @@ public static class ServerExtensions
         MemoryStream ms = new MemoryStream(dataBuffer);
 
         Unity.IO.Compression.GZipStream zipStream = new Unity.IO.Compression.GZipStream(ms, Unity.IO.Compression.CompressionMode.Decompress);
-        // Output is taken from a single Read into a buffer 32 times the compressed size. For
-        // example, 1,000 compressed bytes give room for 32,000 decompressed bytes.
+        // Output is read repeatedly, until the stream ends, through a buffer 32 times the
+        // compressed size.
         dataBuffer = new Byte[(ulong)dataBuffer.Length * 32];
-        int intRead = zipStream.Read(dataBuffer, 0, dataBuffer.Length);
+        MemoryStream outStream = new MemoryStream();
+        int intRead;
+        while ((intRead = zipStream.Read(dataBuffer, 0, dataBuffer.Length)) > 0)
+            outStream.Write(dataBuffer, 0, intRead);
 
-        StringBuilder strBuilder = new StringBuilder(intRead);
-        // Each byte becomes one char, byte for byte.
-        for (int i = 0; i < intRead; i++)
-            strBuilder.Append((char)dataBuffer[i]);
+        // The decompressed bytes are decoded as UTF-8 text.
+        string text = Encoding.UTF8.GetString(outStream.ToArray());
+        outStream.Dispose();
 
         zipStream.Close();
         ms.Close();
@@ -87,9 +89,9 @@ public static class ServerExtensions
         zipStream.Dispose();
         ms.Dispose();
 
-        Debug.Log(strBuilder.ToString());
+        Debug.Log(text);
 
-        return strBuilder.ToString();
+        return text;
     }
 
 
