@@ -25,7 +25,7 @@ public class DeathController : MonoBehaviour
     public DeathAction action;
     private int senderCount = 0;
     // Use this for initialization
-    void Awake()
+    void OnEnable()
     {
         EventMgr.Ins.RegistEvent(EvtType.Battle_DeathForTrap, SomeoneDead);
     }
