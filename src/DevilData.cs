@@ -61,9 +61,9 @@ public class DevilBonusOne
     /*获得本队长增加的比率*/
     public float factor
     {
-        // Only star and factor_base feed the result, so factor_star has no effect here. Example:
-        // base 0.1 at 3 stars gives (0.1 + 0.06) * 100 = 16.
-        get { return (factor_base + 0.02f * (float)star) * 100.0f; }
+        // factor_star is applied per star on top of factor_base. Example:
+        // base 0.1 and per-star 0.02 at 3 stars gives (0.1 + 0.06) * 100 = 16.
+        get { return (factor_base + factor_star * (float)star) * 100.0f; }
     }
     
     /*翻译类型*/
@@ -102,11 +102,11 @@ public class DevilData : HelixSingleton<DevilData>
     public string report = string.Empty;
 
     /// <summary>
-    /// A null, missing or empty bonus table returns early and leaves the previous list in place,
-    /// which may still be null.
+    /// A null, missing or empty bonus table returns early and leaves an empty list in place.
     /// </summary>
     public void ReloadData(Data.TuituStageinfo inf)
     {
+        all = new List<DevilBonusOne>();
         if (inf == null) return;
         if (inf.bp_bonus == null) return;
         if (inf.bp_bonus.Count == 0) return;

@@ -82,7 +82,7 @@ namespace GameServer
 
             /// <summary>
             /// Ends the fight: each hero of the team scores its damage (the score list's dmg), raised by its bonus from the stage's bp_bonus
-            /// (base + 2% a star, in percent); the total is taken from the boss's health and added to the player's damage. The damage dealt
+            /// (base + its per-star factor a star, in percent); the total is taken from the boss's health and added to the player's damage. The damage dealt
             /// is paid in gold, raised by 200% for the kill (as the result shows), and a kill sends the rank rewards.
             /// </summary>
             public static object Result(World w, Request r)
@@ -97,7 +97,7 @@ namespace GameServer
                 {
                     var b = bonus[s.key.ToString()] as JArray;
                     int star = heroes.First(h => h.card_key == s.key.ToString()).star;
-                    return new { card_key = s.key, base_score = s.dmg, accumulate = b == null ? 0 : (int)Math.Round(((double)b[1] + 0.02 * star) * 100) };
+                    return new { card_key = s.key, base_score = s.dmg, accumulate = b == null ? 0 : (int)Math.Round(((double)b[1] + (double)b[2] * star) * 100) };
                 }).ToList();
                 int score = accumulate.Sum(a => Math.Max(a.base_score > 0 ? 1 : 0, (int)(a.base_score * (100 + a.accumulate) / 100f)));
                 long dealt = Math.Min(score, d.LeftBlood);
