@@ -527,7 +527,7 @@ public class DevilPanel : MonoBehaviour
 			// On a kill, the clock still shows the remaining seconds of the hour. Once time is up,
 			// both labels are blank and the Time node is hidden, since last is below 0.
 			var ts = new TimeSpan(0, 0, 0, last);
-			left = isKill ? "str_10624" : "";
+			left = isKill ? StrUtil.GetText("str_10624") : "";
 			right = isKill ? string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds) : "";
 		}
 		else
