@@ -347,12 +347,11 @@ public class Effect : ICloneable
         clone.particleBeforeCasting = Cala.Clone(particleBeforeCasting) as List<Particle>;
         clone.screenShakes = Cala.Clone(screenShakes) as List<ScreenShake>;
 
-        // These copies repeat what MemberwiseClone already did. Assigning icon (always null)
-        // clears the clone's iconPath.
+        // These copies repeat what MemberwiseClone already did, including iconPath.
         clone.r = r;
         clone.g = g;
         clone.b = b;
-        clone.icon = icon;
+        clone.iconPath = iconPath;
         return clone;
     }
 
