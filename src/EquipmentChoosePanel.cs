@@ -143,7 +143,7 @@ public class EquipmentChoosePanel : MonoBehaviour
         var m_callback = new EventDelegate.Callback(() =>
         {
             curSelectEquip = eqpData;
-            if (curEquip != null)
+            if (curEquip != null && curEquip.detail.resolve.Any())
             {
                 // Opens the breakdown preview once per resolve entry; each call redraws the same
                 // panel from getMatsBack, so the arguments are not used for display.
@@ -154,7 +154,7 @@ public class EquipmentChoosePanel : MonoBehaviour
             }
             else
             {
-                // With nothing worn there is nothing to break down, so equipping starts at once.
+                // With nothing worn, or a worn piece that breaks down into nothing, equipping starts at once.
                 Decomposition();
             }
         });
