@@ -80,7 +80,15 @@ public class EventAudioListener : MonoBehaviour
         bool isPlaying = false;
         // Matches by object name, which _play sets to the full clip path, so this is true while
         // that child still exists, even if the clip has already finished.
-        var audioObj = GameObject.Find(audio);
+        GameObject audioObj = null;
+        foreach (Transform child in transform)
+        {
+            if (child.name == audio)
+            {
+                audioObj = child.gameObject;
+                break;
+            }
+        }
         if (audioObj != null)
         {
             isPlaying = true;
