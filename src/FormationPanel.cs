@@ -431,8 +431,8 @@ public class FormationPanel : MonoBehaviour
                 removeMemberX(c, ts.gameObject);
             }
         };
-        // Lowers every slot raised to 80 or more and then empties the team. This is used where the
-        // team holds a single member.
+        // Lowers every slot raised to 80 or more, empties the team and reports each removed member,
+        // as removeCard does. This is used where the team holds a single member.
         Action clearAllHero = delegate
         {
             for (int i = 0; i < wrap.transform.childCount; i++)
@@ -443,7 +443,18 @@ public class FormationPanel : MonoBehaviour
                     tf.DOLocalMoveY(0f, 0.2f);
                 }
             }
+            var removed = currentTeam.members.ToList();
             currentTeam.members.Clear();
+            foreach (var m in removed)
+            {
+                if (existHeros != null)
+                    existHeros.Remove(m.hero.heroid);
+                if (removeMember != null)
+                    removeMember(m);
+                Transform mt = wrap.transform.Find(m.typeId + "");
+                if (removeMemberX != null)
+                    removeMemberX(m, mt != null ? mt.gameObject : null);
+            }
         };
 
         bool added = currentTeam.containsMember(card);
@@ -681,7 +692,7 @@ public class FormationPanel : MonoBehaviour
             {
                 if (existHeros == null)
                     cardsForShow.Add(one);
-                else if (!existHeros.Contains(one.hero.heroid) || currentTeam.GetIDs().Contains(one.hero.heroid))
+                else if (!existHeros.Contains(one.hero.heroid) || mainTeam.GetIDs().Contains(one.hero.heroid))
                 {
                     cardsForShow.Add(one);
                 }
