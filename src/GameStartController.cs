@@ -28,7 +28,7 @@ public class GameStartController : MonoBehaviour
 	public event startHandler onStart;
 	/// <summary>
 	/// Guards against a second chain while one is running. Every failure path clears it so the
-	/// player can retry, but a failed player_info leaves it set.
+	/// player can retry.
 	/// </summary>
 	private bool started = false;
     public static GameStartController Instance()
@@ -211,12 +211,14 @@ public class GameStartController : MonoBehaviour
         }
 
         // Waits for player_info, because the guide lookup below needs GuideChecker initialised by
-        // this callback. On failure the lookup runs with whatever state the checker already had.
+        // this callback. On failure the chain stops here and can be retried.
+        bool infoOk = false;
         yield return StartCoroutine(ServerCommand.create(Command.PlayerInfo, ServerCommand.URLType.Game, ServerCommand.SendType.Get)
 		               .send<PlayerInfoResponce>((code, obj) =>
 		{
 			if (code == 0)
 			{
+				infoOk = true;
 				PlayerData.Instance.SetBaseInfo(obj);
 				HelixSingleton<GuideChecker>.Instance.Init(obj.extendinfo.guideid_list);
 				PlayerData.init = true;
@@ -227,12 +229,18 @@ public class GameStartController : MonoBehaviour
 		}
 		));
 
+        if (!infoOk)
+        {
+            started = false;
+            yield break;
+        }
+
         int guideid = HelixSingleton<GuideChecker>.Instance.Get(GuideType.Main);
 
         GuideManager.Instance.Init(guideid);
 
-		// Main tutorial step 10 marks the player as new. The scene loads whatever the response
-		// was.
+		// Main tutorial step 10 marks the player as new. The scene loads only after player_info
+		// succeeded.
 		if (guideid == 10)
 			PlayerData.Instance.isNew = true;
 		SceneMgr.LoadLevel("Main", false);
