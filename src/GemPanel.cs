@@ -1019,6 +1019,7 @@ public class GemPanel : MonoBehaviour {
         current = Panel.Stage;
         UIPopupList menu = Main.Find("Task/Popup Menu").GetComponent<UIPopupList>();
         menu.items = ChapterNames;
+        menu.onChange.Clear();
         menu.onChange.Add(new EventDelegate(delegate ()
         {
             Debug.Log(menu.value);
