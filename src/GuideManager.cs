@@ -103,7 +103,11 @@ public class CustomGuide : MonoBehaviour
 				// forward.
 				boxCollider.enabled = false;
 			}
-			Util.OnClick(transform, go => g.controlTapped());
+			Util.OnClick(transform, go =>
+			{
+				if (boxCollider != null) boxCollider.enabled = true;
+				g.controlTapped();
+			});
 		}
 		else
 		{
