@@ -205,8 +205,8 @@ public class GuildRaidBossPanel : MonoBehaviour
 			var originCards = PlayerData.Instance.originCards.FindAll(c => c.skeletonReady);
 			List <HeroCard> buddys = card.bondedCards;
 
-			// buddys is the same list as card.bondedCards, so calling Remove while iterating it
-			// with foreach throws once anything is removed.
+			// bondedCards builds a new list on each read, so calling Remove on buddys while
+			// iterating card.bondedCards with foreach does not disturb the loop.
 			foreach(var item in card.bondedCards)
 			{
 				if(!originCards.Contains(item))
@@ -323,6 +323,7 @@ public class GuildRaidBossPanel : MonoBehaviour
             Util.FindSafe(transform, "PopupInvite").GetComponent<GuildRaidInvitePanel>().setMembers(members);
             // In a full room of four humans the support button is hidden. If one of the four is a
             // bot it stays, so the bot can be removed.
+            Util.SetActiveSafe(transform.Find("Right_b/btns/btn_3"), true);
             if(obj.players.Count >= 4)
             {
                 if(!obj.players.Exists(p=>p.is_bot == 1))
@@ -717,7 +718,7 @@ public class GuildRaidBossPanel : MonoBehaviour
             PlayerInfo playerInfo = curRoomInfo.players.Find(h=>h.id == ownerId);
             string pName = playerInfo == null ? "" : playerInfo.name;
             List<int> cardIds = new List<int>();
-            if(playerInfo != null && playerInfo.heros.Count > 0)
+            if(playerInfo != null && playerInfo.heros != null && playerInfo.heros.Count > 0)
             {
                 foreach(HeroInfo hero in playerInfo.heros)
                 {
@@ -1002,8 +1003,9 @@ public class GuildRaidBossPanel : MonoBehaviour
 			coinTs.gameObject.SetActive(false);
 		}
 		var paths = displayPaths;
-		// The reward slots hold 8 items. Coin, exp and contribution fill the first num slots,
-		// display items fill the rest, and any beyond 8 are not shown.
+		// The reward slots hold 8 items. Slots 0-2 are kept for coin, exp and contribution,
+		// display items fill the rest from slot 3, and any beyond 8 are not shown.
+		num = 3;
 		for (int window = num; window < 8; window ++) 
 		{
 			Transform item = popup.Find("Panel/Items").GetChild(window);
@@ -1113,9 +1115,9 @@ public class GuildRaidBossPanel : MonoBehaviour
             return;
         }
         SocketClientCommand.create(ClientCommand.EnterRoom).addSendData("id", selectedRoomInfo.id).addSendData("name",selectedRoomInfo.leader_name).addSendData("difficulty", selectedRoomInfo.difficulty).send();
-        // This looks up difficulty from the current room list. If the room is not listed, Find
-        // returns null and this throws. It runs after EnterRoom has already been sent.
-        roomDiffcuilty = curAllRooms.Find(r=>r.id == selectedRoomInfo.id).difficulty;
+        // The difficulty is taken from the selected room, which is set both for listed rooms
+        // and for invite links.
+        roomDiffcuilty = selectedRoomInfo.difficulty;
     }
 
     public void leaveRoom()
