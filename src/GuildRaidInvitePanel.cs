@@ -105,7 +105,7 @@ public class GuildRaidInvitePanel : MonoBehaviour {
                 TimeSpan delta = TimeManager.Instance.NowDateServer - TimeManager.Timestamp2DateTime(one.baseInfo.lastlogintm.ToString());
                 // Used as-is for the local player and for any gap under one hour with 30 minutes
                 // or fewer, e.g. 0h 25m. Note that 0h 45m gives "45" minutes.
-                string da = "str_10230";
+                string da = StrUtil.GetText("str_10230");
                 if (one.baseInfo.memberid == PlayerData.Instance.playerID)
                 {
                 }
