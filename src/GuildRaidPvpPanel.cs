@@ -137,15 +137,15 @@ public class GuildRaidPvpPanel : MonoBehaviour
 		{
 			this._curRoomInfo = value;
 			// Drops chosen player ids that are no longer in the room, so name lookups in
-			// reloadChooseInfo only see current members. Removing from the list while ForEach
-			// walks it throws in List<T>.ForEach once anything is removed.
+			// reloadChooseInfo only see current members. ForEach walks a copy of each list, so
+			// removing ids from the original is safe.
 			if (this.curChooseInfoDict != null)
 			{
 				var enumerator = this.curChooseInfoDict.Keys.GetEnumerator();
 				while (enumerator.MoveNext())
 				{
 					int teamId = enumerator.Current;
-					this.curChooseInfoDict[teamId].ForEach(delegate(int playerId)
+					new List<int>(this.curChooseInfoDict[teamId]).ForEach(delegate(int playerId)
 					{
 						if (!this._curRoomInfo.players.Exists((SocketCommandDataObjects.PlayerInfo p) => p.id == playerId))
 						{
@@ -224,8 +224,8 @@ public class GuildRaidPvpPanel : MonoBehaviour
 		this.formation.removeMember += delegate(HeroCard card)
 		{
 			List<HeroCard> actived2 = PlayerData.Instance.originCards.FindAll((HeroCard c) => c.skeletonReady);
-			// otherCards2 is the same list as bondedCards, so removing from it while enumerating
-			// bondedCards throws when a bonded card is not active.
+			// bondedCards builds a new list on each read, so removing inactive cards from
+			// otherCards2 leaves the enumeration below untouched.
 			List<HeroCard> otherCards2 = card.bondedCards;
 			using (List<HeroCard>.Enumerator enumerator3 = card.bondedCards.GetEnumerator())
 			{
@@ -355,6 +355,10 @@ public class GuildRaidPvpPanel : MonoBehaviour
 			if (obj.players.Count >= 4 && !obj.players.Exists((SocketCommandDataObjects.PlayerInfo p) => p.is_bot == 1))
 			{
 				Util.SetActiveSafe(this.transform.Find("Right_b/btns/btn_3"), false);
+			}
+			else
+			{
+				Util.SetActiveSafe(this.transform.Find("Right_b/btns/btn_3"), true);
 			}
 		});
 		SocketServerConnector.Instance.registServerHandler<SocketCommandDataObjects.LeaveRoomCmd>(base.gameObject, SocketCommandDataObjects.SocketServerCommand.Pvp_leaveRoom, delegate(SocketCommandDataObjects.LeaveRoomCmd obj)
@@ -1066,7 +1070,7 @@ public class GuildRaidPvpPanel : MonoBehaviour
 				SocketCommandDataObjects.PlayerInfo playerInfo = this.curRoomInfo.players.Find((SocketCommandDataObjects.PlayerInfo h) => h.id == memberId);
 				string playerName = (playerInfo == null) ? string.Empty : playerInfo.name;
 				List<int> cardIdList = new List<int>();
-				if (playerInfo != null && playerInfo.heros.Count > 0)
+				if (playerInfo != null && playerInfo.heros != null && playerInfo.heros.Count > 0)
 				{
 					using (List<SocketCommandDataObjects.HeroInfo>.Enumerator enumerator4 = playerInfo.heros.GetEnumerator())
 					{
