@@ -286,14 +286,15 @@ public class HeroCard : System.ICloneable
 	public List<string> rankKeys = new List<string>(){"anti_evade", "def2", "def1" , "hp", "atk", "evade", "anti_critical", "critical" };
     
 	/// <summary>
-	/// This replaces this instance's hero with an empty response and reloads before the shallow
-	/// copy, so the copy shares that hero, the cache dictionary and the lists.
+	/// This reloads before the shallow copy, so the copy shares the hero and the lists but has its
+	/// own cache dictionary.
 	/// </summary>
 	public object Clone()
 	{
-		hero = new CommandDataObjects.HeroOneResponce ();
 		reloadData ();
-		return this.MemberwiseClone();
+		HeroCard copy = (HeroCard)this.MemberwiseClone();
+		copy.attributeCache = new Dictionary<HeroAttribute, float>(attributeCache);
+		return copy;
 	}
 
 	public HeroCard (int id)
@@ -747,6 +748,9 @@ public class HeroCard : System.ICloneable
         int lv = 0;
         Func<int, int, int, int> f = (filter, gem_type, set_type) => {
             int lvs = 0;
+            if (hero.gems == null) {
+                return 0;
+            }
             hero.gems.ForEach(o => {
                 Data.Gem tg = Data.Gem.create(o.gemid);
                 if(filter == 1) {
