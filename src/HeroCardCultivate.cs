@@ -232,7 +232,7 @@ public static class HeroCardCultivate {
     public static string getRankNameNext(this HeroCard card)
     {
         var rank = RankName.create(((int)card.hero.rank_lv) + 1);
-        return rank != null ? rank.name : string.Empty;
+        return rank != null ? StrUtil.GetText(rank.name) : string.Empty;
     }
 
     public static int GetLimit(this HeroCard card, int index)
