@@ -1306,13 +1306,16 @@ public class HeroController : MonoBehaviour
         }
         else
         {
-            // For HpUp and HpDown the max hp change is applied again. If the first adjustment
-            // above ran, a rise is added to current hp twice before the clamp. Current hp never
+            // For HpUp and HpDown a max hp drop is applied to current hp here. A rise was
+            // already added above. Current hp never
             // drops below 1 here, so a max hp reduction cannot kill.
             if (buff.isKindOfEffect(Effects.HpUp) || buff.isKindOfEffect(Effects.HpDown))
             {
                 float delta = totalHp - oldTotalHp;
-                currentHp += delta;
+                if (delta < 0)
+                {
+                    currentHp += delta;
+                }
                 if (currentHp <= 0)
                 {
                     currentHp = 1;
