@@ -104,6 +104,13 @@ public class HeroGroupControl : MonoBehaviour
     void OnEnable()
     {
         DOTween.To(() => pullbacking, x => pullbacking = x, 1f, 3F);
+        if (_hero != null)
+        {
+            EventMgr.Ins.UnRegistEvent(EvtType.Battle_HpUpdate, OnHp);
+            EventMgr.Ins.UnRegistEvent(EvtType.Battle_SpUpdate, OnSp);
+            EventMgr.Ins.RegistEvent(EvtType.Battle_HpUpdate, OnHp);
+            EventMgr.Ins.RegistEvent(EvtType.Battle_SpUpdate, OnSp);
+        }
     }
 
     void OnDisable()
