@@ -72,6 +72,7 @@ public class HldMain : MonoBehaviour
         Util.Text(transform.Find("box/Label"), GameActivityFactory.Instance.useType == GameActivityFactory.UseType.Recall ? StrUtil.GetText("回归奖励") : StrUtil.GetText("活动"));
 
         getConditionSum( (objs)=> {
+            if (this == null) return;
 
             Util.SetActiveSafe(leftBanner, true);
             Util.SetActiveSafe(rightBanner, true);
