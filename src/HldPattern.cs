@@ -10,6 +10,7 @@ using Spine;
 public abstract class HldPattern : MonoBehaviour
 {
     public Spine.AnimationState.StartEndDelegate lastAniEndDelegate;
+    private Dictionary<Spine.AnimationState, Spine.AnimationState.StartEndDelegate> aniEndDelegates = new Dictionary<Spine.AnimationState, Spine.AnimationState.StartEndDelegate>();
     public delegate void ClientDoHandler(params object[] param);
 
     public abstract void Show(GameActivity gameActivity, bool rePos = false);
@@ -86,11 +87,12 @@ public abstract class HldPattern : MonoBehaviour
             Util.SetActiveSafe(box_aniGet, true);
             Spine.Unity.SkeletonAnimation sa = box_aniGet.GetComponent<Spine.Unity.SkeletonAnimation>();
 
+            // The skeleton is reused across calls. Removing this skeleton's previous End handler
+            // before restarting stops an earlier claim's callback from also running, so only the
+            // latest aniEnd and status apply.
+            Spine.AnimationState.StartEndDelegate prevAniEnd;
+            if (aniEndDelegates.TryGetValue(sa.state, out prevAniEnd)) sa.state.End -= prevAniEnd;
             sa.state.SetAnimation(0, "box1", false);
-            // The skeleton is reused across calls. Removing the previous End handler stops an
-            // earlier claim's callback from also running, so only the latest aniEnd and status
-            // apply.
-            if(lastAniEndDelegate != null) sa.state.End -= lastAniEndDelegate;
             lastAniEndDelegate = new Spine.AnimationState.StartEndDelegate((Spine.AnimationState state, int trackIndex) =>
             {
                 Debug.Log("打开宝箱~");
@@ -98,6 +100,7 @@ public abstract class HldPattern : MonoBehaviour
                 if (aniEnd != null) aniEnd(null);
                 showStatus(status);
             });
+            aniEndDelegates[sa.state] = lastAniEndDelegate;
             sa.state.End += lastAniEndDelegate;
         } else
         {
