@@ -67,7 +67,8 @@ public class HldPatternQA : HldPattern
 		}
 		var leftTm = gameActivity.questionMgr.dayCycleMgr.avtLeftTm;
 		if (leftTm > 0) {
-			state = State.answer;
+			if (state != State.answered)
+				state = State.answer;
 			Util.Text (transform.Find ("leftcount/Label (1)"), StrUtil.GetText ("str_10632"));
 			Util.Text (transform.Find ("leftcount"), StrUtil.GetText ("{0:T}", leftTm.ToTimeSpan ()));
 		} else {
@@ -190,7 +191,10 @@ public class HldPatternQA : HldPattern
 						panel.gameObject.SetActive (false);
 						Debug.Log("答题结束");
 						updatePopAward(objs[0] as QuestionResultResponce);
-
+						// The rank is fetched again once the score is in.
+						GetRank ((object[] ranks) => {
+							updateRank ();
+						});
 					});
 					// The state is set at once so the main button stops accepting clicks while the
 					// result request is pending.
@@ -243,10 +247,9 @@ public class HldPatternQA : HldPattern
 			});
 			udpateRank (myRankInf.rank, myRankInf.playername, myRankInf.score, playerRank);
 			Data.ActiveQuestionRankBonus bonus = null;
-			// Takes the first tier whose min is at least the player's rank, so this relies on the
-			// dictionary yielding tiers in ascending order.
+			// Takes the first tier whose min to max range contains the player's rank.
 			foreach (var item in Data.ActiveQuestionRankBonus.items) {
-				if (item.Value.min >= myRankInf.rank) {
+				if (item.Value.min <= myRankInf.rank && myRankInf.rank <= item.Value.max) {
 					bonus = item.Value;
 					break;
 				}
@@ -332,7 +335,7 @@ public class HldPatternQA : HldPattern
 		Util.Text (reward.Find ("rank"), playerRank != 0 ? playerRank + string.Empty : "——");
 		Data.ActiveQuestionRankBonus bonus = null;
 		foreach (var item in awardItems) {
-			if (item.Value.min >= playerRank) {
+			if (item.Value.min <= playerRank && playerRank <= item.Value.max) {
 				bonus = item.Value;
 				break;
 			}

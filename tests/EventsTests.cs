@@ -76,14 +76,18 @@ public class EventsTests
         });
     }
 
-    /// <summary>The daily quiz: today's questions, the first answered right and the second left; its score and gold given, the player ranked.</summary>
+    /// <summary>The daily quiz: today's questions, the first answered right and the second left; its score and gold given, the player ranked third behind two others, with that tier's reward.</summary>
     [Fact]
     public void QuizAnsweredScoredAndRanked()
     {
         VipTests.Play("tester01", false, (w, me) =>
         {
             int gold;
-            lock (w) gold = me.Gold;
+            lock (w)
+            {
+                gold = me.Gold;
+                foreach (var other in w.Players.Where(o => o != me).Take(2)) { other.QuizDay = (int)(GameServer.World.Now / 86400); other.QuizScore = 20; }
+            }
             Commands.Run("call " + Main + " OnHoliday");
             Commands.Run("click " + Row(108));
             const string Quiz = Events + "Patterns/HldPatternQA/";
@@ -103,6 +107,9 @@ public class EventsTests
                 Assert.Equal(10, me.QuizScore);
             }
             Assert.Contains("name label=\"Tester\"", Commands.Run("show " + Quiz + "rank/player_rank"));
+            // Third, the player is shown the second tier's 50 diamonds, and the quiz is not offered again.
+            Assert.Contains("Label label=\"50\"", Commands.Run("show " + Quiz + "awards"));
+            Assert.Contains("label=\"已答题\"", Commands.Run("show " + Quiz + "ans_btn"));
         });
     }
 
