@@ -148,9 +148,10 @@ public class InventoryItem
                 break;
 
             case 3:
-                // Unlike the material and item cases, the lookups for other items, gems and skins
-                // are used without a null check.
+                // As in the material and item cases, a missing definition for an other item, gem
+                // or skin leaves the entry holding only key and count.
                 OtherItem other = OtherItem.create(key);
+                if (other == null) break;
                 hero.color = 1;
                 hero.fragment = false;
                 hero.icon = "award/" + other.id;
@@ -164,6 +165,7 @@ public class InventoryItem
                 break;
             case 6:
                 Gem gem = Gem.create(key);
+                if (gem == null) break;
                 hero.color = gem.color_id;
                 hero.fragment = false;
                 hero.icon = "award/" + gem.id;
@@ -178,6 +180,7 @@ public class InventoryItem
                 break;
             case 7:
                 Data.Skin skin = Data.Skin.create(key);
+                if (skin == null) break;
                 hero.type = ItemType.Skin;
                 hero.color = 1;
                 hero.fragment = false;
