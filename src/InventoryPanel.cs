@@ -97,6 +97,7 @@ public class InventoryPanel : MonoBehaviour
             one.Set(Tag == tag);
         }
 
+        last = null;
         InitWrap (true);
     }
 
