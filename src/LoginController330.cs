@@ -513,7 +513,10 @@ public class LoginController330 : MonoBehaviour {
 
     void ShowLoginAfter(bool needGetList = true)
     {
-        AccountInfo.inf.displayName = loginResponce.account;
+        if (loginResponce != null)
+        {
+            AccountInfo.inf.displayName = loginResponce.account;
+        }
         Transform trf = HideBut("window_0");
         Transform btnChangeAcc = trf.Find("bottomRight/btn_2");
         Transform btnStart = trf.Find("bottom/startBtn");
