@@ -33,9 +33,10 @@ public class MyToggle : MonoBehaviour
     {
         initTab();
 
-        // Start selects the default tab without recording it as the current tab, so the next click
-        // on another tab does not close it.
+        // Start selects the default tab and records it as the current tab, so the next click
+        // on another tab closes it.
         toggleTab(DefaultTab, true);
+        onTabGo = DefaultTab;
     }
 
     void initTab()
