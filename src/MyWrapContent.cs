@@ -172,6 +172,7 @@ public class MyWrapContent : UIWrapContent
         {
             maxIndex = itemCount - 1;
             minIndex = 0;
+            maxIndex = maxIndex != 0 ? maxIndex : 1;
         }
     }
 
