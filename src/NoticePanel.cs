@@ -11,12 +11,13 @@ public class NoticePanel : MonoBehaviour
     /// Field initializers run when the component is created, so url is read from PlayerData at that
     /// moment.
     /// </summary>
-    string path = Application.persistentDataPath + "/ImageCache/";
+    string path;
     string url = PlayerData.Instance.noticeURL;
 
     // Use this for initialization
     void Start()
     {
+        path = Application.persistentDataPath + "/ImageCache/";
         // Children stay hidden until the image step finishes.
         NGUITools.SetActiveChildren(gameObject, false);
         Transform tran = transform.Find("Panel/Notice/bg");
