@@ -17,7 +17,7 @@ public class Prefabload : MonoBehaviour
 
 			// The child is named from the first "/" onward, with the slash kept; for "ui/box" the
 			// name is "/box".
-			child.name = prefab.Substring(prefab.IndexOf("/"));
+			child.name = prefab.IndexOf("/") < 0 ? prefab : prefab.Substring(prefab.IndexOf("/"));
 		}
 	}
 
