@@ -21,9 +21,9 @@ public class ResLoader : HelixSingleton<ResLoader>
     
     public static UnityEngine.Object GetAsset(AssetBundle b, string path)
     {
-        // Results are cached by the full path, so the same path always returns the first object
-        // loaded even if a different bundle is passed later.
-        if (asset_cache.ContainsKey(path))
+        // Results are cached by the full path, so the same path returns the first object loaded,
+        // while it has not been destroyed, even if a different bundle is passed later.
+        if (asset_cache.ContainsKey(path) && asset_cache[path] != null)
         {
             return asset_cache[path];
         }
@@ -33,7 +33,7 @@ public class ResLoader : HelixSingleton<ResLoader>
 
         UnityEngine.Object o = b.LoadAsset(name);
 
-        asset_cache.Add(path, o);
+        asset_cache[path] = o;
         
         return o;
     }
@@ -232,7 +232,7 @@ public class ResLoader : HelixSingleton<ResLoader>
 				return Resources.Load<T>(path);
 			}
 
-			string[] names = AssetMain.GetAllDependencies(key);
+			string[] names = AssetMain.GetAllDependencies(AssetMain.GetAllAssetBundles().Contains(key) ? key : key + "." + CurrentVariant);
 			List<AssetBundle> toUnloadDeps = new List<AssetBundle>();
 			if (names.Length > 0) {
 				for (int i = 0; i < names.Length; i++)
@@ -305,7 +305,7 @@ public class ResLoader : HelixSingleton<ResLoader>
 			}
 
 
-			string[] names = AssetMain.GetAllDependencies(key);
+			string[] names = AssetMain.GetAllDependencies(AssetMain.GetAllAssetBundles().Contains(key) ? key : key + "." + CurrentVariant);
             
 			List<AssetBundle> toUnloadDeps = new List<AssetBundle>();
 			if (names.Length > 0) {
