@@ -191,7 +191,7 @@ public class ResUpdate : MonoBehaviour
                 {
                     failed = true;
                 }
-            }, true));
+            }));
         }
 
         Debug.Log("-----------" + failed);
@@ -863,7 +863,7 @@ public class ResUpdate : MonoBehaviour
         Data.MaxAttr.create(0);
 
         Data.BuffTips.items = null;
-        Data.MaxAttr.create(0);
+        Data.BuffTips.create(0);
 
         Data.Guide.items = null;
         Data.Guide.create(string.Empty);
