@@ -229,7 +229,7 @@ public class SDKLoginJp : MonoBehaviour
 		AnimatorStateInfo asi = ani.GetCurrentAnimatorStateInfo(0);
 		// normalizedTime counts loops, so this fires once the intro has played through; ready
 		// keeps it to a single call.
-		if (asi.normalizedTime >= asi.length && !ready)
+		if (asi.normalizedTime >= 1f && !ready)
 		{
 			OnAniFinished();
 			ready = true;
@@ -364,7 +364,7 @@ public class SDKLoginJp : MonoBehaviour
 				else
 					yield return StartCoroutine(doLoginAfter(AccountInfo.inf.sdkLoginInfo));
 			}
-			if (success != null)
+			if (check && success != null)
 				success();
 		}
 	}
@@ -446,7 +446,7 @@ public class SDKLoginJp : MonoBehaviour
 				.addPostValue("subid", GameConfig.Config.sub)
 				.addPostValue("invitecode", string.Empty)
 				.addPostValue("sessionid", loginInfo.sid)
-				.addPostValue("channelid", Channel)
+				.addPostValue("channelid", loginInfo.channelid)
 				.addPostValue("serverid", PlayerData.Instance.serverid)
 				.addPostValue("uid", loginInfo.uid)
 				.addPostValue("token", loginInfo.token)
@@ -481,11 +481,12 @@ public class SDKLoginJp : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Uses loginResponce.account before the null check, so callers set loginResponce first.
+	/// Reads loginResponce.account only when loginResponce is set.
 	/// </summary>
 	void ShowLoginAfter(bool isVisitor = false)
 	{
-		AccountInfo.inf.displayName = loginResponce.account;
+		if (loginResponce != null)
+			AccountInfo.inf.displayName = loginResponce.account;
 		Util.SetActiveSafe(transform.Find("start"), false);
 		// Guests keep the sign-in buttons visible so they can still link a social account.
 		if (!isVisitor)
@@ -519,6 +520,8 @@ public class SDKLoginJp : MonoBehaviour
 		string account = AccountInfo.inf.name;
 
 		yield return ServerSender.Instance.StartCoroutine(doVersionCheck(null, onlyCheck : true));
+		if (!check)
+			yield break;
 
 		// A guest without a saved name first asks the server for a new account name.
 		if (string.IsNullOrEmpty(account))
