@@ -295,7 +295,7 @@ public class ScrollNoticeController : MonoBehaviour
 
                 if (!string.IsNullOrEmpty(content))
                 {
-                    if (!notices_bc.Exists((NoticeOne o) =>
+                    if (!notices.Exists((NoticeOne o) =>
                     {
                         return o.content == content;
                     }))
