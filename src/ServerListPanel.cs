@@ -127,7 +127,7 @@ public class ServerListPanel : MonoBehaviour
         // Index 4 is used for any server whose open is not 1; a status outside 0..4 would throw on
         // both lookups.
         Util.SpriteName(basePanel.Find("area/gem"), serverStatusSprite[inf.open != 1 ? 4 : inf.status]);
-        Util.Text(basePanel.Find("area/Label_1"), serverStatus[inf.open != 1 ? 4 : inf.status]);
+        Util.Text(basePanel.Find("area/Label_1"), StrUtil.GetText(serverStatus[inf.open != 1 ? 4 : inf.status]));
         Util.Text(basePanel.Find("area/Label_2"), inf.sn + StrUtil.GetText("str_10133"));
         Util.Text(basePanel.Find("area/Label_3"), inf.name);
     }
@@ -169,7 +169,7 @@ public class ServerListPanel : MonoBehaviour
                 }
 
                 trans.Find("Label_4").gameObject.SetActive(false);
-                Util.Text(trans.Find("Label_1"), serverStatus[currentGsinfo.open != 1 ? 4 : currentGsinfo.status]);
+                Util.Text(trans.Find("Label_1"), StrUtil.GetText(serverStatus[currentGsinfo.open != 1 ? 4 : currentGsinfo.status]));
                 Util.Text(trans.Find("Label_2"), currentGsinfo.sn + StrUtil.GetText("str_10133"));
                 Util.Text(trans.Find("Label_3"), currentGsinfo.name);
                 trans.Find("gem").GetComponent<UISprite>().spriteName
@@ -201,9 +201,8 @@ public class ServerListPanel : MonoBehaviour
 
         MyWrapContent wrap = transform.Find("Scroll View_2/Grid").GetComponent<MyWrapContent>();
         wrap.ResetIndex(serverNameList.Count);
-        // Handlers are added with += each time the list is shown, so earlier handlers also run on
-        // the next UpdateAllItem.
-        wrap.onInitializeItem += (obj, wrapIndex, realIndex) =>
+        // The handler is set, not added, so showing the list again leaves a single handler.
+        wrap.onInitializeItem = (obj, wrapIndex, realIndex) =>
         {
             if (serverNameList == null)
             {
@@ -253,7 +252,7 @@ public class ServerListPanel : MonoBehaviour
         // Two servers per line: integer division, then +0.5 before rounding up, e.g. 5 servers
         // gives 5/2 = 2, CeilToInt(2.5) = 3 lines.
         wrap.ResetIndex(Mathf.CeilToInt(serverTitleList[currentgsPage].Count / 2 + 0.5f));
-        wrap.onInitializeItem += (obj, wrapIndex, realIndex) =>
+        wrap.onInitializeItem = (obj, wrapIndex, realIndex) =>
         {
             updateLine(obj.transform, -realIndex);
         };
@@ -292,7 +291,7 @@ public class ServerListPanel : MonoBehaviour
         {
             cardTs.gameObject.SetActive(true);
 
-            Util.Text(go.Find("Label_1"), serverStatus[gsone.open != 1 ? 4 : gsone.status]);
+            Util.Text(go.Find("Label_1"), StrUtil.GetText(serverStatus[gsone.open != 1 ? 4 : gsone.status]));
             Util.Text(go.Find("Label_2"), gsone.sn + StrUtil.GetText("str_10133"));
             Util.Text(go.Find("Label_3"), gsone.name);
             cardTs.Find("gem").GetComponent<UISprite>().spriteName
