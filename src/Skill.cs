@@ -236,7 +236,7 @@ public class Skill : ICloneable
         conditionalCast = true;
 		// Reassigns senderBuff.duration, which is also what castTime reads. Any cast time set
 		// earlier is replaced by this value.
-		senderBuff.duration = cd * BattleSceneController.fps;
+		senderBuff.duration = cd;
         if (acts != null)
         {
             senderBuff.onEvent += (buff, type) =>
@@ -2491,14 +2491,14 @@ public class Skill : ICloneable
         {
             for (var i = 0; i < count - 3; i++)
             {
-                list.RemoveAt(rand.Next(0, list.Count - 1));
+                list.RemoveAt(rand.Next(0, list.Count));
             }
         }
-        else
+        else if (count > 0)
         {
             for (var i = 0; i < 3 - count; i++)
             {
-                list.Add(heroes[rand.Next(0, heroes.Count - 1)]);
+                list.Add(heroes[rand.Next(0, heroes.Count)]);
             }
         }
         return list;
