@@ -86,7 +86,7 @@ public class SkillAnimationController : MonoBehaviour
         }
 		PlayText (index,textIndex);
         // Started by name so StopCoroutine("AniFinished") can cancel it.
-        StartCoroutine("AniFinished", 1f - passedFrames / 60.0f);
+        StartCoroutine("AniFinished", Mathf.Max(1f - passedFrames / 60.0f, 0.01f * target));
     }
 
 
