@@ -322,8 +322,8 @@ public class SpineEmulator
         // 加载总数据.
         if(spines == null)
         {
-            // Any load or parse failure is swallowed, leaving spines null, and the lookup below
-            // then throws.
+            // Any load or parse failure is logged, leaving spines null, and the lookup below
+            // then finds no data.
             try
             {
                 string    s             = string.Empty;
@@ -343,13 +343,14 @@ public class SpineEmulator
                     spines = JsonConvert.DeserializeObject<Dictionary<int, SpineEmulator>>(s);
                 }            
             }
-            catch(Exception)
+            catch(Exception e)
             {
+                Debug.LogException(e);
             }
         }
 
         // 新建防止公用.
-        SpineEmulator origin = spines.ContainsKey(id) ? spines[id] : null;
+        SpineEmulator origin = spines != null && spines.ContainsKey(id) ? spines[id] : null;
         SpineEmulator self   = new SpineEmulator();
         if(origin != null && origin.actions != null)
         {
