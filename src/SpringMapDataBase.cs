@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using CommandDataObjects;
 
@@ -256,7 +257,7 @@ public abstract class SpringMapDataBase
                     string[] attrAndValues = oneValue.Split(':');
                     if (attrAndValues.Length > 1)
                     {
-                        attrMods.Add(attrAndValues[0], float.Parse(attrAndValues[1]));
+                        attrMods.Add(attrAndValues[0], float.Parse(attrAndValues[1], CultureInfo.InvariantCulture));
                     }
                 }
                 card.attributeModifier = attrMods;
