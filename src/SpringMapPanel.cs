@@ -120,7 +120,7 @@ public class SpringMapPanel : MonoBehaviour
                 if (road == null)
                     continue;
 
-                foreach (Transform t in road.GetComponentsInChildren<Transform>())
+                foreach (Transform t in road.GetComponentsInChildren<Transform>(true))
                 {
                     // Road i+1 is shown green only once that many stages are done; otherwise it is
                     // hidden.
