@@ -13,6 +13,7 @@ public class StagePanel : MonoBehaviour
 {
     private StageInfo _stage;
     private PveShowstageResponce _responce;
+    private bool skipStartAvg;
 
     public StageInfo stage
     {
@@ -56,7 +57,7 @@ public class StagePanel : MonoBehaviour
             int[] startAvg = this._stage.startAvg;
             // The stage's opening AVG runs only while no soft guide is active, so the two never
             // overlap.
-            if (startAvg != null && !GuideManager.Instance.softGuideing)
+            if (startAvg != null && !this.skipStartAvg && !GuideManager.Instance.softGuideing)
             {
                 Debug.Log(startAvg[0] + "," + startAvg[1]);
                 var avg = NGUITools.AddChild(HelixSingleton<SceneMgr>.Instance.Root, ResLoader.Load(Util.AVGName) as GameObject);
@@ -183,7 +184,9 @@ public class StagePanel : MonoBehaviour
                         if (code == 0)
                         {
                             responce.lefttms = obj.lefttms;
+                            this.skipStartAvg = true;
                             this.reload(this.stage.info, responce);
+                            this.skipStartAvg = false;
                         }
                     }, o.transform)
                     );
@@ -310,6 +313,14 @@ public class StagePanel : MonoBehaviour
                     // against the server response.
                     this.SweepResult(obj, sweepCount);
 
+                    if (cbk != null)
+                    {
+                        cbk();
+                    }
+                }
+                else
+                {
+                    this.transform.localPosition = oriPosition;
                     if (cbk != null)
                     {
                         cbk();
