@@ -172,9 +172,6 @@ public class SweepResultPaenl : MonoBehaviour
 
         });
 
-        // Integer division happens before the cast, so 7 rewards give 3, not 4.
-        wrap.ResetIndex(Mathf.CeilToInt((float)(reward.Count / 2)), true);
-        wrap.UpdateAllItem();
         // The handler is added on every reload, so a second reload on the same panel leaves two
         // handlers writing each cell.
         wrap.onInitializeItem += (GameObject go, int i, int r) =>
@@ -227,6 +224,9 @@ public class SweepResultPaenl : MonoBehaviour
                 }
             }
         };
+        // Six cells a row, rounded up, so 7 rewards give 2 rows.
+        wrap.ResetIndex(Mathf.CeilToInt(reward.Count / 6f), true);
+        wrap.UpdateAllItem();
         // Exp and gold labels are hidden when their totals are zero, though their text is still
         // set.
         Util.SetActiveSafe( trans.Find("exp"), exp != 0);
