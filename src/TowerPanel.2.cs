@@ -2276,22 +2276,22 @@ public class TowerPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks the largest unit only when it is above 1. So 1 day 5 hours shows as hours ("29"), and
-    /// 90 seconds shows as "30" seconds, because Seconds is the seconds part, not the total.
+    /// Shows only the count of the largest non-zero unit. So 1 day 5 hours shows as 1 day, and 90
+    /// seconds shows as 1 minute.
     /// </summary>
     string CDFormat(int count)
     {
         TimeSpan ts = new TimeSpan(0,0,0,count);
         string ret = string.Empty;
-        if(ts.Days > 1)
+        if(ts.Days >= 1)
         {
             ret = StrUtil.GetText("{0}天",ts.Days);
         }
-        else if(ts.Hours > 1)
+        else if(ts.Hours >= 1)
         {
             ret = StrUtil.GetText("{0}小时", ts.Hours);
         }
-        else if(ts.Minutes > 1) 
+        else if(ts.Minutes >= 1) 
         {
             ret = StrUtil.GetText("{0}分钟",ts.Minutes);
         }
