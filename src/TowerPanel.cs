@@ -439,7 +439,7 @@ public static class TowerExtensions
             }
             if (towerDetail.class_lv == 2)
             {
-                towerIcon = "icon_tower_02+";
+                towerIcon = "icon_tower_02";
             }
             if (towerDetail.class_lv == 3)
             {
