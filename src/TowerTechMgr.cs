@@ -84,7 +84,7 @@ public static class TowerTechEx {
             return 0;
 
         if(open.tech_data == null)
-            return 0;
+            return t.output;
 
         Data.TowerTech tech = Data.TowerTech.create("3_4");
 
