@@ -699,7 +699,7 @@ public static class Util
                             int level = ((SulaTrippyForrest)gat).floorInfo.current_floor;
                             card.level = s [1] + 25 + level;
                             card.star = Math.Min (s [2] + (int)(level / 5f), 10);
-                            card.skillLevel = s [3] + (int)(card.level / 2f);
+                            card.skillLevel = (s.Count >= 4 ? s [3] : 0) + (int)(card.level / 2f);
                         }
 
                         break;
@@ -715,7 +715,7 @@ public static class Util
                         // floor 7 with base star 3 gives 3 + 2 = 5. The skill level adds half of
                         // the already boosted level, rounded down.
                         card.star = Math.Min (s [2] + (int)(curGoldAdventureData.curFloor / 3f), 10);
-                        card.skillLevel = s [3] + (int)(card.level / 2f);
+                        card.skillLevel = (s.Count >= 4 ? s [3] : 0) + (int)(card.level / 2f);
 
                         // The floor bands give a fixed reduction table that replaces inf.percent.
                         // For example, floor 10 lowers hp by 50% and atk by 60%, and floor 37
