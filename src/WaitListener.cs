@@ -16,6 +16,8 @@ public class WaitListener : MonoBehaviour {
 
     private float waitSecond = 15.0f;
 
+    private bool waiting = false;
+
     /// <summary>
     /// Created on first access. Start then keeps it across scene loads.
     /// </summary>
@@ -37,6 +39,7 @@ public class WaitListener : MonoBehaviour {
     public void BeginWait(float interval, float waitSecond, VoidDelegate doInterval = null, VoidDelegate doTimeOut = null) {
         this.interval = interval;
         this.waitSecond = waitSecond + 2f;
+        waiting = true;
 
         DoInterval = doInterval;
         DoTimeOut = doTimeOut;
@@ -48,6 +51,7 @@ public class WaitListener : MonoBehaviour {
     }
 
     public void EndWait() {
+        waiting = false;
         CancelInvoke();
         uiWait(false);
     }
@@ -66,6 +70,9 @@ public class WaitListener : MonoBehaviour {
     // Update is called once per frame
     void Update() {
         // When the count reaches 0, DoTimeOut runs before EndWait stops the polling.
+        if (!waiting) {
+            return;
+        }
         waitSecond -= Time.deltaTime;
         if (waitSecond <= 0.0f) {
             if (DoTimeOut != null) {
