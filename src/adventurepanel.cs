@@ -385,9 +385,9 @@ public class AdventurePanel : MonoBehaviour
 						sweep.GetComponent<SweepResultPaenl>().onClose+=()=>{
 							scroll.SetActive(true);
 						};
-						// The popup is destroyed, not hidden, so the popup property returns null
-						// afterwards; the popup must not be used again until the scene is rebuilt.
-						GameObject.Destroy(popup.gameObject);
+						// The popup is hidden, not destroyed, so it can be opened again from the
+						// map list.
+						popup.gameObject.SetActive(false);
 					}
 			},go.transform));
 			

@@ -53,7 +53,7 @@ public class ChallengeTests
         }, "item1");
     }
 
-    /// <summary>pve_sweeping: a 3-star adventure stage cleared at once, for an attempt of the day and its stamina.</summary>
+    /// <summary>pve_sweeping: a 3-star adventure stage cleared at once, for an attempt of the day and its stamina; the map opens again afterwards.</summary>
     [Fact]
     public void AdventureSweepTakesAnAttempt()
     {
@@ -64,6 +64,11 @@ public class ChallengeTests
             Commands.Run("wait 3");
             lock (w) Assert.Equal((3, ap - 6), (me.Stage.AdventureLeft, me.Ap));
             Assert.Contains("gold label=\"" + (me.Gold - gold) + "\"", Commands.Run("show " + Base + "UI_SweepResult(Clone)"));
+            // Closed, the sweep's result gives back the map list, and the map opens again.
+            Commands.Run("click " + Base + "UI_SweepResult(Clone)/blackbg");
+            Commands.Run("click " + Adv + "container/Scroll View/wrap/item2");
+            Commands.Run("wait 2");
+            Assert.Contains("Title label=\"冒险1\"", Commands.Run("show " + Popup));
         });
     }
 
