@@ -560,7 +560,7 @@ public class GuildPanel : UnityEngine.MonoBehaviour
 				// Offline time is measured against server time. Your own row always shows the
 				// default text, and so does anyone offline 30 minutes or less.
 				System.TimeSpan offline = TimeManager.Instance.NowDateServer - TimeManager.Timestamp2DateTime (one.lastlogintm.ToString ());
-				string last = "str_10230";
+				string last = StrUtil.GetText ("str_10230");
 				if (one.memberid != PlayerData.Instance.playerID) {
 					if (offline.Days > 0) {
 						last = StrUtil.GetText ("str_10231", new object[] { offline.Days });
