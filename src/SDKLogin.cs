@@ -312,9 +312,9 @@ public class SDKLogin : MonoBehaviour
 
 	void ShowLoginAfter ()
 	{
-		// Requires loginResponce to be set; it is only called after a successful login or
-		// registration.
-		AccountInfo.inf.displayName = loginResponce.account;
+		// Reads loginResponce.account only when loginResponce is set.
+		if (loginResponce != null)
+			AccountInfo.inf.displayName = loginResponce.account;
 		Util.SetActiveSafe (baseLayer, true);
 		Util.SetActiveSafe (serverLayer, false);
 		Util.SetActiveSafe (noticeLayer, false);
