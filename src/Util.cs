@@ -1339,6 +1339,7 @@ public static class Util
     }
 
     public static Spine.AnimationState.StartEndDelegate lastAniEndDelegate = null;
+    static Dictionary<Spine.AnimationState, Spine.AnimationState.StartEndDelegate> boxAniEndDelegates = new Dictionary<Spine.AnimationState, Spine.AnimationState.StartEndDelegate>();
 
     public static void updateBox (Transform boxTs, int status, bool playGetAni = false, UIEventListener.VoidDelegate aniEnd = null)
     {
@@ -1382,14 +1383,14 @@ public static class Util
         {
             aniGet.SetActiveSafe (true);
             Spine.Unity.SkeletonAnimation skt = aniGet.GetComponent<Spine.Unity.SkeletonAnimation> ();
-            // lastAniEndDelegate is static and shared by every box. Removing it first keeps only
-            // one End handler on this skeleton. A second box started before the first ends also
-            // replaces the first box's handler.
-            skt.state.SetAnimation (0, "box1", false);
-            if (lastAniEndDelegate != null)
+            // Removing this skeleton's previous End handler before restarting keeps only one End
+            // handler on it, so an earlier claim's callback does not also run.
+            Spine.AnimationState.StartEndDelegate prevAniEnd;
+            if (boxAniEndDelegates.TryGetValue (skt.state, out prevAniEnd))
             {
-                skt.state.End -= lastAniEndDelegate;
+                skt.state.End -= prevAniEnd;
             }
+            skt.state.SetAnimation (0, "box1", false);
 
             lastAniEndDelegate = ((Spine.AnimationState state, int trackIndex) =>
                 {
@@ -1403,6 +1404,7 @@ public static class Util
 
                 });
 
+            boxAniEndDelegates [skt.state] = lastAniEndDelegate;
             skt.state.End += lastAniEndDelegate;
         }
         else
