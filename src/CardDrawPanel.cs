@@ -171,8 +171,8 @@ public class CardDrawPanel : MonoBehaviour
 				});
 			}
 		}
-		// The countdown keeps going below zero when no refresh is due, so a refresh fires only in
-		// a tick where the value is exactly zero.
+		// The setter stops the countdown at zero, so a refresh fires in any later tick where one
+		// is due.
 		-- DrawShopManager.Instance.refreshingCD;
 		updateCDLabel();
 	}

@@ -214,8 +214,8 @@ public class PackageScroll : MonoBehaviour {
             // recovery
             if(lastkey != 0 && pool.Count > 0) {
                 // This restores the previously centred card by typeId in the new filtered order.
-                // If that card is missing from the filtered pool, FindIndex returns -1 and
-                // selectIndex becomes -1.
+                // If that card is missing from the filtered pool, FindIndex returns -1, which the
+                // selectIndex setter turns into the first card.
                 CardManager.Instance.selectIndex = pool.FindIndex(o=>o.typeId == lastkey);
             }
 
