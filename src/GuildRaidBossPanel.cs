@@ -951,7 +951,7 @@ public class GuildRaidBossPanel : MonoBehaviour
 			}
 		}
 
-        int num = 0;
+        int num = 3;
 		if (buffCoin > 0) 
 		{
 			var coinTs = popup.Find("Panel/Items").GetChild (0);
@@ -960,7 +960,6 @@ public class GuildRaidBossPanel : MonoBehaviour
 			coinTs.Find ("Label").gameObject.GetComponent<UILabel>().text = buffCoin + "";
 			Util.DoTexture (coinTs.Find ("icon"), "award/g_coin", false, false);
 			coinTs.GetComponent<ItemTipController> ().Init (600017, 3);
-			num ++;
 		} 
 		else 
 		{
@@ -977,7 +976,6 @@ public class GuildRaidBossPanel : MonoBehaviour
 			coinTs.Find ("Label").gameObject.GetComponent<UILabel>().text = buffExp + "";
 			Util.DoTexture (coinTs.Find ("icon"), "award/g_exp", false, false);
 			coinTs.GetComponent<ItemTipController> ().Init (600018, 3);
-			num ++;
 		} 
 		else 
 		{
@@ -994,7 +992,6 @@ public class GuildRaidBossPanel : MonoBehaviour
 			coinTs.Find ("Label").gameObject.GetComponent<UILabel>().text = curStageInfo.contribution + "";
 			Util.DoTexture (coinTs.Find ("icon"), "award/g_active", false, false);
 			coinTs.GetComponent<ItemTipController> ().Init (600019, 3);
-			num ++;
 		}
 		else 
 		{
@@ -1005,7 +1002,6 @@ public class GuildRaidBossPanel : MonoBehaviour
 		var paths = displayPaths;
 		// The reward slots hold 8 items. Slots 0-2 are kept for coin, exp and contribution,
 		// display items fill the rest from slot 3, and any beyond 8 are not shown.
-		num = 3;
 		for (int window = num; window < 8; window ++) 
 		{
 			Transform item = popup.Find("Panel/Items").GetChild(window);
