@@ -67,7 +67,7 @@ public class AVGDialogueBOX : MonoBehaviour {
         }
         // Duration grows with length: 40 characters at 0.1 s each gives a 4 s tween. The callback
         // fires only if typing finishes on its own.
-        tween = DOTween.To(() => Content.text, x => Content.text = x, currentStr, (float)timePerChar*length)
+        tween = DOTween.To(() => Content.text, x => Content.text = x, currentStr, timePerChar*length)
 			.OnComplete(()=>{
 				if(cbk!=null)
                 {

@@ -1079,7 +1079,7 @@ public class BattleSceneController : MonoBehaviour {
 				    if(childIndex < controlPanel.GetChildCount() && childIndex >= 0) {
 				        Transform childGo = controlPanel.GetChild(childIndex);
 				        if(childGo != null) {
-				            HeroControlPanel cPanel = (HeroControlPanel)childGo.gameObject.GetComponent(typeof(HeroControlPanel)) as HeroControlPanel;
+				            HeroControlPanel cPanel = (HeroControlPanel)childGo.gameObject.GetComponent(typeof(HeroControlPanel));
 				            if(cPanel != null) {
 				                cPanel.SetController (bonded);
 				            }

@@ -191,7 +191,7 @@ public class CardLevelUp : MonoBehaviour {
 				if(data.hero.lv < obj.lv) {
 						Util.Tip(StrUtil.GetText("str_10020"));
 					}
-					data.hero.lv = (int)obj.lv;
+					data.hero.lv = obj.lv;
                     data.hero.exp=obj.exp;
                     data.hero.ce=obj.ce;
                     PlayerData.Instance.reloadCard(data);

@@ -79,7 +79,7 @@ public class ExpBar : MonoBehaviour
             else
             {
                 expSld.value = (float)x / total;
-                numLb.text = ((int)Mathf.RoundToInt(x)).ToString() + "/" + total;
+                numLb.text = Mathf.RoundToInt(x).ToString() + "/" + total;
             }
 
         }, target, duration);

@@ -703,7 +703,7 @@ public class GemPanel : MonoBehaviour {
         int battleCe = 0;
         if (team != null)
         {
-            team.ForEach(o => battleCe += (int)o.bondCefix(curTask.stage));
+            team.ForEach(o => battleCe += o.bondCefix(curTask.stage));
         }
 
         // In boss mode, power and rating are measured against the boss stage.

@@ -93,7 +93,7 @@ public class GuildRaidInvitePanel : MonoBehaviour {
             if (one != null)
             {
                 // Only whole days count, so a login 23 hours ago still gives 0 and shows the row.
-                int day = (int)(TimeManager.Instance.NowDateServer - TimeManager.Timestamp2DateTime(one.baseInfo.lastlogintm.ToString())).Days;
+                int day = (TimeManager.Instance.NowDateServer - TimeManager.Timestamp2DateTime(one.baseInfo.lastlogintm.ToString())).Days;
                 on = day < 1;
             }
 

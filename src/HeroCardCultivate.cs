@@ -225,13 +225,13 @@ public static class HeroCardCultivate {
 
     public static string getRankName(this HeroCard card) 
     {
-        var rank = RankName.create((int) card.hero.rank_lv);
+        var rank = RankName.create(card.hero.rank_lv);
         return rank != null ? StrUtil.GetText(rank.name) : string.Empty;
     }
 
     public static string getRankNameNext(this HeroCard card)
     {
-        var rank = RankName.create(((int)card.hero.rank_lv) + 1);
+        var rank = RankName.create(card.hero.rank_lv + 1);
         return rank != null ? StrUtil.GetText(rank.name) : string.Empty;
     }
 

@@ -196,7 +196,7 @@ public class HldMain : MonoBehaviour
         NGUITools.SetActiveChildren(container.gameObject, false);
         Transform target = container.Find(current.ui);
         if (target == null) {
-            GameObject one = NGUITools.AddChild(container.gameObject, ResLoader.Load("UI/Holiday/" + current.ui) as GameObject) as GameObject;
+            GameObject one = NGUITools.AddChild(container.gameObject, ResLoader.Load("UI/Holiday/" + current.ui) as GameObject);
             if (one == null) return;
             one.name = current.ui;
             target = one.transform;

@@ -1400,7 +1400,7 @@ public class LibraryPanel : MonoBehaviour
                                             }
                                             else
                                             {
-                                                lootList.Add(info.pic.ToString(), new int[] { one.item_num, info.material_color, (int)info.fragment, (int)ItemType.Material, matid });
+                                                lootList.Add(info.pic.ToString(), new int[] { one.item_num, info.material_color, info.fragment, (int)ItemType.Material, matid });
                                             }
                                         }
                                     }

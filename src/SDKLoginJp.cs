@@ -630,7 +630,7 @@ public class SDKLoginJp : MonoBehaviour
 			Opened = true;
 
 			// Push alias format: platform_uid_serverId_playerId, for example "2_1001_5_77".
-			string alias = ((int)VersionInf.inf.platform).ToString() + "_" + PlayerData.Instance.uid + "_" + gsinfo.id.ToString() + "_" + playerid.ToString();
+			string alias = VersionInf.inf.platform.ToString() + "_" + PlayerData.Instance.uid + "_" + gsinfo.id.ToString() + "_" + playerid.ToString();
 			Debug.Log("===============alias:" + alias);
 			SDKManager.instance.jpush_setAlias(alias);
 		};

@@ -46,7 +46,7 @@ class SulaTrippyForrestStage
 
     public int recommendLv{
         // The recommended level is 25 plus the current floor, for example 28 on floor 3.
-        get { return (int)(25 + floor); }
+        get { return 25 + floor; }
     }
     
 }

@@ -89,14 +89,14 @@ public class WaitListener : MonoBehaviour {
     void uiWait(bool isWait) {
         if(isWait) {
             wait = Util.showWait();
-        var results = ((UnityEngine.Component)this.transform).GetComponentsInChildren<BoxCollider>(true);
+        var results = this.transform.GetComponentsInChildren<BoxCollider>(true);
         if (results != null) {
             foreach (BoxCollider col in results) {
                 col.enabled = !isWait;
             }
         }
         } else {
-            var results = ((UnityEngine.Component)this.transform).GetComponentsInChildren<BoxCollider>(true);
+            var results = this.transform.GetComponentsInChildren<BoxCollider>(true);
             if (results != null) {
                 foreach (BoxCollider col in results) {
                     col.enabled = !isWait;
