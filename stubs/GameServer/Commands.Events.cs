@@ -97,7 +97,7 @@ namespace GameServer
             {
                 if (a.active_type == NewbieAp) ApStatus(w, p);
                 if (a.active_type != GuildBoss && a.active_type != NewbieStars && a.active_type != NewbieFeed) return a;
-                var live = (ActiveInfo)a.MemberwiseCopy();
+                var live = a.MemberwiseCopy();
                 if (a.active_type == NewbieStars) live.json_info = "{\"stars\":" + Stars(p) + "}";
                 else if (a.active_type == NewbieFeed) live.json_info = p.VipExp > 0 ? "1" : "0";
                 else live.json_info = JsonConvert.SerializeObject(new

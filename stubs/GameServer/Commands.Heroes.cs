@@ -281,7 +281,7 @@ namespace GameServer
                 bool special = e.eqplv == 4 || e.eqplv == 9;
                 float off = e.eqp_type == 6 ? Events.Discount(w, h.card_key, 3) : 1f;
                 var mats = new JObject(((JObject)d[special ? "strengthen_special" : "strengthen_normal"]).Properties().Select(m => new JProperty(m.Name, (int)Math.Ceiling((int)m.Value * off))));
-                if (((JObject)mats).Properties().Any(m => Count(p, m.Name, Material) < (int)m.Value)) throw new ServerError(NoItem, "Not enough items");
+                if (mats.Properties().Any(m => Count(p, m.Name, Material) < (int)m.Value)) throw new ServerError(NoItem, "Not enough items");
                 TakeGold(p, (int)Math.Ceiling(At(d[special ? "strengthen_special_cost" : "strengthen_normal_cost"], EquipColor(h, e) - 1) * off));
                 Spend(p, mats);
                 e.eqplv++;
