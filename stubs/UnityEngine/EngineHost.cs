@@ -92,7 +92,7 @@ namespace UnityEngine
             inFrame = true;
             try
             {
-                WWW.WaitForPending(FrameStep);
+                WWW.WaitForPending();
                 WaitForSockets?.Invoke();
                 Time.frameCount++;
                 Time.unscaledDeltaTime = FrameStep;

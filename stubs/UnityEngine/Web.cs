@@ -68,8 +68,8 @@ namespace UnityEngine
             finally { done = true; }
         }
 
-        /// <summary>Lets real time pass while a request runs, so frames that wait for it see it finish.</summary>
-        internal static void WaitForPending(float seconds)
+        /// <summary>Lets real time pass until the running requests have finished, so the frame after a request sees its answer however long the server takes.</summary>
+        internal static void WaitForPending()
         {
             Task[] tasks;
             lock (pending)
@@ -78,7 +78,7 @@ namespace UnityEngine
                 if (pending.Count == 0) return;
                 tasks = pending.ConvertAll(w => w.task).ToArray();
             }
-            Task.WaitAny(tasks, TimeSpan.FromSeconds(seconds));
+            Task.WaitAll(tasks, client.Timeout);
         }
 
         public bool isDone { get { return done; } }
