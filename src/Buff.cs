@@ -184,9 +184,9 @@ public class Buff : ICloneable {
                     this.buffs.Add(bf);
                 }
 
-                if(bf.follows != null && bf.follows.Count > 0) {
-                    // target can be null here when no match was found, so follow-ups on an
-                    // unmatched buff are only safe to reach when the add path leaves target set.
+                // An unmatched buff keeps its own follow-ups: it is added with them, or left out
+                // with them.
+                if(target != null && bf.follows != null && bf.follows.Count > 0) {
                     if(target.follows == null) {
                         target.follows = new List<Buff>();
                     }
@@ -974,13 +974,10 @@ public class Buff : ICloneable {
                     bool crit = false;
                     if (h1.willCrit(h)) {
                         crit = true;
-                        // factor is shared across the loop, so a crit multiplies the damage for
-                        // every later target as well.
-                        factor *= 1.5f;
                         buff.effects |= Effects.Crit;
                     }
 
-                    float damage = h1.getBuffedValue((crit ? HeroAttribute.CirtExtraDamage : HeroAttribute.ExtraDamage), 0f) * h1.attack + factor;
+                    float damage = h1.getBuffedValue((crit ? HeroAttribute.CirtExtraDamage : HeroAttribute.ExtraDamage), 0f) * h1.attack + (crit ? factor * 1.5f : factor);
                     h.updateHp(-damage, h1, crit, false, DamageType.None);
                 });
             }
@@ -1131,10 +1128,8 @@ public class Buff : ICloneable {
                 }
             }
 
-            if (time > 1 && type == ActivityType.Frame && (BattleSceneController.Instance.frame % interval == 0)) {
-                // f is divided again on every tick, so each hit is smaller than the one before.
-                f = f / (float)time * factor;
-                buff.target.updateHp(-f, h, false, false, DamageType.None);
+            if (time > 1 && interval != 0 && type == ActivityType.Frame && (BattleSceneController.Instance.frame % interval == 0)) {
+                buff.target.updateHp(-f / (float)time * factor, h, false, false, DamageType.None);
             }
         };
 
