@@ -1043,15 +1043,6 @@ public class MapPanel : MonoBehaviour
                             // callback whatever the result code.
                             boxOpenserver = true;
 
-                            // The cached response is marked opened and collected before the server
-                            // answers, so a rebuild from the same cached response shows the box as
-                            // opened even if the request then fails.
-                            var findBox = responce.boxlist.Find(b => b.sn == boxkey);
-                            if (findBox != null)
-                            {
-                                findBox.open = 1;
-                                findBox.get = 1;
-                            }
                             StartCoroutine(
                                 ServerCommand.create(Command.PveOpenbox, ServerCommand.URLType.Game, ServerCommand.SendType.Get)
                                 .addPostValue<int>("mapid", chapterId)
@@ -1061,6 +1052,15 @@ public class MapPanel : MonoBehaviour
                                 {
                                     if (code == 0)
                                     {
+                                        // The cached response is marked opened and collected
+                                        // only once the server has opened the box, so a failed
+                                        // request leaves it to be opened again.
+                                        var findBox = responce.boxlist.Find(b => b.sn == boxkey);
+                                        if (findBox != null)
+                                        {
+                                            findBox.open = 1;
+                                            findBox.get = 1;
+                                        }
                                         // Once opened, the box button's click is replaced with a
                                         // no-op so the chest cannot be opened again from this
                                         // screen.

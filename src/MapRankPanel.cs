@@ -153,7 +153,7 @@ public class MapRankPanel : MonoBehaviour {
             {
                 Util.Text(box.Find("name"), one.playername);
                 Util.Text(box.Find("lv"), StrUtil.GetText("str_10468", one.lv));
-                Util.Text(box.Find("bp/label"), isCeRank? "str_30171" : StrUtil.GetText("通关时间："));
+                Util.Text(box.Find("bp/label"), isCeRank? StrUtil.GetText("str_30171") : StrUtil.GetText("通关时间："));
                 Util.Text(box.Find("bp"), isCeRank ? one.rank_formation_ce+string.Empty : one.passtm + StrUtil.GetText("秒"));
                    
                 // The number label shows only from rank 4 on. Ranks 1 to 3 show the medal icon

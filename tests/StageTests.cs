@@ -46,6 +46,38 @@ public class StageTests
         });
     }
 
+    /// <summary>A chest whose opening the server refuses stays closed: closed and tapped again, it opens.</summary>
+    [Fact]
+    public void RefusedChestCanBeOpenedAgain()
+    {
+        Play(p => Stars(p, "1_1_1", 2), (w, me) =>
+        {
+            lock (w) Stars(me, "1_1_1", 1);
+            Commands.Run("click " + Box + "Btn_1");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Map + "PopupWindow_Reward/box/btn");
+            Commands.Run("click " + Map + "PopupWindow_Reward/blackbg");
+            Assert.Contains("Label_1 label=\"2/2\"", Commands.Run("show " + Box));
+            lock (w) Stars(me, "1_1_1", 2);
+            Commands.Run("click " + Box + "Btn_1");
+            Commands.Run("wait 2");
+            Commands.Run("click " + Map + "PopupWindow_Reward/box/btn");
+            Assert.Contains("Label_1 label=\"已领取\"", Commands.Run("show " + Box));
+            lock (w) Assert.Contains("1_1_1", me.Stage.Boxes);
+        });
+    }
+
+    /// <summary>A skill's buff merged with one of another effect that has follow-ups: the new buff is added with them.</summary>
+    [Fact]
+    public void MergedBuffOfAnotherEffectKeepsItsFollowUps()
+    {
+        var attack = new Buff(1, Effects.AttackUp, 10f, 0f, 60, 1);
+        var crit = new Buff(2, Effects.CritUp, 5f, 0f, 60, 1).addFollow(new Buff(3, Effects.CritUp, 7f, 0f, 60, 1));
+        attack.merge(crit);
+        Assert.Equal(5f, attack[Effects.Crit, Buff.Method.Add]);
+        Assert.Single(crit.follows);
+    }
+
     /// <summary>pve_showstage and pve_buytms: a stage with no attempts left offers a new day's for 50 diamonds.</summary>
     [Fact]
     public void StageWindowBuysAttempts()
@@ -209,6 +241,7 @@ public class StageTests
             string rank = Commands.Run("show UI Root/Camera/CityMainUIBase/UI_MapRank/scroll/WrapContent");
             foreach (var name in new[] { "Keeper", "Rival", me.Name }) Assert.Contains("name label=\"" + name + "\"", rank);
             Assert.DoesNotContain("Ally", rank);
+            Assert.Contains("label label=\"战力\"", rank);
         });
     }
 }
