@@ -53,6 +53,10 @@ public class AchiePanel : MonoBehaviour
             if (code == 0)
             {
                 DailyComplete.Instance.info = obj;
+                if (wrap2.gameObject.activeInHierarchy)
+                {
+                    loadDailyWrap();
+                }
             }
         }));
     }

@@ -58,6 +58,19 @@ public class DailyTests
         }, newAccount: true);
     }
 
+    /// <summary>A task done since login shows as done once the daily screen has fetched the day's tasks.</summary>
+    [Fact]
+    public void DailyScreenShowsTheFetchedTasks()
+    {
+        TestGame.Play("tester01", (w, me) =>
+        {
+            lock (w) me.DayTasks.Find(t => t.taskid == 2).count = 1;
+            Commands.Run("call " + Main + " gotoBlacksmith");
+            Commands.Run("wait 1");
+            Assert.Contains("progress label=\"1/1\"", Commands.Run("show " + Tasks));
+        });
+    }
+
     /// <summary>The achievement tab: the level achievement's first stage is claimed and the row moves to its second stage.</summary>
     [Fact]
     public void AchievementStageIsClaimed()
