@@ -499,9 +499,8 @@ public class SuLaPanel : UnityEngine.MonoBehaviour
                 {
                     SuLaStage stageInfo = !mapInfo.sulaStages.ContainsKey(j + 1) ? null : mapInfo.sulaStages[j + 1];
 
-                    // stageInfo is dereferenced here before the null test on the next line, so a
-                    // map missing stage 1 or 2 throws at this point.
-                    UnityEngine.Transform stageTs = tsMap.Find("Stages/" + stageInfo.detail.stage_id);
+                    // A map missing stage 1 or 2 finds no stage object and skips it.
+                    UnityEngine.Transform stageTs = stageInfo == null ? null : tsMap.Find("Stages/" + stageInfo.detail.stage_id);
                     if (stageTs != null && stageInfo != null)
                     {
                         // Any stage past Lock shows the road and base. The road turns green only

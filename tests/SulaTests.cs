@@ -52,6 +52,18 @@ public class SulaTests
         }, seed: me => { me.Level = 30; me.Stage.Dice = new System.Random(7); });
     }
 
+    /// <summary>A map that lacks its second stage still shows its first, cleared, with the base and road reached.</summary>
+    [Fact]
+    public void MapWithoutItsSecondStageIsDrawn()
+    {
+        Play(me => me.Sula.Status["1_1"] = 2, (w, me) =>
+        {
+            Assert.Contains("name label=\"可驻守\"", Commands.Run("show " + Stage1));
+            Assert.Contains("\n  base", Commands.Run("show " + Sula + "Maps/1"));
+            Assert.Contains("\n  0", Commands.Run("show " + Sula + "Roads"));
+        });
+    }
+
     /// <summary>sula_live: a hero picked (one stationed elsewhere not offered) for a cleared stage, its star and power bonuses added to the
     /// coins and gold shown, is stationed for the VIP level's hour.</summary>
     [Fact]
