@@ -741,8 +741,8 @@ public class HeroCard : System.ICloneable
         return ce_fix (lvr, rate);
     }
     /// <summary>
-    /// Types 1–5 sum the levels of gems whose gem_type equals the type, and 9 sums every gem level;
-    /// other types leave lv at 0.
+    /// Types 1–5 sum the levels of gems whose gem_type equals the type, 6–8 those in slot (set_type)
+    /// 1–3, and 9 sums every gem level; other types leave lv at 0.
     /// </summary>
     public float ce_fix (int type, int rate) {
         int lv = 0;
@@ -792,10 +792,10 @@ public class HeroCard : System.ICloneable
                 lv = f(2, 1, 1);
                 break;
             case 7:
-                lv = f(2, 2, 1);
+                lv = f(2, 2, 2);
                 break;
             case 8:
-                lv = f(2, 3, 1);
+                lv = f(2, 3, 3);
                 break;
             case 9:
                 lv = f(3, 1, 1);

@@ -47,7 +47,7 @@ public static class HeroCardCultivate {
         result.Add("evade", (int)card[HeroAttribute.Evade, true]);
         result.Add("anti_evade", (int)card[HeroAttribute.AntiEvade, true]);
         result.Add("critical", (int)card[HeroAttribute.Crit, true]);
-        result.Add("anti_critical", (int)card[HeroAttribute.AntiEvade, true]);
+        result.Add("anti_critical", (int)card[HeroAttribute.AntiCrit, true]);
 
         // Must run after every stat read; moving it earlier would make the preview report current
         // rather than raised stats.
