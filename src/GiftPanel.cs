@@ -62,10 +62,10 @@ public class GiftPanel : MonoBehaviour {
             {
                 productids = productids + gi.giftData.ios_id + ",";
             }
-            productids.Substring(0, productids.Length - 1);
+            if (productids.Length > 0) productids = productids.Substring(0, productids.Length - 1);
 
-            // Request format is "serverid;id1,id2,...;mark", one ios_id per gift, each followed by
-            // a comma.
+            // Request format is "serverid;id1,id2,...;mark", one ios_id per gift, separated by
+            // commas.
             string productID = PlayerData.Instance.serverid + ";" + productids + ";mark";
             SDKManager.instance.QueryProducts(productID);
         }

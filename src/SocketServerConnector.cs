@@ -215,11 +215,11 @@ public class SocketServerConnector
 			return;
 		try
 		{
-			handlers[cmd.command()] = handler;
-			// With no client yet, the handler is stored but no OnMessage listener is attached, so
-			// it will not be called.
+			// With no client yet, nothing is stored, so the command can be registered again once
+			// create has built the client.
 			if (client == null)
 				return;
+			handlers[cmd.command()] = handler;
 			// One listener is attached per registered command; each parses every text message and
 			// forwards only those whose type matches.
 			client.OnMessage += (sender, e) =>

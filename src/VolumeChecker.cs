@@ -30,10 +30,10 @@ public class VolumeChecker : MonoBehaviour {
                 volume = (!HelixSingleton<OptionSetting>.Instance.MainAudio || !HelixSingleton<OptionSetting>.Instance.SeAudio) ? 0.0f : AudioManager.Instance.EffectVolume;
                 break;
             case VolumeType.Bgm:
-                volume = (!HelixSingleton<OptionSetting>.Instance.MainAudio || !HelixSingleton<OptionSetting>.Instance.SeAudio) ? 0.0f : AudioManager.Instance.BgmVolume;
+                volume = (!HelixSingleton<OptionSetting>.Instance.MainAudio || !HelixSingleton<OptionSetting>.Instance.BgmAudio) ? 0.0f : AudioManager.Instance.BgmVolume;
                 break;
             case VolumeType.Voa:
-                volume = (!HelixSingleton<OptionSetting>.Instance.MainAudio || !HelixSingleton<OptionSetting>.Instance.SeAudio) ? 0.0f : AudioManager.Instance.CharacterVolume;
+                volume = (!HelixSingleton<OptionSetting>.Instance.MainAudio || !HelixSingleton<OptionSetting>.Instance.VoaAudio) ? 0.0f : AudioManager.Instance.CharacterVolume;
                 break;
         }
         aus.volume = volume;

@@ -73,10 +73,9 @@ public class PageManager
     {
         isLoop = loop;
         minPage = minPg;
-        // curPage is assigned while maxPage is still 1, so a larger starting page is clamped or
-        // wrapped against 1 before maxPage is set.
-        curPage = curPg;
+        // maxPage is set first, so the starting page is clamped or wrapped against it.
         maxPage = maxPg;
+        curPage = curPg;
 
     }
 
